@@ -1,0 +1,28 @@
+using UnityEngine;
+
+public class MovementArrows : MonoBehaviour {
+    bool[] enters = new bool[4];
+    Vector2 direction = Vector2.zero;
+
+    /// <summary>
+    /// Index 0 is up, 1 right, 2 down and 3 left; right wins over left and up over down when both
+    /// are held, and a diagonal is normalized to length 1.
+    /// </summary>
+    public Vector2 Direction()
+    {
+        direction.x = enters[1] ? 1 : enters[3] ? -1 : 0;
+        direction.y = enters[0] ? 1 : enters[2] ? -1 : 0;
+
+        return direction.normalized;
+    }
+
+    public void Enter(int index)
+    {
+        enters[index] = true;
+    }
+
+    public void Exit(int index)
+    {
+        enters[index] = false;
+    }
+}
