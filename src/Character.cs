@@ -993,7 +993,7 @@ public class Character : Creature
 
         // With the poison-effect setting on, the contrast effect follows debuffDamage: any
         // positive value turns it on. With the setting off, it is forced off.
-        if ((bool)SettingsManager.Instance.vid_efPoisn)
+        if (SettingsManager.Instance.vid_efPoisn.isOn)
         {
             if (debuffDamage <= 0 && contrStretch.enabled)
             {
