@@ -25,7 +25,8 @@ public class Building : MonoBehaviour {
     {
         auto,
         manual,
-        character
+        character,
+        numeric
     }
 
     [System.Serializable]

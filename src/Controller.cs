@@ -245,7 +245,7 @@ public class Controller : MonoBehaviour
     /// special, over 0.75 seconds, kills the oldest summoned mob once per press. specTimeDestroyed
     /// blocks repeats until NecrSpecial resets it on release.
     /// </summary>
-    public void UpdateTick()
+    public virtual void UpdateTick()
     {
         if (specPressed)
         {
@@ -266,7 +266,22 @@ public class Controller : MonoBehaviour
         }
     }
 
-    public void FixedUpdateTick()
+    public virtual void FixedUpdateTick()
+    {
+
+    }
+
+    public virtual bool HasTarget()
+    {
+        return false;
+    }
+
+    public virtual void MoveMain(Vector3 target, float sqrDist)
+    {
+
+    }
+
+    public virtual void OverlapTargets(bool force)
     {
 
     }
@@ -796,7 +811,7 @@ public class Controller : MonoBehaviour
     public void Block(bool press)
     {
         anim.SetBool("Block", press);
-        if (_creature is Character && ((Character)_creature).charClass == CharacterClasses.WARIOR)
+        if (_creature is Character && ((Character)_creature).charClass == CharacterClasses.WARRIOR)
         {
             switch (warriorSkill_Special)
             {
@@ -898,16 +913,14 @@ public class Controller : MonoBehaviour
                 }
             }
         }
-        else if (_creature is Character && ((Character)_creature).charClass == CharacterClasses.WARIOR)
+        else if (_creature is Character && ((Character)_creature).charClass == CharacterClasses.WARRIOR)
         {
             {
                 _creature.SFX.PlaySFX(_creature.BowSound, myTransform.position);
 
                 _creature.ST_cur -= _creature.attackSTPrice * 2f;
                 Destroy(Instantiate(ExplClouds, myTransform.position, Quaternion.identity), 1);
-                // Whole-number division: FloorToInt(level / 5) / 2 gives 0 below level 10, so the
-                // damage is 1% of max HP. At level 10 to 19 it gives 1, so 101% of max HP.
-                float damagePercent = 0.01f + Mathf.FloorToInt((warStrAtck2) / 5f) / 2;
+                float damagePercent = 0.01f + Mathf.FloorToInt((warStrAtck2) / 5f) / 2f;
                 Collider2D[] colliders = Physics2D.OverlapCircleAll(myTransform.position, explRadius * 1.5f);
                 foreach (Collider2D coll in colliders)
                 {
@@ -1101,7 +1114,7 @@ public class Controller : MonoBehaviour
                             {
                                 if (((Character)_creature).charClass == CharacterClasses.BERSERKER)
                                 {
-                                    if (bersSkill_Speed == BerserkerSkillsSpeed.bersAtckDefenceSlowly)
+                                    if (bersSkill_Speed == BerserkerSkillsSpeed.bersAtckStun)
                                     {
                                         if (Random.value <= slowlyChance)
                                         {
@@ -1129,7 +1142,7 @@ public class Controller : MonoBehaviour
                                         }
                                     }
                                 }
-                                else if (((Character)_creature).charClass == CharacterClasses.WARIOR)
+                                else if (((Character)_creature).charClass == CharacterClasses.WARRIOR)
                                 {
                                     if (warriorSkill_Speed == WarriorSkillsSpeed.spd1_Humanoid && c is Mob && ((Mob)c).mobClass == Mob.MobClassess.humanoid)
                                     {
@@ -1184,7 +1197,7 @@ public class Controller : MonoBehaviour
                             {
                                 // The crit chance falls back to 5 for non-casual mobs and 1 for
                                 // casual mobs.
-                                c.SetDamage((_creature.Damage + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0)) * attackDamageMod, _creature is Character ? ((Character)_creature).CriticalChance : _creature is Mob && ((Mob)_creature).mobPriority != Mob.MobPriority.casual ? 5 : 1, false, this, isCrit, false, null, effects);
+                                c.SetDamage((_creature.Damage + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0)) * attackDamageMod, _creature is Character ? ((Character)_creature).CriticalChance : _creature is Mob && ((Mob)_creature).mobPriority != Mob.MobPriority.normal ? 5 : 1, false, this, isCrit, false, null, effects);
                             }
 
                             if (stunAttack)
@@ -1235,7 +1248,7 @@ public class Controller : MonoBehaviour
             {
                 if (((Character)_creature).charClass == CharacterClasses.ARCHER)
                 {
-                    if (archerSkill_Strength == ArcherSkillsStrength.str1)
+                    if (archerSkill_Strength == ArcherSkillsStrength.strengthArchMain)
                     {
                         mod += 0.05f * archStrAtck1;
                     }
@@ -1290,7 +1303,7 @@ public class Controller : MonoBehaviour
             {
                 if (((Character)_creature).charClass == CharacterClasses.ARCHER)
                 {
-                    if (archerSkill_Speed == ArcherSkillsSpeed.speed1)
+                    if (archerSkill_Speed == ArcherSkillsSpeed.speedArchMain)
                     {
                         mod += 0.05f * archSpAtck1;
                     }
@@ -1317,9 +1330,7 @@ public class Controller : MonoBehaviour
 
         if (multiArch > 1)
         {
-            // multiArch / 12 is integer division and is always 0 for 3, 5 or 7, so volley arrows
-            // are not reduced by this line.
-            attackDamageNow *= 1 - (multiArch / 12);
+            attackDamageNow *= 1 - (multiArch / 12f);
         }
 
         // Arrows spawn 1/8 unit in front of the shooter.
@@ -1329,8 +1340,7 @@ public class Controller : MonoBehaviour
 
         bool isCrit = mod > 1;
 
-        // Single-shot path. A player hunter with a stun or main skill spawns a hunter arrow here,
-        // but the else branch below also runs for them and spawns a second arrow.
+        // Single-shot path. A player hunter with a stun or main skill spawns a hunter arrow here.
         if (multiArch == 1)
         {
             if (this is PlayerController && ((Character)_creature).charClass == CharacterClasses.HUNTER)
@@ -1361,7 +1371,7 @@ public class Controller : MonoBehaviour
             // A player warrior's ranged attack throws the shield. RightHandSprite is hidden until
             // ShieldThrowGet. Damage is Damage plus a share of shield armour: 10% plus 2% per
             // level.
-            if (this is PlayerController && ((Character)_creature).charClass == CharacterClasses.WARIOR)
+            else if (this is PlayerController && ((Character)_creature).charClass == CharacterClasses.WARRIOR)
             {
                 attackDamageNow = _creature.Damage + (((Character)_creature).Shield != null ? ((Character)_creature).Shield.Armor * (0.1f + 0.02f * warStrAtck3) : 0);
                 shieldThrowTemp = Instantiate(arrowGo, hitPos, Quaternion.identity).GetComponent<ArrowController>();
@@ -1459,7 +1469,7 @@ public class Controller : MonoBehaviour
     {
         if (shieldThrowTemp)
         {
-            shieldThrowTemp.Init(Vector3.zero, Factions.Human, 0, 0, 0, 0, 0, 0, 0, null, false, this);
+            shieldThrowTemp.Init(Vector3.zero, c.Factions.Human, 0, 0, 0, 0, 0, 0, 0, null, false, this);
         }
     }
 
@@ -2222,7 +2232,7 @@ public class Controller : MonoBehaviour
                                     // per level. Only casual mobs in line of sight count.
                                     if (_creature.lvl + wizStrAtck1 * 2 >= coll.GetComponent<Creature>().lvl || Random.value < 0.03f + wizStrAtck1 * 0.01f)
                                     {
-                                        if (coll.GetComponent<Mob>().mobPriority == Mob.MobPriority.casual && !ObstacleToTarget(coll.transform.position))
+                                        if (coll.GetComponent<Mob>().mobPriority == Mob.MobPriority.normal && !ObstacleToTarget(coll.transform.position))
                                         {
                                             // Prefers the highest-level candidate, with distance
                                             // breaking ties.

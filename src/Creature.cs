@@ -380,7 +380,7 @@ public class Creature : MonoBehaviour
                         // point lowers that factor by 0.01, clamped to [0,1].
                         dmg *= ((Character)this).BlockDefence;
 
-                        if (ctrl.warriorSkill_Special == WarriorSkillsSpecial.spec1_shieldTheif)
+                        if (ctrl.warriorSkill_Special == WarriorSkillsSpecial.spec1_block)
                         {
                             // With DamageMirror active, a share of the already-reduced damage (25%
                             // plus 2% per warSpec1) goes back: as a reversed arrow copy for
@@ -390,7 +390,7 @@ public class Creature : MonoBehaviour
                                 if (arrowSource)
                                 {
                                     var arrw = Instantiate(arrowSource.gameObject, transform.position, transform.rotation).GetComponent<ArrowController>();
-                                    arrw.Init(-arrowSource.dir, faction, dmg * (0.25f + (0.02f * warSpec1)), ctrl: ctrl);
+                                    arrw.Init(-arrowSource.dir, faction, dmg * (0.25f + (0.02f * warSpec1)), source: ctrl);
                                 }
                                 else
                                     if (source is Controller)

@@ -99,7 +99,7 @@ public class DungeonSaving : MonoBehaviour
         }
         if (!GM.playerChar)
         {
-            GM.playerChar = FindObjectOfType<PlayerController>().GetComponent<c.Character>();
+            GM.playerChar = FindObjectOfType<PlayerController>().GetComponent<Character>();
         }
         Debug.Log("LoadObjects starting...");
         GM.playerChar.transform.position = dung.position;
@@ -115,32 +115,32 @@ public class DungeonSaving : MonoBehaviour
         // resource, so effects added by GetEffects do not touch the shared asset.
         if (!string.IsNullOrEmpty(dung.head.path))
         {
-            SO_ItemHead newHead = SO_ItemHead.Copy(Resources.Load<SO_ItemHead>(dung.head.path));
+            SO_ItemHead newHead = SO_ItemHead.Copy(Resources.Load<SO_ItemHead>(dung.head.path), null);
             GetEffects(newHead, dung.head);
             GM.Inventory.EquipItem(newHead);
         }
         if (!string.IsNullOrEmpty(dung.body.path))
         {
-            SO_ItemBody newBody = SO_ItemBody.Copy(Resources.Load<SO_ItemBody>(dung.body.path));
+            SO_ItemBody newBody = SO_ItemBody.Copy(Resources.Load<SO_ItemBody>(dung.body.path), null);
             GetEffects(newBody, dung.body);
             GM.Inventory.EquipItem(newBody);
         }
         if (!string.IsNullOrEmpty(dung.weapon.path))
         {
-            SO_ItemWeapon newWeapon = SO_ItemWeapon.Copy(Resources.Load<SO_ItemWeapon>(dung.weapon.path));
+            SO_ItemWeapon newWeapon = SO_ItemWeapon.Copy(Resources.Load<SO_ItemWeapon>(dung.weapon.path), null);
             GetEffects(newWeapon, dung.weapon);
             GM.Inventory.EquipItem(newWeapon);
         }
         if (!string.IsNullOrEmpty(dung.shieldWeapon.path))
         {
-            SO_ItemWeapon newWeapon = SO_ItemWeapon.Copy(Resources.Load<SO_ItemWeapon>(dung.shieldWeapon.path));
+            SO_ItemWeapon newWeapon = SO_ItemWeapon.Copy(Resources.Load<SO_ItemWeapon>(dung.shieldWeapon.path), null);
             GetEffects(newWeapon, dung.shieldWeapon);
             GM.Inventory.EquipItem(newWeapon);
         }
         // A berserker never gets the saved shield back.
         if (!string.IsNullOrEmpty(dung.shield.path) && GM.playerChar.charClass != CharacterClasses.BERSERKER)
         {
-            SO_ItemShield newShield = SO_ItemShield.Copy(Resources.Load<SO_ItemShield>(dung.shield.path));
+            SO_ItemShield newShield = SO_ItemShield.Copy(Resources.Load<SO_ItemShield>(dung.shield.path), null);
             GetEffects(newShield, dung.shield);
             GM.Inventory.EquipItem(newShield);
         }
@@ -232,7 +232,7 @@ public class DungeonSaving : MonoBehaviour
         }
         if (!GM.playerChar)
         {
-            GM.playerChar = FindObjectOfType<PlayerController>().GetComponent<c.Character>();
+            GM.playerChar = FindObjectOfType<PlayerController>().GetComponent<Character>();
         }
 
         dung = new Dung();
@@ -275,9 +275,9 @@ public class DungeonSaving : MonoBehaviour
         foreach (SavingObject so in obj)
         {
             //Same NPC's
-            if (so.GetComponent<c.Creature>())
+            if (so.GetComponent<Creature>())
             {
-                DO_mob.Add(new DungMob(so.transform, so.path, so.GetComponent<c.Creature>().lvl, so.GetComponent<c.Creature>().HP_cur,
+                DO_mob.Add(new DungMob(so.transform, so.path, so.GetComponent<Creature>().lvl, so.GetComponent<Creature>().HP_cur,
                     so.GetComponent<MercenaryController>()));
             }
             else if (so.GetComponent<ItemDrop>() && so.GetComponent<ItemDrop>().item)
@@ -350,7 +350,7 @@ public class DungeonSaving : MonoBehaviour
     /// Collects the resource paths of an equipment item's effects. Items of other types, or with no
     /// effects, give an empty array.
     /// </summary>
-    public string[] GetEffects(c.SO_Item item)
+    public string[] GetEffects(SO_Item item)
     {
         List<string> list = new List<string>();
         if (item is SO_ItemWeapon && ((SO_ItemWeapon)item).effects.Count > 0)

@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 
 public partial class GameManager : MonoBehaviour {
   public static GameManager Instance;
-  public enum ScreenStates {GAME, PAUSE, INVENTORY, DEATHSCREEN, INPUT_SETTINGS, OTHER}
+  public enum ScreenStates {GAME, PAUSE, INVENTORY, DEATHSCREEN, INPUT_SETTINGS, OTHER, MAP, PLAYER_INPUT}
   public ScreenStates screenState;
 
 		public enum SettingsStates {MAIN, INPUT, SOUND}
@@ -807,6 +807,14 @@ public partial class GameManager : MonoBehaviour {
       case ScreenStates.OTHER:
         Time.timeScale = 0;
       break;
+
+      case ScreenStates.MAP:
+        ChangeState(ScreenStates.OTHER);
+      break;
+
+      case ScreenStates.PLAYER_INPUT:
+        ChangeState(ScreenStates.GAME);
+      break;
     }
   }
 
@@ -956,8 +964,8 @@ public partial class GameManager : MonoBehaviour {
     if (mobsGo.Contains(mob)) {
       FileBasedPrefs.SetInt("KilledMonsters", FileBasedPrefs.GetInt("KilledMonsters", 0) + 1);
 
-      if (mobsAI.Contains(_mob.ctrl)) {
-        mobsAI.Remove(_mob.ctrl);
+      if (mobsAI.Contains(_mob.ctrl as AIController)) {
+        mobsAI.Remove(_mob.ctrl as AIController);
       }
 
       mobsGo.Remove(mob);
@@ -1457,7 +1465,7 @@ public partial class GameManager : MonoBehaviour {
       }
     }
 
-    if (mob.mobPriority != Mob.MobPriority.none) {
+    if (mob.mobPriority != Mob.MobPriority.normal) {
       // The base gem roll is 1.5 times the priority value. The first kill of a creature type,
       // which has no pref key yet, doubles it, clamped to 2..12. Example: priority 3 gives 4, and
       // 8 on a first kill.
@@ -2180,7 +2188,7 @@ public partial class GameManager : MonoBehaviour {
     // forever.
     while (myTarget.mobsGo.Count > 0 && counter < 10) {
       for (int i = myTarget.mobsGo.Count - 1; i >= 0; i--) {
-        if (myTarget.mobsGo[i].GetComponent<Creature>() != null && myTarget.mobsGo[i].GetComponent<Creature>().HP_cur > 0 && myTarget.mobsGo[i].GetComponent<Creature>().faction != Creature.Fraction.PLAYER) {
+        if (myTarget.mobsGo[i].GetComponent<Creature>() != null && myTarget.mobsGo[i].GetComponent<Creature>().HP_cur > 0 && myTarget.mobsGo[i].GetComponent<Creature>().faction != c.Factions.Player) {
           myTarget.mobsGo[i].GetComponent<Creature>().SetDamage(myTarget.mobsGo[i].GetComponent<Creature>().HP_max * 10, 1f, false);
         }
       }

@@ -6,6 +6,12 @@ public class KeyBinding : MonoBehaviour {
   public static KeyBinding Instance;
   public PlayerActions playerActions;
 
+  public static class Buttons
+  {
+    public const int HelpF1 = (int)AllButtons.GetTarget;
+    public const int Run = (int)AllButtons.Run;
+  }
+
   string saveData;
 
   /// <summary>

@@ -311,7 +311,7 @@ public class LocationManager_TutorialLight : ScriptManager
                     ShowTutorialKnob(-1);
                     StatsAndInvMask.SetActive(false);
                     RightUpMask.SetActive(false);
-                    Dummy.faction = Creature.Factions.Human;
+                    Dummy.faction = c.Factions.Human;
                     door.needKey = true;
                     arrow.notStairs = true;
                     chestWithShield.hp = 100f;
@@ -337,7 +337,7 @@ public class LocationManager_TutorialLight : ScriptManager
                 AtckSpd2.SetActive(true);
 
                 NewAim(FileBasedPrefs.GetInt("lang", 0) == 0 ? "Hit the dummy" : "Навалять манекену");
-                Dummy.faction = Creature.Factions.Monster;
+                Dummy.faction = c.Factions.Monster;
                 Dummy.lockAsTarget = true;
                 arrow.ChangeTarget(Dummy.transform);
                 tutorial.HideTutorialMessage();

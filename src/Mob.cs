@@ -179,24 +179,22 @@ public class Mob : Creature
                 if (UnityEngine.Random.value < 0.7f)
                 {
                     float value2 = UnityEngine.Random.value;
-                    // Integer division: mobPrice below 600 makes this threshold 0 so Coin5 never
-                    // drops; likewise Coin4 below 400, Coin3 below 240, Coin2 below 115.
-                    if (value2 < mobPrice / 600 && Coin5 != null)
+                    if (value2 < mobPrice / 600f && Coin5 != null)
                     {
                         loot += Coin5.GetComponent<ItemDrop>().PricePerUnit * Coin5.GetComponent<ItemDrop>().Value;
                         dropedGo.Add(Instantiate(Coin5, transform.position, Quaternion.identity));
                     }
-                    else if (value2 < mobPrice / 400 && Coin4 != null)
+                    else if (value2 < mobPrice / 400f && Coin4 != null)
                     {
                         loot += Coin4.GetComponent<ItemDrop>().PricePerUnit * Coin4.GetComponent<ItemDrop>().Value;
                         dropedGo.Add(Instantiate(Coin4, transform.position, Quaternion.identity));
                     }
-                    else if (value2 < mobPrice / 240 && Coin3 != null)
+                    else if (value2 < mobPrice / 240f && Coin3 != null)
                     {
                         loot += Coin3.GetComponent<ItemDrop>().PricePerUnit * Coin3.GetComponent<ItemDrop>().Value;
                         dropedGo.Add(Instantiate(Coin3, transform.position, Quaternion.identity));
                     }
-                    else if (value2 < mobPrice / 115 && Coin2 != null)
+                    else if (value2 < mobPrice / 115f && Coin2 != null)
                     {
                         loot += Coin2.GetComponent<ItemDrop>().PricePerUnit * Coin2.GetComponent<ItemDrop>().Value;
                         dropedGo.Add(Instantiate(Coin2, transform.position, Quaternion.identity));
@@ -318,7 +316,7 @@ public class Mob : Creature
         {
             case MobUppers.ghostly:
                 // Casts ctrl to AIController; Init only calls this for AIController mobs.
-                if (faction == Faction.Player || ((AIController)ctrl).behaviorsList.Contains(AIController.BEHAVIORS.NO_BODY))
+                if (faction == c.Factions.Player || ((AIController)ctrl).behaviorsList.Contains(AIController.BEHAVIORS.NO_BODY))
                 {
                     upper = MobUppers.normal;
                     return;
@@ -373,7 +371,7 @@ public class Mob : Creature
                 }
                 break;
             case MobUppers.poison_2:
-                if (faction == Faction.Player || ((AIController)ctrl).behaviorsList.Contains(AIController.BEHAVIORS.POISON_ATTACK) || (!((AIController)ctrl).behaviorsList.Contains(AIController.BEHAVIORS.COMBAT_MELEE) && !((AIController)ctrl).behaviorsList.Contains(AIController.BEHAVIORS.COMBAT_PIKEMAN)))
+                if (faction == c.Factions.Player || ((AIController)ctrl).behaviorsList.Contains(AIController.BEHAVIORS.POISON_ATTACK) || (!((AIController)ctrl).behaviorsList.Contains(AIController.BEHAVIORS.COMBAT_MELEE) && !((AIController)ctrl).behaviorsList.Contains(AIController.BEHAVIORS.COMBAT_PIKEMAN)))
                 {
                     upper = MobUppers.normal;
                     return;
@@ -520,7 +518,7 @@ public class Mob : Creature
             GameManager.Instance.CreateLoot(dropedGo, this);
         }
         CreateBlood();
-        if (faction == Faction.Player)
+        if (faction == c.Factions.Player)
         {
             GameManager.Instance.PetUI.OnDie(this);
             GameManager.Instance.playerChar.ctrl.Invoke("UpdateSpawnedMobsList", 0.1f);

@@ -70,7 +70,7 @@ public class PlayerController : Controller {
         MA = FindObjectOfType<MovementArrows>();
         cam = Camera.main;
         if (cam) {
-            cam.orthographicSize = _creature.FOV_normal;
+            cam.orthographicSize = ((Character)_creature).FOV_normal;
         }
         RP = FindObjectOfType<RightPanel>();
         // A new cursor instance is created on every call, and Update calls Init each time the
@@ -150,7 +150,7 @@ public class PlayerController : Controller {
 
         // The joystick is looked up by name until one is found, because it may appear after the
         // player.
-        if (GameManager.Instance.inputType == GameManager.InputTypes.MOBILE && !UJ){
+        if (GameManager.Instance.inputType == GameManager.InputTypes.STICK && !UJ){
             UJ = UltimateJoystick.GetUltimateJoystick("Movement");
         }
 
@@ -160,7 +160,7 @@ public class PlayerController : Controller {
         }
 
         if (RP && !RP.panelPress)
-            anim.SetFloat("speedAttack", _creature.AttackSpeed * attackSpeedMod);
+            anim.SetFloat("speedAttack", ((Character)_creature).AttackSpeed * attackSpeedMod);
 
         // Keyboard or gamepad bindings take priority. The raw axes are read only when the binding
         // gives zero, so the two are not summed twice.
@@ -172,7 +172,7 @@ public class PlayerController : Controller {
         }
 
         // Joystick or on-screen arrow input is added to the direction instead of replacing it.
-        if (UJ && GameManager.Instance.inputType == GameManager.InputTypes.MOBILE) {
+        if (UJ && GameManager.Instance.inputType == GameManager.InputTypes.STICK) {
             _direction.x += UJ.GetHorizontalAxis();
             _direction.y += UJ.GetVerticalAxis();
         }
@@ -186,15 +186,15 @@ public class PlayerController : Controller {
         // the game is paused.
         if (Time.timeScale > 0) {
             if (anim.GetBool("Block") || stealth || anim.GetBool("WizSpecial")){
-                cam.orthographicSize = Mathf.Lerp(cam.orthographicSize, _creature.FOV_mod * 1, 0.2f);
+                cam.orthographicSize = Mathf.Lerp(cam.orthographicSize, ((Character)_creature).FOV_mod * 1, 0.2f);
             }
             else if (run){
                 // Running widens the view to 1.12 times the normal field of view, while blocking,
                 // stealth or the wizard special use FOV_mod.
-                cam.orthographicSize = Mathf.Lerp(cam.orthographicSize, _creature.FOV_normal * 1.12f, 0.2f);
+                cam.orthographicSize = Mathf.Lerp(cam.orthographicSize, ((Character)_creature).FOV_normal * 1.12f, 0.2f);
             }
             else {
-                cam.orthographicSize = Mathf.Lerp(cam.orthographicSize, _creature.FOV_normal * 1f, 0.2f);
+                cam.orthographicSize = Mathf.Lerp(cam.orthographicSize, ((Character)_creature).FOV_normal * 1f, 0.2f);
             }
         }
 
@@ -283,7 +283,7 @@ public class PlayerController : Controller {
         }
 
         if (!stealth){
-            ArchSpecial();
+            ArchSpecial(false);
         }
 
 

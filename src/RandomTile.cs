@@ -1,3 +1,4 @@
+using c;
 using UnityEngine;
 
 /// <summary>

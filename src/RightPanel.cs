@@ -24,13 +24,13 @@ public class RightPanel : MonoBehaviour, IPointerDownHandler, IPointerUpHandler{
     void Update(){
         // With a stick-run joystick on mobile, running follows the joystick flag, and releasing it
         // clears the no-mana latch.
-        if (GameManager.Instance && GameManager.Instance.inputType == GameManager.InputTypes.MOBILE && UJ && UJ.stickRun) {
+        if (GameManager.Instance && GameManager.Instance.inputType == GameManager.InputTypes.STICK && UJ && UJ.stickRun) {
             if (disableOnNoMana && !UJ.run){
                 disableOnNoMana = false;
             }
             panelPress = UJ.run;
         }
-        else if (((!GameManager.Instance || GameManager.Instance.inputType != GameManager.InputTypes.MOBILE) && GameManager.Instance.inputType != GameManager.InputTypes.ARROWS)) {
+        else if (((!GameManager.Instance || GameManager.Instance.inputType != GameManager.InputTypes.STICK) && GameManager.Instance.inputType != GameManager.InputTypes.ARROWS)) {
             if (disableOnNoMana && KeyBinding.GetButtonUp(KeyBinding.Buttons.Run))
             {
                 disableOnNoMana = false;
@@ -47,13 +47,13 @@ public class RightPanel : MonoBehaviour, IPointerDownHandler, IPointerUpHandler{
     public void OnPointerDown(PointerEventData eventData) {
         // Touching the panel counts as running only when the joystick does not handle running
         // itself, or in ARROWS mode.
-        if ((GameManager.Instance && GameManager.Instance.inputType == GameManager.InputTypes.MOBILE && !UJ.stickRun) ||  GameManager.Instance.inputType == GameManager.InputTypes.ARROWS) {
+        if ((GameManager.Instance && GameManager.Instance.inputType == GameManager.InputTypes.STICK && !UJ.stickRun) ||  GameManager.Instance.inputType == GameManager.InputTypes.ARROWS) {
             panelPress = true;
         }
     }
 
     public void OnPointerUp(PointerEventData eventData) {
-        if ((GameManager.Instance && GameManager.Instance.inputType == GameManager.InputTypes.MOBILE && !UJ.stickRun) || GameManager.Instance.inputType == GameManager.InputTypes.ARROWS) {
+        if ((GameManager.Instance && GameManager.Instance.inputType == GameManager.InputTypes.STICK && !UJ.stickRun) || GameManager.Instance.inputType == GameManager.InputTypes.ARROWS) {
             disableOnNoMana = false;
             panelPress = false;
         }

@@ -130,7 +130,7 @@ public class SO_Item : ScriptableObject
 	}
 	
 	/// <summary>
-	/// Drop effect is chosen by runtime type: equipment, then usable, otherwise Bless. dropObj must
+	/// Drop effect is chosen by runtime type: equipment, then usable, otherwise trash. dropObj must
 	/// be set, through Copy or the inspector, or Instantiate fails.
 	/// </summary>
 	public GameObject CreateDrop()
@@ -141,9 +141,9 @@ public class SO_Item : ScriptableObject
 		ItemDrop _itemDrop = _drop.GetComponent<ItemDrop>();
 		_itemDrop.item     = ItemDrop.ItemCopy(this);
 			
-		_itemDrop.effect   = this is SO_ItemEquip ? ItemDrop.DropEffect.Equip:
-							 this is SO_ItemUsable ? ItemDrop.DropEffect.Usable:
-															ItemDrop.DropEffect.Bless;
+		_itemDrop.effect   = this is SO_ItemEquip ? ItemDrop.DropEffect.ITEM_EQUIP:
+							 this is SO_ItemUsable ? ItemDrop.DropEffect.ITEM_USABLE:
+															ItemDrop.DropEffect.ITEM_TRASH;
 		
 		return _drop;
 	}
@@ -173,9 +173,9 @@ public class SO_Item : ScriptableObject
 		ItemDrop _itemDrop = _drop.GetComponent<ItemDrop>();
 		_itemDrop.item     = this;
 		
-		_itemDrop.effect   = this is SO_ItemEquip ? ItemDrop.DropEffect.Equip:
-							 this is SO_ItemUsable ? ItemDrop.DropEffect.Usable:
-															ItemDrop.DropEffect.Bless; 
+		_itemDrop.effect   = this is SO_ItemEquip ? ItemDrop.DropEffect.ITEM_EQUIP:
+							 this is SO_ItemUsable ? ItemDrop.DropEffect.ITEM_USABLE:
+															ItemDrop.DropEffect.ITEM_TRASH; 
 		
 		return _drop;
 	}

@@ -1,0 +1,5 @@
+public enum MoneyType
+{
+    Coins,
+    Gems
+}
