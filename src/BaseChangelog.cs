@@ -28,8 +28,8 @@ public class BaseChangelog : MonoBehaviour
   void Awake()
   {
     Debug.Log("SHOW CHANGELOG (AWAKE): " + !PlayerPrefs.HasKey(version));
-    if (PlayerPrefs.GetInt("maxRaids") < 5) PlayerPrefs.SetInt(version, 1);
-    versionText.text = version + (PlayerPrefs.GetInt("Ultimate") == 1 ? " ULTIMATE" : string.Empty);
+    if (FileBasedPrefs.GetInt("maxRaids") < 5) PlayerPrefs.SetInt(version, 1);
+    versionText.text = version + (FileBasedPrefs.GetInt("Ultimate") == 1 ? " ULTIMATE" : string.Empty);
     SteamInvite.gameObject.SetActive(false);
   }
 

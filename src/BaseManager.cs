@@ -186,6 +186,9 @@ public class BaseManager : MonoBehaviour {
 		CloseUltimateInvite ();
 		SaveGameCompleteWarning.SetActive (false);
 
+		CheckEveryday ();
+		DrawDailyToday ();
+
 		// Daily quests show up only after more than 6 raids; otherwise the quest button's parent
 		// is hidden.
 		if (FileBasedPrefs.GetInt ("maxRaids") > 6) {

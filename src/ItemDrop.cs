@@ -457,7 +457,7 @@ public class ItemDrop : MonoBehaviour
                     {
                         SFX.PlaySFX(SFX_OnGet, transform.position);
                     }
-                    if (item != null && player.inventory.Count < (int)player.invSize)
+                    if (item != null && player.inventory.Count < (int)player.invSize + player.inv_mod)
                     {
                         get = true;
                         if (!isPlayerDrop)

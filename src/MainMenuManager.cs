@@ -103,8 +103,7 @@ public class MainMenuManager : MonoBehaviour {
 
     public void LoadDungCancel()
     {
-        // The warning is set active, not hidden, before LoadNormal runs.
-        LoadDungWarn.SetActive(true);
+        LoadDungWarn.SetActive(false);
         LoadNormal();
     }
 

@@ -82,13 +82,12 @@ public class QuestManager : MonoBehaviour {
                     NewQuest.QType = QuestTypes.KILLING_MONSTERS_CLASS;
                     NewQuest.conditionString = mobClasses[randomizeNumber].ToString();
                 }
-                // Also reads mobsNames for class quests, with an index drawn from mobClasses, so
-                // mobsNames needs at least as many entries as mobClasses.
-                if (mobsNames[randomizeNumber].mobPriority == Mob.MobPriority.elite)
+                // Class quests take the first count tier.
+                if (NewQuest.QType == QuestTypes.KILLING_MONSTERS && mobsNames[randomizeNumber].mobPriority == Mob.MobPriority.elite)
                 {
                     NewQuest.conditionValue = countsEnumKills3[Random.Range(0, countsEnumKills3.Length)];
                 }
-                else if (mobsNames[randomizeNumber].normalLvl >= 10)
+                else if (NewQuest.QType == QuestTypes.KILLING_MONSTERS && mobsNames[randomizeNumber].normalLvl >= 10)
                 {
                     NewQuest.conditionValue = countsEnumKills2[Random.Range(0, countsEnumKills2.Length)];
                 }
