@@ -82,6 +82,9 @@ public static class HostCommands
         Button button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.gameObject.name == name);
         if (button == null) { output.WriteLine("no active button " + name); return; }
         if (!button.interactable) { output.WriteLine("button " + name + " is not interactable"); return; }
+        // A pointer click selects the button first, as Unity's EventSystem does.
+        if (UnityEngine.EventSystems.EventSystem.current != null)
+            UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(button.gameObject);
         button.onClick.Invoke();
     }
 
