@@ -252,7 +252,7 @@ public class ChoseCharsManager : MonoBehaviour {
     /// Refreshes the points, gems and coins texts and whether the shown skill can be raised.
     /// </summary>
     public void UpdateSkillPoints() {
-        pointsText.text = LanguageManager.Instance.GetTextValue("ui_skills_points") + ": " + Points;
+        pointsText.text = LanguageManager.Instance.GetTextValue("ui_skills_points") + " " + Points;
 
         // Below 10 the value is written plainly, because "{0:0,0}" pads to two digits.
         GemsText.text = FileBasedPrefs.GetInt("gems", 0) < 10 ? FileBasedPrefs.GetInt("gems", 0).ToString() : string.Format("{0:0,0}", FileBasedPrefs.GetInt("gems", 0));

@@ -12,7 +12,8 @@ public static class Prefabs
 {
     /// <summary>
     /// The camera (CAMERA field of MainMenuManager): Camera tagged MainCamera, CameraController,
-    /// SFXController, and a child MusicController that keeps the camera across scenes.
+    /// SFXController, SteamStatsAndAchievements (the achievements' table that unlocks go through),
+    /// and a child MusicController that keeps the camera across scenes.
     /// </summary>
     public static GameObject Camera;
 
@@ -136,6 +137,7 @@ public static class Prefabs
         cc.shake = true;
         cc.useBossArenaOffset = true;
         SceneKit.Add<SFXController>(go);
+        SceneKit.Add<SteamStatsAndAchievements>(go);
         SceneKit.Add<MusicController>(SceneKit.Object("Music", go.transform));
         return go;
     }

@@ -1,0 +1,271 @@
+// Jobs 1-8: start-up, the main menu, new game, tutorial, saved floors and profiles, scene loading.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+public class StartMenuTests
+{
+    [Fact]
+    public void Job1_BootAsksNewPlayerForLanguageAndSendsSavedPlayerToBase()
+    {
+        using (var g = new GameSession())
+        {
+            g.Run("frames 5");
+            Assert.Equal("mainMenu", Host.ActiveScene);
+            Assert.True(FileBasedPrefs.HasKey("Ultimate"));
+            Assert.Equal(0, FileBasedPrefs.GetInt("Ultimate", -1));
+            Assert.Equal(1, FileBasedPrefs.GetInt("curDeep"));
+            Assert.True(PlayerPrefs.HasKey("defRes_X"));
+            Assert.True(UnityEngine.Object.FindObjectOfType<MainMenuManager>().LangChange.GetBool("Show"));
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<MusicController>());
+            Assert.False(UnityEngine.Object.FindObjectOfType<CameraController>().enabled);
+            g.AssertNoException();
+        }
+        // A saved player (restart on a profile): run counters are cleared and the base loads.
+        using (var g = new GameSession(Play.NewGameProfile(("clearFloors", 4), ("curGems", 7), ("realDeep", 9))))
+        {
+            g.Run("wait 3");
+            Assert.Equal("base", Host.ActiveScene);
+            Assert.Equal(0, FileBasedPrefs.GetInt("clearFloors", -1));
+            Assert.Equal(0, FileBasedPrefs.GetInt("curGems", -1));
+            Assert.Equal(0, FileBasedPrefs.GetInt("realDeep", -1));
+            g.AssertNoException();
+        }
+    }
+
+    [Fact]
+    public void Job2_NewGameWritesTheStartingProfileAndStartsTheTutorial()
+    {
+        using var g = new GameSession();
+        string shown = g.Run("click ButtonEnglish", "frames 2", "show InputPanel");
+        Assert.Equal(0, FileBasedPrefs.GetInt("lang", -1));
+        Assert.Contains("Choose your controls", shown);
+        g.Run("click ButtonKeyboard");
+        Assert.Equal(3, PlayerPrefs.GetInt("input"));
+        Assert.Equal(1, FileBasedPrefs.GetInt("bld_war"));
+        Assert.Equal(1, FileBasedPrefs.GetInt("bld_base"));
+        Assert.Equal(1, FileBasedPrefs.GetInt("catacombs"));
+        Assert.Equal(50, FileBasedPrefs.GetInt("gems"));
+        Assert.Equal(-1, FileBasedPrefs.GetInt("invite"));
+        Assert.Equal(1, FileBasedPrefs.GetInt("tutorialCheck"));
+        Assert.Equal(DateTime.Now.Year - 1, PlayerPrefs.GetInt("year"));
+        g.Run("wait 3");
+        Assert.Equal("_tutorial_light", Host.ActiveScene);
+        g.AssertNoException();
+    }
+
+    [Fact]
+    public void Job2_RussianAndGamepadChoices()
+    {
+        using var g = new GameSession();
+        string shown = g.Run("click ButtonRussian", "frames 2", "show InputPanel");
+        Assert.Equal(1, FileBasedPrefs.GetInt("lang"));
+        Assert.Contains("Выберите управление", shown);
+        g.Run("click ButtonGamepad");
+        Assert.Equal(2, PlayerPrefs.GetInt("input"));
+        g.Run("wait 3");
+        Assert.Equal("_tutorial_light", Host.ActiveScene);
+        g.AssertNoException();
+    }
+
+    [Fact]
+    public void Job3_SkipTheTutorialToTheBaseOrStartIt()
+    {
+        using (var g = new GameSession())
+        {
+            g.Run("click ButtonEnglish", "call MainMenuManager.ButtonSkipTutorial", "wait 3");
+            Assert.Equal("base", Host.ActiveScene);
+            Assert.Equal(1, FileBasedPrefs.GetInt("tutorialCheck"));
+            g.AssertNoException();
+        }
+        using (var g = new GameSession())
+        {
+            g.Run("click ButtonEnglish", "call MainMenuManager.ButtonStartTutorial");
+            Assert.True(FileBasedPrefs.HasKey("Endless"));
+            Assert.Equal(0, FileBasedPrefs.GetInt("Endless", -1));
+            Assert.Equal(1, FileBasedPrefs.GetInt("tutorialCheck"));
+            g.Run("wait 3");
+            Assert.Equal("_tutorial_light", Host.ActiveScene);
+            g.AssertNoException();
+        }
+    }
+
+    [Fact]
+    public void Job4_TutorialOpensWithTheMentorThenSendsThePlayerToHim()
+    {
+        using var g = new GameSession();
+        g.Run("click ButtonEnglish", "click ButtonKeyboard", "wait 3");
+        Assert.Equal("_tutorial_light", Host.ActiveScene);
+        var tutorial = UnityEngine.Object.FindObjectOfType<LocationManager_TutorialLight>();
+        Assert.NotNull(tutorial);
+        Assert.Equal(0, FileBasedPrefs.GetInt("curChar", -1));
+        Assert.False(LocationManager_TutorialLight.CanUse_AttackSpd);
+        Assert.Contains("Ah, a new recruit!", g.Run("show"));
+        // Confirm pages through the mentor's three messages; the last one starts "go to the mentor".
+        g.Run("key Space", "wait 1", "key Space", "wait 1", "key Space", "wait 1");
+        Assert.Equal(LocationManager_TutorialLight.States.MoveToMe, tutorial.state);
+        Assert.Contains("Go to the Mentor", g.Run("show"));
+        // The mentor's dialogue answer then starts the dummy fight and unlocks the quick attack.
+        g.Run("call LocationManager_TutorialLight.ChangeStateToAttackSpeed");
+        Assert.Equal(LocationManager_TutorialLight.States.FightLightStrike, tutorial.state);
+        Assert.True(LocationManager_TutorialLight.CanUse_AttackSpd);
+        g.AssertNoException();
+    }
+
+    [Fact]
+    public void Job5_ContinuePromptNeedsUltimateAndCancelHidesIt()
+    {
+        // A saved seed without Ultimate: no prompt, the base loads.
+        using (var g = new GameSession(Play.NewGameProfile(("SeedJSON", "{}"), ("loc", "floor_catacombs"))))
+        {
+            Assert.Contains("no active object LoadDungeonPanel", g.Run("show LoadDungeonPanel"));
+            g.Run("wait 3");
+            Assert.Equal("base", Host.ActiveScene);
+            g.AssertNoException();
+        }
+        // Cancel hides the prompt, and Confirm afterwards no longer loads the dungeon.
+        using (var g = new GameSession())
+        {
+            g.Run("call MainMenuManager.LoadDungCancel");
+            Assert.Contains("no active object LoadDungeonPanel", g.Run("show LoadDungeonPanel"));
+            g.Run("key Space", "wait 3");
+            Assert.Equal("mainMenu", Host.ActiveScene);
+            g.AssertNoException();
+        }
+    }
+
+    [Fact]
+    public void Job6_SaveAndExitOfAFloorIsLockedWithoutUltimate()
+    {
+        using var g = new GameSession(Play.NewGameProfile());
+        g.Run("wait 3", "click ButtonNext", "wait 2", "click ButtonNext", "wait 4");
+        Assert.Equal("floor_catacombs", Host.ActiveScene);
+        string output = g.Run("click ButtonPause", "wait 0.5", "click ButtonExitAndSave", "wait 0.5");
+        Assert.Contains("button ButtonExitAndSave is not interactable", output);
+        Assert.False(Host.QuitRequested);
+        Assert.False(File.Exists(Path.Combine(g.Folder, "Persistent", "data", "_data0.json")));
+        g.AssertNoException();
+    }
+
+    [Fact]
+    public void Job7_LocalSaveRestoresTheProfile()
+    {
+        using var g = new GameSession(Play.NewGameProfile());
+        g.Run("wait 3", "click ButtonSettings", "click ButtonLocalSave");
+        Assert.Single(Directory.GetFiles(Path.Combine(g.Folder, "Data"), "*.prs", SearchOption.AllDirectories));
+        Assert.Contains(": Game saved", g.Run("show SaveGameComplete"));
+        // Spend the state: collect the idle gold, then load the save back.
+        g.Run("click ButtonSaveOk", "click ButtonSettingsClose", "click ButtonGold", "wait 2");
+        Assert.Equal(400, FileBasedPrefs.GetInt("money"));
+        g.Run("click ButtonSettings", "click ButtonLocalLoad");
+        Assert.Contains(": Load the save from " + DateTime.Now.Day + "/" + DateTime.Now.Month + "/" + DateTime.Now.Year, g.Run("show LoadGameWarning"));
+        g.Run("click ButtonLoadConfirm", "wait 4");
+        Assert.Equal("base", Host.ActiveScene);
+        Assert.Equal(0, FileBasedPrefs.GetInt("money"));
+        Assert.Equal(1, FileBasedPrefs.GetInt("bld_war"));
+        g.AssertNoException();
+    }
+
+    [Fact]
+    public void Job8_LoadingScreenShowsATipAndProgressThenLoadsTheScene()
+    {
+        using var g = new GameSession(Play.NewGameProfile());
+        g.Run("frames 40");
+        Assert.Equal("_loadingScreen", Host.ActiveScene);
+        Assert.Equal("base", FileBasedPrefs.GetString("loc"));
+        Assert.Equal("base", FileBasedPrefs.GetString("sceneName"));
+        string shown = g.Run("show LoadingManager");
+        Assert.Matches(@"LoadingProgress: \d+%", shown);
+        Assert.Matches(@"Tip: (?!tip_)\S", shown);
+        g.Run("wait 3");
+        Assert.Equal("base", Host.ActiveScene);
+        g.AssertNoException();
+    }
+
+    [Fact]
+    public void Job8_QuittingOnTheLoadingScreenCountsTheRaid()
+    {
+        using var g = new GameSession(Play.NewGameProfile(("maxRaids", 2)));
+        g.Run("frames 40");
+        Assert.Equal("_loadingScreen", Host.ActiveScene);
+        g.Run("quit");
+        Assert.True(Host.QuitRequested);
+        Assert.Equal(3, FileBasedPrefs.GetInt("maxRaids"));
+        // The menu cleared realDeep: the best depth becomes 1.
+        Assert.Equal(1, FileBasedPrefs.GetInt("maxDeep"));
+        g.AssertNoException();
+    }
+}
+
+/// <summary>
+/// Profiles made by the game itself, and presses as the pointer makes them.
+/// </summary>
+static class Play
+{
+    static string template;
+
+    /// <summary>
+    /// A copy of the profile a new game writes (English, keyboard and mouse), plus the given
+    /// prefs of a player further on; returns its save folder, to be opened with
+    /// new GameSession(folder) (a restart: the main menu sends the player to the base).
+    /// </summary>
+    public static string NewGameProfile(params (string key, object value)[] prefs)
+    {
+        if (template == null)
+        {
+            using (var g = new GameSession())
+            {
+                g.Run("click ButtonEnglish", "click ButtonKeyboard");
+                template = g.Folder;
+            }
+        }
+        string folder = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+        foreach (string file in Directory.GetFiles(template, "*", SearchOption.AllDirectories))
+        {
+            string copy = Path.Combine(folder, Path.GetRelativePath(template, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(copy));
+            File.Copy(file, copy);
+        }
+        Environment.SetEnvironmentVariable("GAME_FOLDER", folder);
+        foreach (var (key, value) in prefs)
+        {
+            if (value is string s) FileBasedPrefs.SetString(key, s);
+            else FileBasedPrefs.SetInt(key, (int)value);
+        }
+        FileBasedPrefs.ManualySave();
+        return folder;
+    }
+
+    /// <summary>
+    /// Presses a button as the pointer does: it becomes the selection, then the host clicks it.
+    /// </summary>
+    public static string Press(GameSession g, string name)
+    {
+        Button button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.gameObject.name == name);
+        if (button != null && EventSystem.current != null) EventSystem.current.SetSelectedGameObject(button.gameObject);
+        return g.Run("click " + name);
+    }
+
+    /// <summary>
+    /// The name of the shop row whose list index is i ("...~i").
+    /// </summary>
+    public static string Row(int i) =>
+        UnityEngine.Object.FindObjectsOfType<BuyButton>().Select(b => b.gameObject.name).First(n => n.EndsWith("~" + i));
+
+    /// <summary>
+    /// The text of one shown Text ("NAME: text" lines of the host's show).
+    /// </summary>
+    public static string Shown(GameSession g, string parent, string text)
+    {
+        foreach (string line in g.Run("show " + parent).Split('\n'))
+        {
+            string l = line.TrimEnd('\r');
+            if (l.StartsWith(text + ": ")) return l.Substring(text.Length + 2);
+        }
+        return null;
+    }
+}
