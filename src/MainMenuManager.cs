@@ -122,10 +122,10 @@ public class MainMenuManager : MonoBehaviour {
         LoadWarning.SetActive(show);
     }
     public void LoadComplete() {
-        foreach(Button b in LoadAsk.GetComponentsInChildren<Button>()) {
+        foreach(Button b in LoadWarning.GetComponentsInChildren<Button>()) {
             b.interactable = false;
         }
-        LoadAsk.GetComponentInChildren<Text>().text = LanguageManager.Instance.GetTextValue("cloudSave_SaveProcess");
+        LoadWarning.GetComponentInChildren<Text>().text = LanguageManager.Instance.GetTextValue("cloudSave_SaveProcess");
         StartCoroutine(LoadCompleteCoroutine());
     }
 

@@ -167,6 +167,14 @@ public class StartMenuTests
         Assert.Equal("base", Host.ActiveScene);
         Assert.Equal(0, FileBasedPrefs.GetInt("money"));
         Assert.Equal(1, FileBasedPrefs.GetInt("bld_war"));
+        // After a reset of all progress the main menu finds the save file and restores it.
+        g.Run("click ButtonSettings", "click ButtonResetAll", "click ButtonResetConfirm", "wait 3");
+        Assert.False(FileBasedPrefs.HasKey("bld_war"));
+        g.Run("click ButtonEnglish", "click ButtonLoadGame", "click ButtonLoadSave", "wait 1");
+        Assert.Contains("Found a save from", g.Run("show LoadWarningPanel"));
+        g.Run("click ButtonLoadConfirm", "wait 4");
+        Assert.Equal("base", Host.ActiveScene);
+        Assert.Equal(1, FileBasedPrefs.GetInt("bld_war"));
         g.AssertNoException();
     }
 

@@ -74,6 +74,10 @@ public static class MainMenuScene
         Button anew = SceneKit.Button(menu.LoadAskFail.transform, "ButtonFailNewGame", menu.NewGameButton);
         SceneKit.Wording(anew.transform, "Label", "New game", "Новая игра");
 
+        // The controls panel opens the load question as the button's own listener (GameObject.SetActive).
+        Button ask = SceneKit.Button(input.transform, "ButtonLoadGame", () => menu.LoadAsk.SetActive(true));
+        SceneKit.Wording(ask.transform, "Label", "Load a saved game", "Загрузить сохранение");
+
         SceneKit.Fading();
     }
 }
