@@ -122,10 +122,10 @@ public class MainMenuManager : MonoBehaviour {
         LoadWarning.SetActive(show);
     }
     public void LoadComplete() {
-        foreach(Button b in LoadWarning.GetComponentsInChildren<Button>()) {
+        foreach(Button b in LoadAsk.GetComponentsInChildren<Button>()) {
             b.interactable = false;
         }
-        LoadWarning.GetComponentInChildren<Text>().text = LanguageManager.Instance.GetTextValue("cloudSave_SaveProcess");
+        LoadAsk.GetComponentInChildren<Text>().text = LanguageManager.Instance.GetTextValue("cloudSave_SaveProcess");
         StartCoroutine(LoadCompleteCoroutine());
     }
 

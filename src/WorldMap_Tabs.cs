@@ -113,7 +113,7 @@ public class WorldMap_Tabs : MonoBehaviour
 		for (int i = 0; i < buttons.Length; i++)
 		{
 			buttons[i].GetComponent<Image>().color = (i == (int)_tab) ? but_pressed : but_normal;
-			if (buttons[i].gameObject.activeInHierarchy) buttons[i].GetComponentInChildren<Text>().color = (i == (int)_tab) ? text_pressed : text_normal;
+			buttons[i].GetComponentInChildren<Text>().color = (i == (int)_tab) ? text_pressed : text_normal;
 		}
 		
 		EndlessDescription.SetActive(_tab == tabs.endless);

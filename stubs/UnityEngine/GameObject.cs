@@ -60,14 +60,17 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public T GetComponentInChildren<T>()
+        // The object asked is searched whatever its own state; below it, a deactivated child and its
+        // subtree are skipped. The game reads labels of buttons it has just hidden, which relies on this.
+        public T GetComponentInChildren<T>() => FindInChildren<T>(true);
+        T FindInChildren<T>(bool asked)
         {
-            if (!activeInHierarchy) return default;
+            if (destroyed || (!asked && !activeSelf)) return default;
             T found = GetComponent<T>();
             if (found != null) return found;
             foreach (Transform child in m_Transform.children)
             {
-                found = child.gameObject.GetComponentInChildren<T>();
+                found = child.gameObject.FindInChildren<T>(false);
                 if (found != null) return found;
             }
             return default;
@@ -76,14 +79,14 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>()
         {
             var list = new List<T>();
-            CollectInChildren(list);
+            CollectInChildren(list, true);
             return list.ToArray();
         }
-        void CollectInChildren<T>(List<T> list)
+        void CollectInChildren<T>(List<T> list, bool asked)
         {
-            if (!activeInHierarchy) return;
+            if (destroyed || (!asked && !activeSelf)) return;
             foreach (Component c in components) if (c is T t) list.Add(t);
-            foreach (Transform child in m_Transform.children) child.gameObject.CollectInChildren(list);
+            foreach (Transform child in m_Transform.children) child.gameObject.CollectInChildren(list, false);
         }
 
         public T GetComponentInParent<T>()
