@@ -268,7 +268,10 @@ public static class DungeonCreatures
 
         SceneKit.Add<Rigidbody2D>(go);
         SceneKit.Add<CircleCollider2D>(go).radius = 0.25f;
-        AddAttackEvents(SceneKit.Animator(go));
+        Animator animator = SceneKit.Animator(go);
+        AddAttackEvents(animator);
+        // The appear clip of the default state ends by letting the mob act (RandomMob holds it with Staing 0).
+        Host.AddAnimationEvent(animator, "", 1f, "Staing", 1f);
 
         AIController ai = SceneKit.Add<AIController>(go);
         ai.speed_move = speed;

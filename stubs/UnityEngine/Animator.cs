@@ -35,8 +35,10 @@ namespace UnityEngine
         public bool GetBool(string name) => parameters.TryGetValue(name, out object v) && v is bool b && b;
         public float GetFloat(string name) => parameters.TryGetValue(name, out object v) && v is float f ? f : 0f;
 
-        // Back to the default state: pending animation events are dropped (parameters keep their values).
-        public void Rebind() => pending.Clear();
+        // Back to the default state: pending animation events are dropped (parameters keep their values),
+        // and the default state's own events (trigger "") start again, as they do when the Animator is enabled.
+        public void Rebind() { pending.Clear(); Fire(""); }
+        void OnEnable() => Fire("");
 
         void Fire(string trigger)
         {

@@ -39,6 +39,7 @@ namespace UnityEngine
 
         // Animation events: when `animator` gets SetTrigger(trigger) (or SetBool(trigger, true)), after `time` seconds of
         // animation (scaled time times Animator.speed) `method` is called by name on the animator's GameObject.
+        // The trigger "" stands for the default state, entered when the Animator is enabled (and on Rebind).
         public static void AddAnimationEvent(Animator animator, string trigger, float time, string method, object argument = null) =>
             animator.events.Add(new Animator.AnimationEvent { trigger = trigger, time = time, method = method, argument = argument });
 
