@@ -55,6 +55,13 @@ namespace UnityEngine
             foreach (Object o in Runtime.FindAll(type, true)) return o;
             return null;
         }
-        public static Object[] FindObjectsOfType(Type type) => new List<Object>(Runtime.FindAll(type, false)).ToArray();
+        // The array's element type is the type asked for, so `FindObjectsOfType(typeof(T)) as T[]` works.
+        public static Object[] FindObjectsOfType(Type type)
+        {
+            var found = new List<Object>(Runtime.FindAll(type, false));
+            var array = (Object[])Array.CreateInstance(type, found.Count);
+            found.CopyTo(array);
+            return array;
+        }
     }
 }
