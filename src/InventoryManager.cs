@@ -310,7 +310,7 @@ public class InventoryManager : MonoBehaviour {
 						break;
 					case Qualities.RARE3:
 						if (item is SO_ItemWeapon && (item as SO_ItemWeapon).CriticalChance != 0) {
-							detStats3.text = LanguageManager.Instance.GetTextValue ("itemQuality") + ": " + LanguageManager.Instance.GetTextValue ("itemRare2_" + (item as SO_ItemEquip).gender.ToString ());
+							detStats4.text = LanguageManager.Instance.GetTextValue ("itemQuality") + ": " + LanguageManager.Instance.GetTextValue ("itemRare2_" + (item as SO_ItemEquip).gender.ToString ());
 						} else {
 							detStats3.text = LanguageManager.Instance.GetTextValue ("itemQuality") + ": " + LanguageManager.Instance.GetTextValue ("itemRare2_" + (item as SO_ItemEquip).gender.ToString ());
 						}
@@ -318,7 +318,7 @@ public class InventoryManager : MonoBehaviour {
 						break;
 					case Qualities.EPIC4:
 						if (item is SO_ItemWeapon && (item as SO_ItemWeapon).CriticalChance != 0) {
-							detStats3.text = LanguageManager.Instance.GetTextValue ("itemQuality") + ": " + LanguageManager.Instance.GetTextValue ("itemRare3_" + (item as SO_ItemEquip).gender.ToString ());
+							detStats4.text = LanguageManager.Instance.GetTextValue ("itemQuality") + ": " + LanguageManager.Instance.GetTextValue ("itemRare3_" + (item as SO_ItemEquip).gender.ToString ());
 						} else {
 							detStats3.text = LanguageManager.Instance.GetTextValue ("itemQuality") + ": " + LanguageManager.Instance.GetTextValue ("itemRare3_" + (item as SO_ItemEquip).gender.ToString ());
 						}
@@ -326,7 +326,7 @@ public class InventoryManager : MonoBehaviour {
 						break;
 					case Qualities.LEGENDARY5:
 						if (item is SO_ItemWeapon && (item as SO_ItemWeapon).CriticalChance != 0) {
-							detStats3.text = LanguageManager.Instance.GetTextValue ("itemQuality") + ": " + LanguageManager.Instance.GetTextValue ("itemRare4_" + (item as SO_ItemEquip).gender.ToString ());
+							detStats4.text = LanguageManager.Instance.GetTextValue ("itemQuality") + ": " + LanguageManager.Instance.GetTextValue ("itemRare4_" + (item as SO_ItemEquip).gender.ToString ());
 						} else {
 							detStats3.text = LanguageManager.Instance.GetTextValue ("itemQuality") + ": " + LanguageManager.Instance.GetTextValue ("itemRare4_" + (item as SO_ItemEquip).gender.ToString ());
 						}
