@@ -51,6 +51,7 @@ public static class DungeonPrefabs
     /// </summary>
     public static GameObject[] Coins;
     public static GameObject Gem, HealDrop, StaminaDrop;
+    public static ItemDrop EventDrop;
 
     // ---- projectiles --------------------------------------------------------------------------------
 
@@ -193,6 +194,9 @@ public static class DungeonPrefabs
         Gem = ComposeDrop("Gem", ItemDrop.DropEffect.ADD_CRYSTALL, 1, 0);
         HealDrop = ComposeDrop("HealDrop", ItemDrop.DropEffect.ADD_HP, 10, 3);
         StaminaDrop = ComposeDrop("StaminaDrop", ItemDrop.DropEffect.ADD_ST, 10, 2);
+        // The floors' event item (GameManager.dropOnThisFloor): a rare roll on a mob's loot, found once.
+        EventDrop = ComposeDrop("EventDrop", ItemDrop.DropEffect.EVENT, 0, 0).GetComponent<ItemDrop>();
+        EventDrop.item = Resources.Load<SO_Item>("Items/Head/knightHelm");
     }
 
     // ---- projectiles --------------------------------------------------------------------------------

@@ -290,6 +290,7 @@ public static class DungeonScenes
         gm.gemGo = DungeonPrefabs.Gem;
         gm.StairsArrow = DungeonPrefabs.StairsArrow;
         gm.chanceGenerate = 0.005f;
+        gm.dropOnThisFloor.Add(DungeonPrefabs.EventDrop);
         gm.resolution = new Vector2(1280, 800);
         gm.inputType = GameManager.InputTypes.PC;
         gm.ScoreSound = new AudioClip[0];
