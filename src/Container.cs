@@ -218,6 +218,7 @@ public class Container : MonoBehaviour {
 									}
 								}
 								else {
+									Destroy(created);
 									curPrice += (int)(price / 10);
 									continue;
 								}
