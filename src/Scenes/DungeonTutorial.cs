@@ -54,7 +54,7 @@ public static class DungeonTutorial
         lm.door = Door(new Vector2(31f, 15f), true, false);
         lm.door2 = Door(new Vector2(42f, 38f), true, false);
         lm.door3 = Door(new Vector2(51f, 31f), true, false);
-        lm.door4 = Door(new Vector2(54f, 23f), false, true);
+        lm.door4 = Door(new Vector2(54f, 23f), false, false);
         lm.door5 = Door(new Vector2(70f, 24f), true, false);
 
         // The rats' rooms.
