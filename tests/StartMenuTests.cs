@@ -95,9 +95,10 @@ public class StartMenuTests
     }
 
     [Fact]
-    public void Job4_TutorialOpensWithTheMentorThenSendsThePlayerToHim()
+    public void Job4_TheScriptedTutorialIsPlayedThroughToTheCatacombs()
     {
         using var g = new GameSession();
+        DungeonPlay.Seed(1);
         g.Run("click ButtonEnglish", "click ButtonKeyboard", "wait 3");
         Assert.Equal("_tutorial_light", Host.ActiveScene);
         var tutorial = UnityEngine.Object.FindObjectOfType<LocationManager_TutorialLight>();
@@ -109,11 +110,93 @@ public class StartMenuTests
         g.Run("key Space", "wait 1", "key Space", "wait 1", "key Space", "wait 1");
         Assert.Equal(LocationManager_TutorialLight.States.MoveToMe, tutorial.state);
         Assert.Contains("Go to the Mentor", g.Run("show"));
-        // The mentor's dialogue answer then starts the dummy fight and unlocks the quick attack.
-        g.Run("call LocationManager_TutorialLight.ChangeStateToAttackSpeed");
+
+        // Walking up to the mentor opens his dialogue; its answer starts the dummy fight and unlocks
+        // the quick attack.
+        DungeonPlay.Walk(g, () => tutorial.Mentor.transform.position, 1.6f);
+        Assert.Contains("See the dummy over there? Hit it!", g.Run("wait 0.5", "show DialogueSystem"));
+        g.Run("key Alpha1", "wait 0.5");
         Assert.Equal(LocationManager_TutorialLight.States.FightLightStrike, tutorial.state);
         Assert.True(LocationManager_TutorialLight.CanUse_AttackSpd);
+        Vector3 dummy = tutorial.Dummy.transform.position;
+        DungeonPlay.Walk(g, () => dummy - new Vector3(0f, 0.8f, 0f), 0.1f);
+        for (int i = 0; i < 6 && tutorial.state == LocationManager_TutorialLight.States.FightLightStrike; i++)
+        {
+            DungeonPlay.Aim(g, dummy, true);
+            g.Run("wait 0.6");
+        }
+        Assert.Equal(LocationManager_TutorialLight.States.ReturnAfterLightStrike, tutorial.state);
+
+        // Back at the mentor: he drops his axe; taken, it must be equipped from the bag.
+        Talk(g, tutorial, "take my old axe");
+        Assert.Equal(LocationManager_TutorialLight.States.GiveAxe, tutorial.state);
+        for (int i = 0; i < 40 && tutorial.state == LocationManager_TutorialLight.States.GiveAxe; i++)
+        {
+            DungeonPlay.Step(g, tutorial.AxeDrop.transform.position);
+        }
+        Assert.Equal(LocationManager_TutorialLight.States.EquipAxeShowInventory, tutorial.state);
+        g.Run("key Tab");
+        Assert.Equal(LocationManager_TutorialLight.States.EquipAxeEquip, tutorial.state);
+        g.Run("click ButtonEquip", "wait 0.5");
+        Assert.Equal("ironAxe", DungeonPlay.Hero.Weapon.Name);
+        Assert.Equal(GameManager.ScreenStates.GAME, GameManager.Instance.screenState);
+
+        // The rats' rooms: the first door opens on the mentor's word, the second with the shield.
+        Assert.Contains("Rats have taken the next room", g.Run("show DialogueSystem"));
+        g.Run("key Alpha1", "wait 0.5");
+        Assert.Equal(LocationManager_TutorialLight.States.KillThisRats, tutorial.state);
+        DungeonPlay.Walk(g, 34f, 15f);
+        DungeonPlay.Walk(g, 34f, 33f);
+        Assert.True(DungeonPlay.Fight(g, () => tutorial.Rats));
+        g.Run("frames 2");
+        Assert.Equal(LocationManager_TutorialLight.States.KillRatsDONE, tutorial.state);
+        Talk(g, tutorial, "Take the shield from the chest");
+        Assert.Equal(LocationManager_TutorialLight.States.KillThemAll2, tutorial.state);
+        Assert.True(LocationManager_TutorialLight.CanUse_AttackSpec);
+        DungeonPlay.Walk(g, 46f, 38f);
+        Assert.True(DungeonPlay.Fight(g, () => tutorial.Rats2));
+        g.Run("frames 2");
+        Assert.Equal(LocationManager_TutorialLight.States.TalkWithMentor2, tutorial.state);
+
+        // The arena: the mentor waits at its entry; the mini-boss shows itself and the fight starts.
+        DungeonPlay.Walk(g, 51f, 33f);
+        DungeonPlay.Walk(g, 51f, 23f);
+        DungeonPlay.Walk(g, 65f, 23f, 0.5f);
+        Assert.Contains("something big is moving ahead of us", g.Run("wait 0.3", "show DialogueSystem"));
+        g.Run("key Alpha1", "wait 2");
+        Assert.Contains("Their leader!", g.Run("show DialogueSystem"));
+        g.Run("key Alpha1", "wait 0.5");
+        Assert.Equal(LocationManager_TutorialLight.States.KillBossProcess, tutorial.state);
+        Assert.True(LocationManager_TutorialLight.CanUse_AttackStr);
+        Assert.True(DungeonPlay.Fight(g, () => new[] { tutorial.Boss.gameObject }));
+        g.Run("frames 2");
+        Assert.Equal(LocationManager_TutorialLight.States.RUN, tutorial.state);
+        Assert.True(tutorial.door5.Opened.activeInHierarchy);
+
+        // The mentor sends the hero on to the stairs, which lead to the catacombs.
+        g.Run("key A 40");
+        Talk(g, tutorial, "It's down!");
+        Assert.Contains("I'll catch up with you at the stairs", g.Run("show DialogueSystem"));
+        g.Run("key Alpha1", "wait 0.5");
+        Assert.Equal(LocationManager_TutorialLight.States.END, tutorial.state);
+        Assert.Equal("Go to the Catacombs", Play.Shown(g, "Tutorial", "QuestText"));
+        DungeonPlay.Walk(g, 73f, 24.5f);
+        g.Run("key Space");
+        Assert.Equal(1, FileBasedPrefs.GetInt("tutorialComplete"));
+        g.Run("wait 4");
+        Assert.Equal("floor_catacombs", Host.ActiveScene);
         g.AssertNoException();
+    }
+
+    /// <summary>
+    /// Goes up to the mentor, speaks to him with the use key and gives his dialogue's first answer.
+    /// </summary>
+    static void Talk(GameSession g, LocationManager_TutorialLight tutorial, string says)
+    {
+        DungeonPlay.Walk(g, () => tutorial.Mentor.transform.position, 0.9f);
+        g.Run("key Space", "wait 0.3");
+        Assert.Contains(says, g.Run("show DialogueSystem"));
+        g.Run("key Alpha1", "wait 0.5");
     }
 
     [Fact]

@@ -1,0 +1,810 @@
+// Jobs 24-35: floor generation, moving and aiming, the attacks of each class, damage and death,
+// kills and their rewards, loot, containers, world objects, dialogue, selling, hiring, companions.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class DungeonFightTests
+{
+    // ---- driving the hero ----------------------------------------------------------------------
+
+    /// <summary>
+    /// A profile on the first floor of the catacombs, reached as the player does: the base's
+    /// "next" button, the character screen's "next" button, the world map sends a new player on.
+    /// </summary>
+    static GameSession OnFloor(params (string key, object value)[] prefs)
+    {
+        var g = new GameSession(Play.NewGameProfile(prefs));
+        g.Run("wait 3", "click ButtonNext", "wait 2", "click ButtonNext", "wait 4");
+        Assert.Equal("floor_catacombs", Host.ActiveScene);
+        return g;
+    }
+
+    /// <summary>
+    /// A profile loaded into one of the dungeon's scenes with the host's scene command, from the
+    /// base (the generator makes the hero).
+    /// </summary>
+    static GameSession InScene(string scene, params (string key, object value)[] prefs)
+    {
+        var g = new GameSession(Play.NewGameProfile(prefs));
+        g.Run("wait 3", "scene " + scene, "wait 1");
+        Assert.Equal(scene, Host.ActiveScene);
+        return g;
+    }
+
+    /// <summary>
+    /// Makes the rolls that follow repeat: sets Random.state (as the game restores a saved seed).
+    /// </summary>
+    static void Seed(int n) =>
+        UnityEngine.Random.state = JsonUtility.FromJson<UnityEngine.Random.State>("{\"s0\":" + n + ",\"s1\":362436069,\"s2\":521288629,\"s3\":88675123}");
+
+    static Character Hero => UnityEngine.Object.FindObjectOfType<Character>();
+
+    static Vector3Int Cell(Vector3 p) => new Vector3Int(Mathf.RoundToInt(p.x), Mathf.RoundToInt(p.y), 0);
+
+    static string F(float v) => v.ToString(CultureInfo.InvariantCulture);
+
+    /// <summary>
+    /// The floor cells from the hero's cell to a point's, stepping to the four neighbours
+    /// (breadth first over the floor tile map the scene was built on); empty when there is no way.
+    /// </summary>
+    static List<(int x, int y)> Path(Vector3 from, Vector3 to)
+    {
+        var floor = UnityEngine.Object.FindObjectOfType<Generation>().tilemap_Floor;
+        (int x, int y) start = (Mathf.RoundToInt(from.x), Mathf.RoundToInt(from.y)), end = (Mathf.RoundToInt(to.x), Mathf.RoundToInt(to.y));
+        var before = new Dictionary<(int x, int y), (int x, int y)> { [start] = start };
+        var queue = new Queue<(int x, int y)>();
+        queue.Enqueue(start);
+        while (queue.Count > 0)
+        {
+            var cell = queue.Dequeue();
+            if (cell == end)
+            {
+                var path = new List<(int x, int y)> { cell };
+                while (cell != start) path.Insert(0, cell = before[cell]);
+                return path;
+            }
+            foreach (var next in new[] { (cell.x + 1, cell.y), (cell.x - 1, cell.y), (cell.x, cell.y + 1), (cell.x, cell.y - 1) })
+            {
+                if (!before.ContainsKey(next) && floor.GetTile(new Vector3Int(next.Item1, next.Item2, 0)) != null)
+                {
+                    before[next] = cell;
+                    queue.Enqueue(next);
+                }
+            }
+        }
+        return new List<(int x, int y)>();
+    }
+
+    /// <summary>
+    /// Walks the hero with the movement axes (the stick or the keys) towards a point until it is
+    /// within stop of it (and done holds): from cell middle to cell middle along the floor, as a
+    /// player keeps to the corridors (walls would not hold the hero back here).
+    /// </summary>
+    static void Walk(GameSession g, Func<Vector3> to, float stop = 0.5f, float seconds = 20f, Func<bool> done = null)
+    {
+        var floor = UnityEngine.Object.FindObjectOfType<Generation>().tilemap_Floor;
+        for (int i = 0; i < seconds * 30; i++)
+        {
+            Vector3 hero = Hero.transform.position, target = to();
+            Vector3 d = target - hero;
+            d.z = 0f;
+            if (d.magnitude < stop && (done == null || done())) break;
+            var path = Path(hero, target);
+            if (path.Count == 0)
+            {
+                // No way there along the floor (it stands in a wall): wait for it to come out.
+                g.Run("axis Horizontal 0", "axis Vertical 0", "frames 2");
+                continue;
+            }
+            Vector3 next = target;
+            if (path.Count > 2)
+            {
+                // The middle of the hero's cell first, unless already on the way to the next one.
+                Vector3 here = new Vector3(path[0].x, path[0].y, 0f), then = new Vector3(path[1].x, path[1].y, 0f);
+                Vector3 off = hero - here;
+                off.z = 0f;
+                Vector3 along = then - here;
+                next = (off - along * Vector3.Dot(off, along)).magnitude > 0.1f ? here : then;
+            }
+            d = next - hero;
+            d.z = 0f;
+            d.Normalize();
+            if (floor.GetTile(Cell(hero + d * 0.15f)) == null)
+            {
+                // A step that would leave the floor (cutting a corner, or following a mob into a
+                // wall) is not taken.
+                g.Run("axis Horizontal 0", "axis Vertical 0", "frames 2");
+                continue;
+            }
+            g.Run("axis Horizontal " + F(d.x), "axis Vertical " + F(d.y), "frames 2");
+        }
+        g.Run("axis Horizontal 0", "axis Vertical 0");
+    }
+
+    /// <summary>
+    /// Points the mouse at a world point, following it with the cursor while the camera leads
+    /// towards it, until the hero faces it.
+    /// </summary>
+    static void Aim(GameSession g, Vector3 at)
+    {
+        for (int i = 0; i < 15; i++)
+        {
+            Vector3 s = Camera.main.WorldToScreenPoint(at);
+            g.Run("mouse " + F(s.x) + " " + F(s.y));
+        }
+    }
+
+    /// <summary>
+    /// Goes to meet the nearest mob until one stands within reach with no wall between (mobs that
+    /// see the hero come to meet it); returns that mob.
+    /// </summary>
+    static Mob Engage(GameSession g, float reach = 1f, Func<Mob, bool> which = null)
+    {
+        var floor = UnityEngine.Object.FindObjectOfType<Generation>().tilemap_Floor;
+        PlayerController pc = Hero.GetComponent<PlayerController>();
+        var skipped = new HashSet<Mob>();
+        Func<Mob, bool> can = m => !skipped.Contains(m) && floor.GetTile(Cell(m.transform.position)) != null && (which == null || which(m));
+        for (int tries = 0; tries < 8; tries++)
+        {
+            Mob mob = NearestMob(can);
+            Walk(g, () => (mob = NearestMob(can)).transform.position, reach, 4f, () => !pc.ObstacleToTarget(mob.transform.position));
+            Vector3 d = mob.transform.position - Hero.transform.position;
+            d.z = 0f;
+            if (d.magnitude < reach && !pc.ObstacleToTarget(mob.transform.position)) return mob;
+            // Out of reach for now (or seen through a wall by the sight cache): another one.
+            if (d.magnitude < reach) skipped.Add(mob);
+        }
+        throw new Exception("no mob came within reach: " + string.Join(", ", GameManager.Instance.mobsGo.Where(m => m && m.activeInHierarchy)
+            .Select(m => m.name + " at " + (m.transform.position - Hero.transform.position).magnitude + (pc.ObstacleToTarget(m.transform.position) ? " behind a wall" : ""))));
+    }
+
+    static Mob NearestMob(Func<Mob, bool> which = null) =>
+        GameManager.Instance.mobsGo.Where(m => m && m.activeInHierarchy).Select(m => m.GetComponent<Mob>())
+            .Where(m => which == null || which(m))
+            .OrderBy(m => (m.transform.position - Hero.transform.position).sqrMagnitude).First();
+
+    // ---- job 24: generate a floor ---------------------------------------------------------------
+
+    [Fact]
+    public void Job24_AFloorIsBuiltForTheChosenHeroWithTheMobsOfItsDepth()
+    {
+        using var g = new GameSession(Play.NewGameProfile(("bld_arch", 1), ("curChar", 1)));
+        Seed(4);
+        g.Run("wait 3", "click ButtonNext", "wait 2", "click ButtonNext", "wait 4");
+        GameManager gm = GameManager.Instance;
+        Generation gen = UnityEngine.Object.FindObjectOfType<Generation>();
+        Character hero = Hero;
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<Character>());
+        Assert.Equal(CharacterClasses.ARCHER, hero.charClass);
+        Assert.NotNull(gen.tilemap_Floor.GetTile(Cell(hero.transform.position)));
+        // Depth 1 of the catacombs: its first list only, levels held to 1..10, all counted.
+        Assert.InRange(gm.mobsGo.Count, 1, 43);
+        Assert.InRange(gm.mobsCount, gm.mobsGo.Count, 43);
+        Assert.All(gm.mobsGo.Select(m => m.GetComponent<Mob>()), m =>
+        {
+            Assert.Contains(m.creatureID, new[] { "rat", "bat" });
+            Assert.InRange(m.lvl, 1, 10);
+        });
+        UO_Stairs stairs = Assert.Single(UnityEngine.Object.FindObjectsOfType<UO_Stairs>());
+        Assert.NotNull(gen.tilemap_Floor.GetTile(Cell(stairs.transform.position)));
+        Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<Container>());
+        // A container's rolled item that is too dear for it is not left lying at the origin.
+        Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<ItemDrop>(), d => d.transform.position == Vector3.zero);
+        // Without Ultimate no seed is kept to resume the floor.
+        Assert.False(FileBasedPrefs.HasKey("SeedJSON"));
+        g.AssertNoException();
+
+        // A cave location: the cave generator places the same hero (moved, not made anew) among
+        // the tomb's mobs.
+        g.Run("scene floor_tomb", "wait 1");
+        Assert.Same(hero, Assert.Single(UnityEngine.Object.FindObjectsOfType<Character>()));
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<Generation>().tilemap_Floor.GetTile(Cell(hero.transform.position)));
+        Assert.NotEmpty(GameManager.Instance.mobsGo);
+        Assert.All(GameManager.Instance.mobsGo, m => Assert.Contains(m.GetComponent<Mob>().creatureID, new[] { "mummy", "skeleton" }));
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<UO_Stairs>());
+        g.AssertNoException();
+    }
+
+    // ---- job 25: move, run, aim, lock a target --------------------------------------------------
+
+    [Fact]
+    public void Job25_WalkRunAimAndLockTheNearestTarget()
+    {
+        using var g = OnFloor();
+        Character hero = Hero;
+        PlayerController pc = hero.GetComponent<PlayerController>();
+        Camera cam = Camera.main;
+        g.Run("wait 0.5");
+        // Walking with the key: about 2.2 units a second, stamina untouched.
+        Vector3 start = hero.transform.position;
+        g.Run("key D 60");
+        float walked = hero.transform.position.x - start.x;
+        Assert.InRange(walked, 1.8f, 2.6f);
+        Assert.Equal(hero.ST_max, hero.ST_cur, 1);
+        Assert.False(pc.run);
+        // Running (the run key held while moving) goes farther, widens the view and drains stamina.
+        start = hero.transform.position;
+        g.Run("axis Horizontal -1", "key LeftShift 60");
+        Assert.True(pc.run);
+        Assert.True(hero.ST_cur < hero.ST_max - 1f);
+        Assert.Equal(hero.FOV_normal * 1.12f, cam.orthographicSize, 1);
+        g.Run("axis Horizontal 0", "frames 2");
+        Assert.True(start.x - hero.transform.position.x > walked);
+        Assert.False(pc.run);
+        Assert.Equal(0f, hero.GetComponent<Rigidbody2D>().velocity.magnitude, 2);
+        // The hero turns to the mouse.
+        Vector3 up = hero.transform.position + Vector3.up * 2f;
+        Aim(g, up);
+        Assert.True(Vector3.Dot(hero.transform.right, Vector3.up) > 0.95f);
+        Mob mob = Engage(g);
+        // With the mouse, the (nearest) mob under the aim becomes the target (its highlight).
+        Aim(g, mob.transform.position);
+        Mob aimed = Assert.IsType<Mob>(pc.playerTarget);
+        Assert.True((aimed.transform.position - hero.transform.position).magnitude <= (mob.transform.position - hero.transform.position).magnitude + 0.3f);
+        // With a gamepad (chosen in the pause menu's settings), the target key lets go of the
+        // target, then locks the nearest mob in reach, and the hero keeps turning to it.
+        g.Run("click ButtonPause", "click ButtonInputGamepad", "click ButtonContinue");
+        Assert.Equal(GameManager.InputTypes.GAMEPAD, GameManager.Instance.inputType);
+        g.Run("key F");
+        Assert.Null(pc.playerTarget);
+        Engage(g, 2f);
+        g.Run("key F", "frames 30");
+        Mob locked = Assert.IsType<Mob>(pc.playerTarget);
+        Assert.True(Vector3.Dot(hero.transform.right, (locked.transform.position - hero.transform.position).normalized) > 0.9f);
+        g.AssertNoException();
+    }
+
+    // ---- job 26: attacks of each class ----------------------------------------------------------
+
+    /// <summary>
+    /// The projectiles in flight, counted frame by frame from the attack's trigger until the
+    /// animation event has fired some.
+    /// </summary>
+    static ArrowController[] Shots(GameSession g)
+    {
+        for (int i = 0; i < 40; i++)
+        {
+            ArrowController[] shots = UnityEngine.Object.FindObjectsOfType<ArrowController>();
+            if (shots.Length > 0) return shots;
+            g.Run("frames 1");
+        }
+        return new ArrowController[0];
+    }
+
+    /// <summary>The damage an arrow carries, as the host's show prints it.</summary>
+    static float ShotDamage(GameSession g) =>
+        float.Parse(g.Run("show ArrowController.dmg").Split('=').Last().Trim(), CultureInfo.InvariantCulture);
+
+    [Fact]
+    public void Job26_WarriorSwingCostsLittleStaminaAndStrikeCostsItsPrice()
+    {
+        using var g = OnFloor();
+        Character hero = Hero;
+        Mob mob = Engage(g);
+        Seed(26);
+        Aim(g, mob.transform.position);
+        float hp = mob.HP_cur, st = hero.ST_cur;
+        g.Run("key Mouse0", "wait 0.25");
+        Assert.True(mob.HP_cur < hp || !mob.gameObject.activeInHierarchy);
+        Assert.InRange(st - hero.ST_cur, 1.5f, 3f);
+        // The strength swing (right button) costs 1.2 times the attack's stamina price.
+        g.Run("wait 0.5");
+        st = hero.ST_cur;
+        g.Run("key Mouse1", "wait 0.4");
+        Assert.InRange(st - hero.ST_cur, hero.attackSTPrice * 1.2f - 1.6f, hero.attackSTPrice * 1.2f);
+        g.AssertNoException();
+    }
+
+    [Fact]
+    public void Job26_WarriorBlastAtSkillFiveTakesHalfOfEveryNearMobsHealth()
+    {
+        using var g = OnFloor(("curSkill0_str", 1), ("skill_strAtck360", 5));
+        Character hero = Hero;
+        Mob mob = Engage(g, 1.2f);
+        Seed(26);
+        float hp = mob.HP_cur;
+        g.Run("key Mouse1", "wait 0.3");
+        // 1 % + 50 % of the mob's most HP (more from behind, or on an unaware mob), whatever it faced.
+        Assert.True(!mob.gameObject.activeInHierarchy || hp - mob.HP_cur >= mob.HP_max * 0.45f,
+            "lost " + (hp - mob.HP_cur) + " of " + mob.HP_max);
+        // Each blast costs twice the price; below twice the price it is refused.
+        int blasts = 1;
+        while (hero.ST_cur > hero.attackSTPrice * 2f && blasts < 10)
+        {
+            g.Run("key Mouse1", "wait 0.4");
+            blasts++;
+        }
+        Assert.InRange(blasts, 3, 6);
+        float st = hero.ST_cur;
+        g.Run("key Mouse1", "wait 0.4");
+        Assert.True(hero.ST_cur >= st);
+        g.AssertNoException();
+    }
+
+    [Fact]
+    public void Job26_ArcherVolleyShootsThreeArrowsAtThreeQuartersOfTheDamage()
+    {
+        using var g = OnFloor(("bld_arch", 1), ("curChar", 1), ("curSkill1_spd", 2), ("skill_spdArchMulti", 1));
+        Character hero = Hero;
+        Mob mob = Engage(g, 2f);
+        Aim(g, mob.transform.position);
+        float st = hero.ST_cur;
+        g.Run("key Mouse0");
+        Assert.Equal(3, Shots(g).Length);
+        Assert.Equal((hero.Damage * 1.03f + hero.WeaponDamage) * 0.75f, ShotDamage(g), 3);
+        Assert.InRange(st - hero.ST_cur, 2f, 3f);
+        g.AssertNoException();
+    }
+
+    [Fact]
+    public void Job26_HunterSingleShotFiresOneArrow()
+    {
+        using var g = OnFloor(("bld_hunt", 1), ("curChar", 3), ("curSkill3_str", 0));
+        Mob mob = Engage(g, 2f);
+        Aim(g, mob.transform.position);
+        g.Run("key Mouse1");
+        Assert.Single(Shots(g));
+        g.AssertNoException();
+    }
+
+    // ---- job 27: take damage, effects, regen, die -----------------------------------------------
+
+    /// <summary>
+    /// A new game in the tutorial, its opening messages paged, and the mentor's first answer
+    /// given (it unlocks the quick attack and makes the dummy a target).
+    /// </summary>
+    static GameSession AtTheDummy()
+    {
+        var g = new GameSession();
+        g.Run("click ButtonEnglish", "click ButtonKeyboard", "wait 3");
+        Assert.Equal("_tutorial_light", Host.ActiveScene);
+        g.Run("key Space", "wait 1", "key Space", "wait 1", "key Space", "wait 1", "call LocationManager_TutorialLight.ChangeStateToAttackSpeed", "wait 2");
+        return g;
+    }
+
+    [Fact]
+    public void Job27_HitsFromTheSideAndFromBehindHurtMore()
+    {
+        using var g = AtTheDummy();
+        Creature dummy = UnityEngine.Object.FindObjectOfType<LocationManager_TutorialLight>().Dummy;
+        Vector3 at = dummy.transform.position;
+        float Hit(Vector3 from)
+        {
+            Walk(g, () => from, 0.1f);
+            Aim(g, at);
+            Seed(27);
+            float hp = dummy.HP_cur;
+            g.Run("key Mouse0", "wait 0.3");
+            return hp - dummy.HP_cur;
+        }
+        // The dummy faces right (+x).
+        float front = Hit(at + new Vector3(0.7f, 0f, 0f));
+        float side = Hit(at + new Vector3(0f, 0.7f, 0f));
+        float behind = Hit(at + new Vector3(-0.7f, 0f, 0f));
+        Assert.Equal(Hero.Damage * 1.03f, front, 2);
+        Assert.Equal(front * 1.25f, side, 2);
+        Assert.Equal(front * 1.5f, behind, 2);
+        g.AssertNoException();
+    }
+
+    [Fact]
+    public void Job27_AMobsBitesHurtTheHeroWhoHealsSlowlyAfterTheFight()
+    {
+        using var g = OnFloor();
+        Character hero = Hero;
+        PlayerInputManager hud = PlayerInputManager.Instance;
+        Mob mob = Engage(g, 0.8f);
+        Seed(27);
+        // Standing still beside it, the hero is bitten: less health, the red flash, the bar.
+        float full = hero.HP_cur;
+        for (int i = 0; i < 300 && hero.HP_cur > full - 0.5f; i++) g.Run("frames 1");
+        Assert.True(hero.HP_cur <= full - 0.5f);
+        g.Run("frames 1");
+        Assert.True(hud.damageScreen.color.a > 0f);
+        Assert.Equal(hero.HP_cur / hero.HP_max, hud.HP_bar.fillAmount, 2);
+        // The fight over (the pause menu's cheat ends the others), health comes back at its
+        // regeneration rate.
+        for (int i = 0; i < 20 && mob.gameObject.activeInHierarchy; i++)
+        {
+            Aim(g, mob.transform.position);
+            g.Run("key Mouse0", "wait 0.3");
+        }
+        Assert.False(mob.gameObject.activeInHierarchy);
+        g.Run("click ButtonPause", "click ButtonSettings", "click ButtonKillThemAll", "click ButtonSettingsClose", "click ButtonContinue", "wait 1.5");
+        Assert.Empty(GameManager.Instance.mobsGo);
+        float hp = hero.HP_cur;
+        g.Run("wait 2.5");
+        Assert.Equal(Math.Min(hero.HP_max, hp + 2.5f * hero.HP_reg), hero.HP_cur, 1);
+        g.AssertNoException();
+    }
+
+    // ---- job 28: kills give XP and loot, the last one clears the floor ----------------------------
+
+    /// <summary>Swings at a mob until it falls.</summary>
+    static void Kill(GameSession g, Mob mob)
+    {
+        for (int i = 0; i < 30 && mob.gameObject.activeInHierarchy; i++)
+        {
+            Aim(g, mob.transform.position);
+            g.Run("key Mouse0", "wait 0.3");
+        }
+        Assert.False(mob.gameObject.activeInHierarchy);
+    }
+
+    [Fact]
+    public void Job28_KillsGiveXpAndLootAndTheLastOneClearsTheFloor()
+    {
+        using var g = OnFloor();
+        Character hero = Hero;
+        GameManager gm = GameManager.Instance;
+        Mob mob = Engage(g);
+        Mob[] alive = gm.mobsGo.Where(m => m.activeInHierarchy).Select(m => m.GetComponent<Mob>()).ToArray();
+        int killed = FileBasedPrefs.GetInt("KilledMonsters");
+        float xp0 = hero.xp_cur;
+        Kill(g, mob);
+        Vector3 fell = mob.transform.position;
+        g.Run("wait 1");
+        // Their XP (x1.3 in late October), the loot on the floor where it fell, as many mobs
+        // fewer (a swing, or a trap, may take more than one).
+        Mob[] dead = alive.Where(m => !m.gameObject.activeInHierarchy).ToArray();
+        int xp = dead.Sum(m => m.XP_price);
+        Assert.InRange(hero.xp_cur - xp0, xp - 1f, xp * 1.3f + 1f);
+        Assert.Contains(UnityEngine.Object.FindObjectsOfType<ItemDrop>(), d => (d.transform.position - fell).magnitude < 1.5f);
+        Assert.Equal(killed + dead.Length, FileBasedPrefs.GetInt("KilledMonsters"));
+        Assert.Equal(alive.Length - dead.Length, gm.mobsGo.Count(m => m.activeInHierarchy));
+        Assert.Equal(0, FileBasedPrefs.GetInt("thisIsClear"));
+        Assert.False(gm.HealButton.activeInHierarchy);
+
+        // The rest (the pause menu's cheat): the floor is cleared.
+        g.Run("click ButtonPause", "click ButtonSettings", "click ButtonKillThemAll", "click ButtonSettingsClose", "click ButtonContinue", "wait 1.5");
+        Assert.Empty(gm.mobsGo);
+        Assert.Equal(killed + alive.Length, FileBasedPrefs.GetInt("KilledMonsters"));
+        Assert.Equal("FLOOR CLEARED", gm.messageText.text);
+        Assert.Equal(1, FileBasedPrefs.GetInt("clearFloors"));
+        Assert.Equal(1, FileBasedPrefs.GetInt("thisIsClear"));
+        Assert.True(gm.HealButton.activeInHierarchy);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<UIArrowToTarget>());
+        Assert.True(hero.lvl >= 1);
+        // Cheap mobs' coin rolls: mostly single coins, now and then a bigger one.
+        ItemDrop[] coins = UnityEngine.Object.FindObjectsOfType<ItemDrop>().Where(d => d.effect == ItemDrop.DropEffect.ADD_GOLD).ToArray();
+        Assert.Contains(coins, c => c.Value == 1);
+        Assert.Contains(coins, c => c.Value > 1);
+        g.AssertNoException();
+    }
+
+    // ---- job 29: pick up loot -------------------------------------------------------------------
+
+    [Fact]
+    public void Job29_CoinsAreCollectedByWalkingOverThem()
+    {
+        using var g = InScene("_treasury1");
+        GameManager gm = GameManager.Instance;
+        ItemDrop[] coins = UnityEngine.Object.FindObjectsOfType<ItemDrop>().Where(d => d.effect == ItemDrop.DropEffect.ADD_GOLD).ToArray();
+        Assert.Equal(170, coins.Sum(c => c.Value));
+        // The row of coins at y 7.5, from x 5 to 9.
+        Walk(g, () => new Vector3(4.5f, 7.5f, 0f), 0.1f);
+        Walk(g, () => new Vector3(9.5f, 7.5f, 0f), 0.1f);
+        Assert.All(coins, c => Assert.False(c.gameObject.activeInHierarchy));
+        g.Run("wait 3");
+        Assert.Equal(170, gm.curMoney);
+        Assert.Equal("170", gm.curMoneyText.text);
+        g.AssertNoException();
+    }
+
+    [Fact]
+    public void Job29_AnItemIsTakenAtOnceOrWithTheUseButtonWhenTheBagHasRoom()
+    {
+        using (var g = AtTheDummy())
+        {
+            // The mentor's answer after the dummy drops his axe; walked over, it is taken at once.
+            g.Run("call LocationManager_TutorialLight.MentorDropAxe", "wait 1");
+            ItemDrop axe = UnityEngine.Object.FindObjectsOfType<ItemDrop>().Single(d => d.item.Name == "ironAxe");
+            Walk(g, () => axe.transform.position, 0.2f);
+            Assert.False(axe.gameObject.activeInHierarchy);
+            Assert.Contains(Hero.inventory, i => i.Name == "ironAxe");
+            Assert.Equal(LocationManager_TutorialLight.States.EquipAxeShowInventory, UnityEngine.Object.FindObjectOfType<LocationManager_TutorialLight>().state);
+            g.AssertNoException();
+        }
+        // Without automatic pick-up, and a bag (the small one, 8) full of eight kinds of potion:
+        // the use button offers the axe greyed, and Space leaves it on the floor.
+        var prefs = new[] { "potionHP", "potionST", "antidote", "ressurection", "oblivion", "oblivionGreat", "addXP", "addXPGreat" }
+            .Select(p => (p, (object)2)).Append(("main_autoGetDrop", (object)0)).ToArray();
+        using (var g = InScene("_tutorial_light", prefs))
+        {
+            g.Run("key Space", "wait 1", "key Space", "wait 1", "key Space", "wait 1");
+            GameManager gm = GameManager.Instance;
+            Assert.Equal(8, Hero.inventory.Count);
+            g.Run("call LocationManager_TutorialLight.MentorDropAxe", "wait 1");
+            ItemDrop axe = UnityEngine.Object.FindObjectsOfType<ItemDrop>().Single(d => d.item.Name == "ironAxe");
+            Vector3 spot = axe.transform.position;
+            Walk(g, () => spot, 0.2f);
+            Assert.True(gm.UseButton.gameObject.activeInHierarchy);
+            Assert.StartsWith("Iron Axe", gm.UseButtonText.text);
+            Assert.False(gm.UseButton.interactable);
+            g.Run("key Space");
+            Assert.True(axe.gameObject.activeInHierarchy);
+            // One potion drunk, and back on the axe: now Space takes it.
+            g.Run("key Tab", "click Slot0", "click ButtonUse", "click ButtonInventoryClose");
+            Assert.Equal(7, Hero.inventory.Count);
+            Walk(g, () => spot + new Vector3(-1.5f, 0f, 0f), 0.2f);
+            Walk(g, () => spot, 0.2f);
+            Assert.True(gm.UseButton.interactable);
+            g.Run("key Space");
+            Assert.False(axe.gameObject.activeInHierarchy);
+            Assert.False(gm.UseButton.gameObject.activeInHierarchy);
+            Assert.Contains(Hero.inventory, i => i.Name == "ironAxe");
+            g.AssertNoException();
+        }
+    }
+
+    // ---- job 30: break containers ---------------------------------------------------------------
+
+    [Fact]
+    public void Job30_ACoffinBreaksAfterItsHitsAndLetsOutItsLoot()
+    {
+        using var g = InScene("_treasury1");
+        GameManager gm = GameManager.Instance;
+        Container coffin = UnityEngine.Object.FindObjectsOfType<Container>().Single(c => c.coffin);
+        Vector3 at = coffin.transform.position;
+        Walk(g, () => at + new Vector3(0f, -0.7f, 0f), 0.1f);
+        Aim(g, at);
+        Seed(30);
+        int drops = UnityEngine.Object.FindObjectsOfType<ItemDrop>().Length;
+        // Four points of health: a swing takes one.
+        for (int i = 0; i < 3; i++) g.Run("key Mouse0", "wait 0.4");
+        Assert.True(coffin != null && coffin.hp == 1f);
+        Assert.Equal(drops, UnityEngine.Object.FindObjectsOfType<ItemDrop>().Length);
+        g.Run("key Mouse0", "wait 1");
+        Assert.True(coffin == null);
+        Assert.Equal(1, FileBasedPrefs.GetInt("coffins"));
+        // Its loot: on the floor around it, or (gold) already in the purse.
+        g.Run("wait 2");
+        Assert.True(UnityEngine.Object.FindObjectsOfType<ItemDrop>().Count(d => (d.transform.position - at).magnitude < 1.5f) > 0 || gm.curMoney > 0);
+        g.AssertNoException();
+    }
+
+    // ---- job 31: use world objects --------------------------------------------------------------
+
+    [Fact]
+    public void Job31_ADoorIsOfferedOnlyOnceUnlockedAndEachUseTogglesIt()
+    {
+        using var g = AtTheDummy();
+        GameManager gm = GameManager.Instance;
+        UO_Door door = UnityEngine.Object.FindObjectOfType<LocationManager_TutorialLight>().door;
+        Vector3 at = door.transform.position, before = at + new Vector3(-1.5f, 0f, 0f);
+        // Locked: stepping up to it offers nothing, and Space leaves it shut.
+        Walk(g, () => at + new Vector3(-0.6f, 0f, 0f), 0.1f);
+        Assert.False(gm.UseButton.gameObject.activeInHierarchy);
+        g.Run("key Space");
+        Assert.True(door.Closed.activeInHierarchy);
+        Assert.False(door.Opened.activeInHierarchy);
+        // The mentor's answer that sends the hero to the rats unlocks and opens it.
+        Walk(g, () => before, 0.1f);
+        g.Run("call LocationManager_TutorialLight.KillRats", "wait 0.5");
+        Assert.True(door.Opened.activeInHierarchy);
+        Walk(g, () => at + new Vector3(-0.6f, 0f, 0f), 0.1f);
+        Assert.True(gm.UseButton.gameObject.activeInHierarchy && gm.UseButton.interactable);
+        g.Run("key Space");
+        Assert.True(door.Closed.activeInHierarchy);
+        Assert.False(door.Opened.activeInHierarchy);
+        // The button stays for the next use.
+        g.Run("key Space");
+        Assert.True(door.Opened.activeInHierarchy);
+        Assert.False(door.Closed.activeInHierarchy);
+        // Stepping away takes the button away.
+        Walk(g, () => before, 0.1f);
+        Assert.False(gm.UseButton.gameObject.activeInHierarchy);
+        g.AssertNoException();
+    }
+
+    // ---- job 32: dialogue with an NPC -----------------------------------------------------------
+
+    [Fact]
+    public void Job32_TheMentorsAnswersDriveTheTutorialAndTheTalkEndsWhenTheHeroWalksOff()
+    {
+        using var g = new GameSession();
+        g.Run("click ButtonEnglish", "click ButtonKeyboard", "wait 3", "key Space", "wait 1", "key Space", "wait 1", "key Space", "wait 1");
+        var tutorial = UnityEngine.Object.FindObjectOfType<LocationManager_TutorialLight>();
+        DialogueSystem talk = UnityEngine.Object.FindObjectOfType<DialogueSystem>();
+        Vector3 mentor = tutorial.Mentor.transform.position;
+        // Coming up to the mentor opens his talk: his name, his words, the numbered answer.
+        Walk(g, () => mentor, 1.2f);
+        Assert.True(talk.show);
+        string shown = g.Run("show DialogueSystem");
+        Assert.Contains("NPC_Text: There you are.", shown);
+        Assert.Contains("Answer: 1. Watch this.", shown);
+        Assert.Contains("NPC_Name: Mentor", shown);
+        // Key 1 gives the answer: its event starts the dummy fight, and the talk ends.
+        g.Run("key Alpha1", "frames 2");
+        Assert.Equal(LocationManager_TutorialLight.States.FightLightStrike, tutorial.state);
+        Assert.False(talk.show);
+        // Spoken to again (out of his reach and back, then the use button): the next words; the
+        // talk closes once the hero is more than 2 units away.
+        Walk(g, () => mentor + new Vector3(-2.5f, 0f, 0f), 0.1f);
+        Walk(g, () => mentor, 0.9f);
+        Assert.True(GameManager.Instance.UseButton.gameObject.activeInHierarchy);
+        g.Run("key Space", "frames 2");
+        Assert.True(talk.show);
+        Assert.Contains("The dummy won't hit itself.", g.Run("show DialogueSystem"));
+        Walk(g, () => mentor + new Vector3(-2.5f, 0f, 0f), 0.1f);
+        Assert.False(talk.show);
+        Assert.Equal(LocationManager_TutorialLight.States.FightLightStrike, tutorial.state);
+        g.AssertNoException();
+    }
+
+    // ---- job 33: sell loot to a trader ----------------------------------------------------------
+
+    [Fact]
+    public void Job33_TheTraderBuysEquipmentForATenthOfItsPriceOnlyFromTraderLevelThree()
+    {
+        // A worn leather cap (price 300, +10 % for shop level 2) and two potions in the bag.
+        (string, object)[] prefs = { ("bld_shop", 2), ("leatherCap", 120), ("potionHP", 3) };
+        void ToTheTrader(GameSession g)
+        {
+            Vector3 trader = UnityEngine.Object.FindObjectOfType<UO_Shop>().transform.position;
+            Walk(g, () => trader + new Vector3(0f, -0.9f, 0f), 0.1f);
+            Assert.True(GameManager.Instance.UseButton.gameObject.activeInHierarchy);
+            g.Run("key Space");
+            Assert.Equal(GameManager.ScreenStates.INVENTORY, GameManager.Instance.screenState);
+            Assert.True(GameManager.Instance.Inventory.sell);
+        }
+        using (var g = InScene("_shop", prefs.Append(("bld_trader", 3)).ToArray()))
+        {
+            GameManager gm = GameManager.Instance;
+            ToTheTrader(g);
+            // Potions are not bought.
+            g.Run("click Slot0");
+            Assert.Equal("potionHP", Hero.inventory[0].Name);
+            Assert.Contains("no active button ButtonSell", g.Run("click ButtonSell"));
+            // The cap, taken off into the bag, is: 330 / 10 gold.
+            g.Run("click EquipHead", "click ButtonEquip", "click Slot1");
+            Assert.Equal("leatherCap", Hero.inventory[1].Name);
+            Assert.Equal("Sell (33 gold)", Play.Shown(g, "ButtonSell", "itemStats_sell"));
+            g.Run("click ButtonSell", "wait 0.1");
+            Assert.Single(Hero.inventory);
+            g.Run("click ButtonInventoryClose", "wait 2");
+            Assert.Equal(33, gm.curMoney);
+            // Opened from the bag key, the inventory sells nothing.
+            g.Run("key Tab", "click Slot0");
+            Assert.False(gm.Inventory.sell);
+            Assert.Contains("no active button ButtonSell", g.Run("click ButtonSell"));
+            g.AssertNoException();
+        }
+        // Below trader level 3, equipment is not bought.
+        using (var g = InScene("_shop", prefs.Append(("bld_trader", 2)).ToArray()))
+        {
+            ToTheTrader(g);
+            g.Run("click EquipHead", "click ButtonEquip", "click Slot1");
+            Assert.Equal("leatherCap", Hero.inventory[1].Name);
+            Assert.Contains("no active button ButtonSell", g.Run("click ButtonSell"));
+            g.AssertNoException();
+        }
+    }
+
+    // ---- job 34: hire a mercenary ---------------------------------------------------------------
+
+    /// <summary>
+    /// The shop's mercenary, kept (four culls in a row make the fifth stay), levelled to the floor
+    /// and priced: walked up to and asked with the use button.
+    /// </summary>
+    static Mob AskTheMercenary(GameSession g)
+    {
+        Mob merc = UnityEngine.Object.FindObjectOfType<MercenaryController>().GetComponent<Mob>();
+        Walk(g, () => merc.transform.position + new Vector3(0f, -0.8f, 0f), 0.1f);
+        Assert.True(GameManager.Instance.UseButton.gameObject.activeInHierarchy);
+        g.Run("key Space");
+        Assert.True(GameManager.Instance.HiringScreen.activeInHierarchy);
+        return merc;
+    }
+
+    [Fact]
+    public void Job34_AMercenaryIsHiredForItsPriceAndFollowsTheHero()
+    {
+        using var g = InScene("_shop", ("mercenary_mercenary", 4), ("money", 2000));
+        GameManager gm = GameManager.Instance;
+        Mob merc = AskTheMercenary(g);
+        // Kept, the cull count starts over; its level is the floor's (rounded to 5, at least 1),
+        // its price rounded to 250.
+        Assert.Equal(0, FileBasedPrefs.GetInt("mercenary_mercenary"));
+        Assert.Equal(1, merc.lvl);
+        Assert.Equal(0, merc.mobPrice % 250);
+        Assert.InRange(merc.mobPrice, 250, 2000);
+        Assert.Equal("Hire\n(" + merc.mobPrice.ToString("0,0") + " gold)", gm.HiringScreen.GetComponent<HiringController>().txt_Buy.text);
+        g.Run("click ButtonHire", "wait 3");
+        Assert.False(gm.HiringScreen.activeInHierarchy);
+        Assert.Equal(2000 - merc.mobPrice, gm.curMoney);
+        PlayerController pc = Hero.GetComponent<PlayerController>();
+        Assert.True(pc.HasPet("mercenary"));
+        Assert.Same(Hero.transform, merc.GetComponent<AIController>().followTarget);
+        Assert.Equal(LayerMask.NameToLayer("Pets"), merc.gameObject.layer);
+        Assert.False(merc.GetComponentInChildren<UsableObject>() != null && merc.GetComponentInChildren<UsableObject>().gameObject.activeInHierarchy);
+        // It goes along to the next floor.
+        g.Run("scene floor_catacombs", "wait 2");
+        Assert.True(merc != null && merc.gameObject.activeInHierarchy);
+        Assert.True((merc.transform.position - Hero.transform.position).magnitude < 3f);
+        g.AssertNoException();
+    }
+
+    [Fact]
+    public void Job34_WithoutTheGoldTheHireButtonIsShut()
+    {
+        using var g = InScene("_shop", ("mercenary_mercenary", 4), ("money", 600));
+        GameManager gm = GameManager.Instance;
+        Mob merc = AskTheMercenary(g);
+        Assert.Contains("button ButtonHire is not interactable", g.Run("click ButtonHire"));
+        Assert.False(Hero.GetComponent<PlayerController>().HasPet("mercenary"));
+        Assert.Equal(600, gm.curMoney);
+        g.AssertNoException();
+    }
+
+    [Fact]
+    public void Job34_BeforeFloorFiveTheMercenaryMostlyLeavesAndItsCullsAreCounted()
+    {
+        using var g = new GameSession(Play.NewGameProfile(("mercenary_mercenary", 1)));
+        g.Run("wait 3", "scene _shop");
+        Seed(34);
+        g.Run("wait 1");
+        Assert.Null(UnityEngine.Object.FindObjectOfType<MercenaryController>());
+        Assert.Equal(2, FileBasedPrefs.GetInt("mercenary_mercenary"));
+        g.AssertNoException();
+    }
+
+    // ---- job 35: companions ---------------------------------------------------------------------
+
+    static Mob Companion(string id) =>
+        UnityEngine.Object.FindObjectsOfType<Mob>().Single(m => m.creatureID == id && m.faction == c.Factions.Player);
+
+    [Fact]
+    public void Job35_TheChosenPetFollowsTheHeroFromFloorToFloor()
+    {
+        using var g = OnFloor(("pet0", "dog0"), ("dog0", 1));
+        Character hero = Hero;
+        Mob dog = Companion("dog");
+        Assert.Equal(LayerMask.NameToLayer("Pets"), dog.gameObject.layer);
+        Assert.Same(hero.transform, dog.GetComponent<AIController>().followTarget);
+        g.Run("click ButtonRTB_Pets");
+        Assert.Contains(UnityEngine.Object.FindObjectsOfType<PetUI_stats>(), p => p.creature == dog);
+        // It keeps up with the hero.
+        Vector3 from = hero.transform.position;
+        var floor = UnityEngine.Object.FindObjectOfType<Generation>().tilemap_Floor;
+        Vector3 away = Enumerable.Range(0, 400).Select(i => new Vector3(i % 20 - 10, i / 20 - 10, 0f) + from)
+            .Where(p => floor.GetTile(Cell(p)) != null && Path(from, p).Count > 6).OrderBy(p => Path(from, p).Count).First();
+        Walk(g, () => away, 0.2f);
+        g.Run("wait 2");
+        Assert.True((dog.transform.position - hero.transform.position).magnitude < 3f);
+        // And comes along to the next floor, beside the hero, on its panel again.
+        g.Run("scene floor_catacombs", "wait 1");
+        Assert.Same(dog, Companion("dog"));
+        Assert.True((dog.transform.position - hero.transform.position).magnitude < 2f);
+        // (the right-top panel remembers its tab)
+        Assert.Equal(UI_RightTopBar.States.pets, UnityEngine.Object.FindObjectOfType<UI_RightTopBar>().cur_state);
+        Assert.Contains(UnityEngine.Object.FindObjectsOfType<PetUI_stats>(), p => p.creature == dog);
+        g.AssertNoException();
+    }
+
+    [Fact]
+    public void Job35_TheNecromancerRaisesSkeletonsUpToItsSkillsCap()
+    {
+        using var g = OnFloor(("bld_necr", 1), ("curChar", 5), ("curSkill5_spc", 0), ("skill_necrSpec_Skeletons", 2));
+        Character hero = Hero;
+        Mob[] Skeletons() => UnityEngine.Object.FindObjectsOfType<Mob>().Where(m => m.creatureID == "skeleton" && m.faction == c.Factions.Player).ToArray();
+        // The special (middle button) pressed and let go: a skeleton of its level, for 14 stamina.
+        float st = hero.ST_cur;
+        g.Run("key Mouse2", "wait 0.6");
+        Mob first = Assert.Single(Skeletons());
+        Assert.Equal(2, first.lvl);
+        Assert.Same(hero.transform, first.GetComponent<AIController>().followTarget);
+        Assert.InRange(st - hero.ST_cur, 12f, 14f);
+        // Skill 2 keeps two; a third call makes room by ending the newest.
+        g.Run("wait 3", "key Mouse2", "wait 0.6");
+        Assert.Equal(2, Skeletons().Length);
+        g.Run("wait 3", "key Mouse2", "wait 0.6");
+        Assert.Equal(2, Skeletons().Length);
+        Assert.Contains(first, Skeletons());
+        g.AssertNoException();
+    }
+}

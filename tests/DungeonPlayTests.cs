@@ -1,0 +1,837 @@
+// Jobs 36-49: in the dungeon: the inventory, quick slots, stairs and the way through the locations,
+// bosses, quests of a run, the right-top panel, pause and settings, key binding, leaving, death,
+// healing, help, traps and the debug cheats.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class DungeonPlayTests
+{
+    static Character Hero => DungeonPlay.Hero;
+    static GameManager GM => GameManager.Instance;
+    static T Live<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
+
+    // ---- job 36: the inventory ------------------------------------------------------------------
+
+    [Fact]
+    public void Job36_InventoryUnequipEquipUseDropAndDestroy()
+    {
+        using var g = DungeonPlay.OnFloor(3, ("potionHP", 4), ("knightHelm", 141), ("bld_pockets", 2));
+        Character hero = Hero;
+        Assert.Equal("knightHelm", hero.Head.Name);
+        SO_ItemUsable potions = Assert.IsType<SO_ItemUsable>(Assert.Single(hero.inventory));
+        Assert.Equal(3, potions.count);
+
+        // Tab opens the bag (the game stops) with its first item shown.
+        g.Run("key Tab");
+        Assert.Equal(GameManager.ScreenStates.INVENTORY, GM.screenState);
+        Assert.Equal(0f, Time.timeScale);
+        Assert.Equal("Health Potion (x3)", Play.Shown(g, "Details", "DetTitle"));
+
+        // Using one: a unit of the stack and of the stash's count goes.
+        g.Run("click Slot0", "click ButtonUse");
+        Assert.Equal(2, potions.count);
+        Assert.Equal(3, FileBasedPrefs.GetInt("potionHP"));
+        // The potions went to the first pocket when the run began; the picker moves them to
+        // another (one pocket each), and a second press there empties it.
+        Assert.Same(potions, hero.usables[0]);
+        g.Run("click SetQuickSlot1");
+        Assert.Null(hero.usables[0]);
+        Assert.Same(potions, hero.usables[1]);
+        g.Run("click SetQuickSlot1");
+        Assert.Null(hero.usables[1]);
+
+        // The worn helmet comes off into the bag and goes back on.
+        g.Run("click EquipHead");
+        Assert.Equal("Take off", Play.Shown(g, "ButtonEquip", "itemEquip"));
+        g.Run("click ButtonEquip");
+        Assert.Null(hero.Head);
+        Assert.Equal(2, hero.inventory.Count);
+        Assert.Equal("knightHelm", hero.inventory[1].Name);
+        g.Run("click Slot1", "click ButtonEquip");
+        Assert.Equal("knightHelm", hero.Head.Name);
+        Assert.Single(hero.inventory);
+
+        // Dropping a unit of the stack leaves the rest in the bag and the unit on the floor.
+        g.Run("click Slot0", "click ButtonDrop");
+        Assert.Equal(1, potions.count);
+        Assert.Contains(UnityEngine.Object.FindObjectsOfType<ItemDrop>(), d => d.item != null && d.item.Name == "potionHP" && d.isPlayerDrop);
+
+        // Destroying the helmet asks first, naming the payout: a fifth of the price, 5 % to 30 % of it.
+        g.Run("click EquipHead", "click ButtonDestroy");
+        int fifth = hero.Head.Price / 5;
+        Assert.Equal("Destroy the item? You will get from " + (int)(fifth * 0.05f) + " to " + (int)(fifth * 0.3f) + " gold", Play.Shown(g, "DestroyWarning", "Message"));
+        int money = GM.curMoney + GM.moneyMod;
+        g.Run("click ButtonDestroyConfirm");
+        Assert.Null(hero.Head);
+        Assert.InRange(GM.curMoney + GM.moneyMod - money, (int)(fifth * 0.05f), (int)(fifth * 0.3f));
+
+        g.Run("key Tab");
+        Assert.Equal(GameManager.ScreenStates.GAME, GM.screenState);
+        Assert.Equal(1f, Time.timeScale);
+        g.AssertNoException();
+    }
+
+    [Fact]
+    public void Job36_ARareWeaponShowsItsQualityBesideItsCriticalChance()
+    {
+        // The mentor's axe is rolled as loot: this seed, set as he hands it over, makes it rare.
+        using var g = new GameSession();
+        DungeonPlay.Seed(1);
+        g.Run("click ButtonEnglish", "click ButtonKeyboard", "wait 3");
+        g.Run("key Space", "wait 1", "key Space", "wait 1", "key Space", "wait 1");
+        g.Run("key D 80", "wait 1", "key Alpha1", "wait 0.5", "key W 54", "key A 20");
+        g.Run("mouse 960 900 0", "wait 0.6", "mouse 960 900 0", "wait 0.6", "mouse 960 900 0", "wait 0.6");
+        g.Run("key D 40", "key S 30", "key Space", "wait 0.5");
+        DungeonPlay.Seed(55);
+        g.Run("key Alpha1", "wait 0.2", "key A 20", "key S 34", "wait 0.5");
+        var axe = Assert.IsType<SO_ItemWeapon>(Assert.Single(Hero.inventory));
+        Assert.Equal(Qualities.RARE3, axe.Quality);
+
+        g.Run("key Tab", "click Slot0");
+        string details = g.Run("show Details");
+        Assert.Contains("Critical chance: 3%", details);
+        Assert.Contains("Quality: Rare", details);
+        g.AssertNoException();
+    }
+
+    [Fact]
+    public void Job36_BonusSlotsHoldLootAndDestroyAllRemovesEveryCopyForTheSummedPayout()
+    {
+        // The treasury's chests, coffin and crates are broken and their loot gathered: two plain
+        // leather armours among it.
+        using var g = DungeonPlay.OnFloor(8, ("backpack", 2));
+        g.Run("scene _treasury1", "wait 0.5");
+        Character hero = Hero;
+        Assert.Equal(2, hero.inv_mod);
+        foreach (Container box in UnityEngine.Object.FindObjectsOfType<Container>().OrderBy(b => b.transform.position.y).ThenBy(b => b.transform.position.x).ToArray())
+        {
+            DungeonPlay.Walk(g, () => box.transform.position - new Vector3(0f, 0.6f, 0f), 0.1f);
+            for (int i = 0; i < 5 && box; i++)
+            {
+                DungeonPlay.Aim(g, box.transform.position, true);
+                g.Run("wait 0.4");
+            }
+            Assert.False(box);
+        }
+        g.Run("wait 1");
+        foreach (ItemDrop drop in UnityEngine.Object.FindObjectsOfType<ItemDrop>().Where(d => d.item).ToArray())
+        {
+            DungeonPlay.Walk(g, () => drop.transform.position, 0.2f);
+        }
+        // The spare backpack's two slots count: the bag takes ten, the rest stays on the floor.
+        Assert.Equal(10, hero.inventory.Count);
+        Assert.Contains(UnityEngine.Object.FindObjectsOfType<ItemDrop>(), d => d.item);
+        SO_Item twice = hero.inventory.Where(i => i is SO_ItemEquip && ((SO_ItemEquip)i).Quality == Qualities.NONE).GroupBy(i => i.Name).Where(n => n.Count() > 1).Select(n => n.First()).First();
+        SO_Item[] copies = hero.inventory.Where(i => i.Name == twice.Name).ToArray();
+
+        g.Run("key Tab", "click Slot" + hero.inventory.IndexOf(twice), "click ButtonDestroyAll");
+        // Equipment is worth a fifth of its price here: 5 % to 30 % of that for each copy.
+        Assert.IsAssignableFrom<SO_ItemEquip>(twice);
+        int min = (int)copies.Sum(i => i.Price / 5 * 0.05f), max = (int)copies.Sum(i => i.Price / 5 * 0.3f);
+        Assert.Equal("Destroy all items? You will get from " + min + " to " + max + " gold", Play.Shown(g, "DestroyWarning", "Message"));
+        int money = GM.curMoney + GM.moneyMod, count = hero.inventory.Count;
+        g.Run("click ButtonDestroyConfirm");
+        Assert.DoesNotContain(hero.inventory, i => i.Name == twice.Name);
+        Assert.Equal(count - copies.Length, hero.inventory.Count);
+        Assert.InRange(GM.curMoney + GM.moneyMod - money, min, max);
+        g.AssertNoException();
+    }
+
+    // ---- job 37: quick slots --------------------------------------------------------------------
+
+    [Fact]
+    public void Job37_QuickSlotsUseTheirPotionsAndTheArrowsMoveTheCursor()
+    {
+        using var g = DungeonPlay.OnFloor(1, ("potionHP", 3), ("potionST", 2), ("bld_pockets", 2));
+        Character hero = Hero;
+        // The potions the hero set out with fill his two pockets; a slot shows its count.
+        Assert.Equal("potionHP", hero.usables[0].Name);
+        Assert.Equal("potionST", hero.usables[1].Name);
+        Assert.Equal("2", Play.Shown(g, "QuickSlot0", "Count"));
+        Assert.Equal("1", Play.Shown(g, "QuickSlot1", "Count"));
+        Assert.Contains("no active object QuickSlot2", g.Run("show QuickSlot2"));
+
+        // Running spends stamina; the stamina potion's slot gives it back, and its last unit leaves
+        // the slot and the bag.
+        g.Run("axis Horizontal 1", "key LeftShift 180", "axis Horizontal 0");
+        float st = hero.ST_cur;
+        Assert.True(st < hero.ST_max - 5f);
+        g.Run("click QuickSlot1");
+        Assert.True(hero.ST_cur > st + 5f);
+        Assert.Null(hero.usables[1]);
+        Assert.DoesNotContain(hero.inventory, i => i.Name == "potionST");
+        Assert.Equal(1, FileBasedPrefs.GetInt("potionST"));
+        Assert.Null(Play.Shown(g, "QuickSlot1", "Count"));
+
+        // Paused, a slot does nothing; in the game it uses one unit.
+        g.Run("key Escape", "click QuickSlot0", "click ButtonContinue");
+        Assert.Equal(2, hero.usables[0].count);
+        g.Run("click QuickSlot0");
+        Assert.Equal(1, hero.usables[0].count);
+        Assert.Equal(2, FileBasedPrefs.GetInt("potionHP"));
+        Assert.Equal("1", Play.Shown(g, "QuickSlot0", "Count"));
+
+        // The arrow keys move the current slot, wrapping round the pockets.
+        Assert.Equal(0, GM.Inventory.curUsableIndex);
+        g.Run("key RightArrow");
+        Assert.Equal(1, GM.Inventory.curUsableIndex);
+        g.Run("key RightArrow");
+        Assert.Equal(0, GM.Inventory.curUsableIndex);
+        g.Run("key LeftArrow");
+        Assert.Equal(1, GM.Inventory.curUsableIndex);
+        g.AssertNoException();
+    }
+
+    // ---- job 38: stairs and the way through the locations -------------------------------------
+
+    [Fact]
+    public void Job38_TheFifthFloorLeadsToTheBossAndTheBossToThePrison()
+    {
+        // A run on the fifth floor of the catacombs.
+        using var g = DungeonPlay.InScene("floor_catacombs", 16, new[] { ("curDeep", 5), ("realDeep", 4) }, DungeonPlay.Knight);
+        DungeonPlay.TakeStairs(g);
+        // Floor 5 leads to the boss: its arena is open from now on, the depth count starts again
+        // and this descent is not counted.
+        Assert.Equal("floor_catacombsBoss", Host.ActiveScene);
+        Assert.Equal(1, FileBasedPrefs.GetInt("catacombsBoss"));
+        Assert.Equal(1, FileBasedPrefs.GetInt("curDeep"));
+        Assert.Equal(4, FileBasedPrefs.GetInt("realDeep"));
+        Assert.Equal(0, FileBasedPrefs.GetInt("prison"));
+
+        Assert.True(DungeonPlay.Fight(g, () => GM.mobsGo.ToArray(), 1f));
+        DungeonPlay.TakeStairs(g);
+        // Past the boss the prison and the catacombs' endless mode are open, and the prison is next.
+        Assert.Equal("floor_prison", Host.ActiveScene);
+        Assert.Equal(1, FileBasedPrefs.GetInt("prison"));
+        Assert.Equal(1, FileBasedPrefs.GetInt("catacombsEndless"));
+        Assert.Equal(5, FileBasedPrefs.GetInt("realDeep"));
+        Assert.Equal(1, FileBasedPrefs.GetInt("curDeep"));
+        g.AssertNoException();
+    }
+
+    [Fact]
+    public void Job38_DetoursLeadBackWithoutCountingAFloorAndTheClearedStreakNeedsEmptyRooms()
+    {
+        // On the way from the third floor of the crypt to the next, Fading took an ambush.
+        using var g = DungeonPlay.InScene("_ambush", 1, new[] { ("curDeep", 3), ("realDeep", 2), ("clearsList", 2) }, DungeonPlay.Knight);
+        FileBasedPrefs.SetString("loc", "floor_crypt");
+        // Leaving it with its mobs alive breaks the streak of cleared floors.
+        Assert.NotEmpty(GM.mobsGo);
+        DungeonPlay.TakeStairs(g);
+        Assert.Equal("floor_crypt", Host.ActiveScene);
+        Assert.Equal(3, FileBasedPrefs.GetInt("curDeep"));
+        Assert.Equal(2, FileBasedPrefs.GetInt("realDeep"));
+        Assert.Equal(0, FileBasedPrefs.GetInt("clearsList"));
+        // A shop, with no mobs, counts as cleared.
+        g.Run("scene _shop", "wait 0.5");
+        DungeonPlay.TakeStairs(g);
+        Assert.Equal("floor_crypt", Host.ActiveScene);
+        Assert.Equal(2, FileBasedPrefs.GetInt("realDeep"));
+        Assert.Equal(1, FileBasedPrefs.GetInt("clearsList"));
+        g.AssertNoException();
+    }
+
+    // ---- job 39: boss fights ---------------------------------------------------------------------
+
+    [Fact]
+    public void Job39_KillingTheBossFreesTheArena()
+    {
+        using var g = DungeonPlay.InScene("floor_catacombsBoss", 1, DungeonPlay.Knight);
+        Mob boss = GM.mobsGo[0].GetComponent<Mob>();
+        Assert.Equal(Mob.MobPriority.boss, boss.mobPriority);
+        Assert.Contains("button ButtonExitAndSave is not interactable", g.Run("click ButtonPause", "click ButtonExitAndSave", "click ButtonContinue"));
+        // The boss comes for the hero.
+        float far = (boss.transform.position - Hero.transform.position).magnitude;
+        g.Run("wait 1");
+        Assert.True((boss.transform.position - Hero.transform.position).magnitude < far - 1f);
+
+        Assert.True(DungeonPlay.Fight(g, () => new[] { boss.gameObject }, 1f));
+        g.Run("frames 2");
+        Assert.Equal("THE GIANT HAS FALLEN", Play.Shown(g, "HUD", "Message"));
+        Assert.Equal(1, FileBasedPrefs.GetInt("godslayer"));
+        Assert.Equal(1, FileBasedPrefs.GetInt("clearFloors"));
+        Assert.Equal(1, FileBasedPrefs.GetInt("thisIsClear"));
+        Assert.Equal(Hero.HP_max, Hero.HP_cur);
+        Assert.NotNull(Live<UIArrowToTarget>());
+        g.AssertNoException();
+    }
+
+    [Fact]
+    public void Job39_ThePaladinShieldsHimselfWhileHisHammerIsOut()
+    {
+        // The hero stays at the arena's foot, far out of the paladin's reach: he throws his hammer.
+        using var g = DungeonPlay.InScene("floor_prisonBoss", 1);
+        BossAI_Paladin paladin = Live<BossAI_Paladin>();
+        Animator anim = paladin.GetComponent<Animator>();
+        GameObject hammer = paladin.hummer.gameObject;
+        DungeonPlay.WaitFor(g, () => hammer.activeInHierarchy, 3);
+        Assert.True(anim.GetBool("Block"));
+        g.Run("wait 0.5");
+        Vector3 hero = Hero.transform.position;
+        Assert.True((hammer.transform.position - hero).magnitude < (paladin.transform.position - hero).magnitude - 1f);
+        // Back in his hand, the shield goes down.
+        DungeonPlay.WaitFor(g, () => !hammer.activeInHierarchy, 3);
+        Assert.False(anim.GetBool("Block"));
+        g.AssertNoException();
+    }
+
+    // ---- job 40: quests in a run ----------------------------------------------------------------
+
+    [Fact]
+    public void Job40_ADailyQuestIsFollowedAndCompletedByKillsInTheRun()
+    {
+        // The base gives the day's three quests (its first: kill four animals), then the run starts.
+        using var g = DungeonPlay.Session(6, ("maxRaids", 7));
+        g.Run("wait 3", "click ButtonQuestsClose", "click ButtonNext", "wait 2", "click ButtonNext", "wait 4");
+        Assert.Equal("floor_catacombs", Host.ActiveScene);
+        Assert.StartsWith("1~animal*", FileBasedPrefs.GetString("radiantToday"));
+        Assert.Equal(4, FileBasedPrefs.GetInt("1~animal"));
+
+        // The base pinned them to the followed list; the bag's quests tab lists them, and one chosen
+        // there is let go and followed again.
+        Assert.Equal("1~animal", FileBasedPrefs.GetString("questInList0"));
+        g.Run("key Tab", "click TabQuests");
+        Assert.Equal(3, Live<QuestList>().questsRadiant.Count);
+        g.Run("click QuestButton(Clone)");
+        Assert.Equal("Cleansing", Play.Shown(g, "ScreenQuests", "QuestTitle"));
+        Assert.Contains("Kill 4 of the kind \"Animals\" (0/4)", Play.Shown(g, "ScreenQuests", "QuestGoal"));
+        Assert.Equal("Stop tracking", Play.Shown(g, "ButtonFollowQuest", "questFollowON"));
+        g.Run("click ButtonFollowQuest");
+        Assert.Equal("", FileBasedPrefs.GetString("questInList0"));
+        Assert.Equal("Track", Play.Shown(g, "ButtonFollowQuest", "questFollowON"));
+        Assert.Contains("no active object FollowedQuest0", g.Run("show FollowedQuest0"));
+        g.Run("click ButtonFollowQuest");
+        Assert.Equal("1~animal", FileBasedPrefs.GetString("questInList0"));
+        g.Run("key Tab", "click ButtonRTB_Quests");
+        Assert.Equal("Kill 4 of the kind \"Animals\" (0/4)", Play.Shown(g, "FollowedQuest0", "QuestText"));
+
+        // Each animal killed counts; the fourth completes it.
+        Assert.True(DungeonPlay.Fight(g, () => GM.mobsGo.ToArray(), until: () => FileBasedPrefs.GetInt("1~animal_value") >= 3));
+        Assert.Equal("Kill 4 of the kind \"Animals\" (3/4)", Play.Shown(g, "FollowedQuest0", "QuestText"));
+        Assert.Contains("no active object Mark", g.Run("show Mark"));
+        Assert.True(DungeonPlay.Fight(g, () => GM.mobsGo.ToArray(), until: () => FileBasedPrefs.GetInt("1~animal_value") >= 4));
+        Assert.Equal("Quest \"Cleansing\" is complete!", Play.Shown(g, "HUD", "Message"));
+        Assert.Equal(1, FileBasedPrefs.GetInt("todayCompleted"));
+        Assert.DoesNotContain("no active object", g.Run("show Mark"));
+        g.AssertNoException();
+    }
+
+    // ---- job 41: the right-top panel ---------------------------------------------------------
+
+    [Fact]
+    public void Job41_RightTopPanelTabsMinimapZoomAndTheFullMap()
+    {
+        using var g = DungeonPlay.OnFloor(1, ("bld_map", 1), ("maxRaids", 7));
+        UI_RightTopBar bar = Live<UI_RightTopBar>();
+        Assert.Equal(UI_RightTopBar.States.disabled, bar.cur_state);
+        g.Run("click ButtonRTB_Map");
+        Assert.Equal(UI_RightTopBar.States.minimap, bar.cur_state);
+        Assert.Equal(1, FileBasedPrefs.GetInt("RTB_state"));
+        Assert.DoesNotContain("no active object", g.Run("show BarMinimap"));
+        Camera minimap = GameObject.Find("MinimapCamera").GetComponent<Camera>();
+        Assert.Equal(10f, minimap.orthographicSize);
+        g.Run("click ButtonZoomIn", "click ButtonZoomIn", "click ButtonZoomOut");
+        Assert.Equal(9f, minimap.orthographicSize);
+        Assert.Equal(9f, FileBasedPrefs.GetFloat("currentFov"));
+
+        // The full map stops the game until it is closed.
+        g.Run("click ButtonFullMap");
+        Assert.DoesNotContain("no active object", g.Run("show MapFullscreen"));
+        Assert.Equal(GameManager.ScreenStates.OTHER, GM.screenState);
+        Assert.Equal(0f, Time.timeScale);
+        g.Run("click ButtonCloseMap");
+        Assert.Equal(GameManager.ScreenStates.GAME, GM.screenState);
+        Assert.Equal(1f, Time.timeScale);
+
+        // Another tab replaces it; the same tab again closes the panel.
+        g.Run("click ButtonRTB_Quests");
+        Assert.Equal(UI_RightTopBar.States.quests, bar.cur_state);
+        Assert.Contains("no active object BarMinimap", g.Run("show BarMinimap"));
+        g.Run("click ButtonRTB_Quests");
+        Assert.Equal(UI_RightTopBar.States.disabled, bar.cur_state);
+
+        // The chosen tab and zoom come back on the next floor.
+        g.Run("click ButtonRTB_Map", "scene floor_catacombs", "wait 0.5");
+        Assert.Equal(UI_RightTopBar.States.minimap, Live<UI_RightTopBar>().cur_state);
+        Assert.Equal(9f, GameObject.Find("MinimapCamera").GetComponent<Camera>().orthographicSize);
+        g.AssertNoException();
+    }
+
+    [Fact]
+    public void Job41_TheMapNeedsTheMapHouseOutsideArenasAndQuestsNeedRaids()
+    {
+        // A profile with the map house that kept the minimap open: in a boss arena the map tab is
+        // shut and the panel comes up closed; before the seventh raid the quests tab is shut too.
+        using var g = DungeonPlay.InScene("floor_catacombsBoss", 1, ("bld_map", 1), ("RTB_state", 1), ("maxRaids", 3));
+        UI_RightTopBar bar = Live<UI_RightTopBar>();
+        Assert.Equal(UI_RightTopBar.States.disabled, bar.cur_state);
+        Assert.Contains("button ButtonRTB_Map is not interactable", g.Run("click ButtonRTB_Map"));
+        Assert.Contains("button ButtonRTB_Quests is not interactable", g.Run("click ButtonRTB_Quests"));
+        // The gamepad's "next tab" skips the shut map tab to the quests, and closes from there.
+        g.Run("call UI_RightTopBar.ChangeTab 1");
+        Assert.Equal(UI_RightTopBar.States.quests, bar.cur_state);
+        g.Run("call UI_RightTopBar.ChangeTab 4");
+        Assert.Equal(UI_RightTopBar.States.disabled, bar.cur_state);
+        g.AssertNoException();
+    }
+
+    // ---- job 42: pause menu and settings ------------------------------------------------------
+
+    [Fact]
+    public void Job42_PauseMenuAndSettingsThatSurviveARestart()
+    {
+        using var g = DungeonPlay.OnFloor(1);
+        g.Run("key Escape");
+        Assert.Equal(GameManager.ScreenStates.PAUSE, GM.screenState);
+        Assert.Equal(0f, Time.timeScale);
+        Assert.Equal("Catacombs lvl1", Play.Shown(g, "PauseMenu", "LocationName"));
+        Assert.Equal("Floors cleared: 0", Play.Shown(g, "PauseMenu", "LocationCleared"));
+
+        g.Run("click ButtonSettings");
+        Assert.Contains("no active object PauseMenu", g.Run("show PauseMenu"));
+        // Language: the texts turn Russian at once.
+        g.Run("click ButtonRussian");
+        Assert.Equal(1, FileBasedPrefs.GetInt("lang"));
+        Assert.Equal("Закрыть", Play.Shown(g, "ButtonSettingsClose", "ui_close"));
+        // Input: the touch stick's controls come up.
+        g.Run("click ButtonSetInput", "click ButtonInputStick");
+        Assert.Equal(GameManager.InputTypes.STICK, GM.inputType);
+        Assert.Equal(0, FileBasedPrefs.GetInt("input"));
+        Assert.DoesNotContain("no active object", g.Run("show StickUI"));
+        // A game option: the pointer switches blood off; closing the settings keeps it.
+        g.Run("click ButtonSetMain");
+        GameObject.Find("main_blood").GetComponent<Toggle>().isOn = false;
+        g.Run("click ButtonSettingsClose");
+        Assert.Equal(0, FileBasedPrefs.GetInt("main_blood"));
+        Assert.DoesNotContain("no active object", g.Run("show PauseMenu"));
+        g.Run("click ButtonContinue");
+        Assert.Equal(GameManager.ScreenStates.GAME, GM.screenState);
+        Assert.Equal(1f, Time.timeScale);
+        g.AssertNoException();
+
+        // After a restart the next floor is played in Russian with the stick and without blood.
+        g.Run("quit");
+        string output = GameSession.RunProgram(g.Folder, "wait 3", "scene floor_catacombs", "wait 1", "show GameManager.inputType", "show HUD", "quit");
+        Assert.Contains("GameManager.inputType = STICK", output);
+        Assert.Contains("ui_inventory: Инвентарь", output);
+        Assert.Contains("\"main_blood\": 0", File.ReadAllText(Path.Combine(g.Folder, "Persistent", "FileBasedPrefs.json")));
+    }
+
+    // ---- job 43: key binding -------------------------------------------------------------------
+
+    [Fact]
+    public void Job43_ARebindIsSavedAndSurvivesARestart()
+    {
+        using var g = DungeonPlay.OnFloor(1);
+        g.Run("key Escape", "click ButtonSettings", "click ButtonKeyBindings", "wait 0.2");
+        // The first row is Confirm, on Space; its first key listens for a new one.
+        Assert.Equal("Space", Play.Shown(g, "Key1", "Text"));
+        g.Run("click Key1", "wait 0.1");
+        Assert.Equal("...", Play.Shown(g, "Key1", "Text"));
+        g.Run("key Return", "wait 0.2");
+        Assert.Equal("Return", Play.Shown(g, "Key1", "Text"));
+        g.Run("click ButtonKeyBindingsClose", "click ButtonSettingsClose");
+        Assert.Contains("Confirm=Key:Return", FileBasedPrefs.GetString("Bindings"));
+
+        // Space no longer confirms the leave warning.
+        g.Run("click ButtonLeave", "wait 0.2", "key Space");
+        Assert.DoesNotContain("no active object", g.Run("show LeaveWarning"));
+        g.AssertNoException();
+        g.Run("quit");
+
+        string output = GameSession.RunProgram(g.Folder, "wait 3", "scene floor_catacombs", "wait 1",
+            "click ButtonPause", "click ButtonLeave", "wait 0.2", "key Space", "wait 1", "show LeaveWarning", "key Return", "wait 3", "quit");
+        int afterReturn = output.IndexOf("> key Return");
+        Assert.Contains("Leave the dungeon?", output.Substring(0, afterReturn));
+        Assert.DoesNotContain("scene name: mainMenu", output.Substring(0, afterReturn));
+        Assert.Contains("scene name: mainMenu", output.Substring(afterReturn));
+    }
+
+    // ---- job 44: leave the dungeon --------------------------------------------------------------
+
+    [Fact]
+    public void Job44_LeavingAppraisesTheBagAndEndsTheRun()
+    {
+        using var g = DungeonPlay.OnFloor(1, ("knightHelm", 141), ("potionHP", 3), ("money", 100));
+        // An endless run that has passed three floors and cleared three.
+        FileBasedPrefs.SetInt("realDeep", 3);
+        FileBasedPrefs.SetInt("Endless", 1);
+        FileBasedPrefs.SetInt("clearFloors", 3);
+        // The helmet goes into the bag: it is sold with the rest for a fifth of its price. The
+        // potions came from the stash (their count is above 1): they are not sold.
+        g.Run("key Tab", "click EquipHead", "click ButtonEquip", "key Tab");
+        Assert.Equal(2, Hero.inventory.Count);
+        int fifth = Hero.inventory.First(i => i.Name == "knightHelm").Price / 5;
+
+        g.Run("key Escape", "click ButtonLeave");
+        Assert.Contains("no active object LeaveWarning", g.Run("show LeaveWarning"));
+        g.Run("wait 0.2");
+        Assert.Contains("Leave the dungeon?", g.Run("show LeaveWarning"));
+        g.Run("click ButtonLeaveConfirm");
+        Assert.Equal(100 + fifth, FileBasedPrefs.GetInt("money"));
+        Assert.Equal(1, FileBasedPrefs.GetInt("maxRaids"));
+        Assert.Equal(4, FileBasedPrefs.GetInt("maxDeep"));
+        Assert.Equal(0, FileBasedPrefs.GetInt("realDeep"));
+        Assert.Equal(1, FileBasedPrefs.GetInt("curDeep"));
+        Assert.Equal(0, FileBasedPrefs.GetInt("newDungeon"));
+        Assert.Equal(0, FileBasedPrefs.GetInt("clearFloors"));
+        Assert.Equal(3, FileBasedPrefs.GetInt("catacombsEndless"));
+        Assert.Null(Hero);
+        g.Run("wait 6");
+        Assert.Equal("base", Host.ActiveScene);
+        g.AssertNoException();
+    }
+
+    // ---- job 45: death --------------------------------------------------------------------------
+
+    [Fact]
+    public void Job45_APhoenixFeatherRaisesTheHeroElseTheDeathScreenLeaves()
+    {
+        // Standing still before the rat king ends the hero; the feather he carries raises him once.
+        using (var g = DungeonPlay.InScene("floor_catacombsBoss", 1, ("ressurection", 2)))
+        {
+            Character hero = Hero;
+            Assert.Contains(hero.inventory, i => i.Name == "ressurection");
+            DungeonPlay.WaitFor(g, () => hero.HP_cur <= 0 || !hero.gameObject.activeInHierarchy, 40);
+            g.Run("wait 2");
+            Assert.True(hero.gameObject.activeInHierarchy);
+            Assert.True(hero.HP_cur > 0);
+            Assert.DoesNotContain(hero.inventory, i => i.Name == "ressurection");
+            Assert.NotEqual(GameManager.ScreenStates.DEATHSCREEN, GM.screenState);
+            g.AssertNoException();
+        }
+        // Without it, the death screen sums up the run and leaves.
+        using (var g = DungeonPlay.InScene("floor_catacombsBoss", 1))
+        {
+            Character hero = Hero;
+            DungeonPlay.WaitFor(g, () => !hero.gameObject.activeInHierarchy, 40);
+            g.Run("wait 3");
+            Assert.Equal(GameManager.ScreenStates.DEATHSCREEN, GM.screenState);
+            Assert.Equal("YOU DIED", Play.Shown(g, "DeathScreen", "DeathTitle"));
+            Assert.Equal("Catacombs: the lair", Play.Shown(g, "DeathScreen", "LocationNameDeath"));
+            g.Run("click ButtonResurrect", "frames 2");
+            Assert.Equal(GameManager.ScreenStates.DEATHSCREEN, GM.screenState);
+            g.Run("click ButtonDeathLeave");
+            Assert.Equal(1, FileBasedPrefs.GetInt("maxRaids"));
+            g.Run("wait 6");
+            Assert.Equal("base", Host.ActiveScene);
+            g.AssertNoException();
+        }
+    }
+
+    // ---- job 46: heal after clearing ---------------------------------------------------------------
+
+    [Fact]
+    public void Job46_ABeatenAmbushOffersAHealHeldOnTheUseKey()
+    {
+        using var g = DungeonPlay.OnFloor(1, DungeonPlay.Knight);
+        g.Run("scene _ambush", "wait 0.5");
+        Assert.Contains("no active object HealButton", g.Run("show HealButton"));
+        Assert.True(DungeonPlay.Fight(g, () => GM.mobsGo.ToArray(), 1f));
+        g.Run("frames 2");
+        Assert.Equal("Ambush beaten off!", Play.Shown(g, "HUD", "Message"));
+        Assert.DoesNotContain("no active object", g.Run("show HealButton"));
+        Character hero = Hero;
+        Assert.True(hero.HP_cur < hero.HP_max);
+        // A tap of the use key does not heal; holding it a second does.
+        g.Run("key Space 5");
+        Assert.True(hero.HP_cur < hero.HP_max);
+        g.Run("key Space 70");
+        Assert.Equal(hero.HP_max, hero.HP_cur);
+        Assert.Equal(hero.ST_max, hero.ST_cur);
+        Assert.Contains("no active object HealButton", g.Run("show HealButton"));
+        g.AssertNoException();
+    }
+
+    // ---- job 47: help and pointers --------------------------------------------------------------
+
+    [Fact]
+    public void Job47_HelpPagesAndTheArrowToTheStairs()
+    {
+        using var g = DungeonPlay.Session(1, DungeonPlay.Knight);
+        g.Run("wait 3", "click ButtonHelp");
+        Assert.Equal("Move with W A S D. Hold Shift to run.", Play.Shown(g, "HelpTextBox", "HelpText"));
+        Assert.Equal(0f, Time.timeScale);
+        g.Run("click ButtonHelpClose");
+        Assert.Contains("no active object HelpTextBox", g.Run("show HelpTextBox"));
+        Assert.Equal(1f, Time.timeScale);
+        // In an open shop list the help key explains the shop.
+        g.Run("click ButtonNext", "wait 2", "click ButtonHead", "wait 0.3", "key F");
+        Assert.StartsWith("The shop.", Play.Shown(g, "HelpTextBox", "HelpText"));
+        g.Run("click ButtonHelpClose");
+
+        // A beaten ambush points the way to its stairs.
+        g.Run("click ButtonNext", "wait 4", "scene _ambush", "wait 0.5");
+        Assert.Null(Live<UIArrowToTarget>());
+        Assert.True(DungeonPlay.Fight(g, () => GM.mobsGo.ToArray(), 1f));
+        g.Run("frames 2");
+        UIArrowToTarget arrow = Live<UIArrowToTarget>();
+        Assert.NotNull(arrow);
+        GameObject image = arrow.transform.GetChild(0).gameObject;
+        Transform stairs = Live<Stairs>().transform;
+        // It shows only while the stairs are out of sight.
+        Assert.False(image.activeInHierarchy);
+        DungeonPlay.Walk(g, stairs.position.x + 9f, stairs.position.y - 12f);
+        g.Run("frames 2");
+        Assert.True(image.activeInHierarchy);
+        Assert.True(Vector3.Dot(arrow.transform.right, (stairs.position - Hero.transform.position).normalized) > 0.99f);
+        DungeonPlay.Walk(g, stairs.position.x, stairs.position.y - 1f);
+        g.Run("frames 2");
+        Assert.False(image.activeInHierarchy);
+        g.AssertNoException();
+    }
+
+    // ---- job 48: traps -----------------------------------------------------------------------------
+
+    [Fact]
+    public void Job48_ARuneBurstsStunningWithDepthScaledDamageAndSpikesPrick()
+    {
+        // The sixth floor passed in this run, the fourth of the catacombs: runes lie there.
+        using var g = DungeonPlay.InScene("floor_catacombs", 4, new[] { ("curDeep", 4), ("realDeep", 6) });
+        Character hero = Hero;
+        TrapRune rune = UnityEngine.Object.FindObjectsOfType<TrapRune>().OrderBy(t => (t.transform.position - hero.transform.position).sqrMagnitude).First();
+        // 6, plus the depth times 0.8 to 1.2.
+        float damage = rune.damage;
+        Assert.InRange(damage, 10f, 13f);
+        float hp = hero.HP_cur;
+        Vector3 at = rune.transform.position;
+        for (int i = 0; i < 60 && rune; i++)
+        {
+            hp = hero.HP_cur;
+            DungeonPlay.Step(g, at);
+        }
+        Assert.False(rune);
+        Assert.Equal(hp - damage, hero.HP_cur, 0.2f);
+        Assert.Contains(hero.buffsList, e => e is Debuff && ((Debuff)e).debuffType == DebuffTypes.Stun);
+
+        TrapSpikesTrigger spikes = UnityEngine.Object.FindObjectsOfType<TrapSpikesTrigger>().OrderBy(t => (t.transform.position - hero.transform.position).sqrMagnitude).First();
+        at = spikes.transform.position;
+        DungeonPlay.Walk(g, () => at, 1.2f);
+        // The step that brings the hero onto them (within the two bodies' radii) costs their damage.
+        float reach = 0.35f + 0.25f;
+        for (int i = 0; i < 20 && (at - hero.transform.position).magnitude >= reach; i++)
+        {
+            hp = hero.HP_cur;
+            DungeonPlay.Step(g, at);
+        }
+        Assert.Equal(hp - spikes.damage, hero.HP_cur, 0.2f);
+        g.AssertNoException();
+    }
+
+    // ---- job 49: debug cheats -------------------------------------------------------------------
+
+    [Fact]
+    public void Job49_CheatsOnePunchKillThemAllAndClearThePrefs()
+    {
+        using var g = DungeonPlay.InScene("floor_catacombsBoss", 1);
+        Character hero = Hero;
+        Mob boss = GM.mobsGo[0].GetComponent<Mob>();
+        float damage = hero.attackDamage;
+        // The pointer switches the toggle; its value-changed event calls the cheat. One strike
+        // fells the rat king.
+        GM.opTog.isOn = true;
+        g.Run("call GameManager.OnePunchToggle");
+        DungeonPlay.Walk(g, () => boss.transform.position, 1f);
+        DungeonPlay.Aim(g, boss.transform.position, true);
+        g.Run("wait 0.5");
+        Assert.False(boss.gameObject.activeInHierarchy);
+        Assert.Equal(1, FileBasedPrefs.GetInt("godslayer"));
+        GM.opTog.isOn = false;
+        g.Run("call GameManager.OnePunchToggle");
+        Assert.Equal(damage, hero.attackDamage);
+
+        // Kill them all: every mob of a floor falls and the floor is cleared.
+        g.Run("scene floor_catacombs", "wait 1");
+        Assert.NotEmpty(GM.mobsGo);
+        g.Run("key Escape", "click ButtonSettings", "click ButtonKillThemAll", "click ButtonSettingsClose", "click ButtonContinue", "wait 1");
+        Assert.Empty(GM.mobsGo);
+        Assert.Equal("FLOOR CLEARED", Play.Shown(g, "HUD", "Message"));
+        // Clearing the prefs forgets the whole profile.
+        g.Run("key Escape", "click ButtonSettings", "click ButtonClearAllPrefs");
+        Assert.False(FileBasedPrefs.HasKey("bld_war"));
+        Assert.False(FileBasedPrefs.HasKey("gems"));
+        g.AssertNoException();
+    }
+}
+
+/// <summary>
+/// Playing in the dungeon}
+
+/// <summary>
+/// Playing in the dungeon as a keyboard-and-mouse player does: walking with the keys, aiming and
+/// striking with the mouse, from a seeded start.
+/// </summary>
+static class DungeonPlay
+{
+    public static Character Hero => UnityEngine.Object.FindObjectOfType<Character>();
+
+    /// <summary>
+    /// A warrior dressed and trained for a boss: the best sword, helmet, mail and shield bought,
+    /// the hospital and the fighting school built up.
+    /// </summary>
+    public static readonly (string, object)[] Knight =
+    {
+        ("knightSword", 141), ("chainMail", 141), ("knightHelm", 141), ("ironShield", 131), ("bld_fght", 10), ("bld_hsptl", 10), ("curPoints0", 10)
+    };
+
+    /// <summary>
+    /// Seeds UnityEngine.Random (as Random.InitState would). Called as the session starts, before a
+    /// scene loads: the loading screen draws its length from the clock-seeded generator, and the
+    /// frame a scene starts on decides the rest of the run (its timers and physics steps), so a
+    /// seed set only after a load does not repeat a run.
+    /// </summary>
+    public static void Seed(int seed)
+    {
+        uint a = (uint)seed * 2654435761u, b = a * 1812433253u + 1u, c = b * 1812433253u + 1u, d = c * 1812433253u + 1u;
+        UnityEngine.Random.state = JsonUtility.FromJson<UnityEngine.Random.State>(
+            "{\"s0\":" + (int)a + ",\"s1\":" + (int)b + ",\"s2\":" + (int)c + ",\"s3\":" + (int)d + "}");
+    }
+
+    /// <summary>
+    /// A seeded session on a profile of the new game with the given prefs (a restart: the base).
+    /// </summary>
+    public static GameSession Session(int seed, params (string key, object value)[] prefs)
+    {
+        var g = new GameSession(Play.NewGameProfile(prefs));
+        Seed(seed);
+        return g;
+    }
+
+    /// <summary>
+    /// The first floor of the catacombs, reached as the player does: the base's and the character
+    /// screen's "next" buttons, then the world map sends a new player on.
+    /// </summary>
+    public static GameSession OnFloor(int seed, params (string key, object value)[] prefs)
+    {
+        var g = Session(seed, prefs);
+        g.Run("wait 3", "click ButtonNext", "wait 2", "click ButtonNext", "wait 4");
+        Assert.Equal("floor_catacombs", Host.ActiveScene);
+        return g;
+    }
+
+    /// <summary>
+    /// A dungeon scene loaded from the base with the host's scene command.
+    /// </summary>
+    public static GameSession InScene(string scene, int seed, params (string key, object value)[] prefs) =>
+        InScene(scene, seed, new (string, int)[0], prefs);
+
+    /// <summary>
+    /// The same, in a run that has come so far: the run's counters (which the main menu clears)
+    /// are set at the base.
+    /// </summary>
+    public static GameSession InScene(string scene, int seed, (string key, int value)[] run, params (string key, object value)[] prefs)
+    {
+        var g = Session(seed, prefs);
+        g.Run("wait 3");
+        foreach (var (key, value) in run)
+        {
+            FileBasedPrefs.SetInt(key, value);
+        }
+        g.Run("scene " + scene, "wait 0.5");
+        Assert.Equal(scene, Host.ActiveScene);
+        return g;
+    }
+
+    /// <summary>
+    /// Runs frames until the condition holds (at most the given seconds of game time).
+    /// </summary>
+    public static void WaitFor(GameSession g, Func<bool> done, float seconds)
+    {
+        for (int i = 0; i < seconds * 10 && !done(); i++)
+        {
+            g.Run("wait 0.1");
+        }
+        Assert.True(done(), "waited " + seconds + " s in vain");
+    }
+
+    /// <summary>
+    /// One press of a movement key towards a point, along its farther axis (a sixth of a second
+    /// at most).
+    /// </summary>
+    public static void Step(GameSession g, Vector3 to)
+    {
+        Vector3 d = to - Hero.transform.position;
+        bool x = Mathf.Abs(d.x) > Mathf.Abs(d.y);
+        float along = x ? d.x : d.y;
+        int frames = Mathf.Clamp((int)(Mathf.Abs(along) / 0.05f), 1, 10);
+        g.Run("key " + (x ? (along > 0 ? "D" : "A") : (along > 0 ? "W" : "S")) + " " + frames);
+    }
+
+    /// <summary>
+    /// Walks with the keys until the hero is within stop of the point.
+    /// </summary>
+    public static void Walk(GameSession g, Func<Vector3> to, float stop = 0.3f, int steps = 200)
+    {
+        for (int i = 0; i < steps; i++)
+        {
+            Vector3 d = to() - Hero.transform.position;
+            d.z = 0f;
+            if (d.magnitude < stop) return;
+            Step(g, to());
+        }
+        Assert.Fail("could not walk to " + to() + " from " + Hero.transform.position);
+    }
+
+    public static void Walk(GameSession g, float x, float y, float stop = 0.3f) => Walk(g, () => new Vector3(x, y, 0f), stop);
+
+    /// <summary>
+    /// Walks onto the stairs, uses them with the use key and waits for the next scene.
+    /// </summary>
+    public static void TakeStairs(GameSession g)
+    {
+        Transform stairs = UnityEngine.Object.FindObjectOfType<UO_Stairs>().transform;
+        string scene = Host.ActiveScene;
+        Walk(g, () => stairs.position, 0.2f);
+        g.Run("key Space");
+        WaitFor(g, () => Host.ActiveScene != scene && Host.ActiveScene != "_loadingScreen", 8);
+        g.Run("wait 0.5");
+    }
+
+    /// <summary>
+    /// Moves the mouse onto a world point (the hero turns to it), clicking the left button if asked.
+    /// </summary>
+    public static void Aim(GameSession g, Vector3 at, bool click = false)
+    {
+        Vector3 s = Camera.main.WorldToScreenPoint(at);
+        g.Run("mouse " + (int)s.x + " " + (int)s.y + (click ? " 0" : ""));
+    }
+
+    /// <summary>
+    /// Goes for the nearest of the foes and strikes it when within reach, until none is left or
+    /// the condition holds (true) or the hero falls or time runs out (false).
+    /// </summary>
+    public static bool Fight(GameSession g, Func<IEnumerable<GameObject>> foes, float reach = 0.9f, int steps = 400, Func<bool> until = null)
+    {
+        // A foe that three strikes within reach leave unhurt (one inside a wall, out of the
+        // strikes' sight) is left alone.
+        Dictionary<GameObject, int> missed = new Dictionary<GameObject, int>();
+        for (int i = 0; i < steps; i++)
+        {
+            if (until != null && until()) return true;
+            if (!Hero || !Hero.gameObject.activeInHierarchy) return false;
+            Vector3 me = Hero.transform.position;
+            GameObject foe = foes().Where(f => f && f.activeInHierarchy && (!missed.ContainsKey(f) || missed[f] < 3))
+                .OrderBy(f => (f.transform.position - me).sqrMagnitude).FirstOrDefault();
+            if (foe == null) return until == null;
+            if ((foe.transform.position - me).magnitude < reach)
+            {
+                Creature c = foe.GetComponent<Creature>();
+                float hp = c.HP_cur;
+                Aim(g, foe.transform.position, true);
+                g.Run("wait 0.3");
+                missed[foe] = c.HP_cur < hp ? 0 : (missed.ContainsKey(foe) ? missed[foe] : 0) + 1;
+            }
+            else
+            {
+                Aim(g, foe.transform.position);
+                Step(g, foe.transform.position);
+            }
+        }
+        return false;
+    }
+}
