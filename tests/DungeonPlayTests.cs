@@ -139,6 +139,17 @@ public class DungeonPlayTests
         Assert.DoesNotContain(hero.inventory, i => i.Name == twice.Name);
         Assert.Equal(count - copies.Length, hero.inventory.Count);
         Assert.InRange(GM.curMoney + GM.moneyMod - money, min, max);
+
+        // A floor's event item goes into the bonus slots too (the drop roll made certain here).
+        Assert.Equal(8, hero.inventory.Count);
+        g.Run("key Escape", "scene floor_catacombs", "wait 1");
+        GM.chanceGenerate = 1f;
+        GM.KillThemAll();
+        ItemDrop eventDrop = null;
+        DungeonPlay.WaitFor(g, () => (eventDrop = UnityEngine.Object.FindObjectsOfType<ItemDrop>().FirstOrDefault(d => d.effect == ItemDrop.DropEffect.EVENT)) != null, 3f);
+        DungeonPlay.Walk(g, () => eventDrop.transform.position, 0.2f);
+        Assert.Equal(9, hero.inventory.Count);
+        Assert.Equal(1, FileBasedPrefs.GetInt("knightHelm"));
         g.AssertNoException();
     }
 
