@@ -408,12 +408,16 @@ public class DungeonFightTests
         Assert.Equal(hero.HP_cur / hero.HP_max, hud.HP_bar.fillAmount, 2);
         // The fight over (the pause menu's cheat ends the others), health comes back at its
         // regeneration rate.
+        // The hero's hits show their damage as floating texts.
+        string popups = "";
         for (int i = 0; i < 20 && mob.gameObject.activeInHierarchy; i++)
         {
             Aim(g, mob.transform.position);
             g.Run("key Mouse0", "wait 0.3");
+            popups += g.Run("show Popups");
         }
         Assert.False(mob.gameObject.activeInHierarchy);
+        Assert.Contains("PopupText(Clone): -", popups);
         g.Run("click ButtonPause", "click ButtonSettings", "click ButtonKillThemAll", "click ButtonSettingsClose", "click ButtonContinue", "wait 1.5");
         Assert.Empty(GameManager.Instance.mobsGo);
         float hp = hero.HP_cur;
