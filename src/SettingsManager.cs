@@ -66,11 +66,17 @@ public class SettingsManager : MonoBehaviour {
     }
 
     void LoadSettings() {
-        main_blood.isOn = FileBasedPrefs.GetInt("main_blood", 1) == 1;
-        main_autoGetDrop.isOn = FileBasedPrefs.GetInt("main_autoGetDrop", 1) == 1;
-        vid_shadows.isOn = FileBasedPrefs.GetInt("vid_shadows", 1) == 1;
-        vid_otherLight.isOn = FileBasedPrefs.GetInt("vid_otherLight", 1) == 1;
-        vid_efPoisn.isOn = FileBasedPrefs.GetInt("vid_efPoisn", 1) == 1;
+        // Each toggle that changes saves all five (ChangeSettings), so all are read before any is set.
+        bool blood = FileBasedPrefs.GetInt("main_blood", 1) == 1;
+        bool autoGetDrop = FileBasedPrefs.GetInt("main_autoGetDrop", 1) == 1;
+        bool shadows = FileBasedPrefs.GetInt("vid_shadows", 1) == 1;
+        bool otherLight = FileBasedPrefs.GetInt("vid_otherLight", 1) == 1;
+        bool efPoisn = FileBasedPrefs.GetInt("vid_efPoisn", 1) == 1;
+        main_blood.isOn = blood;
+        main_autoGetDrop.isOn = autoGetDrop;
+        vid_shadows.isOn = shadows;
+        vid_otherLight.isOn = otherLight;
+        vid_efPoisn.isOn = efPoisn;
     }
 
     /// <summary>

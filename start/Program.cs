@@ -80,12 +80,16 @@ public static class HostCommands
     static void Click(string name, TextWriter output)
     {
         Button button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.gameObject.name == name);
-        if (button == null) { output.WriteLine("no active button " + name); return; }
-        if (!button.interactable) { output.WriteLine("button " + name + " is not interactable"); return; }
-        // A pointer click selects the button first, as Unity's EventSystem does.
+        Toggle toggle = button == null ? UnityEngine.Object.FindObjectsOfType<Toggle>().FirstOrDefault(t => t.gameObject.name == name) : null;
+        Selectable target = button != null ? button : toggle;
+        if (target == null) { output.WriteLine("no active button " + name); return; }
+        if (!target.interactable) { output.WriteLine((button != null ? "button " : "toggle ") + name + " is not interactable"); return; }
+        // A pointer click selects the control first, as Unity's EventSystem does.
         if (UnityEngine.EventSystems.EventSystem.current != null)
-            UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(button.gameObject);
-        button.onClick.Invoke();
+            UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(target.gameObject);
+        // A button calls its listeners; a toggle flips, and the change calls its listeners.
+        if (button != null) button.onClick.Invoke();
+        else toggle.isOn = !toggle.isOn;
     }
 
     static void Call(string target, string[] args, TextWriter output)

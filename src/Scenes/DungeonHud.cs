@@ -52,9 +52,9 @@ public static class DungeonHud
         return b;
     }
 
-    static Toggle Worded(Transform parent, string name, bool isOn, string en, string ru)
+    static Toggle Worded(Transform parent, string name, bool isOn, UnityEngine.Events.UnityAction onValueChanged, string en, string ru)
     {
-        Toggle t = SceneKit.Toggle(parent, name, isOn);
+        Toggle t = SceneKit.Toggle(parent, name, isOn, null, onValueChanged);
         SceneKit.Wording(t.transform, "Label", en, ru);
         return t;
     }
@@ -356,14 +356,14 @@ public static class DungeonHud
         Label(gm.ButENGLISH.transform, "Label", "English");
         gm.ButRUSSIAN = Button(main, "ButtonRussian", () => GameManager.Instance.ChangeLang(1), null).image;
         Label(gm.ButRUSSIAN.transform, "Label", "Русский");
-        gm.toggleImEffects = Worded(main, "ToggleImEffects", true, "Image effects", "Эффекты изображения");
-        gm.toggleShowFPS = Worded(main, "ToggleShowFPS", false, "Show FPS", "Показывать FPS");
-        gm.togglePopups = Worded(main, "TogglePopups", true, "Floating texts", "Всплывающие тексты");
-        gm.toggleCamShake = Worded(main, "ToggleCamShake", true, "Camera shake", "Тряска камеры");
-        gm.toggleFloats = Worded(main, "ToggleFloats", false, "Precise numbers", "Точные числа");
-        gm.toggleDirArrow = Worded(main, "ToggleDirArrow", true, "Arrow to the stairs", "Стрелка к лестнице");
-        gm.toggleCamOffset = Worded(main, "ToggleCamOffset", true, "Smart camera", "Умная камера");
-        gm.toggleFPS_limit = Worded(main, "ToggleFPSLimit", false, "Limit to 30 FPS", "Ограничить 30 FPS");
+        gm.toggleImEffects = Worded(main, "ToggleImEffects", true, gm.ChangeImEffects, "Image effects", "Эффекты изображения");
+        gm.toggleShowFPS = Worded(main, "ToggleShowFPS", false, gm.ChangeFPS, "Show FPS", "Показывать FPS");
+        gm.togglePopups = Worded(main, "TogglePopups", true, gm.ChangePopups, "Floating texts", "Всплывающие тексты");
+        gm.toggleCamShake = Worded(main, "ToggleCamShake", true, gm.ChangeCameraShake, "Camera shake", "Тряска камеры");
+        gm.toggleFloats = Worded(main, "ToggleFloats", false, gm.ChangeFloatValues, "Precise numbers", "Точные числа");
+        gm.toggleDirArrow = Worded(main, "ToggleDirArrow", true, gm.ChangeDirArrow, "Arrow to the stairs", "Стрелка к лестнице");
+        gm.toggleCamOffset = Worded(main, "ToggleCamOffset", true, gm.ChangeSmartCamera, "Smart camera", "Умная камера");
+        gm.toggleFPS_limit = Worded(main, "ToggleFPSLimit", false, gm.ChangeFPS_limit, "Limit to 30 FPS", "Ограничить 30 FPS");
         gm.brightnessSlider = SceneKit.Slider(main, "SliderBrightness", 0.5f, 1.5f);
         gm.brightnessSlider.value = 1f;
         gm.sliderCamSmooth = SceneKit.Slider(main, "SliderCamSmooth", 0.05f, 1f);
@@ -372,8 +372,8 @@ public static class DungeonHud
 
         // Cheats.
         GameObject cheats = SceneKit.UI(main, "Cheats");
-        gm.imTog = Worded(cheats.transform, "ToggleImmortal", false, "Immortal", "Бессмертие");
-        gm.opTog = Worded(cheats.transform, "ToggleOnePunch", false, "One punch", "Один удар");
+        gm.imTog = Worded(cheats.transform, "ToggleImmortal", false, gm.ImmortalToggle, "Immortal", "Бессмертие");
+        gm.opTog = Worded(cheats.transform, "ToggleOnePunch", false, gm.OnePunchToggle, "One punch", "Один удар");
         Worded(cheats.transform, "ButtonKillThemAll", gm.KillThemAll, "Kill them all", "Убить всех");
         Worded(cheats.transform, "ButtonClearAllPrefs", gm.ClearAllPrefs, "Clear all prefs", "Стереть настройки");
 
@@ -396,13 +396,13 @@ public static class DungeonHud
         gm.sliderSensivity.value = 4.5f;
         gm.sliderArrowsSize = SceneKit.Slider(gm.inputTypesScreens[1].transform, "SliderArrowsSize", 0.5f, 1.5f);
         gm.sliderArrowsSize.value = 1f;
-        gm.toggleHideUI = Worded(gm.inputTypesScreens[2].transform, "ToggleHideUI", false, "Hide the buttons", "Скрыть кнопки");
-        gm.toggleMinUI = Worded(gm.inputTypesScreens[2].transform, "ToggleMinUI", false, "Small buttons", "Маленькие кнопки");
-        gm.toggleHideUI2 = Worded(gm.inputTypesScreens[3].transform, "ToggleHideUI2", false, "Hide the buttons", "Скрыть кнопки");
-        gm.toggleMinUI2 = Worded(gm.inputTypesScreens[3].transform, "ToggleMinUI2", false, "Small buttons", "Маленькие кнопки");
-        gm.toggleAutoTarget = Worded(gm.inputTypesScreens[3].transform, "ToggleAutoTarget", true, "Auto target", "Автоприцел");
-        gm.toggleMouseTarget = Worded(gm.inputTypesScreens[3].transform, "ToggleMouseTarget", true, "Aim with the mouse", "Прицел мышью");
-        gm.toggleTargetCursor = Worded(gm.inputTypesScreens[3].transform, "ToggleTargetCursor", false, "Target cursor", "Курсор цели");
+        gm.toggleHideUI = Worded(gm.inputTypesScreens[2].transform, "ToggleHideUI", false, () => GameManager.Instance.GamepadUI_hide(0), "Hide the buttons", "Скрыть кнопки");
+        gm.toggleMinUI = Worded(gm.inputTypesScreens[2].transform, "ToggleMinUI", false, () => GameManager.Instance.GamepadUI_min(0), "Small buttons", "Маленькие кнопки");
+        gm.toggleHideUI2 = Worded(gm.inputTypesScreens[3].transform, "ToggleHideUI2", false, () => GameManager.Instance.GamepadUI_hide(1), "Hide the buttons", "Скрыть кнопки");
+        gm.toggleMinUI2 = Worded(gm.inputTypesScreens[3].transform, "ToggleMinUI2", false, () => GameManager.Instance.GamepadUI_min(1), "Small buttons", "Маленькие кнопки");
+        gm.toggleAutoTarget = Worded(gm.inputTypesScreens[3].transform, "ToggleAutoTarget", true, gm.AutoTarget, "Auto target", "Автоприцел");
+        gm.toggleMouseTarget = Worded(gm.inputTypesScreens[3].transform, "ToggleMouseTarget", true, gm.MouseTarget, "Aim with the mouse", "Прицел мышью");
+        gm.toggleTargetCursor = Worded(gm.inputTypesScreens[3].transform, "ToggleTargetCursor", false, gm.CursorTarget, "Target cursor", "Курсор цели");
         gm.skillsButtonsSize = SceneKit.Slider(input, "SliderButtonsSize", 0.5f, 1.5f);
         gm.skillsButtonsAlpha = SceneKit.Slider(input, "SliderButtonsAlpha", 0.2f, 1f);
         gm.skillsButtonsSizeText = Label(input, "ButtonsSizeValue", string.Empty);

@@ -302,12 +302,16 @@ public static class SceneKit
         return call;
     }
 
-    public static Toggle Toggle(Transform parent, string name, bool isOn = true, string label = null)
+    public static Toggle Toggle(Transform parent, string name, bool isOn = true, string label = null, UnityAction onValueChanged = null)
     {
         GameObject go = UI(parent, name);
         Add<Image>(go);
         Toggle t = Add<Toggle>(go);
         t.isOn = isOn;
+        if (onValueChanged != null)
+        {
+            t.onValueChanged.AddListener(on => onValueChanged());
+        }
         if (label != null)
         {
             Label(go.transform, label);
@@ -431,11 +435,11 @@ public static class SceneKit
     {
         GameObject go = Panel(parent, name);
         SettingsManager s = Add<SettingsManager>(go);
-        s.main_blood = Toggle(go.transform, "main_blood");
-        s.main_autoGetDrop = Toggle(go.transform, "main_autoGetDrop");
-        s.vid_shadows = Toggle(go.transform, "vid_shadows");
-        s.vid_otherLight = Toggle(go.transform, "vid_otherLight");
-        s.vid_efPoisn = Toggle(go.transform, "vid_efPoisn");
+        s.main_blood = Toggle(go.transform, "main_blood", true, null, s.ChangeSettings);
+        s.main_autoGetDrop = Toggle(go.transform, "main_autoGetDrop", true, null, s.ChangeSettings);
+        s.vid_shadows = Toggle(go.transform, "vid_shadows", true, null, s.ChangeSettings);
+        s.vid_otherLight = Toggle(go.transform, "vid_otherLight", true, null, s.ChangeSettings);
+        s.vid_efPoisn = Toggle(go.transform, "vid_efPoisn", true, null, s.ChangeSettings);
         s.def_settings = s.main_blood.gameObject;
 
         Button(go.transform, "ButtonSettingsReset", s.ResetAllSettings, "ui_resetAll");

@@ -27,9 +27,24 @@ namespace UnityEngine.UI
         public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
     }
 
+    // As in Unity, setting isOn to a new value fires onValueChanged.
     public class Toggle : Selectable
     {
-        public bool isOn { get; set; }
+        public class ToggleEvent : UnityEvent<bool> { }
+
+        private bool m_IsOn;
+
+        public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
+        public bool isOn
+        {
+            get => m_IsOn;
+            set
+            {
+                if (m_IsOn == value) return;
+                m_IsOn = value;
+                onValueChanged.Invoke(m_IsOn);
+            }
+        }
     }
 
     // As in Unity, value stays within [minValue, maxValue] (0..1 unless set).
