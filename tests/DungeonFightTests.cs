@@ -18,6 +18,8 @@ public class DungeonFightTests
     static GameSession OnFloor(params (string key, object value)[] prefs)
     {
         var g = new GameSession(Play.NewGameProfile(prefs));
+        // Seeded before the floor is built, so that each run meets the same floor.
+        Seed(1);
         g.Run("wait 3", "click ButtonNext", "wait 2", "click ButtonNext", "wait 4");
         Assert.Equal("floor_catacombs", Host.ActiveScene);
         return g;
@@ -30,6 +32,7 @@ public class DungeonFightTests
     static GameSession InScene(string scene, params (string key, object value)[] prefs)
     {
         var g = new GameSession(Play.NewGameProfile(prefs));
+        Seed(1);
         g.Run("wait 3", "scene " + scene, "wait 1");
         Assert.Equal(scene, Host.ActiveScene);
         return g;
@@ -360,6 +363,7 @@ public class DungeonFightTests
     static GameSession AtTheDummy()
     {
         var g = new GameSession();
+        Seed(1);
         g.Run("click ButtonEnglish", "click ButtonKeyboard", "wait 3");
         Assert.Equal("_tutorial_light", Host.ActiveScene);
         g.Run("key Space", "wait 1", "key Space", "wait 1", "key Space", "wait 1", "call LocationManager_TutorialLight.ChangeStateToAttackSpeed", "wait 2");
@@ -611,6 +615,7 @@ public class DungeonFightTests
     public void Job32_TheMentorsAnswersDriveTheTutorialAndTheTalkEndsWhenTheHeroWalksOff()
     {
         using var g = new GameSession();
+        Seed(1);
         g.Run("click ButtonEnglish", "click ButtonKeyboard", "wait 3", "key Space", "wait 1", "key Space", "wait 1", "key Space", "wait 1");
         var tutorial = UnityEngine.Object.FindObjectOfType<LocationManager_TutorialLight>();
         DialogueSystem talk = UnityEngine.Object.FindObjectOfType<DialogueSystem>();

@@ -646,14 +646,12 @@ public class DungeonPlayTests
         // The pointer switches the toggle; its value-changed event calls the cheat. One strike
         // fells the rat king.
         GM.opTog.isOn = true;
-        g.Run("call GameManager.OnePunchToggle");
         DungeonPlay.Walk(g, () => boss.transform.position, 1f);
         DungeonPlay.Aim(g, boss.transform.position, true);
         g.Run("wait 0.5");
         Assert.False(boss.gameObject.activeInHierarchy);
         Assert.Equal(1, FileBasedPrefs.GetInt("godslayer"));
         GM.opTog.isOn = false;
-        g.Run("call GameManager.OnePunchToggle");
         Assert.Equal(damage, hero.attackDamage);
 
         // Kill them all: every mob of a floor falls and the floor is cleared.
