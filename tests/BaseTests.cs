@@ -1,5 +1,6 @@
 // Jobs 9-16: the guild base.
 using System;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -197,6 +198,23 @@ public class BaseTests
         Assert.False(PlayerPrefs.HasKey("year"));
         Assert.True(UnityEngine.Object.FindObjectOfType<MainMenuManager>().LangChange.GetBool("Show"));
         g.AssertNoException();
+    }
+
+    [Fact]
+    public void Job15_ASettingsToggleIsKeptAndTheResetRestoresIt()
+    {
+        using var g = new GameSession(Play.NewGameProfile());
+        g.Run("wait 3", "click ButtonSettings", "click main_blood", "click ButtonSettingsClose", "quit");
+        string prefs = Path.Combine(g.Folder, "Persistent", "FileBasedPrefs.json");
+        Assert.Matches("\"main_blood\": ?0", File.ReadAllText(prefs));
+        g.AssertNoException();
+        // After a restart the screen shows it off (closing saves what it shows); the reset, once confirmed, turns it on.
+        GameSession.RunProgram(g.Folder, "wait 3", "click ButtonSettings", "click ButtonSettingsClose", "quit");
+        Assert.Matches("\"main_blood\": ?0", File.ReadAllText(prefs));
+        GameSession.RunProgram(g.Folder, "wait 3", "click ButtonSettings", "click ButtonSettingsReset", "click ButtonSettingsResetCancel", "click ButtonSettingsClose", "quit");
+        Assert.Matches("\"main_blood\": ?0", File.ReadAllText(prefs));
+        GameSession.RunProgram(g.Folder, "wait 3", "click ButtonSettings", "click ButtonSettingsReset", "click ButtonSettingsResetConfirm", "click ButtonSettingsClose", "quit");
+        Assert.Matches("\"main_blood\": ?1", File.ReadAllText(prefs));
     }
 
     [Fact]
