@@ -486,6 +486,11 @@ public class Character : Creature
         {
             value = (int)(value * 1.3f);
         }
+        // The daily streak kept at the base (dailyXP 1-5) applies while today's visit is counted.
+        if (FileBasedPrefs.GetInt("dailyXP_today", 0) == 1)
+        {
+            value = value * XP_Bonus(FileBasedPrefs.GetInt("dailyXP", 0)) / 100;
+        }
 
         Debug.Log("xpMod: " + xpMod);
         // xpMod is a percent bonus, truncated after scaling. For example, 130 with xpMod 20 gives

@@ -136,7 +136,7 @@ public class Controller : MonoBehaviour
         warStrAtck1 = FileBasedPrefs.GetInt("skill_strAtck", 1);
         warStrAtck3 = FileBasedPrefs.GetInt("skill_strAtckRange", 0);
         warStrAtck2 = FileBasedPrefs.GetInt("skill_strAtck360", 0);
-        warSpec3 = FileBasedPrefs.GetInt("blockWalkable", 0);
+        warSpec3 = FileBasedPrefs.GetInt("skill_blockWalkable", 0);
 
         archSpAtck1 = FileBasedPrefs.GetInt("skill_spdArch", 1);
         archSpAtck2 = FileBasedPrefs.GetInt("skill_spdArchSpeed", 0);

@@ -200,7 +200,7 @@ public class Creature : MonoBehaviour
         {
             warSpec1 = FileBasedPrefs.GetInt("skill_block", 0);
             warSpec2 = FileBasedPrefs.GetInt("skill_blockIron", 0);
-            warSpec3 = FileBasedPrefs.GetInt("blockWalkable", 0);
+            warSpec3 = FileBasedPrefs.GetInt("skill_blockWalkable", 0);
             wizSpec3 = FileBasedPrefs.GetInt("skill_wizShield", 0);
             PIM = GameObject.FindGameObjectWithTag("GameController").GetComponent<PlayerInputManager>();
             _light = GetComponentInChildren<SFLight>();

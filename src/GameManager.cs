@@ -583,7 +583,7 @@ public partial class GameManager : MonoBehaviour {
         }
       } else if (KeyBinding.GetButtonDown(0, false)) {
         if (HiringScreen.activeInHierarchy) {
-          HiringBuy();
+          if (hiringPet && curMoney >= hiringPet.mobPrice) HiringBuy();
         } else {
           if (TextBox.activeInHierarchy) {
             HelpClose();
@@ -1769,8 +1769,8 @@ public partial class GameManager : MonoBehaviour {
     if (hiringPet) {
       MercenaryController.SetAsMercenary(hiringPet);
       
-      // Hiring is paid through the money counter without the gold modifier, and no balance check
-      // is made here.
+      // Hiring is paid through the money counter without the gold modifier; the balance is checked
+      // by the Hire button and by Confirm.
       AddMoney(-hiringPet.mobPrice, false);
       hiringPet = null;
     }

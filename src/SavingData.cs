@@ -145,6 +145,7 @@ public class SavingData : ScriptableObject {
 
 		DATA.gold = FileBasedPrefs.GetInt("money", 0);
 		DATA.gems = FileBasedPrefs.GetInt("gems", 0);
+		DATA.guildLvl = FileBasedPrefs.GetInt("guildLvl", 0);
 		DATA.ads = FileBasedPrefs.GetInt ("ads", 0);
 		DATA.join = FileBasedPrefs.GetInt ("invite", 0);
 		DATA.rate = FileBasedPrefs.GetInt ("rate", 0);
