@@ -112,6 +112,13 @@ public class BaseTests
             Assert.Equal("Today", Play.Shown(g, "DailyXP", "Day2"));
             Assert.Equal("×120%", Play.Shown(g, "DailyXP", "Bonus2"));
             Assert.Equal("Day 1", Play.Shown(g, "DailyXP", "Day1"));
+            // In the dungeon today's gains are worth 120 % (130 % more from the October window).
+            g.Run("click ButtonDailyClose", "click ButtonNext", "wait 2", "click ButtonNext", "wait 4");
+            Character hero = UnityEngine.Object.FindObjectOfType<Character>();
+            float xp = hero.xp_cur;
+            g.Run("call Character.AddXP 100", "wait 2");
+            bool october = DateTime.Now.Month == 10 || (DateTime.Now.Month == 11 && DateTime.Now.Day <= 1);
+            Assert.Equal((october ? 130 : 100) * 120 / 100, hero.xp_cur - xp, 1);
             g.AssertNoException();
         }
     }

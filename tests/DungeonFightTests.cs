@@ -303,6 +303,24 @@ public class DungeonFightTests
     }
 
     [Fact]
+    public void Job26_AHollowBlockAtLevelFifteenWalksAtFullSpeed()
+    {
+        // The third special skill, learned to level 15 on the character screen, keeps the walking
+        // speed while blocking (half at level 0).
+        using var g = InScene("_treasury1", ("curSkill0_spc", 2), ("skill_blockWalkable", 15));
+        Walk(g, () => new Vector3(4.5f, 7.5f, 0f), 0.1f);
+        float x = Hero.transform.position.x;
+        g.Run("axis Horizontal 1", "frames 8");
+        float free = Hero.transform.position.x - x;
+        x = Hero.transform.position.x;
+        g.Run("key Mouse2 8");
+        float blocking = Hero.transform.position.x - x;
+        g.Run("axis Horizontal 0");
+        Assert.InRange(blocking, free * 0.9f, free * 1.2f);
+        g.AssertNoException();
+    }
+
+    [Fact]
     public void Job26_WarriorBlastAtSkillFiveTakesHalfOfEveryNearMobsHealth()
     {
         using var g = OnFloor(("curSkill0_str", 1), ("skill_strAtck360", 5));
@@ -745,6 +763,8 @@ public class DungeonFightTests
         GameManager gm = GameManager.Instance;
         Mob merc = AskTheMercenary(g);
         Assert.Contains("button ButtonHire is not interactable", g.Run("click ButtonHire"));
+        // Nor does Confirm hire it.
+        g.Run("key Space");
         Assert.False(Hero.GetComponent<PlayerController>().HasPet("mercenary"));
         Assert.Equal(600, gm.curMoney);
         g.AssertNoException();

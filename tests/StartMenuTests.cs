@@ -237,7 +237,7 @@ public class StartMenuTests
     [Fact]
     public void Job7_LocalSaveRestoresTheProfile()
     {
-        using var g = new GameSession(Play.NewGameProfile());
+        using var g = new GameSession(Play.NewGameProfile(("guildLvl", 2)));
         g.Run("wait 3", "click ButtonSettings", "click ButtonLocalSave");
         Assert.Single(Directory.GetFiles(Path.Combine(g.Folder, "Data"), "*.prs", SearchOption.AllDirectories));
         Assert.Contains(": Game saved", g.Run("show SaveGameComplete"));
@@ -245,7 +245,9 @@ public class StartMenuTests
         g.Run("click ButtonSaveOk", "click ButtonSettingsClose", "click ButtonGold", "wait 2");
         Assert.Equal(400, FileBasedPrefs.GetInt("money"));
         g.Run("click ButtonSettings", "click ButtonLocalLoad");
-        Assert.Contains(": Load the save from " + DateTime.Now.Day + "/" + DateTime.Now.Month + "/" + DateTime.Now.Year, g.Run("show LoadGameWarning"));
+        string warning = g.Run("show LoadGameWarning");
+        Assert.Contains(": Load the save from " + DateTime.Now.Day + "/" + DateTime.Now.Month + "/" + DateTime.Now.Year, warning);
+        Assert.Contains("(guild level: 2)", warning);
         g.Run("click ButtonLoadConfirm", "wait 4");
         Assert.Equal("base", Host.ActiveScene);
         Assert.Equal(0, FileBasedPrefs.GetInt("money"));
