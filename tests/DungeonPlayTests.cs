@@ -516,8 +516,8 @@ public class DungeonPlayTests
             Assert.NotEqual(GameManager.ScreenStates.DEATHSCREEN, GM.screenState);
             g.AssertNoException();
         }
-        // Without it, the death screen sums up the run and leaves.
-        using (var g = DungeonPlay.InScene("floor_catacombsBoss", 1))
+        // Without it, the death screen sums up the run (a floor cleared, coins and gems gained) and leaves.
+        using (var g = DungeonPlay.InScene("floor_catacombsBoss", 1, new[] { ("newDungeon", 1), ("moneyDefault", 100), ("curGems", 3), ("realDeep", 1), ("clearFloors", 1) }, ("money", 150)))
         {
             Character hero = Hero;
             DungeonPlay.WaitFor(g, () => !hero.gameObject.activeInHierarchy, 40);
@@ -525,6 +525,9 @@ public class DungeonPlayTests
             Assert.Equal(GameManager.ScreenStates.DEATHSCREEN, GM.screenState);
             Assert.Equal("YOU DIED", Play.Shown(g, "DeathScreen", "DeathTitle"));
             Assert.Equal("Catacombs: the lair", Play.Shown(g, "DeathScreen", "LocationNameDeath"));
+            g.Run("wait 4");
+            Assert.Equal(new[] { "ResultText: +50 gold", "ResultText: +3 gems", "ResultText: Floors cleared: 1 of 2" },
+                g.Run("show DeathScreen").Split('\n').Where(l => l.StartsWith("ResultText")).ToArray());
             g.Run("click ButtonResurrect", "frames 2");
             Assert.Equal(GameManager.ScreenStates.DEATHSCREEN, GM.screenState);
             g.Run("click ButtonDeathLeave");

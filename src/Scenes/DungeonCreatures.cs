@@ -21,7 +21,7 @@ public static class DungeonCreatures
     /// <summary>
     /// The placeholder for sounds that the code picks from an array without checking it.
     /// </summary>
-    static AudioClip Silence
+    public static AudioClip Silence
     {
         get
         {

@@ -293,7 +293,7 @@ public static class DungeonScenes
         gm.dropOnThisFloor.Add(DungeonPrefabs.EventDrop);
         gm.resolution = new Vector2(1280, 800);
         gm.inputType = GameManager.InputTypes.PC;
-        gm.ScoreSound = new AudioClip[0];
+        gm.ScoreSound = new AudioClip[] { DungeonCreatures.Silence };
         gm.AttackDebuff = DungeonPrefabs.Poison;
 
         PlayerInputManager pim = SceneKit.Add<PlayerInputManager>(root);
