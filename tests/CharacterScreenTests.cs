@@ -110,14 +110,14 @@ public class CharacterScreenTests
     [Fact]
     public void Job20_ShopServicesAddLevelsAndResetSkills()
     {
-        using var g = AtCharacters(("gems", 200), ("skill_spdAtck", 3));
+        using var g = AtCharacters(("gems", 350), ("skill_spdAtck", 3));
         g.Run("click TabUsables", "click TabUsables", "wait 0.3");
         // The pets' reset needs a pet.
         Assert.Contains("is not interactable", Play.Press(g, Play.Row(4)));
         Play.Press(g, Play.Row(6));
         g.Run("click ButtonBuyConfirm");
         Assert.Equal(1, FileBasedPrefs.GetInt("curPoints0"));
-        Assert.Equal(160, FileBasedPrefs.GetInt("gems"));
+        Assert.Equal(310, FileBasedPrefs.GetInt("gems"));
         Assert.Equal("skill points: 1", Play.Shown(g, "Canvas", "SkillPoints"));
         // The great oblivion gives the levels above the start back as points.
         g.Run("click TabUsables", "wait 0.3");
@@ -125,7 +125,18 @@ public class CharacterScreenTests
         g.Run("click ButtonBuyConfirm");
         Assert.Equal(1, FileBasedPrefs.GetInt("skill_spdAtck"));
         Assert.Equal(3, FileBasedPrefs.GetInt("curPoints0"));
-        Assert.Equal(100, FileBasedPrefs.GetInt("gems"));
+        Assert.Equal(250, FileBasedPrefs.GetInt("gems"));
+        // The pets' reset gives the points spent on the pet back to the class.
+        g.Run("click TabPets", "click ButtonPetsList", "wait 0.3");
+        Play.Press(g, Play.Row(0));
+        g.Run("click ButtonBuyConfirm", "click ButtonPetUpgradeHp", "click ButtonPetUpgradeHp");
+        Assert.Equal(0, FileBasedPrefs.GetInt("curPoints0"));
+        g.Run("click TabUsables", "click TabUsables", "wait 0.3");
+        Play.Press(g, Play.Row(4));
+        g.Run("click ButtonBuyConfirm");
+        Assert.Equal(3, FileBasedPrefs.GetInt("curPoints0"));
+        Assert.Equal(70, FileBasedPrefs.GetInt("gems"));
+        Assert.Contains("no active object BuyWarning", g.Run("show BuyWarning"));
         g.AssertNoException();
     }
 

@@ -200,14 +200,14 @@ public static class CharactersScene
     }
 
     /// <summary>
-    /// PetUI_controller on the pets' stats screen: per stat (hp, damage, speed) a row with value,
-    /// percent, price, "+", slider and upgrade button; the rows' panel is what SelectPet shows
-    /// and hides (stats_value[0].transform.parent.parent).
+    /// PetUI_controller beside the shop (which finds it on every tab) over the pets' stats screen:
+    /// per stat (hp, damage, speed) a row with value, percent, price, "+", slider and upgrade
+    /// button; the rows' panel is what SelectPet shows and hides (stats_value[0].transform.parent.parent).
     /// </summary>
     static void Pets(ItemsShopManager shop)
     {
         Transform screen = shop.PetStatsScreen.transform;
-        PetUI_controller pets = SceneKit.Add<PetUI_controller>(screen.gameObject);
+        PetUI_controller pets = SceneKit.Add<PetUI_controller>(shop);
         pets.icon = SceneKit.Image(screen, "PetIcon");
         pets.lvl = SceneKit.Text(screen, "PetLevel");
         pets.Title = SceneKit.Text(screen, "PetTitle");
