@@ -230,7 +230,8 @@ public class BaseTests
         using var g = new GameSession(Play.NewGameProfile());
         g.Run("wait 3", "click ButtonExitGame", "click ButtonExitCancel");
         Assert.Contains("no active object ExitWindow", g.Run("show ExitWindow"));
-        g.Run("click Building_hsptl", "key Escape");
+        // Escape asks again, also after the settings were closed.
+        g.Run("click ButtonSettings", "click ButtonSettingsClose", "click Building_hsptl", "key Escape");
         Assert.DoesNotContain("no active object", g.Run("show ExitWindow"));
         g.Run("click ButtonGold", "wait 2", "click ButtonExit");
         Assert.True(Host.QuitRequested);

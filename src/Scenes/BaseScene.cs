@@ -283,7 +283,7 @@ public static class BaseScene
         SceneKit.Button(s, "ButtonAchievements", bm.ShowAchievements, "ui_achievements");
         SceneKit.Button(s, "ButtonLeaderboard", bm.ShowLeadership, "ui_leaderboard");
         SceneKit.Button(s, "ButtonResetAll", () => bm.ButResetWarning(true), "ui_resetAll");
-        SceneKit.Button(s, "ButtonSettingsClose", () => bm.ShowSettings(false), "ui_close");
+        SceneKit.Button(s, "ButtonSettingsClose", () => { bm.ShowSettings(false); bm._UpdDefGamepad(0); }, "ui_close");
 
         bm.Warning = SceneKit.Window(s, "ResetWarning", "ui_resetWarning");
         SceneKit.Button(bm.Warning.transform, "ButtonResetConfirm", bm.ButResetAll, "ui_yes");
