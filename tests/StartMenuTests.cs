@@ -77,14 +77,14 @@ public class StartMenuTests
     {
         using (var g = new GameSession())
         {
-            g.Run("click ButtonEnglish", "call MainMenuManager.ButtonSkipTutorial", "wait 3");
+            g.Run("click ButtonEnglish", "click ButtonTutorial", "click ButtonSkipTutorial", "wait 3");
             Assert.Equal("base", Host.ActiveScene);
             Assert.Equal(1, FileBasedPrefs.GetInt("tutorialCheck"));
             g.AssertNoException();
         }
         using (var g = new GameSession())
         {
-            g.Run("click ButtonEnglish", "call MainMenuManager.ButtonStartTutorial");
+            g.Run("click ButtonEnglish", "click ButtonTutorial", "click ButtonStartTutorial");
             Assert.True(FileBasedPrefs.HasKey("Endless"));
             Assert.Equal(0, FileBasedPrefs.GetInt("Endless", -1));
             Assert.Equal(1, FileBasedPrefs.GetInt("tutorialCheck"));
