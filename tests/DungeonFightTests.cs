@@ -469,7 +469,7 @@ public class DungeonFightTests
         GameManager gm = GameManager.Instance;
         Mob mob = Engage(g);
         Mob[] alive = gm.mobsGo.Where(m => m.activeInHierarchy).Select(m => m.GetComponent<Mob>()).ToArray();
-        int killed = FileBasedPrefs.GetInt("KilledMonsters");
+        int killed = FileBasedPrefs.GetInt("undeadKiller");
         float xp0 = hero.xp_cur;
         Kill(g, mob);
         Vector3 fell = mob.transform.position;
@@ -818,22 +818,28 @@ public class DungeonFightTests
     [Fact]
     public void Job35_TheNecromancerRaisesSkeletonsUpToItsSkillsCap()
     {
-        using var g = OnFloor(("bld_necr", 1), ("curChar", 5), ("curSkill5_spc", 0), ("skill_necrSpec_Skeletons", 2));
+        using var g = OnFloor(("bld_necr", 1), ("curChar", 5), ("curSkill5_spc", 0), ("skill_necrSpec_Skeletons", 6));
         Character hero = Hero;
         Mob[] Skeletons() => UnityEngine.Object.FindObjectsOfType<Mob>().Where(m => m.creatureID == "skeleton" && m.faction == c.Factions.Player).ToArray();
         // The special (middle button) pressed and let go: a skeleton of its level, for 14 stamina.
         float st = hero.ST_cur;
         g.Run("key Mouse2", "wait 0.6");
         Mob first = Assert.Single(Skeletons());
-        Assert.Equal(2, first.lvl);
+        Assert.Equal(6, first.lvl);
         Assert.Same(hero.transform, first.GetComponent<AIController>().followTarget);
         Assert.InRange(st - hero.ST_cur, 12f, 14f);
-        // Skill 2 keeps two; a third call makes room by ending the newest.
-        g.Run("wait 3", "key Mouse2", "wait 0.6");
-        Assert.Equal(2, Skeletons().Length);
-        g.Run("wait 3", "key Mouse2", "wait 0.6");
-        Assert.Equal(2, Skeletons().Length);
+        // Skill 6 keeps three; a fourth call makes room by ending the newest, which pays no XP,
+        // drops nothing and is no kill.
+        g.Run("wait 3", "key Mouse2", "wait 0.6", "wait 3", "key Mouse2", "wait 0.6");
+        Assert.Equal(3, Skeletons().Length);
+        float xp = hero.xp_cur;
+        int drops = UnityEngine.Object.FindObjectsOfType<ItemDrop>().Length, killed = FileBasedPrefs.GetInt("undeadKiller");
+        g.Run("wait 3", "key Mouse2", "wait 2");
+        Assert.Equal(3, Skeletons().Length);
         Assert.Contains(first, Skeletons());
+        Assert.Equal(xp, hero.xp_cur);
+        Assert.Equal(drops, UnityEngine.Object.FindObjectsOfType<ItemDrop>().Length);
+        Assert.Equal(killed, FileBasedPrefs.GetInt("undeadKiller"));
         g.AssertNoException();
     }
 }

@@ -241,25 +241,60 @@ public static class DungeonCreatures
     }
 
     /// <summary>
-    /// The necromancer's summons are the dungeon's own skeletons and zombies (they take the
-    /// master's faction when raised); called once the mobs exist.
+    /// The necromancer's summons are the dungeon's own skeletons, skeleton archers and zombies
+    /// (they take the master's faction when raised); called once the mobs exist.
+    /// Controller.Necr_SpawnPet picks a tier by the skill's level: four of skeletons and zombies,
+    /// three of archers. The dungeon has one mob of each kind, so each tier holds that one (the
+    /// summon takes the skill's level, which makes it stronger).
     /// </summary>
     static void ArmNecromancer()
     {
         PlayerController pc = Characters[(int)CharacterClasses.NECROM].GetComponent<PlayerController>();
-        pc.Skeletons = new GameObject[] { Mobs["skeleton"] };
-        pc.SkeletonArchers = new GameObject[] { Mobs["skeletonArcher"] };
-        pc.Zombies = new GameObject[] { Mobs["zombie"] };
+        GameObject skeleton = Summon("skeleton"), archer = Summon("skeletonArcher"), zombie = Summon("zombie");
+        pc.Skeletons = new GameObject[] { skeleton, skeleton, skeleton, skeleton };
+        pc.SkeletonArchers = new GameObject[] { archer, archer, archer };
+        pc.Zombies = new GameObject[] { zombie, zombie, zombie, zombie };
+    }
+
+    /// <summary>
+    /// A summon: the dungeon's mob of that id, with its stats and behaviours, worth nothing to
+    /// its master: no XP, no price (so no loot), left out of the floor's mobs and kills
+    /// (uncheckInGM), as the resurrected are. Like the pets it lies on the Pets layer, goes for
+    /// the mobs, goes along with the hero and is not saved with the floor (no SavingObject).
+    /// </summary>
+    static GameObject Summon(string id)
+    {
+        GameObject own = Mobs[id];
+        Mob mob = own.GetComponent<Mob>();
+        AIController ai = own.GetComponent<AIController>();
+        GameObject go = MobBody(id, mob.mobClass, mob.HP_max, mob.attackDamage, ai.speed_move, ai.animSpeed, 0, 0, mob.normalLvl, ai.behaviorsList.ToArray());
+        go.layer = DungeonPrefabs.PetsLayer;
+        go.GetComponent<AIController>().targets = DungeonPrefabs.PlayerTargets;
+        go.GetComponent<AIController>().arrowGo = ai.arrowGo;
+        go.GetComponent<Mob>().uncheckInGM = true;
+        return go;
     }
 
     // ---- mobs ---------------------------------------------------------------------------------------
 
     /// <summary>
-    /// A mob: its body on the Mobs layer (or MonNoBody for the bodiless), its AI with the given
-    /// behaviours, its loot (coins, potions, the data's trash and equipment), its sprite as the
-    /// first child; saved floors find it again under "Mobs/id".
+    /// A mob of the dungeon: saved floors find it again under "Mobs/id".
     /// </summary>
     static GameObject ComposeMob(string id, Mob.MobClassess mobClass, float hp, float damage, float speed, float attackSpeed, int price, int xp, int normalLvl, params AIController.BEHAVIORS[] behaviours)
+    {
+        GameObject go = MobBody(id, mobClass, hp, damage, speed, attackSpeed, price, xp, normalLvl, behaviours);
+        SceneKit.Add<SavingObject>(go).path = "Mobs/" + id;
+        Host.RegisterResource("Mobs/" + id, go);
+        Mobs[id] = go;
+        return go;
+    }
+
+    /// <summary>
+    /// A mob: its body on the Mobs layer (or MonNoBody for the bodiless), its AI with the given
+    /// behaviours, its loot (coins, potions, the data's trash and equipment), its sprite as the
+    /// first child.
+    /// </summary>
+    static GameObject MobBody(string id, Mob.MobClassess mobClass, float hp, float damage, float speed, float attackSpeed, int price, int xp, int normalLvl, params AIController.BEHAVIORS[] behaviours)
     {
         GameObject go = SceneKit.Prefab(id);
         bool noBody = System.Array.IndexOf(behaviours, AIController.BEHAVIORS.NO_BODY) >= 0;
@@ -318,10 +353,6 @@ public static class DungeonCreatures
             "Items/Head/leatherCap", "Items/Head/ironHelmet", "Items/Body/leatherArmor", "Items/Body/chainMail",
             "Items/Weapon/ironAxe", "Items/Weapon/longBow", "Items/Weapon/fireStaff", "Items/Weapon/hunterBlade", "Items/Weapon/greatAxe", "Items/Weapon/skullStaff",
             "Items/Shield/ironShield", "Items/Shield/heavyQuiver", "Items/Shield/fireTome", "Items/Shield/poisonKnives", "Items/Shield/deadBook");
-
-        SceneKit.Add<SavingObject>(go).path = "Mobs/" + id;
-        Host.RegisterResource("Mobs/" + id, go);
-        Mobs[id] = go;
         return go;
     }
 
