@@ -590,6 +590,18 @@ public class DungeonFightTests
         // Its loot: on the floor around it, or (gold) already in the purse.
         g.Run("wait 2");
         Assert.True(UnityEngine.Object.FindObjectsOfType<ItemDrop>().Count(d => (d.transform.position - at).magnitude < 1.5f) > 0 || gm.curMoney > 0);
+
+        // In the shop, breaking the trader's barrel (two hits) turns the trader hostile.
+        g.Run("scene _shop", "wait 1");
+        NPC trader = UnityEngine.Object.FindObjectOfType<NPC>();
+        Container barrel = UnityEngine.Object.FindObjectsOfType<Container>().OrderBy(b => b.transform.position.x).First();
+        at = barrel.transform.position;
+        Walk(g, () => at + new Vector3(0f, -0.7f, 0f), 0.1f);
+        Aim(g, at);
+        Assert.Equal(c.Factions.Human, trader.faction);
+        g.Run("key Mouse0", "wait 0.4", "key Mouse0", "wait 1");
+        Assert.True(barrel == null);
+        Assert.Equal(c.Factions.HumanNoFriendly, trader.faction);
         g.AssertNoException();
     }
 

@@ -19,10 +19,11 @@ public static class DungeonDetours
     public static void BuildShop()
     {
         DungeonScenes.Dungeon d = Room(Locations._shop, c.MapTypes._SHOP);
-        Object.Instantiate(DungeonCreatures.Trader, new Vector3(4f, 8.5f, 0f), Quaternion.Euler(0f, 0f, -90f));
+        NPC trader = Object.Instantiate(DungeonCreatures.Trader, new Vector3(4f, 8.5f, 0f), Quaternion.Euler(0f, 0f, -90f)).GetComponent<NPC>();
         Object.Instantiate(DungeonCreatures.Mercenary, new Vector3(10f, 8.5f, 0f), Quaternion.Euler(0f, 0f, -90f));
-        Object.Instantiate(DungeonPrefabs.Barrel, new Vector3(2f, 9.5f, 0f), Quaternion.identity);
-        Object.Instantiate(DungeonPrefabs.Crate, new Vector3(12f, 9.5f, 0f), Quaternion.identity);
+        // The trader's own barrel and crate: breaking either turns it hostile.
+        Object.Instantiate(DungeonPrefabs.Barrel, new Vector3(2f, 9.5f, 0f), Quaternion.identity).GetComponent<Container>().Master = trader;
+        Object.Instantiate(DungeonPrefabs.Crate, new Vector3(12f, 9.5f, 0f), Quaternion.identity).GetComponent<Container>().Master = trader;
     }
 
     public static void BuildAmbush()
