@@ -602,6 +602,16 @@ public class DungeonFightTests
         g.Run("key Mouse0", "wait 0.4", "key Mouse0", "wait 1");
         Assert.True(barrel == null);
         Assert.Equal(c.Factions.HumanNoFriendly, trader.faction);
+
+        // On a floor, an urn's burst poisons the hero who breaks it.
+        g.Run("scene floor_catacombs", "wait 1");
+        Container urn = UnityEngine.Object.FindObjectsOfType<Container>().Where(u => u.name.StartsWith("Urn")).OrderBy(u => (u.transform.position - Hero.transform.position).sqrMagnitude).First();
+        at = urn.transform.position;
+        Walk(g, () => at, 0.7f);
+        Aim(g, at);
+        g.Run("key Mouse0", "wait 0.4");
+        Assert.True(urn == null);
+        Assert.True(Hero.BuffsContainsType(DebuffTypes.Poison));
         g.AssertNoException();
     }
 

@@ -278,7 +278,9 @@ public static class DungeonPrefabs
         Urn = ComposeContainer("Urn", 1f, 200f, false, 3, 1, 0);
         Container urn = Urn.GetComponent<Container>();
         urn.explRange = 1.2f;
-        urn.AttackDebuff = Poison;
+        // Its burst adds value / time (15) to the poison of whoever stands in its range: over the
+        // threshold at once (Creature.PoisonMax 10, a tenth more a level: up to level 51).
+        urn.AttackDebuff = MakeDebuff("urnPoison", DebuffTypes.Poison, 1f, 15f);
 
         // Spikes: whatever steps on them is hurt.
         SpikeTrap = Thing("SpikeTrap");
