@@ -51,41 +51,9 @@ public class DungeonFightTests
     static string F(float v) => v.ToString(CultureInfo.InvariantCulture);
 
     /// <summary>
-    /// The floor cells from the hero's cell to a point's, stepping to the four neighbours
-    /// (breadth first over the floor tile map the scene was built on); empty when there is no way.
-    /// </summary>
-    static List<(int x, int y)> Path(Vector3 from, Vector3 to)
-    {
-        var floor = UnityEngine.Object.FindObjectOfType<Generation>().tilemap_Floor;
-        (int x, int y) start = (Mathf.RoundToInt(from.x), Mathf.RoundToInt(from.y)), end = (Mathf.RoundToInt(to.x), Mathf.RoundToInt(to.y));
-        var before = new Dictionary<(int x, int y), (int x, int y)> { [start] = start };
-        var queue = new Queue<(int x, int y)>();
-        queue.Enqueue(start);
-        while (queue.Count > 0)
-        {
-            var cell = queue.Dequeue();
-            if (cell == end)
-            {
-                var path = new List<(int x, int y)> { cell };
-                while (cell != start) path.Insert(0, cell = before[cell]);
-                return path;
-            }
-            foreach (var next in new[] { (cell.x + 1, cell.y), (cell.x - 1, cell.y), (cell.x, cell.y + 1), (cell.x, cell.y - 1) })
-            {
-                if (!before.ContainsKey(next) && floor.GetTile(new Vector3Int(next.Item1, next.Item2, 0)) != null)
-                {
-                    before[next] = cell;
-                    queue.Enqueue(next);
-                }
-            }
-        }
-        return new List<(int x, int y)>();
-    }
-
-    /// <summary>
     /// Walks the hero with the movement axes (the stick or the keys) towards a point until it is
     /// within stop of it (and done holds): from cell middle to cell middle along the floor, as a
-    /// player keeps to the corridors (walls would not hold the hero back here).
+    /// player keeps to the corridors.
     /// </summary>
     static void Walk(GameSession g, Func<Vector3> to, float stop = 0.5f, float seconds = 20f, Func<bool> done = null)
     {
@@ -96,7 +64,7 @@ public class DungeonFightTests
             Vector3 d = target - hero;
             d.z = 0f;
             if (d.magnitude < stop && (done == null || done())) break;
-            var path = Path(hero, target);
+            var path = DungeonPlay.Path(hero, target);
             if (path.Count == 0)
             {
                 // No way there along the floor (it stands in a wall): wait for it to come out.
@@ -239,6 +207,14 @@ public class DungeonFightTests
         Assert.True(start.x - hero.transform.position.x > walked);
         Assert.False(pc.run);
         Assert.Equal(0f, hero.GetComponent<Rigidbody2D>().velocity.magnitude, 2);
+        // Walking into a wall stops the hero at the floor's edge.
+        var floor = UnityEngine.Object.FindObjectOfType<Generation>().tilemap_Floor;
+        g.Run("key W 600");
+        Vector3 stopped = hero.transform.position;
+        g.Run("key W 60");
+        Assert.Equal(stopped.y, hero.transform.position.y, 2);
+        Assert.NotNull(floor.GetTile(Cell(stopped)));
+        Assert.Null(floor.GetTile(Cell(stopped + Vector3.up * 0.75f)));
         // The hero turns to the mouse.
         Vector3 up = hero.transform.position + Vector3.up * 2f;
         Aim(g, up);
@@ -624,17 +600,19 @@ public class DungeonFightTests
         GameManager gm = GameManager.Instance;
         UO_Door door = UnityEngine.Object.FindObjectOfType<LocationManager_TutorialLight>().door;
         Vector3 at = door.transform.position, before = at + new Vector3(-1.5f, 0f, 0f);
-        // Locked: stepping up to it offers nothing, and Space leaves it shut.
-        Walk(g, () => at + new Vector3(-0.6f, 0f, 0f), 0.1f);
+        // Locked: stepping up to it offers nothing, Space leaves it shut, and it stops the hero.
+        Walk(g, () => at + new Vector3(-0.8f, 0f, 0f), 0.1f);
         Assert.False(gm.UseButton.gameObject.activeInHierarchy);
         g.Run("key Space");
         Assert.True(door.Closed.activeInHierarchy);
         Assert.False(door.Opened.activeInHierarchy);
+        g.Run("key D 60");
+        Assert.True(Hero.transform.position.x < at.x - 0.7f);
         // The mentor's answer that sends the hero to the rats unlocks and opens it.
         Walk(g, () => before, 0.1f);
         g.Run("call LocationManager_TutorialLight.KillRats", "wait 0.5");
         Assert.True(door.Opened.activeInHierarchy);
-        Walk(g, () => at + new Vector3(-0.6f, 0f, 0f), 0.1f);
+        Walk(g, () => at + new Vector3(-0.8f, 0f, 0f), 0.1f);
         Assert.True(gm.UseButton.gameObject.activeInHierarchy && gm.UseButton.interactable);
         g.Run("key Space");
         Assert.True(door.Closed.activeInHierarchy);
@@ -823,7 +801,7 @@ public class DungeonFightTests
         Vector3 from = hero.transform.position;
         var floor = UnityEngine.Object.FindObjectOfType<Generation>().tilemap_Floor;
         Vector3 away = Enumerable.Range(0, 400).Select(i => new Vector3(i % 20 - 10, i / 20 - 10, 0f) + from)
-            .Where(p => floor.GetTile(Cell(p)) != null && Path(from, p).Count > 6).OrderBy(p => Path(from, p).Count).First();
+            .Where(p => floor.GetTile(Cell(p)) != null && DungeonPlay.Path(from, p).Count > 6).OrderBy(p => DungeonPlay.Path(from, p).Count).First();
         Walk(g, () => away, 0.2f);
         g.Run("wait 2");
         Assert.True((dog.transform.position - hero.transform.position).magnitude < 3f);

@@ -204,7 +204,7 @@ public class DungeonPlayTests
     public void Job38_TheFifthFloorLeadsToTheBossAndTheBossToThePrison()
     {
         // A run on the fifth floor of the catacombs.
-        using var g = DungeonPlay.InScene("floor_catacombs", 16, new[] { ("curDeep", 5), ("realDeep", 4) }, DungeonPlay.Knight);
+        using var g = DungeonPlay.InScene("floor_catacombs", 17, new[] { ("curDeep", 5), ("realDeep", 4) }, DungeonPlay.Knight);
         DungeonPlay.TakeStairs(g);
         // Floor 5 leads to the boss: its arena is open from now on, the depth count starts again
         // and this descent is not counted.
@@ -590,7 +590,7 @@ public class DungeonPlayTests
         Transform stairs = Live<Stairs>().transform;
         // It shows only while the stairs are out of sight.
         Assert.False(image.activeInHierarchy);
-        DungeonPlay.Walk(g, stairs.position.x + 9f, stairs.position.y - 12f);
+        DungeonPlay.Walk(g, stairs.position.x + 6f, stairs.position.y - 9f);
         g.Run("frames 2");
         Assert.True(image.activeInHierarchy);
         Assert.True(Vector3.Dot(arrow.transform.right, (stairs.position - Hero.transform.position).normalized) > 0.99f);
@@ -608,12 +608,14 @@ public class DungeonPlayTests
         // The sixth floor passed in this run, the fourth of the catacombs: runes lie there.
         using var g = DungeonPlay.InScene("floor_catacombs", 4, new[] { ("curDeep", 4), ("realDeep", 6) });
         Character hero = Hero;
-        TrapRune rune = UnityEngine.Object.FindObjectsOfType<TrapRune>().OrderBy(t => (t.transform.position - hero.transform.position).sqrMagnitude).First();
+        TrapRune rune = UnityEngine.Object.FindObjectsOfType<TrapRune>().Select(t => (t, way: DungeonPlay.Path(hero.transform.position, t.transform.position).Count))
+            .Where(t => t.way > 0).OrderBy(t => t.way).First().t;
         // 6, plus the depth times 0.8 to 1.2.
         float damage = rune.damage;
         Assert.InRange(damage, 10f, 13f);
         float hp = hero.HP_cur;
         Vector3 at = rune.transform.position;
+        DungeonPlay.Walk(g, () => at, 1.2f);
         for (int i = 0; i < 60 && rune; i++)
         {
             hp = hero.HP_cur;
@@ -775,7 +777,42 @@ static class DungeonPlay
     }
 
     /// <summary>
-    /// Walks with the keys until the hero is within stop of the point.
+    /// The floor cells from the hero's cell to a point's, stepping to the four neighbours
+    /// (breadth first over the floor tile map the scene was built on) round the containers'
+    /// cells; empty when there is no way.
+    /// </summary>
+    public static List<(int x, int y)> Path(Vector3 from, Vector3 to)
+    {
+        var floor = UnityEngine.Object.FindObjectOfType<Generation>().tilemap_Floor;
+        (int x, int y) start = (Mathf.RoundToInt(from.x), Mathf.RoundToInt(from.y)), end = (Mathf.RoundToInt(to.x), Mathf.RoundToInt(to.y));
+        var blocked = new HashSet<(int x, int y)>(UnityEngine.Object.FindObjectsOfType<Container>().Select(c => (Mathf.RoundToInt(c.transform.position.x), Mathf.RoundToInt(c.transform.position.y))));
+        var before = new Dictionary<(int x, int y), (int x, int y)> { [start] = start };
+        var queue = new Queue<(int x, int y)>();
+        queue.Enqueue(start);
+        while (queue.Count > 0)
+        {
+            var cell = queue.Dequeue();
+            if (cell == end)
+            {
+                var path = new List<(int x, int y)> { cell };
+                while (cell != start) path.Insert(0, cell = before[cell]);
+                return path;
+            }
+            foreach (var next in new[] { (cell.x + 1, cell.y), (cell.x - 1, cell.y), (cell.x, cell.y + 1), (cell.x, cell.y - 1) })
+            {
+                if (!before.ContainsKey(next) && floor.GetTile(new Vector3Int(next.Item1, next.Item2, 0)) != null && (next == end || !blocked.Contains(next)))
+                {
+                    before[next] = cell;
+                    queue.Enqueue(next);
+                }
+            }
+        }
+        return new List<(int x, int y)>();
+    }
+
+    /// <summary>
+    /// Walks with the keys until the hero is within stop of the point, along the floor: to the
+    /// middle of the next cell on the way while more than one lies between.
     /// </summary>
     public static void Walk(GameSession g, Func<Vector3> to, float stop = 0.3f, int steps = 200)
     {
@@ -784,7 +821,8 @@ static class DungeonPlay
             Vector3 d = to() - Hero.transform.position;
             d.z = 0f;
             if (d.magnitude < stop) return;
-            Step(g, to());
+            var path = Path(Hero.transform.position, to());
+            Step(g, path.Count > 2 ? new Vector3(path[1].x, path[1].y, 0f) : to());
         }
         Assert.Fail("could not walk to " + to() + " from " + Hero.transform.position);
     }

@@ -161,6 +161,10 @@ public class StartMenuTests
         // The arena: the mentor waits at its entry; the mini-boss shows itself and the fight starts.
         DungeonPlay.Walk(g, 51f, 33f);
         DungeonPlay.Walk(g, 51f, 23f);
+        // The door at the arena's entry is shut but not locked: the use key opens it.
+        DungeonPlay.Walk(g, 53f, 23f);
+        g.Run("key Space");
+        Assert.True(tutorial.door4.Opened.activeInHierarchy);
         DungeonPlay.Walk(g, 65f, 23f, 0.5f);
         Assert.Contains("something big is moving ahead of us", g.Run("wait 0.3", "show DialogueSystem"));
         g.Run("key Alpha1", "wait 2");

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: 2D physics without collision response (colliders, Rigidbody2D motion, trigger messages, overlap and ray queries).
+// Stand-in for the Unity engine: 2D physics (colliders, Rigidbody2D motion stopped by static colliders, trigger messages, overlap and ray queries).
 using System;
 using System.Collections.Generic;
 
@@ -134,8 +134,8 @@ namespace UnityEngine
 
         internal static void Reset() => touching = new HashSet<Pair>();
 
-        // One physics step: bodies move by their velocity, then trigger Enter/Stay/Exit messages (a pair needs a trigger
-        // and a Rigidbody2D on at least one side, as in Unity).
+        // One physics step: bodies move by their velocity and are stopped by the static colliders, then trigger
+        // Enter/Stay/Exit messages (a pair needs a trigger and a Rigidbody2D on at least one side, as in Unity).
         internal static void Step(float dt)
         {
             foreach (Rigidbody2D rb in Runtime.bodies.ToArray())
@@ -144,6 +144,9 @@ namespace UnityEngine
             var all = new List<(Collider2D col, Collider2D.Shape shape, Rigidbody2D rb)>();
             foreach (Collider2D c in Runtime.colliders)
                 if (c.live && c.GetShape(out var s)) all.Add((c, s, c.attachedRigidbody));
+            if (Collide(all))
+                for (int i = 0; i < all.Count; i++)
+                    if (all[i].rb != null && all[i].col.GetShape(out var s)) all[i] = (all[i].col, s, all[i].rb);
             var now = new HashSet<Pair>();
             foreach (var d in all)
             {
@@ -160,6 +163,92 @@ namespace UnityEngine
             touching = now;
             foreach (Pair p in before) if (!now.Contains(p)) Message(p, "OnTriggerExit2D");
             foreach (Pair p in now) Message(p, before.Contains(p) ? "OnTriggerStay2D" : "OnTriggerEnter2D");
+        }
+
+        // The project's layer collision matrix: the MonNoBody layer (bodiless mobs) meets no collider.
+        static readonly int s_NoCollision = 1 << LayerMask.NameToLayer("MonNoBody");
+
+        // Collision response of bodies against static colliders only (no forces between bodies): a body's solid
+        // collider that overlaps a solid collider without a body is pushed out along the contact normal, and the
+        // body's velocity loses its part into that surface, so that it slides along it. Returns whether one moved.
+        static bool Collide(List<(Collider2D col, Collider2D.Shape shape, Rigidbody2D rb)> all)
+        {
+            var solids = new List<(Collider2D.Shape shape, float reach)>();
+            foreach (var o in all)
+                if (o.rb == null && !o.col.isTrigger) solids.Add((o.shape, Reach(o.shape)));
+            bool moved = false;
+            foreach (var d in all)
+            {
+                if (d.rb == null || d.col.isTrigger || (s_NoCollision & (1 << d.col.gameObject.layer)) != 0) continue;
+                RigidbodyConstraints2D frozen = d.rb.constraints & RigidbodyConstraints2D.FreezePosition;
+                if (frozen == RigidbodyConstraints2D.FreezePosition) continue;
+                Collider2D.Shape shape = d.shape;
+                float reach = Reach(shape);
+                foreach (var o in solids)
+                {
+                    if ((o.shape.center - shape.center).sqrMagnitude >= (reach + o.reach) * (reach + o.reach)) continue;
+                    if (!Contact(shape, o.shape, out Vector2 normal, out float depth)) continue;
+                    Vector2 push = normal * depth;
+                    if ((frozen & RigidbodyConstraints2D.FreezePositionX) != 0) push.x = 0f;
+                    if ((frozen & RigidbodyConstraints2D.FreezePositionY) != 0) push.y = 0f;
+                    d.rb.transform.position += (Vector3)push;
+                    shape.center += push;
+                    float into = Vector2.Dot(d.rb.velocity, normal);
+                    if (into < 0f) d.rb.velocity -= normal * into;
+                    moved = true;
+                }
+            }
+            return moved;
+        }
+
+        static float Reach(Collider2D.Shape s) => s.circle ? s.radius : s.half.magnitude;
+
+        // How deep shape a sinks into shape b, and the way out for a (the unit normal from b towards a).
+        static bool Contact(Collider2D.Shape a, Collider2D.Shape b, out Vector2 normal, out float depth)
+        {
+            Vector2 d = a.center - b.center;
+            if (a.circle && b.circle)
+            {
+                float m = d.magnitude;
+                normal = m > 1e-6f ? d / m : Vector2.up;
+                depth = a.radius + b.radius - m;
+                return depth > 0f;
+            }
+            if (a.circle || b.circle)
+            {
+                Collider2D.Shape circle = a.circle ? a : b, box = a.circle ? b : a;
+                float side = a.circle ? 1f : -1f;
+                d *= side;
+                float x = Vector2.Dot(d, box.axisX), y = Vector2.Dot(d, box.axisY);
+                float cx = Mathf.Clamp(x, -box.half.x, box.half.x), cy = Mathf.Clamp(y, -box.half.y, box.half.y);
+                if (cx != x || cy != y)
+                {
+                    Vector2 away = box.axisX * (x - cx) + box.axisY * (y - cy);
+                    float m = away.magnitude;
+                    normal = away / m * side;
+                    depth = circle.radius - m;
+                }
+                else if (box.half.x - Math.Abs(x) < box.half.y - Math.Abs(y))
+                {
+                    normal = box.axisX * (x < 0f ? -side : side);
+                    depth = box.half.x - Math.Abs(x) + circle.radius;
+                }
+                else
+                {
+                    normal = box.axisY * (y < 0f ? -side : side);
+                    depth = box.half.y - Math.Abs(y) + circle.radius;
+                }
+                return depth > 0f;
+            }
+            normal = Vector2.zero;
+            depth = float.PositiveInfinity;
+            foreach (Vector2 axis in new[] { a.axisX, a.axisY, b.axisX, b.axisY })
+            {
+                float along = Vector2.Dot(d, axis), overlap = Extent(a, axis) + Extent(b, axis) - Math.Abs(along);
+                if (overlap <= 0f) return false;
+                if (overlap < depth) { depth = overlap; normal = along < 0f ? -axis : axis; }
+            }
+            return true;
         }
 
         static void Message(Pair p, string name)
