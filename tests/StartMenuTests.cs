@@ -110,6 +110,13 @@ public class StartMenuTests
         g.Run("key Space", "wait 1", "key Space", "wait 1", "key Space", "wait 1");
         Assert.Equal(LocationManager_TutorialLight.States.MoveToMe, tutorial.state);
         Assert.Contains("Go to the Mentor", g.Run("show"));
+        // The way on to the stairs is shut: along the hall's south side (clear of the mentor) to
+        // its east end and up to the first door, which fills its doorway and stops the hero.
+        DungeonPlay.Walk(g, 22.5f, 10f);
+        DungeonPlay.Walk(g, 30f, 10f);
+        DungeonPlay.Walk(g, 30f, 14f);
+        g.Run("key D 120");
+        Assert.InRange(DungeonPlay.Hero.transform.position.x, 29.7f, 30.3f);
 
         // Walking up to the mentor opens his dialogue; its answer starts the dummy fight and unlocks
         // the quick attack.

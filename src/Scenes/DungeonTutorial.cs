@@ -51,11 +51,11 @@ public static class DungeonTutorial
         Trigger(new Vector2(28f, 15.5f), 1.5f, lm, "MentorMoveToMe");
 
         // Doors.
-        lm.door = Door(new Vector2(31f, 15f), true, false);
-        lm.door2 = Door(new Vector2(42f, 38f), true, false);
-        lm.door3 = Door(new Vector2(51f, 31f), true, false);
-        lm.door4 = Door(new Vector2(54f, 23f), false, false);
-        lm.door5 = Door(new Vector2(70f, 24f), true, false);
+        lm.door = Door(new Vector2(31f, 15f), new Vector2(1f, 3f), true, false);
+        lm.door2 = Door(new Vector2(42f, 38f), new Vector2(1f, 3f), true, false);
+        lm.door3 = Door(new Vector2(51f, 31f), new Vector2(3f, 1f), true, false);
+        lm.door4 = Door(new Vector2(54f, 23f), new Vector2(1f, 3f), false, false);
+        lm.door5 = Door(new Vector2(70f, 24f), new Vector2(1f, 3f), true, false);
 
         // The rats' rooms.
         Trigger(new Vector2(34f, 31f), 1f, lm, "TeleportMentor_1");
@@ -124,10 +124,10 @@ public static class DungeonTutorial
     }
 
     /// <summary>
-    /// A door used through the use button (UO_Door): shut, it is a wall cell that blocks sight
-    /// and arrows; open, a passage.
+    /// A door used through the use button (UO_Door): shut, it fills its doorway (size) like the
+    /// wall and blocks the way, sight and arrows; open, a passage.
     /// </summary>
-    static UO_Door Door(Vector2 position, bool locked, bool open)
+    static UO_Door Door(Vector2 position, Vector2 size, bool locked, bool open)
     {
         GameObject go = SceneKit.Object("Door");
         go.transform.position = position;
@@ -142,7 +142,7 @@ public static class DungeonTutorial
         door.Closed = SceneKit.Object("Closed", go.transform);
         door.Closed.layer = DungeonPrefabs.ObstaclesLayer;
         SceneKit.Add<SpriteRenderer>(door.Closed).sprite = SceneKit.Blank;
-        SceneKit.Add<BoxCollider2D>(door.Closed).size = Vector2.one;
+        SceneKit.Add<BoxCollider2D>(door.Closed).size = size;
         door.Opened.SetActive(open);
         door.Closed.SetActive(!open);
         return door;
