@@ -83,6 +83,8 @@ public static class HostCommands
         Toggle toggle = button == null ? UnityEngine.Object.FindObjectsOfType<Toggle>().FirstOrDefault(t => t.gameObject.name == name) : null;
         Selectable target = button != null ? button : toggle;
         if (target == null) { output.WriteLine("no active button " + name); return; }
+        // A disabled component takes no click (Unity's EventSystem skips it), nor does a non-interactable one.
+        if (!target.enabled) { output.WriteLine((button != null ? "button " : "toggle ") + name + " is disabled"); return; }
         if (!target.interactable) { output.WriteLine((button != null ? "button " : "toggle ") + name + " is not interactable"); return; }
         // A pointer click selects the control first, as Unity's EventSystem does.
         if (UnityEngine.EventSystems.EventSystem.current != null)

@@ -193,7 +193,11 @@ public class BaseTests
     public void Job15_ResetAllProgress()
     {
         using var g = new GameSession(Play.NewGameProfile());
-        g.Run("wait 3", "click ButtonSettings", "click ButtonResetAll");
+        g.Run("wait 3", "click Building_hsptl", "click ButtonSettings");
+        // With the settings open the buildings' buttons are off: a click selects none.
+        Assert.Contains("button Building_war is disabled", g.Run("click Building_war"));
+        Assert.Contains("BuildingName: Hospital", g.Run("show BuildingInfo"));
+        g.Run("click ButtonResetAll");
         Assert.DoesNotContain("no active object", g.Run("show ResetWarning"));
         g.Run("click ButtonResetCancel");
         Assert.Contains("no active object ResetWarning", g.Run("show ResetWarning"));
