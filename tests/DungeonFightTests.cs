@@ -580,8 +580,10 @@ public class DungeonFightTests
         Assert.Equal(c.Factions.HumanNoFriendly, trader.faction);
 
         // On a floor, an urn's burst poisons the hero who breaks it.
+        Seed(30);
         g.Run("scene floor_catacombs", "wait 1");
-        Container urn = UnityEngine.Object.FindObjectsOfType<Container>().Where(u => u.name.StartsWith("Urn")).OrderBy(u => (u.transform.position - Hero.transform.position).sqrMagnitude).First();
+        Container urn = UnityEngine.Object.FindObjectsOfType<Container>().Where(u => u.name.StartsWith("Urn"))
+            .Select(u => (u, n: DungeonPlay.Path(Hero.transform.position, u.transform.position).Count)).Where(p => p.n > 0).OrderBy(p => p.n).First().u;
         at = urn.transform.position;
         Walk(g, () => at, 0.7f);
         Aim(g, at);
