@@ -487,11 +487,15 @@ public class DungeonFightTests
         GameManager gm = GameManager.Instance;
         ItemDrop[] coins = UnityEngine.Object.FindObjectsOfType<ItemDrop>().Where(d => d.effect == ItemDrop.DropEffect.ADD_GOLD).ToArray();
         Assert.Equal(170, coins.Sum(c => c.Value));
-        // The row of coins at y 7.5, from x 5 to 9.
+        // The row of coins at y 7.5, from x 5 to 9. Those within two units roll to the hero: from
+        // below its middle the four inner ones are taken, the outer two stay.
+        Walk(g, () => new Vector3(7f, 6.3f, 0f), 0.1f);
+        g.Run("wait 2");
+        Assert.Equal(4, coins.Count(c => !c.gameObject.activeInHierarchy));
         Walk(g, () => new Vector3(4.5f, 7.5f, 0f), 0.1f);
         Walk(g, () => new Vector3(9.5f, 7.5f, 0f), 0.1f);
-        Assert.All(coins, c => Assert.False(c.gameObject.activeInHierarchy));
         g.Run("wait 3");
+        Assert.All(coins, c => Assert.False(c.gameObject.activeInHierarchy));
         Assert.Equal(170, gm.curMoney);
         Assert.Equal("170", gm.curMoneyText.text);
         g.AssertNoException();
@@ -554,8 +558,10 @@ public class DungeonFightTests
         Vector3 at = coffin.transform.position;
         Walk(g, () => at + new Vector3(0f, -0.7f, 0f), 0.1f);
         Aim(g, at);
+        // The nearby coins of the room roll to the hero first.
+        g.Run("wait 3");
         Seed(30);
-        int drops = UnityEngine.Object.FindObjectsOfType<ItemDrop>().Length;
+        int drops = UnityEngine.Object.FindObjectsOfType<ItemDrop>().Length, money = gm.curMoney;
         // Four points of health: a swing takes one.
         for (int i = 0; i < 3; i++) g.Run("key Mouse0", "wait 0.4");
         Assert.True(coffin != null && coffin.hp == 1f);
@@ -565,7 +571,7 @@ public class DungeonFightTests
         Assert.Equal(1, FileBasedPrefs.GetInt("coffins"));
         // Its loot: on the floor around it, or (gold) already in the purse.
         g.Run("wait 2");
-        Assert.True(UnityEngine.Object.FindObjectsOfType<ItemDrop>().Count(d => (d.transform.position - at).magnitude < 1.5f) > 0 || gm.curMoney > 0);
+        Assert.True(UnityEngine.Object.FindObjectsOfType<ItemDrop>().Count(d => (d.transform.position - at).magnitude < 1.5f) > 0 || gm.curMoney > money);
 
         // In the shop, breaking the trader's barrel (two hits) turns the trader hostile.
         g.Run("scene _shop", "wait 1");

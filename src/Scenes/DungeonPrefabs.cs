@@ -190,8 +190,12 @@ public static class DungeonPrefabs
         for (int i = 0; i < values.Length; i++)
         {
             Coins[i] = ComposeDrop("Coin" + (i + 1), ItemDrop.DropEffect.ADD_GOLD, values[i], 1);
+            // Coins and gems roll toward a hero who comes within two units (MoveToPlayer, on the
+            // pick-up trigger: it moves its parent).
+            SceneKit.Add<MoveToPlayer>(Coins[i].transform.GetChild(1).gameObject);
         }
         Gem = ComposeDrop("Gem", ItemDrop.DropEffect.ADD_CRYSTALL, 1, 0);
+        SceneKit.Add<MoveToPlayer>(Gem.transform.GetChild(1).gameObject);
         HealDrop = ComposeDrop("HealDrop", ItemDrop.DropEffect.ADD_HP, 10, 3);
         StaminaDrop = ComposeDrop("StaminaDrop", ItemDrop.DropEffect.ADD_ST, 10, 2);
         // The floors' event item (GameManager.dropOnThisFloor): a rare roll on a mob's loot, found once.
