@@ -678,19 +678,21 @@ public class DungeonFightTests
     {
         // A worn leather cap (price 300, +10 % for shop level 2) and two potions in the bag.
         (string, object)[] prefs = { ("bld_shop", 2), ("leatherCap", 120), ("potionHP", 3) };
-        void ToTheTrader(GameSession g)
+        void ToTheTrader(GameSession g, string key)
         {
             Vector3 trader = UnityEngine.Object.FindObjectOfType<UO_Shop>().transform.position;
             Walk(g, () => trader + new Vector3(0f, -0.9f, 0f), 0.1f);
             Assert.True(GameManager.Instance.UseButton.gameObject.activeInHierarchy);
-            g.Run("key Space");
+            // The gamepad's shop button shows beside the trader; it opens the sale as the use key does.
+            Assert.DoesNotContain("no active object", g.Run("show ShopButton"));
+            g.Run("key " + key);
             Assert.Equal(GameManager.ScreenStates.INVENTORY, GameManager.Instance.screenState);
             Assert.True(GameManager.Instance.Inventory.sell);
         }
         using (var g = InScene("_shop", prefs.Append(("bld_trader", 3)).ToArray()))
         {
             GameManager gm = GameManager.Instance;
-            ToTheTrader(g);
+            ToTheTrader(g, "Space");
             // Potions are not bought.
             g.Run("click Slot0");
             Assert.Equal("potionHP", Hero.inventory[0].Name);
@@ -712,7 +714,7 @@ public class DungeonFightTests
         // Below trader level 3, equipment is not bought.
         using (var g = InScene("_shop", prefs.Append(("bld_trader", 2)).ToArray()))
         {
-            ToTheTrader(g);
+            ToTheTrader(g, "JoystickButton3");
             g.Run("click EquipHead", "click ButtonEquip", "click Slot1");
             Assert.Equal("leatherCap", Hero.inventory[1].Name);
             Assert.Contains("no active button ButtonSell", g.Run("click ButtonSell"));

@@ -592,6 +592,11 @@ public static class DungeonCreatures
         UsableObject shop = SceneKit.Add<UsableObject>(counter);
         shop.Icon = SceneKit.Blank;
         SceneKit.Add<UO_Shop>(counter);
+        // On the same trigger, the gamepad's way to the sale (ShopTrigger): the hint of its button
+        // over the trader shows while the hero stands there.
+        ShopTrigger gamepadShop = SceneKit.Add<ShopTrigger>(counter);
+        gamepadShop.ShopButton = MakeSprite(counter.transform, "ShopButton").gameObject;
+        gamepadShop.ShopButton.SetActive(false);
 
         // A mercenary for hire: a friendly mob whose hiring trigger is a child (hiring switches it
         // off), culled or levelled by MercenaryController when it appears.
