@@ -337,7 +337,12 @@ public class DungeonPlayTests
     [Fact]
     public void Job41_RightTopPanelTabsMinimapZoomAndTheFullMap()
     {
-        using var g = DungeonPlay.OnFloor(1, ("bld_map", 1), ("maxRaids", 7));
+        using var g = DungeonPlay.OnFloor(1, ("bld_map", 2), ("maxRaids", 7));
+        // The second level of the map house marks the hero and the mobs (red), not yet the containers.
+        SpriteRenderer Mark(Component c) => c.GetComponentsInChildren<SpriteRenderer>().SingleOrDefault(r => r.name.StartsWith("MinimapIcon"));
+        Assert.NotNull(Mark(Hero));
+        Assert.All(GM.mobsGo, m => Assert.Equal(Color.red, Mark(m.transform).color));
+        Assert.All(UnityEngine.Object.FindObjectsOfType<Container>(), c => Assert.Null(Mark(c)));
         UI_RightTopBar bar = Live<UI_RightTopBar>();
         Assert.Equal(UI_RightTopBar.States.disabled, bar.cur_state);
         g.Run("click ButtonRTB_Map");

@@ -66,7 +66,7 @@ public static class DungeonPrefabs
 
     // ---- UI -----------------------------------------------------------------------------------------
 
-    public static GameObject EffectIcon, EffectRow, SlotCount, PetRow, AnswerButton, QuestButton, Minimap;
+    public static GameObject EffectIcon, EffectRow, SlotCount, PetRow, AnswerButton, QuestButton, Minimap, MinimapIcon;
 
     public static void Compose()
     {
@@ -469,5 +469,8 @@ public static class DungeonPrefabs
         MinimapController minimap = SceneKit.Add<MinimapController>(Minimap);
         minimap._ffc = SceneKit.Add<FollowForCharacter>(Minimap);
         SceneKit.Add<Camera>(SceneKit.Object("MinimapCamera", Minimap.transform)).orthographicSize = 10f;
+
+        // The mark a MinimapTarget puts under what the minimap shows (its colour is set there).
+        MinimapIcon = Thing("MinimapIcon");
     }
 }

@@ -91,6 +91,7 @@ public static class DungeonScenes
         DungeonCreatures.Compose();
         ComposeTiles();
         FinishPets();
+        MarkOnMinimap();
 
         // The poison effect the hero switches on and off (Character.FixedUpdate) is the camera's.
         SceneKit.Add<UnityStandardAssets.ImageEffects.ContrastStretch>(Prefabs.Camera);
@@ -182,6 +183,41 @@ public static class DungeonScenes
             mob.attackCD = 0.6f;
             mob.bloodParticle = DungeonPrefabs.Particles;
         }
+    }
+
+    /// <summary>
+    /// What the minimap marks (MinimapTarget, its icon gated by the map house, "bld_map"): the
+    /// heroes; the mobs and bosses from level 2; the containers, the altar and the stairs from
+    /// level 3; the mentor, the trader, the mercenary and the pets always.
+    /// </summary>
+    static void MarkOnMinimap()
+    {
+        foreach (GameObject hero in DungeonCreatures.Characters)
+        {
+            Mark(hero, MinimapTarget.MinimapTypes.character);
+        }
+        List<GameObject> mobs = new List<GameObject>(DungeonCreatures.Mobs.Values) { DungeonCreatures.RatKing, DungeonCreatures.Paladin, DungeonCreatures.Kraken };
+        foreach (GameObject mob in mobs)
+        {
+            Mark(mob, mob.GetComponent<Mob>().faction == c.Factions.Monster ? MinimapTarget.MinimapTypes.enemy : MinimapTarget.MinimapTypes.friendly);
+        }
+        GameObject[] places = { DungeonPrefabs.Barrel, DungeonPrefabs.Crate, DungeonPrefabs.Chest, DungeonPrefabs.Coffin, DungeonPrefabs.Urn, DungeonPrefabs.Altar, DungeonPrefabs.Stairs };
+        foreach (GameObject place in places)
+        {
+            Mark(place, MinimapTarget.MinimapTypes.environment);
+        }
+        List<GameObject> friends = new List<GameObject>(Prefabs.Pets) { DungeonCreatures.Trader, DungeonCreatures.Mentor };
+        foreach (GameObject friend in friends)
+        {
+            Mark(friend, MinimapTarget.MinimapTypes.friendly);
+        }
+    }
+
+    static void Mark(GameObject go, MinimapTarget.MinimapTypes type)
+    {
+        MinimapTarget target = SceneKit.Add<MinimapTarget>(go);
+        target.MinimapIcon = DungeonPrefabs.MinimapIcon;
+        target.minimapType = type;
     }
 
     // ---- the common part --------------------------------------------------------------------------
