@@ -602,6 +602,12 @@ public class DungeonPlayTests
         DungeonPlay.Walk(g, stairs.position.x, stairs.position.y - 1f);
         g.Run("frames 2");
         Assert.False(image.activeInHierarchy);
+
+        // A selected settings toggle explains itself in the player's language.
+        g.Run("key Escape", "click ButtonSettings", "click ToggleCamShake");
+        Assert.Equal("The camera shakes at heavy blows.", Play.Shown(g, "Tip(Clone)", "Tip(Clone)"));
+        g.Run("click ButtonRussian", "click main_blood");
+        Assert.Equal("Раны кровоточат и оставляют пятна крови.", Play.Shown(g, "Tip(Clone)", "Tip(Clone)"));
         g.AssertNoException();
     }
 

@@ -81,6 +81,7 @@ public static class DungeonHud
         BuildPause(ui, gm);
         BuildInventory(ui, gm);
         BuildDeathScreen(ui, gm);
+        BuildTips(canvas, gm);
 
         popup.PopupTextGO = Prefabs.PopupText;
         popup.PopupContainer = SceneKit.UI(ui, "Popups").transform;
@@ -410,6 +411,46 @@ public static class DungeonHud
         gm.defaultSkillScale = 1f;
         gm.defaultSkillAlpha = 0.8f;
         Worded(input, "ButtonStickSettings", () => GameManager.Instance.StickSettings(true), "Move the buttons", "Передвинуть кнопки");
+    }
+
+    /// <summary>
+    /// The scene's tooltip (TipsManager on the canvas) and a one-line tip on each toggle of the
+    /// settings, shown while the toggle is selected or under the pointer.
+    /// </summary>
+    static void BuildTips(GameObject canvas, GameManager gm)
+    {
+        TipsManager tips = SceneKit.Add<TipsManager>(canvas);
+        tips.tipPrefab = DungeonPrefabs.Tip;
+        tips.canvasTransform = canvas.transform;
+
+        SettingsManager s = gm.settings;
+        Tip(s.main_blood, "Wounds bleed and leave stains of blood.", "Раны кровоточат и оставляют пятна крови.");
+        Tip(s.main_autoGetDrop, "Loot is picked up by walking over it.", "Добыча подбирается, когда по ней проходишь.");
+        Tip(s.vid_shadows, "Creatures cast shadows.", "Существа отбрасывают тени.");
+        Tip(s.vid_otherLight, "Torches and other lights shine.", "Факелы и другие огни светят.");
+        Tip(s.vid_efPoisn, "The screen fades while the hero is poisoned.", "Экран блекнет, пока герой отравлен.");
+        Tip(gm.toggleImEffects, "Effects over the whole picture.", "Эффекты поверх всего изображения.");
+        Tip(gm.toggleShowFPS, "Shows the frames per second.", "Показывает число кадров в секунду.");
+        Tip(gm.togglePopups, "Damage and rewards float up as numbers.", "Урон и награды всплывают числами.");
+        Tip(gm.toggleCamShake, "The camera shakes at heavy blows.", "Камера трясётся от сильных ударов.");
+        Tip(gm.toggleFloats, "Floating numbers keep their fractions.", "Всплывающие числа показываются с дробями.");
+        Tip(gm.toggleDirArrow, "An arrow points to the stairs of a cleared floor.", "Стрелка указывает на лестницу зачищенного этажа.");
+        Tip(gm.toggleCamOffset, "The camera looks ahead of the hero.", "Камера смотрит вперёд героя.");
+        Tip(gm.toggleFPS_limit, "At most 30 frames per second, to save power.", "Не больше 30 кадров в секунду, чтобы беречь заряд.");
+        Tip(gm.toggleHideUI, "Hides the on-screen buttons.", "Скрывает кнопки на экране.");
+        Tip(gm.toggleMinUI, "Shows smaller on-screen buttons.", "Показывает кнопки на экране поменьше.");
+        Tip(gm.toggleHideUI2, "Hides the on-screen buttons.", "Скрывает кнопки на экране.");
+        Tip(gm.toggleMinUI2, "Shows smaller on-screen buttons.", "Показывает кнопки на экране поменьше.");
+        Tip(gm.toggleAutoTarget, "The nearest foe becomes the target by itself.", "Ближайший враг сам становится целью.");
+        Tip(gm.toggleMouseTarget, "The hero faces the mouse pointer.", "Герой поворачивается к указателю мыши.");
+        Tip(gm.toggleTargetCursor, "A cursor marks the locked target.", "Курсор отмечает выбранную цель.");
+    }
+
+    static void Tip(Toggle toggle, string en, string ru)
+    {
+        TipOnSelect tip = SceneKit.Add<TipOnSelect>(toggle);
+        tip.text_EN = en;
+        tip.text_RU = ru;
     }
 
     // ---- inventory ----------------------------------------------------------------------------------

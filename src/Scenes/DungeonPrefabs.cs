@@ -66,7 +66,7 @@ public static class DungeonPrefabs
 
     // ---- UI -----------------------------------------------------------------------------------------
 
-    public static GameObject EffectIcon, EffectRow, SlotCount, PetRow, AnswerButton, QuestButton, Minimap, MinimapIcon;
+    public static GameObject EffectIcon, EffectRow, SlotCount, PetRow, AnswerButton, QuestButton, Minimap, MinimapIcon, Tip;
 
     public static void Compose()
     {
@@ -472,5 +472,9 @@ public static class DungeonPrefabs
 
         // The mark a MinimapTarget puts under what the minimap shows (its colour is set there).
         MinimapIcon = Thing("MinimapIcon");
+
+        // The scene's one tooltip (TipsManager.tipPrefab).
+        Tip = UIPrefab("Tip");
+        SceneKit.Add<Text>(Tip);
     }
 }
