@@ -104,7 +104,7 @@ public class DungeonPlayTests
     {
         // The treasury's chests, coffin and crates are broken and their loot gathered: two plain
         // leather armours among it.
-        using var g = DungeonPlay.OnFloor(8, ("backpack", 2));
+        using var g = DungeonPlay.OnFloor(21, ("backpack", 2));
         g.Run("scene _treasury1", "wait 0.5");
         Character hero = Hero;
         Assert.Equal(2, hero.inv_mod);
@@ -297,7 +297,7 @@ public class DungeonPlayTests
     public void Job40_ADailyQuestIsFollowedAndCompletedByKillsInTheRun()
     {
         // The base gives the day's three quests (its first: kill four animals), then the run starts.
-        using var g = DungeonPlay.Session(6, ("maxRaids", 7));
+        using var g = DungeonPlay.Session(40, ("maxRaids", 7));
         g.Run("wait 3", "click ButtonQuestsClose", "click ButtonNext", "wait 2", "click ButtonNext", "wait 4");
         Assert.Equal("floor_catacombs", Host.ActiveScene);
         Assert.StartsWith("1~animal*", FileBasedPrefs.GetString("radiantToday"));

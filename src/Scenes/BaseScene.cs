@@ -8,7 +8,8 @@ using UnityEngine.UI;
 /// button and its flying coins, the daily quests (QuestManager, three QuestBaseMenuButton rows),
 /// the daily XP panel, the settings screen (SettingsManager, key bindings, save and load), the
 /// windows (reset, exit, community, rating, Ultimate, load and save results), BaseChangelog,
-/// BasePromotions, Help, TutorialManager and the PopupTextManager of the coins' texts.
+/// BasePromotions, Help, TutorialManager, the PopupTextManager of the coins' texts, the gamepad
+/// hints and the dated banners.
 /// </summary>
 public static class BaseScene
 {
@@ -92,6 +93,7 @@ public static class BaseScene
         bm.updText = SceneKit.Text(info.transform, "BuildingUpgrade");
         bm.iconImage = SceneKit.Image(info.transform, "BuildingIcon");
         Button buy = SceneKit.Button(info.transform, "ButtonBuy", bm.ButBuy);
+        GamepadHint(buy);
         bm.butBuyText = SceneKit.Text(buy.transform, "BuyText");
         bm.butPriceText = SceneKit.Text(buy.transform, "BuyPrice");
         bm.butTimeText = SceneKit.Text(info.transform, "BuyTime");
@@ -102,11 +104,12 @@ public static class BaseScene
         SceneKit.Animator(bm.btnGold.gameObject);
         bm.imgGold = SceneKit.Image(bm.btnGold.transform, "GoldFill");
         bm.txtGold = SceneKit.Text(bm.btnGold.transform, "GoldText");
+        GamepadHint(bm.btnGold);
         bm.goldGo = Prefabs.Coin;
         bm.coinsMainPosition = new Vector2(0f, -200f);
 
         // The main buttons.
-        SceneKit.Button(ui, "ButtonNext", bm.ButNext, "ui_characters");
+        GamepadHint(SceneKit.Button(ui, "ButtonNext", bm.ButNext, "ui_characters"));
         SceneKit.Button(ui, "ButtonSettings", () => bm.ShowSettings(true), "ui_settings");
         Button questsButton = SceneKit.Button(ui, "ButtonQuests", () => bm.ShowDailyQuests(true), "ui_dailyQuests");
         bm.NewQuestGo = SceneKit.Panel(questsButton.transform, "NewQuests");
@@ -116,6 +119,15 @@ public static class BaseScene
         Button support = SceneKit.Button(ui, "ButtonSupport", bm.SupportMessage);
         bm.InviteRateInd = SceneKit.Image(support.transform, "InviteRateInd").gameObject;
         bm.UltimateButton = SceneKit.Button(ui, "ButtonUltimate", bm.ShowUltimateInvite).gameObject;
+        // Its discount banner, shown only in the sale's week (Temp_Nov2017_discount).
+        GameObject discount = SceneKit.Panel(bm.UltimateButton.transform, "DiscountBanner");
+        SceneKit.Add<Temp_Nov2017_discount>(discount);
+        SceneKit.Wording(discount.transform, "DiscountText", "Sale!", "Скидка!");
+        // The autumn banner of the bonus experience (Character.AddXP), shown in its window
+        // (TempXP_Bonus).
+        GameObject xpBonus = SceneKit.Panel(ui, "XPBonusBanner");
+        SceneKit.Add<TempXP_Bonus>(xpBonus);
+        SceneKit.Wording(xpBonus.transform, "XPBonusText", "+30% experience until November 1!", "+30% опыта до 1 ноября!");
         SceneKit.Button(ui, "ButtonExitGame", bm.ButtonShowExitWarning, "ui_exit");
         bm.butImageClosed = SceneKit.Blank;
         bm.butImageOpened = SceneKit.Blank;
@@ -184,6 +196,15 @@ public static class BaseScene
             bm.buildingsDB.Add(b);
         }
         bm.def_building = bm.buildingsDB[0].gameObject;
+    }
+
+    /// <summary>
+    /// The picture of the gamepad button that also presses this button (BaseManager's gamepad
+    /// keys), shown only to a player who chose the gamepad (ActiveIfGamepad).
+    /// </summary>
+    static void GamepadHint(Button button)
+    {
+        SceneKit.Add<ActiveIfGamepad>(SceneKit.Image(button.transform, "GamepadHint"));
     }
 
     static void DailyQuests(BaseManager bm, Transform ui)
@@ -297,7 +318,7 @@ public static class BaseScene
         log.version = "1.0";
         log.Changelog_EN = "The guild opens its doors.";
         log.Changelog_RU = "Гильдия открывает свои двери.";
-        SceneKit.Button(go.transform, "ButtonChangelog", log.ShowChangelog, "ui_changelog");
+        GamepadHint(SceneKit.Button(go.transform, "ButtonChangelog", log.ShowChangelog, "ui_changelog"));
 
         log.ChangelogOBJ = SceneKit.Panel(go.transform, "ChangelogPanel");
         log.title = SceneKit.Text(log.ChangelogOBJ.transform, "ChangelogTitle");
