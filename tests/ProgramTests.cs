@@ -20,7 +20,8 @@ public class ProgramTests
         Assert.Contains("Message: Catacombs lvl1", output);
         Assert.Contains("Message: FLOOR CLEARED", output);
         Assert.Contains("Message: Catacombs lvl2", output);
-        Assert.EndsWith("CoinsText: 400", output.TrimEnd());
+        // The idle gold, and whatever coins rolled to the hero in the fight.
+        Assert.Matches(@"CoinsText: (4\d\d|[5-9]\d\d|\d{4,})$", output.TrimEnd());
         Assert.True(File.Exists(Path.Combine(folder, "Persistent", "FileBasedPrefs.json")));
     }
 }
