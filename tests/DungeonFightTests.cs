@@ -830,6 +830,8 @@ public class DungeonFightTests
     {
         using var g = OnFloor(("bld_necr", 1), ("curChar", 5), ("curSkill5_spc", 0), ("skill_necrSpec_Skeletons", 6));
         Character hero = Hero;
+        // The floor's mobs are cleared first (the cheat), so that no kill of the summons pays.
+        g.Run("call GameManager.KillThemAll", "wait 2");
         Mob[] Skeletons() => UnityEngine.Object.FindObjectsOfType<Mob>().Where(m => m.creatureID == "skeleton" && m.faction == c.Factions.Player).ToArray();
         // The special (middle button) pressed and let go: a skeleton of its level, for 14 stamina.
         float st = hero.ST_cur;

@@ -105,6 +105,7 @@ public class DungeonPlayTests
         // The treasury's chests, coffin and crates are broken and their loot gathered: two plain
         // leather armours among it.
         using var g = DungeonPlay.OnFloor(21, ("backpack", 2));
+        DungeonPlay.Seed(16);
         g.Run("scene _treasury1", "wait 0.5");
         Character hero = Hero;
         Assert.Equal(2, hero.inv_mod);
@@ -619,6 +620,8 @@ public class DungeonPlayTests
         // The sixth floor passed in this run, the fourth of the catacombs: runes lie there.
         using var g = DungeonPlay.InScene("floor_catacombs", 4, new[] { ("curDeep", 4), ("realDeep", 6) });
         Character hero = Hero;
+        // The floor's mobs are cleared first (the cheat), so that only the traps hurt.
+        g.Run("call GameManager.KillThemAll", "wait 2");
         TrapRune rune = UnityEngine.Object.FindObjectsOfType<TrapRune>().Select(t => (t, way: DungeonPlay.Path(hero.transform.position, t.transform.position).Count))
             .Where(t => t.way > 0).OrderBy(t => t.way).First().t;
         // 6, plus the depth times 0.8 to 1.2.
@@ -636,7 +639,8 @@ public class DungeonPlayTests
         Assert.Equal(hp - damage, hero.HP_cur, 0.2f);
         Assert.Contains(hero.buffsList, e => e is Debuff && ((Debuff)e).debuffType == DebuffTypes.Stun);
 
-        TrapSpikesTrigger spikes = UnityEngine.Object.FindObjectsOfType<TrapSpikesTrigger>().OrderBy(t => (t.transform.position - hero.transform.position).sqrMagnitude).First();
+        TrapSpikesTrigger spikes = UnityEngine.Object.FindObjectsOfType<TrapSpikesTrigger>().Select(t => (t, way: DungeonPlay.Path(hero.transform.position, t.transform.position).Count))
+            .Where(t => t.way > 0).OrderBy(t => t.way).First().t;
         at = spikes.transform.position;
         DungeonPlay.Walk(g, () => at, 1.2f);
         // The step that brings the hero onto them (within the two bodies' radii) costs their damage.
@@ -889,8 +893,11 @@ static class DungeonPlay
             }
             else
             {
+                // Along the floor, round walls and containers; a foe with no way to it is left alone.
+                var path = Path(me, foe.transform.position);
+                if (path.Count == 0) { missed[foe] = 3; continue; }
                 Aim(g, foe.transform.position);
-                Step(g, foe.transform.position);
+                Step(g, path.Count > 2 ? new Vector3(path[1].x, path[1].y, 0f) : foe.transform.position);
             }
         }
         return false;
