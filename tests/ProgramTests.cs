@@ -19,7 +19,8 @@ public class ProgramTests
         Assert.Contains("ClassTitle: Warrior", output);
         Assert.Contains("Message: Catacombs lvl1", output);
         Assert.Contains("Message: FLOOR CLEARED", output);
-        Assert.Contains("Message: Catacombs lvl2", output);
+        // The stairs lead to the second floor, or now and then to a detour room first.
+        Assert.Matches(@"Message: Catacombs lvl2|scene name: (_shop|_ambush|_treasury1)\s", output);
         // The idle gold, and whatever coins rolled to the hero in the fight.
         Assert.Matches(@"CoinsText: (4\d\d|[5-9]\d\d|\d{4,})$", output.TrimEnd());
         Assert.True(File.Exists(Path.Combine(folder, "Persistent", "FileBasedPrefs.json")));
