@@ -546,6 +546,7 @@ namespace UnityEngine
                 ResumeWhere(Ready);
                 InvokePhase();
                 foreach (Animator a in animators.ToArray()) a.Advance(Time.s_DeltaTime);
+                ParticleSystem.Simulate(Time.s_DeltaTime);
                 Broadcast("LateUpdate");
                 VisibilityPhase();
                 ResumeWhere(co => co.waitingFor is WaitForEndOfFrame);
