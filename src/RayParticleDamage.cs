@@ -6,13 +6,13 @@ public class RayParticleDamage : MonoBehaviour
     public float damage;
 
     /// <summary>
-    /// Any Creature or Container hit receives damage by message, whatever its faction.
+    /// Any Creature or Container hit takes the damage, whatever its faction.
     /// </summary>
     void OnParticleCollision(GameObject other)
     {
         if(other.GetComponent<Creature>() || other.GetComponent<Container>())
         {
-            other.SendMessage("SetDamage", damage);
+            if (other.GetComponent<Creature>()) other.GetComponent<Creature>().SetDamage(damage); else other.GetComponent<Container>().SetDamage(damage);
         }
     }
 }
