@@ -89,6 +89,7 @@ public static class DungeonScenes
     {
         DungeonPrefabs.Compose();
         DungeonCreatures.Compose();
+        DungeonObjects.Compose();
         ComposeTiles();
         FinishPets();
 
@@ -251,19 +252,19 @@ public static class DungeonScenes
         gen.floorMinimap = floorMinimap;
         gen.bgMinimap = bgMinimap;
         gen.stairs = DungeonPrefabs.Stairs;
-        gen.Altars = new GameObject[] { DungeonPrefabs.Altar };
-        gen.destrObjects1 = new GameObject[] { DungeonPrefabs.Barrel, DungeonPrefabs.Urn };
-        gen.destrObjects2 = new GameObject[] { DungeonPrefabs.Crate, DungeonPrefabs.Coffin };
-        gen.destrObjects3 = new GameObject[] { DungeonPrefabs.Chest };
+        gen.Altars = new GameObject[] { DungeonPrefabs.Altar, DungeonObjects.HealthSpring, DungeonObjects.ManaSpring };
+        gen.destrObjects1 = new GameObject[] { DungeonPrefabs.Barrel, DungeonPrefabs.Urn, DungeonObjects.RandomTeleport };
+        gen.destrObjects2 = new GameObject[] { DungeonPrefabs.Crate, DungeonPrefabs.Coffin, DungeonObjects.Sarcophagus };
+        gen.destrObjects3 = new GameObject[] { DungeonPrefabs.Chest, DungeonObjects.MapTable };
         gen.destrObjectsOnWall_1 = new GameObject[] { DungeonPrefabs.Barrel };
         gen.destrObjectsOnWall_2 = new GameObject[] { DungeonPrefabs.Crate };
         gen.destrObjectsOnWall_3 = new GameObject[] { DungeonPrefabs.Chest };
         gen.destrObjectRandomRotation90 = new GameObject[] { DungeonPrefabs.Coffin };
         gen.trapsObjects1 = new GameObject[] { DungeonPrefabs.SpikeTrap };
-        gen.trapsObjects2 = new GameObject[] { DungeonPrefabs.RuneTrap };
-        gen.trapsOnWalls = new GameObject[] { DungeonPrefabs.BoltTrap };
+        gen.trapsObjects2 = new GameObject[] { DungeonPrefabs.RuneTrap, DungeonObjects.TeleportTrap };
+        gen.trapsOnWalls = new GameObject[] { DungeonPrefabs.BoltTrap, DungeonObjects.FlameTrap, DungeonObjects.RayTrap };
         gen.decorations = new GameObject[] { DungeonPrefabs.Decoration };
-        gen.decorOnWalls = new GameObject[] { DungeonPrefabs.WallDecoration };
+        gen.decorOnWalls = new GameObject[] { DungeonPrefabs.WallDecoration, DungeonObjects.Torch };
         gen.shadowPrefab = DungeonPrefabs.WallCell;
         gen.compositeCollider = composite;
         gen.shadowsContainer = shadows;

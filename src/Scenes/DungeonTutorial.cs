@@ -49,6 +49,8 @@ public static class DungeonTutorial
         lm.AxeDrop.GetComponent<ItemDrop>().CanBeRecipe = false;
         lm.AxeDrop.SetActive(false);
         Trigger(new Vector2(28f, 15.5f), 1.5f, lm, "MentorMoveToMe");
+        // A table by the hall's wall whose page tells how to move.
+        Object.Instantiate(DungeonObjects.TutorialTable, new Vector3(18f, 19f, 0f), Quaternion.identity).GetComponent<UO_TableTutorial>().tutorialID = "help_1";
 
         // Doors.
         lm.door = Door(new Vector2(31f, 15f), true, false);
