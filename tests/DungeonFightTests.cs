@@ -87,7 +87,7 @@ public class DungeonFightTests
     /// within stop of it (and done holds): from cell middle to cell middle along the floor, as a
     /// player keeps to the corridors (walls would not hold the hero back here).
     /// </summary>
-    static void Walk(GameSession g, Func<Vector3> to, float stop = 0.5f, float seconds = 20f, Func<bool> done = null)
+    internal static void Walk(GameSession g, Func<Vector3> to, float stop = 0.5f, float seconds = 20f, Func<bool> done = null)
     {
         var floor = UnityEngine.Object.FindObjectOfType<Generation>().tilemap_Floor;
         for (int i = 0; i < seconds * 30; i++)
@@ -578,7 +578,7 @@ public class DungeonFightTests
     // ---- job 31: use world objects --------------------------------------------------------------
 
     [Fact]
-    public void Job31_ADoorIsOfferedOnlyOnceUnlockedAndEachUseTogglesIt()
+    public void Job31_DoorsTablesTorchesAndTeleportsAnswerTheUseButton()
     {
         using var g = AtTheDummy();
         GameManager gm = GameManager.Instance;
@@ -606,8 +606,62 @@ public class DungeonFightTests
         // Stepping away takes the button away.
         Walk(g, () => before, 0.1f);
         Assert.False(gm.UseButton.gameObject.activeInHierarchy);
+        // The hall's table shows its help page.
+        Vector3 table = UnityEngine.Object.FindObjectOfType<UO_TableTutorial>().transform.position;
+        Walk(g, () => table, 0.4f);
+        g.Run("key Space");
+        Assert.Equal("Move with W A S D. Hold Shift to run.", Play.Shown(g, "TextBox", "Message"));
+        g.Run("click ButtonHelpClose");
+
+        // Floors of the tomb, for a player with the map built (the minimap tab open): each is the
+        // first from its seed on with what is used a few steps from the hero.
+        FileBasedPrefs.SetInt("bld_map", 1);
+        FileBasedPrefs.SetInt("RTB_state", 1);
+        // A lit torch is taken: its drop gives the hero the torch to hold, which lights a dark one.
+        Func<UO_Torch, bool> burning = t => t.activeTorch.activeInHierarchy;
+        DungeonPlay.FloorWith(g, "floor_tomb", 1, () => DungeonPlay.Close(12, burning).Length > 0 && DungeonPlay.Close<UO_Torch>(12, t => !burning(t)).Length > 0);
+        UO_Torch lit = DungeonPlay.Close(12, burning)[0], dark = DungeonPlay.Close<UO_Torch>(12, t => !burning(t))[0];
+        SO_Item torch = Resources.Load<SO_Item>("Items/Usable/torch");
+        var way = Path(Hero.transform.position, lit.transform.position);
+        Vector3 aside = new Vector3(way[way.Count - 3].x, way[way.Count - 3].y, 0f);
+        Walk(g, () => lit.transform.position, 0.4f);
+        g.Run("key Space", "wait 1");
+        Assert.False(lit.activeTorch.activeInHierarchy);
+        // The drop lies under the hero: it is picked up on stepping onto it again.
+        ItemDrop drop = UnityEngine.Object.FindObjectsOfType<ItemDrop>().Single(d => d.item && d.item.Name == "torch");
+        Walk(g, () => aside, 0.2f);
+        Walk(g, () => drop.transform.position, 0.2f);
+        Assert.True(Hero.InventoryContainsItem(torch) && Hero.torch);
+        Walk(g, () => dark.transform.position, 0.4f);
+        g.Run("key Space");
+        Assert.True(dark.activeTorch.activeInHierarchy);
+        Assert.False(Hero.InventoryContainsItem(torch));
+        // A teleport sends the hero to another; both then rest, so nothing is offered there.
+        DungeonPlay.FloorWith(g, "floor_tomb", 1, () => UnityEngine.Object.FindObjectsOfType<UO_RandomTeleport>().Length > 1 && DungeonPlay.Close<UO_RandomTeleport>(16).Length > 0);
+        gm = GameManager.Instance;
+        UO_RandomTeleport[] ports = UnityEngine.Object.FindObjectsOfType<UO_RandomTeleport>();
+        UO_RandomTeleport from = DungeonPlay.Close<UO_RandomTeleport>(16)[0];
+        Walk(g, () => from.transform.position, 0.3f);
+        g.Run("key Space", "frames 2");
+        UO_RandomTeleport to = Assert.Single(ports, p => (p.transform.position - Hero.transform.position).magnitude < 0.05f);
+        Assert.NotSame(from, to);
+        Assert.False(from.Condition(null) || to.Condition(null) || gm.UseButton.gameObject.activeInHierarchy);
+        // The map table clears the minimap's fog and opens the map.
+        DungeonPlay.FloorWith(g, "floor_tomb", 1, () => DungeonPlay.Close<UO_TableMap>(40).Length > 0);
+        UI_RightTopBar bar = UnityEngine.Object.FindObjectOfType<UI_RightTopBar>();
+        Assert.True(bar.FOW_go.activeInHierarchy);
+        UO_TableMap map = DungeonPlay.Close<UO_TableMap>(40)[0];
+        Walk(g, () => map.transform.position, 0.4f);
+        g.Run("key Space");
+        Assert.False(bar.FOW_go.activeInHierarchy);
+        Assert.True(bar.MapFullscreen.activeInHierarchy);
         g.AssertNoException();
     }
+
+    /// <summary>
+    /// The floor cells the hero walks to a point (0 when there is no way).
+    /// </summary>
+    internal static int Cells(Vector3 to) => Path(Hero.transform.position, to).Count;
 
     // ---- job 32: dialogue with an NPC -----------------------------------------------------------
 

@@ -600,37 +600,111 @@ public class DungeonPlayTests
     // ---- job 48: traps -----------------------------------------------------------------------------
 
     [Fact]
-    public void Job48_ARuneBurstsStunningWithDepthScaledDamageAndSpikesPrick()
+    public void Job48_TrapsHurtOrTeleportTheHeroAndSpringsRestoreIt()
     {
-        // The sixth floor passed in this run, the fourth of the catacombs: runes lie there.
+        // Floors of the catacombs, the fourth depth (the sixth floor passed in this run), then the
+        // second: each below is the first from its seed on with the object in question a few steps
+        // from the hero.
         using var g = DungeonPlay.InScene("floor_catacombs", 4, new[] { ("curDeep", 4), ("realDeep", 6) });
         Character hero = Hero;
-        TrapRune rune = UnityEngine.Object.FindObjectsOfType<TrapRune>().OrderBy(t => (t.transform.position - hero.transform.position).sqrMagnitude).First();
+        T Find<T>(int seed, Func<T, bool> which = null, int cells = 12) where T : Component
+        {
+            DungeonPlay.FloorWith(g, "floor_catacombs", seed, () => DungeonPlay.Close(cells, which).Length > 0);
+            return DungeonPlay.Close(cells, which)[0];
+        }
+        // The floor's mobs, which would hurt the hero, are put down once it stands that near a point.
+        void PutDown(Vector3 to, float near)
+        {
+            DungeonFightTests.Walk(g, () => to, near);
+            g.Run("call GameManager.KillThemAll", "wait 1.5");
+        }
+        // A trap is trodden on; returns the health before the step that set it off.
+        float Tread(Component trap)
+        {
+            Vector3 to = trap.transform.position;
+            DungeonFightTests.Walk(g, () => to, 1f);
+            float before = hero.HP_cur;
+            for (int i = 0; i < 60 && trap; i++)
+            {
+                before = hero.HP_cur;
+                DungeonPlay.Step(g, to);
+            }
+            Assert.False(trap);
+            return before;
+        }
+
+        bool Clear(Component c) => !GM.mobsGo.Any(m => (m.transform.position - c.transform.position).magnitude < 4f);
+        TrapRune rune = Find<TrapRune>(1, Clear, 16);
         // 6, plus the depth times 0.8 to 1.2.
         float damage = rune.damage;
         Assert.InRange(damage, 10f, 13f);
-        float hp = hero.HP_cur;
-        Vector3 at = rune.transform.position;
-        for (int i = 0; i < 60 && rune; i++)
-        {
-            hp = hero.HP_cur;
-            DungeonPlay.Step(g, at);
-        }
-        Assert.False(rune);
-        Assert.Equal(hp - damage, hero.HP_cur, 0.2f);
+        Assert.Equal(Tread(rune) - damage, hero.HP_cur, 0.2f);
         Assert.Contains(hero.buffsList, e => e is Debuff && ((Debuff)e).debuffType == DebuffTypes.Stun);
 
-        TrapSpikesTrigger spikes = UnityEngine.Object.FindObjectsOfType<TrapSpikesTrigger>().OrderBy(t => (t.transform.position - hero.transform.position).sqrMagnitude).First();
-        at = spikes.transform.position;
-        DungeonPlay.Walk(g, () => at, 1.2f);
+        // Broken, a sarcophagus lets out two or three of the dead, who join the floor's mobs.
+        Container coffin = Find<SpawnOnDestroy>(1).GetComponent<Container>();
+        var mobs = new HashSet<GameObject>(GM.mobsGo);
+        DungeonFightTests.Walk(g, () => coffin.transform.position, 0.7f);
+        for (int i = 0; i < 10 && coffin; i++)
+        {
+            DungeonPlay.Aim(g, coffin.transform.position, true);
+            g.Run("wait 0.4");
+        }
+        Assert.False(coffin);
+        Assert.InRange(GM.mobsGo.Count(m => !mobs.Contains(m) && m.activeInHierarchy && (m.name.StartsWith("skeleton") || m.name.StartsWith("zombie"))), 2, 3);
+
+        FileBasedPrefs.SetInt("curDeep", 2);
+        TrapSpikesTrigger spikes = Find<TrapSpikesTrigger>(1);
+        Vector3 at = spikes.transform.position;
+        DungeonFightTests.Walk(g, () => at, 1.2f);
         // The step that brings the hero onto them (within the two bodies' radii) costs their damage.
-        float reach = 0.35f + 0.25f;
+        float reach = 0.35f + 0.25f, hp = hero.HP_cur;
         for (int i = 0; i < 20 && (at - hero.transform.position).magnitude >= reach; i++)
         {
             hp = hero.HP_cur;
             DungeonPlay.Step(g, at);
         }
         Assert.Equal(hp - spikes.damage, hero.HP_cur, 0.2f);
+
+        // A teleport rune knows the ones laid before it: the last of several sends the hero to one
+        // of them, and both go.
+        TrapTeleport[] Runes() => UnityEngine.Object.FindObjectsOfType<TrapTeleport>();
+        TrapTeleport last = Find<TrapTeleport>(1, t => Runes().Length > 1 && t == Runes().Last(), 20);
+        Vector3[] spots = Runes().Select(r => r.transform.position).ToArray();
+        Tread(last);
+        Vector3 spot = Assert.Single(spots.Take(spots.Length - 1), p => (p - hero.transform.position).magnitude < 0.6f);
+        Assert.DoesNotContain(Runes(), r => r.transform.position == spot);
+
+        // Flames and rays from the walls go off and on in turns; on, they hurt what stands in them.
+        foreach (string name in new[] { "FlameTrap", "RayTrap" })
+        {
+            TrapEnableDisable trap = Find<TrapEnableDisable>(1, t => t.name.StartsWith(name));
+            PutDown(trap.transform.position, 2f);
+            DungeonFightTests.Walk(g, () => trap.transform.position, 0.1f);
+            DungeonPlay.WaitFor(g, () => !trap.ActivatedGo.activeInHierarchy, 3);
+            DungeonPlay.WaitFor(g, () => trap.ActivatedGo.activeInHierarchy, 4);
+            hp = hero.HP_cur;
+            g.Run("wait 1");
+            Assert.True(hp - hero.HP_cur > 0.5f, name);
+        }
+
+        // In a spring the hero gets two points of stamina (or health) a second more than its own
+        // regeneration.
+        float Spring(Component spring, Func<float> stat, params string[] drain)
+        {
+            Vector3 to = spring.transform.position;
+            PutDown(to, 1.8f);
+            g.Run(drain);
+            float before = stat();
+            g.Run("wait 1");
+            float outside = stat() - before;
+            DungeonFightTests.Walk(g, () => to, 0.2f);
+            before = stat();
+            g.Run("wait 1");
+            return stat() - before - outside;
+        }
+        Assert.Equal(2f, Spring(Find<ManaRegen>(1, null, 20), () => hero.ST_cur, Enumerable.Repeat(new[] { "key Mouse1", "wait 0.5" }, 6).SelectMany(c => c).ToArray()), 0.3f);
+        Assert.Equal(2f, Spring(Find<HealthRegen>(1, null, 20), () => hero.HP_cur), 0.3f);
         g.AssertNoException();
     }
 
@@ -745,6 +819,28 @@ static class DungeonPlay
         Assert.Equal(scene, Host.ActiveScene);
         return g;
     }
+
+    /// <summary>
+    /// Loads the scene built from seed, seed + 1, ... (the generator seeded as it is built) until
+    /// one has what is asked for, at most a hundred times.
+    /// </summary>
+    public static void FloorWith(GameSession g, string scene, int seed, Func<bool> has)
+    {
+        for (int i = 0; i < 100 && (i == 0 || !has()); i++)
+        {
+            Seed(seed + i);
+            g.Run("scene " + scene, "frames 2");
+        }
+        Assert.True(has(), "no " + scene + " from seed " + seed + " on has it");
+    }
+
+    /// <summary>
+    /// The objects of that kind the hero reaches within so many floor cells, the nearest first.
+    /// </summary>
+    public static T[] Close<T>(int cells, Func<T, bool> which = null) where T : Component =>
+        UnityEngine.Object.FindObjectsOfType<T>().Where(t => which == null || which(t))
+            .Select(t => (t, n: DungeonFightTests.Cells(t.transform.position))).Where(p => p.n > 0 && p.n <= cells)
+            .OrderBy(p => p.n).Select(p => p.t).ToArray();
 
     /// <summary>
     /// Runs frames until the condition holds (at most the given seconds of game time).
