@@ -260,8 +260,8 @@ public static class DungeonScenes
         gen.destrObjectsOnWall_2 = new GameObject[] { DungeonPrefabs.Crate };
         gen.destrObjectsOnWall_3 = new GameObject[] { DungeonPrefabs.Chest };
         gen.destrObjectRandomRotation90 = new GameObject[] { DungeonPrefabs.Coffin };
-        gen.trapsObjects1 = new GameObject[] { DungeonPrefabs.SpikeTrap, DungeonObjects.TeleportTrap };
-        gen.trapsObjects2 = new GameObject[] { DungeonPrefabs.RuneTrap };
+        gen.trapsObjects1 = new GameObject[] { DungeonPrefabs.SpikeTrap };
+        gen.trapsObjects2 = new GameObject[] { DungeonPrefabs.RuneTrap, DungeonObjects.TeleportTrap };
         gen.trapsOnWalls = new GameObject[] { DungeonPrefabs.BoltTrap, DungeonObjects.FlameTrap, DungeonObjects.RayTrap };
         gen.decorations = new GameObject[] { DungeonPrefabs.Decoration };
         gen.decorOnWalls = new GameObject[] { DungeonPrefabs.WallDecoration, DungeonObjects.Torch };
