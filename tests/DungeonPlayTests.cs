@@ -104,7 +104,7 @@ public class DungeonPlayTests
     {
         // The treasury's chests, coffin and crates are broken and their loot gathered: two plain
         // leather armours among it.
-        using var g = DungeonPlay.OnFloor(8, ("backpack", 2));
+        using var g = DungeonPlay.OnFloor(3, ("backpack", 2));
         g.Run("scene _treasury1", "wait 0.5");
         Character hero = Hero;
         Assert.Equal(2, hero.inv_mod);
@@ -297,7 +297,7 @@ public class DungeonPlayTests
     public void Job40_ADailyQuestIsFollowedAndCompletedByKillsInTheRun()
     {
         // The base gives the day's three quests (its first: kill four animals), then the run starts.
-        using var g = DungeonPlay.Session(6, ("maxRaids", 7));
+        using var g = DungeonPlay.Session(40, ("maxRaids", 7));
         g.Run("wait 3", "click ButtonQuestsClose", "click ButtonNext", "wait 2", "click ButtonNext", "wait 4");
         Assert.Equal("floor_catacombs", Host.ActiveScene);
         Assert.StartsWith("1~animal*", FileBasedPrefs.GetString("radiantToday"));
@@ -618,10 +618,12 @@ public class DungeonPlayTests
             DungeonFightTests.Walk(g, () => to, near);
             g.Run("call GameManager.KillThemAll", "wait 1.5");
         }
-        // A trap is trodden on; returns the health before the step that set it off.
-        float Tread(Component trap)
+        // A trap is trodden on (the floor's mobs put down first if asked); returns the health before
+        // the step that set it off.
+        float Tread(Component trap, bool putDown = false)
         {
             Vector3 to = trap.transform.position;
+            if (putDown) PutDown(to, 99f);
             DungeonFightTests.Walk(g, () => to, 1f);
             float before = hero.HP_cur;
             for (int i = 0; i < 60 && trap; i++)
@@ -653,6 +655,15 @@ public class DungeonPlayTests
         Assert.False(coffin);
         Assert.InRange(GM.mobsGo.Count(m => !mobs.Contains(m) && m.activeInHierarchy && (m.name.StartsWith("skeleton") || m.name.StartsWith("zombie"))), 2, 3);
 
+        // A teleport rune knows the ones laid before it: the last of several sends the hero to one
+        // of them, and both go.
+        TrapTeleport[] Runes() => UnityEngine.Object.FindObjectsOfType<TrapTeleport>();
+        TrapTeleport last = Find<TrapTeleport>(1, t => Runes().Length > 1 && t == Runes().Last(), 16);
+        Vector3[] spots = Runes().Select(r => r.transform.position).ToArray();
+        Tread(last, true);
+        Vector3 spot = Assert.Single(spots.Take(spots.Length - 1), p => (p - hero.transform.position).magnitude < 0.6f);
+        Assert.DoesNotContain(Runes(), r => r.transform.position == spot);
+
         FileBasedPrefs.SetInt("curDeep", 2);
         TrapSpikesTrigger spikes = Find<TrapSpikesTrigger>(1);
         Vector3 at = spikes.transform.position;
@@ -665,15 +676,6 @@ public class DungeonPlayTests
             DungeonPlay.Step(g, at);
         }
         Assert.Equal(hp - spikes.damage, hero.HP_cur, 0.2f);
-
-        // A teleport rune knows the ones laid before it: the last of several sends the hero to one
-        // of them, and both go.
-        TrapTeleport[] Runes() => UnityEngine.Object.FindObjectsOfType<TrapTeleport>();
-        TrapTeleport last = Find<TrapTeleport>(1, t => Runes().Length > 1 && t == Runes().Last(), 20);
-        Vector3[] spots = Runes().Select(r => r.transform.position).ToArray();
-        Tread(last);
-        Vector3 spot = Assert.Single(spots.Take(spots.Length - 1), p => (p - hero.transform.position).magnitude < 0.6f);
-        Assert.DoesNotContain(Runes(), r => r.transform.position == spot);
 
         // Flames and rays from the walls go off and on in turns; on, they hurt what stands in them.
         foreach (string name in new[] { "FlameTrap", "RayTrap" })
