@@ -635,8 +635,8 @@ public class DungeonPlayTests
             return before;
         }
 
-        bool Clear(Component c) => !GM.mobsGo.Any(m => (m.transform.position - c.transform.position).magnitude < 4f);
-        TrapRune rune = Find<TrapRune>(1, Clear, 16);
+        // A rune no mob stands near (mobs set runes off too).
+        TrapRune rune = Find<TrapRune>(1, r => !GM.mobsGo.Any(m => (m.transform.position - r.transform.position).magnitude < 4f), 16);
         // 6, plus the depth times 0.8 to 1.2.
         float damage = rune.damage;
         Assert.InRange(damage, 10f, 13f);
@@ -664,6 +664,7 @@ public class DungeonPlayTests
         Vector3 spot = Assert.Single(spots.Take(spots.Length - 1), p => (p - hero.transform.position).magnitude < 0.6f);
         Assert.DoesNotContain(Runes(), r => r.transform.position == spot);
 
+        // The second depth: spikes, and traps on the walls among milder mobs.
         FileBasedPrefs.SetInt("curDeep", 2);
         TrapSpikesTrigger spikes = Find<TrapSpikesTrigger>(1);
         Vector3 at = spikes.transform.position;
