@@ -678,17 +678,22 @@ public class DungeonPlayTests
         }
         Assert.Equal(hp - spikes.damage, hero.HP_cur, 0.2f);
 
-        // Flames and rays from the walls go off and on in turns; on, they hurt what stands in them.
+        // Flames and rays from the walls go off and on in turns; on, they hurt what stands in them
+        // (more than it loses anyway while they are off).
         foreach (string name in new[] { "FlameTrap", "RayTrap" })
         {
             TrapEnableDisable trap = Find<TrapEnableDisable>(1, t => t.name.StartsWith(name));
             PutDown(trap.transform.position, 2f);
             DungeonFightTests.Walk(g, () => trap.transform.position, 0.1f);
-            DungeonPlay.WaitFor(g, () => !trap.ActivatedGo.activeInHierarchy, 3);
-            DungeonPlay.WaitFor(g, () => trap.ActivatedGo.activeInHierarchy, 4);
-            hp = hero.HP_cur;
-            g.Run("wait 1");
-            Assert.True(hp - hero.HP_cur > 0.5f, name);
+            float[] lost = new float[2];
+            foreach (bool on in new[] { false, true })
+            {
+                DungeonPlay.WaitFor(g, () => trap.ActivatedGo.activeInHierarchy == on, 4);
+                hp = hero.HP_cur;
+                g.Run("wait 1");
+                lost[on ? 1 : 0] = hp - hero.HP_cur;
+            }
+            Assert.True(lost[1] - lost[0] > 0.5f, name);
         }
 
         // In a spring the hero gets two points of stamina (or health) a second more than its own
