@@ -100,27 +100,13 @@ public static class DungeonObjects
         rayTimer.ActivatedGo.SetActive(false);
 
         // A coffin whose dead (two or three skeletons and zombies) come out when it breaks.
-        Sarcophagus = DungeonPrefabs.Thing("Sarcophagus");
-        SceneKit.Add<BoxCollider2D>(Sarcophagus).size = new Vector2(0.6f, 0.6f);
-        Container c = SceneKit.Add<Container>(Sarcophagus);
-        c.hp = 4f;
-        c.price = 450f;
-        c.coffin = true;
-        c.maxCoins = 5;
-        c.maxTrashDrop = 2;
-        c.maxOtherDrop = 0;
-        c.DestroyedParticles = DungeonPrefabs.Particles;
-        c.coinsDrop.AddRange(DungeonPrefabs.Coins);
-        c.itemsList.Add(Resources.Load<SO_Item>("Items/Trash/bone"));
-        c.itemsList.Add(Resources.Load<SO_Item>("Items/Trash/oldCoin"));
+        Sarcophagus = DungeonPrefabs.ComposeContainer("Sarcophagus", 4f, 450f, true, 5, 2, 0);
         SpawnOnDestroy dead = SceneKit.Add<SpawnOnDestroy>(Sarcophagus);
         dead.obj = new GameObject[] { DungeonCreatures.Mobs["skeleton"], DungeonCreatures.Mobs["zombie"] };
         dead.minMobsCount = 2;
         dead.maxMobsCount = 4;
         dead.range = 1.5f;
         dead.obstacles = DungeonPrefabs.Obstacles;
-        SceneKit.Add<SavingObject>(Sarcophagus).path = "Objects/Sarcophagus";
-        Host.RegisterResource("Objects/Sarcophagus", Sarcophagus);
     }
 
     /// <summary>

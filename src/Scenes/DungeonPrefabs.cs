@@ -378,7 +378,7 @@ public static class DungeonPrefabs
     /// price (times the depth), coins and items from the game's data; saved floors find it again
     /// under "Objects/name".
     /// </summary>
-    static GameObject ComposeContainer(string name, float hp, float price, bool coffin, int maxCoins, int maxTrash, int maxOther)
+    internal static GameObject ComposeContainer(string name, float hp, float price, bool coffin, int maxCoins, int maxTrash, int maxOther)
     {
         GameObject go = Thing(name);
         SceneKit.Add<BoxCollider2D>(go).size = new Vector2(0.6f, 0.6f);
