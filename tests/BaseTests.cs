@@ -9,8 +9,11 @@ public class BaseTests
     [Fact]
     public void Job9_BuildAndUpgradeBuildings()
     {
-        using var g = new GameSession(Play.NewGameProfile(("money", 1000)));
-        g.Run("wait 3", "click Building_hsptl");
+        using var g = new GameSession(Play.NewGameProfile(("money", 1000), ("bld_map", 3)));
+        // The map house's panel names what its next level adds to the minimap.
+        g.Run("wait 3", "click Building_map");
+        Assert.Equal("Next level: enemies coloured by their worth", Play.Shown(g, "BuildingInfo", "BuildingUpgrade"));
+        g.Run("click Building_hsptl");
         Assert.Equal("400 GOLD", Play.Shown(g, "BuildingInfo", "BuyPrice"));
         g.Run("click ButtonBuy");
         Assert.Equal(600, FileBasedPrefs.GetInt("money"));

@@ -377,6 +377,10 @@ public class DungeonPlayTests
         g.Run("click ButtonRTB_Map", "scene floor_catacombs", "wait 0.5");
         Assert.Equal(UI_RightTopBar.States.minimap, Live<UI_RightTopBar>().cur_state);
         Assert.Equal(9f, GameObject.Find("MinimapCamera").GetComponent<Camera>().orthographicSize);
+        // From the third level the containers are marked, the sarcophagi too.
+        g.Run("call FileBasedPrefs.SetInt bld_map 3", "call FileBasedPrefs.SetInt curDeep 4");
+        DungeonPlay.FloorWith(g, "floor_catacombs", 1, () => UnityEngine.Object.FindObjectsOfType<SpawnOnDestroy>().Any());
+        Assert.All(UnityEngine.Object.FindObjectsOfType<Container>(), c => Assert.NotNull(Mark(c)));
         g.AssertNoException();
     }
 
@@ -752,12 +756,22 @@ public class DungeonPlayTests
         Assert.Equal(1, FileBasedPrefs.GetInt("godslayer"));
         GM.opTog.isOn = false;
         Assert.Equal(damage, hero.attackDamage);
+        // A slime of the Flooded dungeon falls to a strike like the rest, and no other takes its
+        // place.
+        g.Run("call FileBasedPrefs.SetInt curDeep 3");
+        DungeonPlay.FloorWith(g, "floor_waterDung", 1, () => GM.mobsGo.Any(m => m.name.StartsWith("slime")));
+        var mobs = new HashSet<GameObject>(GM.mobsGo);
+        GameObject slime = GM.mobsGo.First(m => m.name.StartsWith("slime"));
+        GM.opTog.isOn = true;
+        Assert.True(DungeonPlay.Fight(g, () => new[] { slime }));
+        Assert.Subset(mobs, new HashSet<GameObject>(GM.mobsGo));
+        GM.opTog.isOn = false;
 
         // Kill them all: every mob of a floor falls and the floor is cleared.
-        g.Run("scene floor_catacombs", "wait 1");
-        Assert.NotEmpty(GM.mobsGo);
+        int left = GM.mobsGo.Count, killed = FileBasedPrefs.GetInt("KilledMonsters");
         g.Run("key Escape", "click ButtonSettings", "click ButtonKillThemAll", "click ButtonSettingsClose", "click ButtonContinue", "wait 1");
         Assert.Empty(GM.mobsGo);
+        Assert.Equal(killed + left, FileBasedPrefs.GetInt("KilledMonsters"));
         Assert.Equal("FLOOR CLEARED", Play.Shown(g, "HUD", "Message"));
         // Clearing the prefs forgets the whole profile.
         g.Run("key Escape", "click ButtonSettings", "click ButtonClearAllPrefs");

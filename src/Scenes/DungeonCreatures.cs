@@ -67,7 +67,7 @@ public static class DungeonCreatures
         Melee("warden", Mob.MobClassess.humanoid, 60f, 4f, 6.5f, 1f, 400, 120, 8, AIController.BEHAVIORS.STRENGTH_ATTACK).GetComponent<Mob>().mobPriority = Mob.MobPriority.miniBoss;
         Melee("drowned", Mob.MobClassess.undead, 30f, 2.6f, 6f, 0.9f, 160, 50, 6, AIController.BEHAVIORS.POISON_ATTACK);
         Melee("crab", Mob.MobClassess.animal, 26f, 2.2f, 6f, 1f, 130, 40, 5, AIController.BEHAVIORS.STRENGTH_ATTACK);
-        Melee("slime", Mob.MobClassess.mutant, 18f, 2f, 5f, 0.9f, 100, 30, 4, AIController.BEHAVIORS.SPAWN_SELF_ON_DIE);
+        Melee("slime", Mob.MobClassess.mutant, 18f, 2f, 5f, 0.9f, 100, 30, 4);
         Melee("golem", Mob.MobClassess.elemental, 70f, 4.5f, 5f, 0.7f, 300, 90, 9, AIController.BEHAVIORS.STRENGTH_ATTACK);
 
         ComposeBosses();

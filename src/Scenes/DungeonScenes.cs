@@ -202,7 +202,7 @@ public static class DungeonScenes
         {
             Mark(mob, mob.GetComponent<Mob>().faction == c.Factions.Monster ? MinimapTarget.MinimapTypes.enemy : MinimapTarget.MinimapTypes.friendly);
         }
-        GameObject[] places = { DungeonPrefabs.Barrel, DungeonPrefabs.Crate, DungeonPrefabs.Chest, DungeonPrefabs.Coffin, DungeonPrefabs.Urn, DungeonPrefabs.Altar, DungeonPrefabs.Stairs };
+        GameObject[] places = { DungeonPrefabs.Barrel, DungeonPrefabs.Crate, DungeonPrefabs.Chest, DungeonPrefabs.Coffin, DungeonPrefabs.Urn, DungeonObjects.Sarcophagus, DungeonPrefabs.Altar, DungeonPrefabs.Stairs };
         foreach (GameObject place in places)
         {
             Mark(place, MinimapTarget.MinimapTypes.environment);
