@@ -19,7 +19,7 @@ public class CharacterScreenTests
     [Fact]
     public void Job17_ChooseClassSkillsAndSpendPoints()
     {
-        using var g = AtCharacters(("curPoints0", 2), ("bld_arch", 1));
+        using var g = AtCharacters(("curPoints0", 2), ("bld_arch", 1), ("bld_necr", 1));
         Assert.Equal("skill points: 2", Play.Shown(g, "Canvas", "SkillPoints"));
         g.Run("click ButtonUpgradeSkill");
         Assert.Equal(2, FileBasedPrefs.GetInt("skill_spdAtck"));
@@ -37,6 +37,12 @@ public class CharacterScreenTests
         Assert.Equal(1, FileBasedPrefs.GetInt("curChar"));
         Assert.Equal("Archer", Play.Shown(g, "Canvas", "ClassTitle"));
         Assert.Contains("button ButtonHUNTER is not interactable", g.Run("click ButtonHUNTER"));
+        // Each skill shows what its next level changes: a block lets less of a blow through and
+        // sends more back; skeletons come in greater numbers by tiers.
+        g.Run("click ButtonWARRIOR", "click Skill_block");
+        Assert.Equal("Next level: | 87% of the blow blocked (now 86% of the blow blocked) | 29 % of the blow sent back (now 27)", Play.Shown(g, "SkillPanel", "SkillUpgrade"));
+        g.Run("click ButtonNECROMANCER", "click Skill_necrSpec_Skeletons");
+        Assert.Equal("Next level: | skeletons: 2 (now skeletons: 1)", Play.Shown(g, "SkillPanel", "SkillUpgrade"));
         g.AssertNoException();
     }
 

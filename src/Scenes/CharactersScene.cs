@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -33,6 +34,84 @@ public static class CharactersScene
         "huntArchMain", "huntAtckSpd", "huntSpecStep", "bersAtckStun", "bersStrRotate", "bersSpecAngry",
         "necrSpd_DarkSphere", "necrStr_Spawner", "necrSpec_Skeletons",
     };
+
+    /// <summary>
+    /// What a level of each skill changes, as Controller and Creature compute it from the level:
+    /// the language id after "skillUI_", the value at level 0 and its gain a level (every step
+    /// levels); values that move by tiers or are capped are spelt out level by level.
+    /// </summary>
+    static readonly Dictionary<string, UpgradeClass[]> upgrades = new Dictionary<string, UpgradeClass[]>
+    {
+        { "spdAtck", new[] { Percent("dmg", 0, 3) } },
+        { "spdAtckStun", new[] { Percent("dmg", 0, 3) } },
+        { "spdAtckDmg", new[] { Percent("dmg", 0, 3), Whole("chance", 15, 1) } },
+        { "strAtck", new[] { Percent("dmg", 35, 5) } },
+        { "strAtck360", new[] { Whole("hpOfFoe", 1, 50, 5), Whole("chance", 20, 1) } },
+        { "strAtckRange", new[] { Percent("armor", 10, 2), Whole("chance", 10, 1), Whole("count", 1, 1, 4) } },
+        { "block", new[] { Tiers(l => System.Math.Min(85 + l, 100), "{0}% of the blow blocked", "{0}% удара блокируется"), Whole("mirror", 25, 2) } },
+        { "blockIron", new[] { Whole("blocked", 75, 1) } },
+        { "blockWalkable", new[] { Whole("blocked", 65, 1), Tiers(l => 0.5f + 0.1f * l, "{0:0.#} health a second", "{0:0.#} здоровья в секунду"), Whole("spd", 50, 10 / 3f), Whole("chance", 25, 1) } },
+        { "spdArch", new[] { Percent("dmg", 0, 5) } },
+        { "spdArchSpeed", new[] { Percent("dmg", 0, 3), Whole("spd", 110, 5.5f) } },
+        { "spdArchMulti", new[] { Percent("dmg", 0, 3), Tiers(l => l < 10 ? 3 : l < 20 ? 5 : 7, "arrows: {0}", "стрел: {0}") } },
+        { "strArch", new[] { Percent("dmg", 0, 5) } },
+        { "strAtckSniper", new[] { Percent("dmg", 0, 3) } },
+        { "strArchThrough", new[] { Percent("dmg", 0, 3), Whole("count", 2, 1, 2) } },
+        { "spcArchHide", new[] { Whole("spd", 35, 3), Whole("chance", 23, 2) } },
+        { "spcArchRoll", new[] { Whole("dist", 100, 6) } },
+        { "spcArchExpl", new[] { Percent("radius", 0, 5), Whole("chance", 0, 2.5f) } },
+        { "wizFireball", new[] { Percent("dmg", 0, 5) } },
+        { "wizLightball", new[] { Percent("dmg", 0, 5) } },
+        { "wizLightblade", new[] { Percent("dmg", 0, 5) } },
+        { "wizShield", new[] { Whole("blocked", 15, 10) } },
+        { "wizControl", new[] { Whole("time", 8, 1), Whole("chance", 3, 1) } },
+        { "wizPoison", new[] { Tiers(l => (float)System.Math.Sqrt(12 + 2 * l), "radius {0:0.#}", "радиус {0:0.#}") } },
+        { "wizBlackFire", new[] { Whole("dmgShare", 30, 10) } },
+        { "wizHeal", new[] { Tiers(l => l, "+{0} health", "+{0} здоровья") } },
+        { "wizInferno", new[] { Percent("dmg", 0, 10), Tiers(l => 3 + 0.05f * l, "radius {0:0.##}", "радиус {0:0.##}") } },
+        { "huntAtckSpd", new[] { Percent("dmg", 0, 5) } },
+        { "huntAtckBlood", new[] { Percent("dmg", 0, 3), Whole("chance", 70, 1), Whole("hpOfFoe", 20, 1) } },
+        { "huntAtckRange", new[] { Percent("dmg", 0, 5), Whole("dist", 115, 3), Whole("chance", 20, 1) } },
+        { "huntArchMain", new[] { Percent("dmg", 0, 3) } },
+        { "huntArchMulti", new[] { Percent("dmg", 0, 2), Whole("count", 2, 1, 8) } },
+        { "huntArchStun", new[] { Percent("dmg", 0, 2.5f), Whole("chance", 60, 1) } },
+        { "huntSpecStep", new[] { Whole("dist", 100, 6) } },
+        { "huntSpecThrow", new[] { Whole("dmgShare", 50, 5), Tiers(l => l < 5 ? 3 : l < 10 ? 5 : l < 15 ? 7 : l < 20 ? 9 : 11, "knives: {0}", "ножей: {0}") } },
+        { "huntSpecSign", new[] { Percent("radius", 0, 10), Percent("dmg", 20, 3) } },
+        { "bersAtckStun", new[] { Percent("dmg", 0, 5), Whole("chance", 15, 3) } },
+        { "bersAtckDefence", new[] { Percent("dmg", 0, 4), Whole("chance", 15, 3) } },
+        { "bersAtckBloodMP", new[] { Percent("dmg", 0, 6), Whole("mpShare", 5, 2) } },
+        { "bersStrRotate", new[] { Whole("dmgShare", 30, 5), Whole("spd", 35, 2) } },
+        { "bersStrRandom", new[] { Percent("dmg", 0, 5), Percent("radius", 0, 5) } },
+        { "bersStrRangeOnce", new[] { Percent("dmg", 25, 5), Whole("dist", 108, 2) } },
+        { "bersSpecAngry", new[] { Percent("dmg", 20, 1), Tiers(l => 6 + 0.2f * l, "{0:0.#} sec.", "{0:0.#} сек.") } },
+        { "bersSpecMad", new[] { Percent("dmg", 30, 2), Tiers(l => 6 + 0.2f * l, "{0:0.#} sec.", "{0:0.#} сек.") } },
+        { "bersSpecBloodHP", new[] { Whole("hpOfFoe", 5, 1), Whole("chance", 8, 2), Tiers(l => 6 + 0.3f * l, "{0:0.#} sec.", "{0:0.#} сек.") } },
+        { "necrSpd_DarkSphere", new[] { Tiers(l => ((1 + 0.02f * l) * (1 + 0.02f * l) - 1) * 100, "+{0:0}% damage", "+{0:0}% урона"), Whole("chance", 3, 0.5f) } },
+        { "necrSpd_Flame", new[] { Percent("dmg", 0, 3), Whole("drain", 6, 1) } },
+        { "necrSpd_Soul", new[] { Percent("dmg", 0, 3), Tiers(l => l == 25 ? 3 : l >= 12 ? 2 : 1, "souls: {0}", "душ: {0}") } },
+        { "necrStr_Spawner", new[] { Tiers(l => 4.5f + 0.5f * l, "{0:0.#} sec.", "{0:0.#} сек.") } },
+        { "necrStr_Blood", new[] { Tiers(l => 8 + 0.5f * l, "{0:0.#} sec.", "{0:0.#} сек.") } },
+        { "necrStr_Ress", new[] { Tiers(l => 7 + 0.5f * l, "{0:0.#} sec.", "{0:0.#} сек.") } },
+        { "necrSpec_Skeletons", new[] { Tiers(l => l >= 25 ? 6 : l >= 18 ? 5 : l >= 10 ? 4 : l >= 4 ? 3 : l >= 2 ? 2 : 1, "skeletons: {0}", "скелетов: {0}") } },
+        { "necrSpec_Archers", new[] { Tiers(l => l >= 25 ? 5 : l >= 20 ? 4 : l >= 12 ? 3 : l >= 5 ? 2 : 1, "archers: {0}", "лучников: {0}") } },
+        { "necrSpec_Zombies", new[] { Tiers(l => l >= 20 ? 3 : l >= 12 ? 2 : 1, "zombies: {0}", "зомби: {0}") } },
+    };
+
+    static UpgradeClass Percent(string id, float at0, float perLvl) => new UpgradeClass { id = id, valueDefault = at0, valuePerLvl = perLvl, percents = true };
+
+    static UpgradeClass Whole(string id, float at0, float perLvl, int step = 1) => new UpgradeClass { id = id, valueDefault = at0, valuePerLvl = perLvl, step = step };
+
+    static UpgradeClass Tiers(System.Func<int, float> value, string en, string ru)
+    {
+        UpgradeClass upgrade = new UpgradeClass { Custom_EN = new string[26], Custom_RU = new string[26] };
+        for (int lvl = 0; lvl <= 25; lvl++)
+        {
+            upgrade.Custom_EN[lvl] = string.Format(en, value(lvl));
+            upgrade.Custom_RU[lvl] = string.Format(ru, value(lvl));
+        }
+        return upgrade;
+    }
 
     static readonly string[] classNames = { "WARRIOR", "ARCHER", "WIZARD", "HUNTER", "BERSERKER", "NECROMANCER" };
 
@@ -82,12 +161,10 @@ public static class CharactersScene
             skill.nameID = skillIDs[i];
             skill.icon = SceneKit.Blank;
             skill._default = System.Array.IndexOf(defaultSkills, skillIDs[i]) >= 0;
-            UpgradeClass upgrade = new UpgradeClass();
-            upgrade.valueDefault = 10f;
-            upgrade.valuePerLvl = 4f;
-            upgrade.percents = true;
-            upgrade.id = "dmg";
-            skill.upgrades.Add(SceneKit.Defaults(upgrade));
+            foreach (UpgradeClass upgrade in upgrades[skillIDs[i]])
+            {
+                skill.upgrades.Add(SceneKit.Defaults(upgrade));
+            }
             chars.skills[i] = skill;
         }
         GameObject panel = SceneKit.Panel(ui, "SkillPanel");
