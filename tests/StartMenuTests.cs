@@ -75,23 +75,16 @@ public class StartMenuTests
     [Fact]
     public void Job3_SkipTheTutorialToTheBaseOrStartIt()
     {
-        using (var g = new GameSession())
-        {
-            g.Run("click ButtonEnglish", "click ButtonTutorial", "click ButtonSkipTutorial", "wait 3");
-            Assert.Equal("base", Host.ActiveScene);
-            Assert.Equal(1, FileBasedPrefs.GetInt("tutorialCheck"));
-            g.AssertNoException();
-        }
-        using (var g = new GameSession())
-        {
-            g.Run("click ButtonEnglish", "click ButtonTutorial", "click ButtonStartTutorial");
-            Assert.True(FileBasedPrefs.HasKey("Endless"));
-            Assert.Equal(0, FileBasedPrefs.GetInt("Endless", -1));
-            Assert.Equal(1, FileBasedPrefs.GetInt("tutorialCheck"));
-            g.Run("wait 3");
-            Assert.Equal("_tutorial_light", Host.ActiveScene);
-            g.AssertNoException();
-        }
+        // The new game's controls panel leads to the tutorial alone, not to a base without the
+        // starting profile; the tutorial's pause menu leaves it for the base.
+        using var g = new GameSession();
+        Assert.Contains("no active button ButtonTutorial", g.Run("click ButtonEnglish", "click ButtonTutorial"));
+        g.Run("click ButtonKeyboard", "wait 4");
+        Assert.Equal("_tutorial_light", Host.ActiveScene);
+        g.Run("key Escape", "frames 5", "click ButtonLeave", "frames 10", "click ButtonLeaveConfirm", "wait 8");
+        Assert.Equal("base", Host.ActiveScene);
+        Assert.Equal(50, FileBasedPrefs.GetInt("gems"));
+        g.AssertNoException();
     }
 
     [Fact]

@@ -77,9 +77,6 @@ public static class MainMenuScene
         // The controls panel opens the load question as the button's own listener (GameObject.SetActive).
         Button ask = SceneKit.Button(input.transform, "ButtonLoadGame", () => menu.LoadAsk.SetActive(true));
         SceneKit.Wording(ask.transform, "Label", "Load a saved game", "Загрузить сохранение");
-        // ... and the tutorial prompt likewise.
-        Button tutorial = SceneKit.Button(input.transform, "ButtonTutorial", () => menu.LoadTutorial.SetActive(true));
-        SceneKit.Wording(tutorial.transform, "Label", "Start or skip the tutorial", "Начать или пропустить обучение");
 
         SceneKit.Fading();
     }
