@@ -1409,6 +1409,8 @@ public partial class GameManager : MonoBehaviour {
     DeathScreenAnim.gameObject.SetActive(false);
 
     playerChar.HP_cur = playerChar.HP_max;
+    deathOnce = false;
+    playerChar.alive = true;
 
     Time.timeScale = 1;
 
@@ -1933,6 +1935,7 @@ public partial class GameManager : MonoBehaviour {
     if (SFX) {
       SFX.PlaySFX(Inventory.SelectItemSound, SFX.transform.position);
     }
+    Ads.RewardedVideo.Show(onRewardedVideoFinished, onRewardedVideoClosed);
   }
 
   // ========================== SETTINGS ================================
@@ -1941,8 +1944,7 @@ public partial class GameManager : MonoBehaviour {
   }
 
   public void AutoTarget() {
-    // autoTarget is set to the opposite of the toggle's state.
-    autoTarget = !toggleAutoTarget.isOn;
+    autoTarget = toggleAutoTarget.isOn;
   }
 
   public void CursorTarget() {

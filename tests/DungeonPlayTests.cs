@@ -420,8 +420,11 @@ public class DungeonPlayTests
         g.Run("click ButtonRussian");
         Assert.Equal(1, FileBasedPrefs.GetInt("lang"));
         Assert.Equal("Закрыть", Play.Shown(g, "ButtonSettingsClose", "ui_close"));
-        // Input: the touch stick's controls come up.
-        g.Run("click ButtonSetInput", "click ButtonInputStick");
+        // Input: auto target starts off as its toggle shows, and a tick turns it on.
+        g.Run("click ButtonSetInput", "click ToggleAutoTarget");
+        Assert.True(GM.toggleAutoTarget.isOn && GM.autoTarget);
+        // The touch stick's controls come up.
+        g.Run("click ButtonInputStick");
         Assert.Equal(GameManager.InputTypes.STICK, GM.inputType);
         Assert.Equal(0, FileBasedPrefs.GetInt("input"));
         Assert.DoesNotContain("no active object", g.Run("show StickUI"));
@@ -539,9 +542,13 @@ public class DungeonPlayTests
             g.Run("wait 4");
             Assert.Equal(new[] { "ResultText: +50 gold", "ResultText: +3 gems", "ResultText: Floors cleared: 1 of 2" },
                 g.Run("show DeathScreen").Split('\n').Where(l => l.StartsWith("ResultText")).ToArray());
+            // Resurrect (its rewarded video watched) brings the hero back whole and the fight goes
+            // on; dead again, the hero leaves.
             g.Run("click ButtonResurrect", "frames 2");
-            Assert.Equal(GameManager.ScreenStates.DEATHSCREEN, GM.screenState);
-            g.Run("click ButtonDeathLeave");
+            Assert.Equal(GameManager.ScreenStates.GAME, GM.screenState);
+            Assert.True(hero.gameObject.activeInHierarchy && hero.HP_cur == hero.HP_max);
+            DungeonPlay.WaitFor(g, () => !hero.gameObject.activeInHierarchy, 40);
+            g.Run("wait 7", "click ButtonDeathLeave");
             Assert.Equal(1, FileBasedPrefs.GetInt("maxRaids"));
             g.Run("wait 6");
             Assert.Equal("base", Host.ActiveScene);

@@ -174,6 +174,8 @@ public static class DungeonCreatures
         hero.HandsSprite = MakeSprite(body.transform, "Hands");
         hero.RightHandSprite = MakeSprite(body.transform, "RightHand");
         hero.LeftHandSprite = MakeSprite(body.transform, "LeftHand");
+        // The swing's trail, which a resurrection (GameManager.Ressurect) clears.
+        MakeSprite(body.transform, "AttackTrail").gameObject.tag = "AttackTrail";
         hero.HeadDefault = hero.BodyDefault = hero.HandsDefault = hero.RightHandDefault = hero.LeftHandDefault = SceneKit.Blank;
         hero.icon = SceneKit.Blank;
 

@@ -401,7 +401,7 @@ public static class DungeonHud
         gm.toggleMinUI = Worded(gm.inputTypesScreens[2].transform, "ToggleMinUI", false, () => GameManager.Instance.GamepadUI_min(0), "Small buttons", "Маленькие кнопки");
         gm.toggleHideUI2 = Worded(gm.inputTypesScreens[3].transform, "ToggleHideUI2", false, () => GameManager.Instance.GamepadUI_hide(1), "Hide the buttons", "Скрыть кнопки");
         gm.toggleMinUI2 = Worded(gm.inputTypesScreens[3].transform, "ToggleMinUI2", false, () => GameManager.Instance.GamepadUI_min(1), "Small buttons", "Маленькие кнопки");
-        gm.toggleAutoTarget = Worded(gm.inputTypesScreens[3].transform, "ToggleAutoTarget", true, gm.AutoTarget, "Auto target", "Автоприцел");
+        gm.toggleAutoTarget = Worded(gm.inputTypesScreens[3].transform, "ToggleAutoTarget", false, gm.AutoTarget, "Auto target", "Автоприцел");
         gm.toggleMouseTarget = Worded(gm.inputTypesScreens[3].transform, "ToggleMouseTarget", true, gm.MouseTarget, "Aim with the mouse", "Прицел мышью");
         gm.toggleTargetCursor = Worded(gm.inputTypesScreens[3].transform, "ToggleTargetCursor", false, gm.CursorTarget, "Target cursor", "Курсор цели");
         gm.skillsButtonsSize = SceneKit.Slider(input, "SliderButtonsSize", 0.5f, 1.5f);
@@ -601,6 +601,8 @@ public static class DungeonHud
             gm.deathResults[i] = Label(row.transform, "ResultText", string.Empty);
         }
         GameObject buttons = SceneKit.UI(go.transform, "DeathButtons");
+        // The end of the show brings the buttons up again (a resurrection hides them).
+        Host.AddAnimationActivation(gm.DeathScreenAnim, "ShowEnd", 0f, buttons);
         gm.ButRes = Worded(buttons.transform, "ButtonResurrect", gm.ButtonResurrect, "Resurrect", "Воскреснуть");
         gm.ButLeave = Button(buttons.transform, "ButtonDeathLeave", gm.ButtonLeave, "ui_leave");
     }

@@ -19,6 +19,8 @@ namespace UnityEngine
             public string trigger, method;
             public float time;
             public object argument;
+            // Set instead of a method: the clip turns this object on (a curve on its active state).
+            public GameObject activate;
         }
 
         internal List<AnimationEvent> events = new List<AnimationEvent>();
@@ -61,6 +63,7 @@ namespace UnityEngine
             foreach (AnimationEvent e in due)
             {
                 if (destroyed || !gameObject.activeInHierarchy) return;
+                if (e.activate != null) { e.activate.SetActive(true); continue; }
                 object[] args = e.argument == null ? Array.Empty<object>() : new[] { e.argument };
                 if (!Runtime.Send(gameObject, e.method, args))
                     Debug.LogError("AnimationEvent '" + e.method + "' has no receiver! Are you missing a component?");

@@ -42,6 +42,9 @@ namespace UnityEngine
         // The trigger "" stands for the default state, entered when the Animator is enabled (and on Rebind).
         public static void AddAnimationEvent(Animator animator, string trigger, float time, string method, object argument = null) =>
             animator.events.Add(new Animator.AnimationEvent { trigger = trigger, time = time, method = method, argument = argument });
+        // Likewise a clip that turns `target` on.
+        public static void AddAnimationActivation(Animator animator, string trigger, float time, GameObject target) =>
+            animator.events.Add(new Animator.AnimationEvent { trigger = trigger, time = time, activate = target });
 
         // Quit / reset.
         public static bool QuitRequested { get; internal set; }
