@@ -1076,9 +1076,9 @@ public class BaseManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Returns true with offset = hours since the last collection, or false when that gap is 12
-	/// hours or more, which the caller treats as a full tank. Example: stored 22:00 yesterday, now
-	/// 03:00 gives hourOffset 2, 2 &lt; 12 - 2, so offset 5.
+	/// Returns true with offset = hours since the last collection, or false when that gap is
+	/// maxGoldTime (8) hours or more, which the caller treats as a full tank. Example: stored 22:00
+	/// yesterday, now 03:00 gives hourOffset 2, 3 &lt; 8 - 2, so offset 5.
 	/// </summary>
 	private bool needCount (int hour, int day, int month, int year, out int offset) {
 		offset = 0;
@@ -1091,7 +1091,7 @@ public class BaseManager : MonoBehaviour {
 		// "first of the next month" can yield a partial count.
 		if (DateTime.Now.Month - month == 0) {
 			if (DateTime.Now.Day - day == 0) {
-				if (DateTime.Now.Hour - hour < 12) {
+				if (DateTime.Now.Hour - hour < maxGoldTime) {
 					offset = DateTime.Now.Hour - hour;
 					return true;
 				} else return false;
@@ -1100,7 +1100,7 @@ public class BaseManager : MonoBehaviour {
 				// is now before noon; anything else returns false and shows the full amount.
 				if (DateTime.Now.Hour < 12 && hour > 18) {
 					int hourOffset = 24 - hour;
-					if (DateTime.Now.Hour < (12 - hourOffset)) {
+					if (DateTime.Now.Hour < (maxGoldTime - hourOffset)) {
 						offset = hourOffset + DateTime.Now.Hour;
 						return true;
 					} else return false;
@@ -1115,7 +1115,7 @@ public class BaseManager : MonoBehaviour {
 				// -30.
 				if (DateTime.Now.Day - day == -(maxInMonth (month) - 1)) {
 					int hourOffset = 24 - hour;
-					if (DateTime.Now.Hour < (12 - hourOffset)) {
+					if (DateTime.Now.Hour < (maxGoldTime - hourOffset)) {
 						offset = hourOffset + DateTime.Now.Hour;
 						return true;
 					} else return false;

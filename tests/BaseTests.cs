@@ -42,6 +42,17 @@ public class BaseTests
     [Fact]
     public void Job10_CollectIdleGold()
     {
+        // Ten hours since the last collection fill the tank to its 8 hours, no further.
+        DateTime away = DateTime.Now.AddHours(-10);
+        using (var h = new GameSession(Play.NewGameProfile()))
+        {
+            PlayerPrefs.SetInt("year", away.Year);
+            PlayerPrefs.SetInt("month", away.Month);
+            PlayerPrefs.SetInt("day", away.Day);
+            PlayerPrefs.SetInt("hour", away.Hour);
+            h.Run("wait 3");
+            Assert.Equal("+400", Play.Shown(h, "ButtonGold", "GoldText"));
+        }
         using var g = new GameSession(Play.NewGameProfile());
         g.Run("wait 3");
         // A new game's clock is a year old: the full 8 hours at level 1 (50 an hour).
