@@ -53,23 +53,23 @@ public class PetUI_controller : MonoBehaviour {
     /// level, so level 3 gives back 3 + 2 + 1 = 6 points.
     /// </summary>
     public void ResetCurrentPet() {
-        if (FileBasedPrefs.GetInt(curPet + FileBasedPrefs.GetInt("curChar") + "_hp", 0) > 0) {
-            for (int i = FileBasedPrefs.GetInt(curPet + FileBasedPrefs.GetInt("curChar") + "_hp", 0); i > 0; i--) {
+        if (FileBasedPrefs.GetInt(curPet.ToString() + FileBasedPrefs.GetInt("curChar") + "_hp", 0) > 0) {
+            for (int i = FileBasedPrefs.GetInt(curPet.ToString() + FileBasedPrefs.GetInt("curChar") + "_hp", 0); i > 0; i--) {
                 FileBasedPrefs.SetInt($"curPoints{FileBasedPrefs.GetInt("curChar")}", FileBasedPrefs.GetInt($"curPoints{FileBasedPrefs.GetInt("curChar")}", 0) + i);
             }
-            FileBasedPrefs.SetInt(curPet + FileBasedPrefs.GetInt("curChar") + "_hp", 0);
+            FileBasedPrefs.SetInt(curPet.ToString() + FileBasedPrefs.GetInt("curChar") + "_hp", 0);
         }
-        if (FileBasedPrefs.GetInt(curPet + FileBasedPrefs.GetInt("curChar") + "_dmg", 0) > 0) {
-            for (int i = FileBasedPrefs.GetInt(curPet + FileBasedPrefs.GetInt("curChar") + "_dmg", 0); i > 0; i--) {
+        if (FileBasedPrefs.GetInt(curPet.ToString() + FileBasedPrefs.GetInt("curChar") + "_dmg", 0) > 0) {
+            for (int i = FileBasedPrefs.GetInt(curPet.ToString() + FileBasedPrefs.GetInt("curChar") + "_dmg", 0); i > 0; i--) {
                 FileBasedPrefs.SetInt($"curPoints{FileBasedPrefs.GetInt("curChar")}", FileBasedPrefs.GetInt($"curPoints{FileBasedPrefs.GetInt("curChar")}", 0) + i);
             }
-            FileBasedPrefs.SetInt(curPet + FileBasedPrefs.GetInt("curChar") + "_dmg", 0);
+            FileBasedPrefs.SetInt(curPet.ToString() + FileBasedPrefs.GetInt("curChar") + "_dmg", 0);
         }
-        if (FileBasedPrefs.GetInt(curPet + FileBasedPrefs.GetInt("curChar") + "_spd", 0) > 0) {
-            for (int i = FileBasedPrefs.GetInt(curPet + FileBasedPrefs.GetInt("curChar") + "_spd", 0); i > 0; i--) {
+        if (FileBasedPrefs.GetInt(curPet.ToString() + FileBasedPrefs.GetInt("curChar") + "_spd", 0) > 0) {
+            for (int i = FileBasedPrefs.GetInt(curPet.ToString() + FileBasedPrefs.GetInt("curChar") + "_spd", 0); i > 0; i--) {
                 FileBasedPrefs.SetInt($"curPoints{FileBasedPrefs.GetInt("curChar")}", FileBasedPrefs.GetInt($"curPoints{FileBasedPrefs.GetInt("curChar")}", 0) + i);
             }
-            FileBasedPrefs.SetInt(curPet + FileBasedPrefs.GetInt("curChar") + "_spd", 0);
+            FileBasedPrefs.SetInt(curPet.ToString() + FileBasedPrefs.GetInt("curChar") + "_spd", 0);
         }
         // Redraws the panel and refreshes the character's point display after the refund.
         SelectPet(curPet, FileBasedPrefs.GetInt($"curPoints{FileBasedPrefs.GetInt("curChar")}", 0));
@@ -95,20 +95,20 @@ public class PetUI_controller : MonoBehaviour {
 
         // Each hp level shows +7%, each damage level +12%, each speed level +1%. Three hp levels
         // show +21%.
-        stats_percent[0].text = $"+{(FileBasedPrefs.GetInt(pet + FileBasedPrefs.GetInt("curChar") + "_hp", 0) * 7).ToString()}%";
-        stats_percent[1].text = $"+{(FileBasedPrefs.GetInt(pet + FileBasedPrefs.GetInt("curChar") + "_dmg", 0) * 12).ToString()}%";
-        stats_percent[2].text = $"+{FileBasedPrefs.GetInt(pet + FileBasedPrefs.GetInt("curChar") + "_spd", 0).ToString()}%";
+        stats_percent[0].text = $"+{(FileBasedPrefs.GetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar") + "_hp", 0) * 7).ToString()}%";
+        stats_percent[1].text = $"+{(FileBasedPrefs.GetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar") + "_dmg", 0) * 12).ToString()}%";
+        stats_percent[2].text = $"+{FileBasedPrefs.GetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar") + "_spd", 0).ToString()}%";
 
-        stats_slider[0].value = (float)FileBasedPrefs.GetInt(pet + FileBasedPrefs.GetInt("curChar") + "_hp", 0);
-        stats_slider[1].value = (float)FileBasedPrefs.GetInt(pet + FileBasedPrefs.GetInt("curChar") + "_dmg", 0);
-        stats_slider[2].value = (float)FileBasedPrefs.GetInt(pet + FileBasedPrefs.GetInt("curChar") + "_spd", 0);
+        stats_slider[0].value = (float)FileBasedPrefs.GetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar") + "_hp", 0);
+        stats_slider[1].value = (float)FileBasedPrefs.GetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar") + "_dmg", 0);
+        stats_slider[2].value = (float)FileBasedPrefs.GetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar") + "_spd", 0);
         Debug.Log($"HP STRING: {pet}{FileBasedPrefs.GetInt("curChar")}_hp");
-        Debug.Log($"HP VALUE: {FileBasedPrefs.GetInt(pet + FileBasedPrefs.GetInt("curChar") + "_hp", 0).ToString()}");
+        Debug.Log($"HP VALUE: {FileBasedPrefs.GetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar") + "_hp", 0).ToString()}");
 
         // The next level costs the current level plus one: level 0 costs 1, level 4 costs 5.
-        stats_price[0].text = (FileBasedPrefs.GetInt(curPet + FileBasedPrefs.GetInt("curChar") + "_hp", 0) + 1).ToString();
-        stats_price[1].text = (FileBasedPrefs.GetInt(curPet + FileBasedPrefs.GetInt("curChar") + "_dmg", 0) + 1).ToString();
-        stats_price[2].text = (FileBasedPrefs.GetInt(curPet + FileBasedPrefs.GetInt("curChar") + "_spd", 0) + 1).ToString();
+        stats_price[0].text = (FileBasedPrefs.GetInt(curPet.ToString() + FileBasedPrefs.GetInt("curChar") + "_hp", 0) + 1).ToString();
+        stats_price[1].text = (FileBasedPrefs.GetInt(curPet.ToString() + FileBasedPrefs.GetInt("curChar") + "_dmg", 0) + 1).ToString();
+        stats_price[2].text = (FileBasedPrefs.GetInt(curPet.ToString() + FileBasedPrefs.GetInt("curChar") + "_spd", 0) + 1).ToString();
 
         Debug.Log(curPet);
         CheckUPD();
@@ -119,16 +119,16 @@ public class PetUI_controller : MonoBehaviour {
     /// levels together stay below 50 after the raise, so at most 49.
     /// </summary>
     public void CheckUPD() {
-        upd_buttons[(int)Stats.hp].interactable = FileBasedPrefs.GetInt(curPet + FileBasedPrefs.GetInt("curChar") + "_hp", 0) + 1 <= FileBasedPrefs.GetInt($"curPoints{FileBasedPrefs.GetInt("curChar")}", 0) &&
-                                                    (1 + FileBasedPrefs.GetInt(curPet + FileBasedPrefs.GetInt("curChar") + "_hp", 0) + FileBasedPrefs.GetInt(curPet + FileBasedPrefs.GetInt("curChar") + "_dmg", 0) + FileBasedPrefs.GetInt(curPet + FileBasedPrefs.GetInt("curChar") + "_spd", 0) < 50);
+        upd_buttons[(int)Stats.hp].interactable = FileBasedPrefs.GetInt(curPet.ToString() + FileBasedPrefs.GetInt("curChar") + "_hp", 0) + 1 <= FileBasedPrefs.GetInt($"curPoints{FileBasedPrefs.GetInt("curChar")}", 0) &&
+                                                    (1 + FileBasedPrefs.GetInt(curPet.ToString() + FileBasedPrefs.GetInt("curChar") + "_hp", 0) + FileBasedPrefs.GetInt(curPet.ToString() + FileBasedPrefs.GetInt("curChar") + "_dmg", 0) + FileBasedPrefs.GetInt(curPet.ToString() + FileBasedPrefs.GetInt("curChar") + "_spd", 0) < 50);
         stats_plus[(int)Stats.hp].text = upd_buttons[(int)Stats.hp].interactable ? "+" : string.Empty;
 
-        upd_buttons[(int)Stats.dmg].interactable = FileBasedPrefs.GetInt(curPet + FileBasedPrefs.GetInt("curChar") + "_dmg", 0) + 1 <= FileBasedPrefs.GetInt($"curPoints{FileBasedPrefs.GetInt("curChar")}", 0) &&
-                                                    (1 + FileBasedPrefs.GetInt(curPet + FileBasedPrefs.GetInt("curChar") + "_hp", 0) + FileBasedPrefs.GetInt(curPet + FileBasedPrefs.GetInt("curChar") + "_dmg", 0) + FileBasedPrefs.GetInt(curPet + FileBasedPrefs.GetInt("curChar") + "_spd", 0) < 50);
+        upd_buttons[(int)Stats.dmg].interactable = FileBasedPrefs.GetInt(curPet.ToString() + FileBasedPrefs.GetInt("curChar") + "_dmg", 0) + 1 <= FileBasedPrefs.GetInt($"curPoints{FileBasedPrefs.GetInt("curChar")}", 0) &&
+                                                    (1 + FileBasedPrefs.GetInt(curPet.ToString() + FileBasedPrefs.GetInt("curChar") + "_hp", 0) + FileBasedPrefs.GetInt(curPet.ToString() + FileBasedPrefs.GetInt("curChar") + "_dmg", 0) + FileBasedPrefs.GetInt(curPet.ToString() + FileBasedPrefs.GetInt("curChar") + "_spd", 0) < 50);
         stats_plus[(int)Stats.dmg].text = upd_buttons[(int)Stats.dmg].interactable ? "+" : string.Empty;
 
-        upd_buttons[(int)Stats.spd].interactable = FileBasedPrefs.GetInt(curPet + FileBasedPrefs.GetInt("curChar") + "_spd", 0) + 1 <= FileBasedPrefs.GetInt($"curPoints{FileBasedPrefs.GetInt("curChar")}", 0) &&
-                                                    (1 + FileBasedPrefs.GetInt(curPet + FileBasedPrefs.GetInt("curChar") + "_hp", 0) + FileBasedPrefs.GetInt(curPet + FileBasedPrefs.GetInt("curChar") + "_dmg", 0) + FileBasedPrefs.GetInt(curPet + FileBasedPrefs.GetInt("curChar") + "_spd", 0) < 50);
+        upd_buttons[(int)Stats.spd].interactable = FileBasedPrefs.GetInt(curPet.ToString() + FileBasedPrefs.GetInt("curChar") + "_spd", 0) + 1 <= FileBasedPrefs.GetInt($"curPoints{FileBasedPrefs.GetInt("curChar")}", 0) &&
+                                                    (1 + FileBasedPrefs.GetInt(curPet.ToString() + FileBasedPrefs.GetInt("curChar") + "_hp", 0) + FileBasedPrefs.GetInt(curPet.ToString() + FileBasedPrefs.GetInt("curChar") + "_dmg", 0) + FileBasedPrefs.GetInt(curPet.ToString() + FileBasedPrefs.GetInt("curChar") + "_spd", 0) < 50);
         stats_plus[(int)Stats.spd].text = upd_buttons[(int)Stats.spd].interactable ? "+" : string.Empty;
     }
 
@@ -140,23 +140,23 @@ public class PetUI_controller : MonoBehaviour {
         if (index == (int)Stats.hp) {
             Debug.Log($"curPoints: {FileBasedPrefs.GetInt($"curPoints{FileBasedPrefs.GetInt("curChar")}", 0)}");
             Debug.Log($"hp price: {curPet}{FileBasedPrefs.GetInt("curChar")}_hp");
-            Debug.Log($"value before: {FileBasedPrefs.GetInt(curPet + FileBasedPrefs.GetInt("curChar") + "_hp", 0)}");
+            Debug.Log($"value before: {FileBasedPrefs.GetInt(curPet.ToString() + FileBasedPrefs.GetInt("curChar") + "_hp", 0)}");
             // The level goes up first, so the amount taken is the new level, which is the price
             // that was shown.
-            FileBasedPrefs.SetInt(curPet + FileBasedPrefs.GetInt("curChar") + "_hp", FileBasedPrefs.GetInt(curPet + FileBasedPrefs.GetInt("curChar") + "_hp", 0) + 1);
-            FileBasedPrefs.SetInt($"curPoints{FileBasedPrefs.GetInt("curChar")}", FileBasedPrefs.GetInt($"curPoints{FileBasedPrefs.GetInt("curChar")}", 0) - FileBasedPrefs.GetInt(curPet + FileBasedPrefs.GetInt("curChar") + "_hp", 0));
-            Debug.Log($"value after: {FileBasedPrefs.GetInt(curPet + FileBasedPrefs.GetInt("curChar") + "_hp", 0)}");
+            FileBasedPrefs.SetInt(curPet.ToString() + FileBasedPrefs.GetInt("curChar") + "_hp", FileBasedPrefs.GetInt(curPet.ToString() + FileBasedPrefs.GetInt("curChar") + "_hp", 0) + 1);
+            FileBasedPrefs.SetInt($"curPoints{FileBasedPrefs.GetInt("curChar")}", FileBasedPrefs.GetInt($"curPoints{FileBasedPrefs.GetInt("curChar")}", 0) - FileBasedPrefs.GetInt(curPet.ToString() + FileBasedPrefs.GetInt("curChar") + "_hp", 0));
+            Debug.Log($"value after: {FileBasedPrefs.GetInt(curPet.ToString() + FileBasedPrefs.GetInt("curChar") + "_hp", 0)}");
 
         } else if (index == (int)Stats.dmg) {
-            Debug.Log($"dmg lvl: {FileBasedPrefs.GetInt(curPet + FileBasedPrefs.GetInt("curChar") + "_dmg", 0)}");
-            FileBasedPrefs.SetInt(curPet + FileBasedPrefs.GetInt("curChar") + "_dmg", FileBasedPrefs.GetInt(curPet + FileBasedPrefs.GetInt("curChar") + "_dmg", 0) + 1);
+            Debug.Log($"dmg lvl: {FileBasedPrefs.GetInt(curPet.ToString() + FileBasedPrefs.GetInt("curChar") + "_dmg", 0)}");
+            FileBasedPrefs.SetInt(curPet.ToString() + FileBasedPrefs.GetInt("curChar") + "_dmg", FileBasedPrefs.GetInt(curPet.ToString() + FileBasedPrefs.GetInt("curChar") + "_dmg", 0) + 1);
             // Damage and speed read points under classIndex, not curChar; the two agree only when
             // both hold the same number.
-            FileBasedPrefs.SetInt($"curPoints{FileBasedPrefs.GetInt("curChar")}", FileBasedPrefs.GetInt($"curPoints{FindObjectOfType<ChoseCharsManager>().classIndex}", 0) - FileBasedPrefs.GetInt(curPet + FileBasedPrefs.GetInt("curChar") + "_dmg", 0));
+            FileBasedPrefs.SetInt($"curPoints{FileBasedPrefs.GetInt("curChar")}", FileBasedPrefs.GetInt($"curPoints{FindObjectOfType<ChoseCharsManager>().classIndex}", 0) - FileBasedPrefs.GetInt(curPet.ToString() + FileBasedPrefs.GetInt("curChar") + "_dmg", 0));
 
         } else if (index == (int)Stats.spd) {
-            FileBasedPrefs.SetInt(curPet + FileBasedPrefs.GetInt("curChar") + "_spd", FileBasedPrefs.GetInt(curPet + FileBasedPrefs.GetInt("curChar") + "_spd", 0) + 1);
-            FileBasedPrefs.SetInt($"curPoints{FileBasedPrefs.GetInt("curChar")}", FileBasedPrefs.GetInt($"curPoints{FindObjectOfType<ChoseCharsManager>().classIndex}", 0) - FileBasedPrefs.GetInt(curPet + FileBasedPrefs.GetInt("curChar") + "_spd", 0));
+            FileBasedPrefs.SetInt(curPet.ToString() + FileBasedPrefs.GetInt("curChar") + "_spd", FileBasedPrefs.GetInt(curPet.ToString() + FileBasedPrefs.GetInt("curChar") + "_spd", 0) + 1);
+            FileBasedPrefs.SetInt($"curPoints{FileBasedPrefs.GetInt("curChar")}", FileBasedPrefs.GetInt($"curPoints{FindObjectOfType<ChoseCharsManager>().classIndex}", 0) - FileBasedPrefs.GetInt(curPet.ToString() + FileBasedPrefs.GetInt("curChar") + "_spd", 0));
         }
         SelectPet(curPet, FileBasedPrefs.GetInt($"curPoints{FileBasedPrefs.GetInt("curChar")}", 0));
         FindObjectOfType<ChoseCharsManager>().UpdateSkillPoints();

@@ -61,55 +61,54 @@ public class PetsDB : MonoBehaviour
     {
         GameObject petInstantiate = InstantiatePet(pet, instance);
         Mob petInst = petInstantiate.GetComponent<Mob>();
-        // The preference key is built from the pet index plus curChar, cast back to the enum name;
-        // once the sum goes past the last named pet, the key becomes a number.
-        petInst.lvl = 1 + FileBasedPrefs.GetInt((Pets)((int)pet + FileBasedPrefs.GetInt("curChar", 0)) + "_hp", 0)
-            + FileBasedPrefs.GetInt((Pets)((int)pet + FileBasedPrefs.GetInt("curChar", 0)) + "_dmg", 0)
-            + FileBasedPrefs.GetInt((Pets)((int)pet + FileBasedPrefs.GetInt("curChar", 0)) + "_spd", 0);
+        // The preference key is the pet's name followed by curChar and the stat, e.g. "dog1_hp".
+        petInst.lvl = 1 + FileBasedPrefs.GetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar", 0) + "_hp", 0)
+            + FileBasedPrefs.GetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar", 0) + "_dmg", 0)
+            + FileBasedPrefs.GetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar", 0) + "_spd", 0);
 
         // Level is capped at 50; the excess is taken off the largest stat, checked in the order
         // HP, damage, speed.
         if (petInst.lvl > 50)
         {
-            if (FileBasedPrefs.GetInt((Pets)((int)pet + FileBasedPrefs.GetInt("curChar", 0)) + "_hp", 0) >= FileBasedPrefs.GetInt((Pets)((int)pet + FileBasedPrefs.GetInt("curChar", 0)) + "_dmg", 0) &&
-                FileBasedPrefs.GetInt((Pets)((int)pet + FileBasedPrefs.GetInt("curChar", 0)) + "_hp", 0) >= FileBasedPrefs.GetInt((Pets)((int)pet + FileBasedPrefs.GetInt("curChar", 0)) + "_spd", 0))
+            if (FileBasedPrefs.GetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar", 0) + "_hp", 0) >= FileBasedPrefs.GetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar", 0) + "_dmg", 0) &&
+                FileBasedPrefs.GetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar", 0) + "_hp", 0) >= FileBasedPrefs.GetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar", 0) + "_spd", 0))
             {
                 // Each step refunds the stat's current value into curPoints before lowering it by
                 // one. With HP 52, for example, the first step adds 52 points and the second adds
                 // 51.
                 for (int i = petInst.lvl; i > 50; i--)
                 {
-                    FileBasedPrefs.SetInt("curPoints" + FileBasedPrefs.GetInt("curChar", 0), FileBasedPrefs.GetInt("curPoints" + FileBasedPrefs.GetInt("curChar", 0), 0) + FileBasedPrefs.GetInt((Pets)((int)pet + FileBasedPrefs.GetInt("curChar", 0)) + "_hp", 0));
-                    FileBasedPrefs.SetInt((Pets)((int)pet + FileBasedPrefs.GetInt("curChar", 0)) + "_hp", FileBasedPrefs.GetInt((Pets)((int)pet + FileBasedPrefs.GetInt("curChar", 0)) + "_hp", 0) - 1);
+                    FileBasedPrefs.SetInt("curPoints" + FileBasedPrefs.GetInt("curChar", 0), FileBasedPrefs.GetInt("curPoints" + FileBasedPrefs.GetInt("curChar", 0), 0) + FileBasedPrefs.GetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar", 0) + "_hp", 0));
+                    FileBasedPrefs.SetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar", 0) + "_hp", FileBasedPrefs.GetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar", 0) + "_hp", 0) - 1);
                 }
             }
-            else if (FileBasedPrefs.GetInt((Pets)((int)pet + FileBasedPrefs.GetInt("curChar", 0)) + "_dmg", 0) >= FileBasedPrefs.GetInt((Pets)((int)pet + FileBasedPrefs.GetInt("curChar", 0)) + "_hp", 0) &&
-                FileBasedPrefs.GetInt((Pets)((int)pet + FileBasedPrefs.GetInt("curChar", 0)) + "_dmg", 0) >= FileBasedPrefs.GetInt((Pets)((int)pet + FileBasedPrefs.GetInt("curChar", 0)) + "_spd", 0))
+            else if (FileBasedPrefs.GetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar", 0) + "_dmg", 0) >= FileBasedPrefs.GetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar", 0) + "_hp", 0) &&
+                FileBasedPrefs.GetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar", 0) + "_dmg", 0) >= FileBasedPrefs.GetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar", 0) + "_spd", 0))
             {
                 for (int i = petInst.lvl; i > 50; i--)
                 {
-                    FileBasedPrefs.SetInt("curPoints" + FileBasedPrefs.GetInt("curChar", 0), FileBasedPrefs.GetInt("curPoints" + FileBasedPrefs.GetInt("curChar", 0), 0) + FileBasedPrefs.GetInt((Pets)((int)pet + FileBasedPrefs.GetInt("curChar", 0)) + "_dmg", 0));
-                    FileBasedPrefs.SetInt((Pets)((int)pet + FileBasedPrefs.GetInt("curChar", 0)) + "_dmg", FileBasedPrefs.GetInt((Pets)((int)pet + FileBasedPrefs.GetInt("curChar", 0)) + "_dmg", 0) - 1);
+                    FileBasedPrefs.SetInt("curPoints" + FileBasedPrefs.GetInt("curChar", 0), FileBasedPrefs.GetInt("curPoints" + FileBasedPrefs.GetInt("curChar", 0), 0) + FileBasedPrefs.GetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar", 0) + "_dmg", 0));
+                    FileBasedPrefs.SetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar", 0) + "_dmg", FileBasedPrefs.GetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar", 0) + "_dmg", 0) - 1);
                 }
             }
             else
             {
                 for (int i = petInst.lvl; i > 50; i--)
                 {
-                    FileBasedPrefs.SetInt("curPoints" + FileBasedPrefs.GetInt("curChar", 0), FileBasedPrefs.GetInt("curPoints" + FileBasedPrefs.GetInt("curChar", 0), 0) + FileBasedPrefs.GetInt((Pets)((int)pet + FileBasedPrefs.GetInt("curChar", 0)) + "_spd", 0));
-                    FileBasedPrefs.SetInt((Pets)((int)pet + FileBasedPrefs.GetInt("curChar", 0)) + "_spd", FileBasedPrefs.GetInt((Pets)((int)pet + FileBasedPrefs.GetInt("curChar", 0)) + "_spd", 0) - 1);
+                    FileBasedPrefs.SetInt("curPoints" + FileBasedPrefs.GetInt("curChar", 0), FileBasedPrefs.GetInt("curPoints" + FileBasedPrefs.GetInt("curChar", 0), 0) + FileBasedPrefs.GetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar", 0) + "_spd", 0));
+                    FileBasedPrefs.SetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar", 0) + "_spd", FileBasedPrefs.GetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar", 0) + "_spd", 0) - 1);
                 }
             }
-            petInst.lvl = 1 + FileBasedPrefs.GetInt((Pets)((int)pet + FileBasedPrefs.GetInt("curChar", 0)) + "_hp", 0)
-            + FileBasedPrefs.GetInt((Pets)((int)pet + FileBasedPrefs.GetInt("curChar", 0)) + "_dmg", 0)
-            + FileBasedPrefs.GetInt((Pets)((int)pet + FileBasedPrefs.GetInt("curChar", 0)) + "_spd", 0);
+            petInst.lvl = 1 + FileBasedPrefs.GetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar", 0) + "_hp", 0)
+            + FileBasedPrefs.GetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar", 0) + "_dmg", 0)
+            + FileBasedPrefs.GetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar", 0) + "_spd", 0);
         }
 
         // Each HP point adds 7% of base, each damage point 12%, and each speed point 1%; base HP
         // 100 with 10 points gives 170.
-        petInst.HP_max = _defs[(int)pet][0] + ((_defs[(int)pet][0] * 0.07f) * FileBasedPrefs.GetInt((Pets)((int)pet + FileBasedPrefs.GetInt("curChar", 0)) + "_hp", 0));
-        petInst.attackDamage = _defs[(int)pet][1] + ((_defs[(int)pet][1] * 0.12f) * FileBasedPrefs.GetInt((Pets)((int)pet + FileBasedPrefs.GetInt("curChar", 0)) + "_dmg", 0));
-        petInst.GetComponent<AIController>().animSpeed = _defs[(int)pet][2] + ((_defs[(int)pet][2] * 0.01f) * FileBasedPrefs.GetInt((Pets)((int)pet + FileBasedPrefs.GetInt("curChar", 0)) + "_spd", 0));
+        petInst.HP_max = _defs[(int)pet][0] + ((_defs[(int)pet][0] * 0.07f) * FileBasedPrefs.GetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar", 0) + "_hp", 0));
+        petInst.attackDamage = _defs[(int)pet][1] + ((_defs[(int)pet][1] * 0.12f) * FileBasedPrefs.GetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar", 0) + "_dmg", 0));
+        petInst.GetComponent<AIController>().animSpeed = _defs[(int)pet][2] + ((_defs[(int)pet][2] * 0.01f) * FileBasedPrefs.GetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar", 0) + "_spd", 0));
         
 
         return petInstantiate;

@@ -128,16 +128,13 @@ public class SavingData : ScriptableObject {
             for (int j = 0; j < 3; j++)
             {
                 DATA.allPets[i].pets[j] = new PetData();
-                // The "opened" key uses pet index j plus hero index i, while the stat keys below
-                // use the enum value at (j + i) with a suffix. For example, i = 2, j = 1 reads
-                // "opened" from the name of Pets(1) followed by "2", and hp from the name of
-                // Pets(3) followed by "_hp".
+                // The "opened" key is the name of pet j followed by hero index i, and the stat keys
+                // add a suffix to it. For example, i = 2, j = 1 reads "opened" from "lynx2" and hp
+                // from "lynx2_hp".
                 DATA.allPets[i].pets[j].opened = FileBasedPrefs.GetInt(((PetsDB.Pets)j).ToString() + i, 0);
-                // When j + i has no named enum member, ToString gives the number, so the key
-                // becomes something like "7_hp".
-                DATA.allPets[i].pets[j].hp = FileBasedPrefs.GetInt(((PetsDB.Pets)(j + i)) + "_hp", 0);
-                DATA.allPets[i].pets[j].dmg = FileBasedPrefs.GetInt(((PetsDB.Pets)(j + i)) + "_dmg", 0);
-                DATA.allPets[i].pets[j].spd = FileBasedPrefs.GetInt(((PetsDB.Pets)(j + i)) + "_spd", 0);
+                DATA.allPets[i].pets[j].hp = FileBasedPrefs.GetInt(((PetsDB.Pets)j).ToString() + i + "_hp", 0);
+                DATA.allPets[i].pets[j].dmg = FileBasedPrefs.GetInt(((PetsDB.Pets)j).ToString() + i + "_dmg", 0);
+                DATA.allPets[i].pets[j].spd = FileBasedPrefs.GetInt(((PetsDB.Pets)j).ToString() + i + "_spd", 0);
             }
         }
 
@@ -247,9 +244,9 @@ public class SavingData : ScriptableObject {
                         // Key scheme must match GameDataToString exactly or restored pets land
                         // under different keys than the ones saved.
                         FileBasedPrefs.SetInt(((PetsDB.Pets)j).ToString() + i, DATA.allPets[i].pets[j].opened);
-                        FileBasedPrefs.SetInt(((PetsDB.Pets)(j + i)) + "_hp", DATA.allPets[i].pets[j].hp);
-                        FileBasedPrefs.SetInt(((PetsDB.Pets)(j + i)) + "_dmg", DATA.allPets[i].pets[j].dmg);
-                        FileBasedPrefs.SetInt(((PetsDB.Pets)(j + i)) + "_spd", DATA.allPets[i].pets[j].spd);
+                        FileBasedPrefs.SetInt(((PetsDB.Pets)j).ToString() + i + "_hp", DATA.allPets[i].pets[j].hp);
+                        FileBasedPrefs.SetInt(((PetsDB.Pets)j).ToString() + i + "_dmg", DATA.allPets[i].pets[j].dmg);
+                        FileBasedPrefs.SetInt(((PetsDB.Pets)j).ToString() + i + "_spd", DATA.allPets[i].pets[j].spd);
                     }
 					FileBasedPrefs.SetString("pet" + i, DATA.curPet[i]);
                 }

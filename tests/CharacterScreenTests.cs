@@ -171,6 +171,14 @@ public class CharacterScreenTests
         JsonElement dog = JsonDocument.Parse(File.ReadAllText(save)).RootElement.GetProperty("allPets")[0].GetProperty("pets")[0];
         Assert.Equal(1, dog.GetProperty("hp").GetInt32());
         g.AssertNoException();
+        // Each hero's pets keep their own upgrades: the archer's dog raised, the warrior's lynx
+        // is as it was bought.
+        using var a = AtCharacters(("bld_arch", 1), ("curChar", 1), ("dog1", 1), ("pet1", "dog1"), ("curPoints1", 1));
+        a.Run("click TabPets", "click ButtonPetUpgradeHp");
+        Assert.Equal("+7%", Play.Shown(a, "PetHp", "Percent"));
+        a.Run("click ButtonWARRIOR", "click TabPets", "click ButtonPetsList", "wait 0.3");
+        Assert.StartsWith("Health: 45.0", Play.Shown(a, Play.Row(1), "Description"));
+        a.AssertNoException();
     }
 
     [Fact]
