@@ -532,7 +532,6 @@ public partial class GameManager : MonoBehaviour {
         if (KeyBinding.GetButtonUp(0, false)) {
           b_press = false;
           B_Long.fillAmount = 0;
-          b_time = 0;
         }
 
         if (b_press) {
@@ -549,7 +548,7 @@ public partial class GameManager : MonoBehaviour {
           }
         } else {
           // This release branch runs only after b_press has been cleared, which happens in the
-          // same frame as GetButtonUp above.
+          // same frame as GetButtonUp above; b_time still holds the press's length here.
           if (KeyBinding.GetButtonUp(0, false)) {
             if (usableObjectTarget || tempItem) {
               if (UseButton.interactable && b_time < 0.2f) {

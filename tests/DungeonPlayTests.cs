@@ -570,10 +570,14 @@ public class DungeonPlayTests
         Assert.DoesNotContain("no active object", g.Run("show HealButton"));
         Character hero = Hero;
         Assert.True(hero.HP_cur < hero.HP_max);
-        // A tap of the use key does not heal; holding it a second does.
+        // A tap of the use key does not heal; holding it a second does, and on the stairs the
+        // hold does not take them too.
         g.Run("key Space 5");
         Assert.True(hero.HP_cur < hero.HP_max);
-        g.Run("key Space 70");
+        Transform stairs = Live<UO_Stairs>().transform;
+        DungeonPlay.Walk(g, () => stairs.position, 0.2f);
+        g.Run("key Space 70", "wait 1");
+        Assert.Equal("_ambush", Host.ActiveScene);
         Assert.Equal(hero.HP_max, hero.HP_cur);
         Assert.Equal(hero.ST_max, hero.ST_cur);
         Assert.Contains("no active object HealButton", g.Run("show HealButton"));
