@@ -769,6 +769,13 @@ public class DungeonFightTests
         using (var g = InScene("_shop", prefs.Append(("bld_trader", 2)).ToArray()))
         {
             ToTheTrader(g, "JoystickButton3");
+            // The gamepad's button opens the sale on whichever frame it is pressed (five frames
+            // apart, the presses fall on each of six frames' places among the physics steps).
+            for (int i = 0; i < 6; i++)
+            {
+                g.Run("click ButtonInventoryClose", "frames 3", "key JoystickButton3");
+                Assert.Equal(GameManager.ScreenStates.INVENTORY, GameManager.Instance.screenState);
+            }
             g.Run("click EquipHead", "click ButtonEquip", "click Slot1");
             Assert.Equal("leatherCap", Hero.inventory[1].Name);
             Assert.Contains("no active button ButtonSell", g.Run("click ButtonSell"));
