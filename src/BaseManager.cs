@@ -863,9 +863,17 @@ public class BaseManager : MonoBehaviour {
 			FileBasedPrefs.SetInt ("CheckUltimate", 1);
 		}
 
-		// There is no timeout here, so the lock screen stays until cloud data arrives.
+		// Waits up to 120 × 0.05 s, about 6 seconds, for the cloud data, then reports the load as
+		// failed and lifts the lock screen.
 		while (!SD.isCloudDataLoaded) {
 			counter++;
+			if (counter > 120) {
+				LockScreen.SetActive (false);
+				LoadGameWarning.SetActive (false);
+				LoadGameNotFoundWarning.GetComponentInChildren<Text> ().text = LanguageManager.Instance.GetTextValue ("cloudSave_LoadFail");
+				LoadGameNotFoundWarning.SetActive (true);
+				yield break;
+			}
 			yield return new WaitForSecondsRealtime (0.05f);
 		}
 		Fading.LoadScene ("mainMenu", true, false);

@@ -149,9 +149,16 @@ public class MainMenuManager : MonoBehaviour {
         // chosen instead.
         if (loadFromCloud) {
             SD.LoadDataCloud(true);
-            // Waits with no time limit until the cloud data is flagged as loaded.
+            // Waits up to 120 polls of 0.05 s, about 6 s, until the cloud data is flagged as
+            // loaded, else shows the failure panel.
+            int counter = 0;
             while (!SD.isCloudDataLoaded) {
                 yield return new WaitForSecondsRealtime(0.05f);
+                if (++counter > 120) {
+                    ShowLoadWarning(false);
+                    LoadAskFail.SetActive(true);
+                    yield break;
+                }
             }
         }
         else {
