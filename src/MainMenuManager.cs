@@ -240,11 +240,8 @@ public class MainMenuManager : MonoBehaviour {
     IEnumerator TryLoadCoroutine() {
         bool haveInternet = false;
         int counter = 0;
-        // The callback sets the flag whatever the connection result, and the next line then clears
-        // it again.
-        yield return StartCoroutine(checkInternetConnection((isConnected) => { haveInternet = true; }));
-
-        haveInternet = false;
+        // The callback sets the flag to the connection result.
+        yield return StartCoroutine(checkInternetConnection((isConnected) => { haveInternet = isConnected; }));
 
         if (haveInternet) {
             // Waits up to about 80 polls of 0.04 s, roughly 3.2 s, for sign-in before continuing
