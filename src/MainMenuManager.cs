@@ -275,6 +275,8 @@ public class MainMenuManager : MonoBehaviour {
                     else {
                         haveInternet = false;
                         TryLoadFromCloud();
+                        // The retry started above carries on alone.
+                        yield break;
                     }
                     break;
                 }
