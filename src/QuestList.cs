@@ -46,9 +46,8 @@ public class QuestList : MonoBehaviour
         {
             if (FileBasedPrefs.GetInt(q.questID, 0) > 0)
             {
-                // Overwrites conditionValue with the saved value, which is 1 for main quests added
-                // by AddQuest.
-                q.conditionValue = FileBasedPrefs.GetInt(q.questID, 0);
+                // The saved value of a main quest is only its taken flag (1, from AddQuest); its goal
+                // stays the asset's conditionValue.
                 main.Add(q);
 
             }
