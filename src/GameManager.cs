@@ -1334,10 +1334,10 @@ public partial class GameManager : MonoBehaviour {
     //FLOORS GAIN
     int all = FileBasedPrefs.GetInt("realDeep", 0) + 1;
     int clears = FileBasedPrefs.GetInt("clearFloors", 0);
-    // If any mob was counted on this floor, the current floor is treated as unfinished, so clears
-    // is capped at floors passed rather than floors reached. Example: realDeep 2 and mobsCount > 0
-    // cap clears at 2 out of 3.
-    clears = Mathf.Clamp(clears, 0, mobsCount > 0 ? all - 1 : all);
+    // If any mob was counted on this floor and it was not cleared, the current floor is treated as
+    // unfinished, so clears is capped at floors passed rather than floors reached. Example:
+    // realDeep 2 and mobsCount > 0 cap clears at 2 out of 3.
+    clears = Mathf.Clamp(clears, 0, mobsCount > 0 && FileBasedPrefs.GetInt("thisIsClear") == 0 ? all - 1 : all);
 
     if (clears > 0) {
       yield return new WaitForSecondsRealtime(0.2f);
