@@ -2178,9 +2178,11 @@ public partial class GameManager : MonoBehaviour {
     FileBasedPrefs.SetFloat("butSkillAlpha", skillsButtonsAlpha.value);
   }
   // ================== CHEATS ==================
+  IEnumerator killThemAll;
   public void KillThemAll() {
-    StopCoroutine(KillThemAllCoroutine(this));
-    StartCoroutine(KillThemAllCoroutine(this));
+    if (killThemAll != null) StopCoroutine(killThemAll);
+    killThemAll = KillThemAllCoroutine(this);
+    StartCoroutine(killThemAll);
   }
 
   IEnumerator KillThemAllCoroutine(GameManager myTarget) {
