@@ -461,9 +461,9 @@ public class BaseManager : MonoBehaviour {
 		print("Today: "+DateTime.Now.DayOfYear);
 		print("radiantQuest_DAY_COMPLETED: "+FileBasedPrefs.GetInt("radiantQuest_DAY_COMPLETED"));
 
-		// The streak goes on if the last completed day was yesterday by day of year; it resets
-		// otherwise. This compare fails across the new year.
-		if(FileBasedPrefs.GetInt("radiantQuest_DAY_COMPLETED") + 1 == DateTime.Now.DayOfYear) {
+		// The streak goes on if the last completed day was yesterday by day of year (31 December
+		// before 1 January too); it resets otherwise.
+		if(FileBasedPrefs.GetInt("radiantQuest_DAY_COMPLETED") == DateTime.Now.AddDays(-1).DayOfYear) {
 			consectutiveToday = FileBasedPrefs.GetInt("consecutive") + 1;
 		} else if(FileBasedPrefs.GetInt("radiantQuest_DAY_COMPLETED") == DateTime.Now.DayOfYear) {
 			consectutiveToday = FileBasedPrefs.GetInt("consecutive");
