@@ -174,13 +174,13 @@ public class SavingData : ScriptableObject {
 		DATA.defaultSkill_necr2 = FileBasedPrefs.GetInt ("curSkill5_str", 0);
 		DATA.defaultSkill_necr3 = FileBasedPrefs.GetInt ("curSkill5_spc", 0);
 
-		// The timestamp is local time taken at the moment of serialising, split into parts, so a
-		// save made across a minute boundary can mix values.
-		DATA.date_year = DateTime.Now.Year;
-		DATA.date_month = DateTime.Now.Month;
-		DATA.date_day = DateTime.Now.Day;
-		DATA.date_hour = DateTime.Now.Hour;
-		DATA.date_minute = DateTime.Now.Minute;
+		// The timestamp is local time read once at the moment of serialising, split into parts.
+		DateTime now = DateTime.Now;
+		DATA.date_year = now.Year;
+		DATA.date_month = now.Month;
+		DATA.date_day = now.Day;
+		DATA.date_hour = now.Hour;
+		DATA.date_minute = now.Minute;
 
         // JsonUtility serialises only public or [SerializeField] fields of SavingDataClass.
         return JsonUtility.ToJson(DATA);
