@@ -66,8 +66,8 @@ public class Minimap : MonoBehaviour {
                 color = Floor_color;
             }
             // Positions are truncated to int, so an object shows in the cell whose coordinates are
-            // its integer parts; the player takes priority over enemies.
-            if ((int)PC.transform.position.x == position.x && (int)PC.transform.position.y == position.y) {
+            // its integer parts; the player, while there is one, takes priority over enemies.
+            if (PC && (int)PC.transform.position.x == position.x && (int)PC.transform.position.y == position.y) {
                 color = Color.green;
             } else {
                 foreach (var m in GM.mobsGo) {
