@@ -30,7 +30,7 @@ public class RightPanel : MonoBehaviour, IPointerDownHandler, IPointerUpHandler{
             }
             panelPress = UJ.run;
         }
-        else if (((!GameManager.Instance || GameManager.Instance.inputType != GameManager.InputTypes.STICK) && GameManager.Instance.inputType != GameManager.InputTypes.ARROWS)) {
+        else if (!GameManager.Instance || (GameManager.Instance.inputType != GameManager.InputTypes.STICK && GameManager.Instance.inputType != GameManager.InputTypes.ARROWS)) {
             if (disableOnNoMana && KeyBinding.GetButtonUp(KeyBinding.Buttons.Run))
             {
                 disableOnNoMana = false;
@@ -47,13 +47,13 @@ public class RightPanel : MonoBehaviour, IPointerDownHandler, IPointerUpHandler{
     public void OnPointerDown(PointerEventData eventData) {
         // Touching the panel counts as running only when the joystick does not handle running
         // itself, or in ARROWS mode.
-        if ((GameManager.Instance && GameManager.Instance.inputType == GameManager.InputTypes.STICK && !UJ.stickRun) ||  GameManager.Instance.inputType == GameManager.InputTypes.ARROWS) {
+        if (GameManager.Instance && ((GameManager.Instance.inputType == GameManager.InputTypes.STICK && !UJ.stickRun) ||  GameManager.Instance.inputType == GameManager.InputTypes.ARROWS)) {
             panelPress = true;
         }
     }
 
     public void OnPointerUp(PointerEventData eventData) {
-        if ((GameManager.Instance && GameManager.Instance.inputType == GameManager.InputTypes.STICK && !UJ.stickRun) || GameManager.Instance.inputType == GameManager.InputTypes.ARROWS) {
+        if (GameManager.Instance && ((GameManager.Instance.inputType == GameManager.InputTypes.STICK && !UJ.stickRun) || GameManager.Instance.inputType == GameManager.InputTypes.ARROWS)) {
             disableOnNoMana = false;
             panelPress = false;
         }
