@@ -247,9 +247,8 @@ public class DialogueSystem : MonoBehaviour
             {
                 DialogueButton button = Instantiate(AnswerButtonPrefab, AnswersContainer).GetComponent<DialogueButton>();
                 button.clickSound = clickSound;
-                // The number is the place in the full list, so hidden answers leave gaps such as 1
-                // and 3, while number keys follow shown buttons.
-                button.SetNode(node.answersList[i], i + 1);
+                // The number is the place among the shown buttons, as the number keys follow them.
+                button.SetNode(node.answersList[i], currentButtons.Count + 1);
                 currentButtons.Add(button);
                 if(GameManager.Instance.inputType == GameManager.InputTypes.GAMEPAD)
                 {
