@@ -252,9 +252,8 @@ public class DialogueSystem : MonoBehaviour
                 currentButtons.Add(button);
                 if(GameManager.Instance.inputType == GameManager.InputTypes.GAMEPAD)
                 {
-                    // Only answer 0 is lit; if it was hidden, no shown button starts highlighted
-                    // even though the index is 0.
-                    if (i == 0)
+                    // The first shown answer is lit and selected, even when earlier ones are hidden.
+                    if (currentButtons.Count == 1)
                     {
                         selectedGamepadIndex = 0;
                         button.GetComponent<Image>().color = Color.white;
