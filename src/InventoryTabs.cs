@@ -51,8 +51,8 @@ public class InventoryTabs : MonoBehaviour {
     else if (KeyBinding.GetButtonUp(7, true))
     {
       // Handled before the hold logic below, which then sees b_press already cleared on this
-      // frame; a release under 0.2 s closes the inventory.
-      if (b_time < 0.2f&& currentTab == Tabs.INVENTORY) GM.ShowInventory(false);
+      // frame; a release under 0.2 s of a press begun on the inventory tab closes the inventory.
+      if (b_press && b_time < 0.2f&& currentTab == Tabs.INVENTORY) GM.ShowInventory(false);
       b_press = false;
       B_Long.fillAmount = 0;
       b_time = 0;
