@@ -81,9 +81,9 @@ public class KeyBinding_UI : MonoBehaviour {
 
     IEnumerator VerticalLerp(float yPos) {
         Debug.Log($"Vertical: {yPos}");
-        // Lerp only approaches the target, so this exact comparison can keep the coroutine
-        // running; a newer SelectVertical stops it.
-        while (VerticalScroll.value != yPos) {
+        // Lerp only approaches the target, so the coroutine ends once within 0.001 of it; a newer
+        // SelectVertical stops it.
+        while (Mathf.Abs(VerticalScroll.value - yPos) > 0.001f) {
             // Unscaled time keeps the scroll moving while the game is paused.
             VerticalScroll.value = Mathf.Lerp(VerticalScroll.value, yPos, 6.5f * Time.unscaledDeltaTime);
             yield return new WaitForEndOfFrame();

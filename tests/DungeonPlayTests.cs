@@ -460,6 +460,14 @@ public class DungeonPlayTests
         Assert.Equal("...", Play.Shown(g, "Key1", "Text"));
         g.Run("key Return", "wait 0.2");
         Assert.Equal("Return", Play.Shown(g, "Key1", "Text"));
+        // A selected row scrolls the list to it; once there, the list stays where the player
+        // scrolls it.
+        KeyBinding_UI keys = Live<KeyBinding_UI>();
+        keys.ContainerTransform.GetChild(10).GetComponent<KeyContainer>().SelectVertical();
+        g.Run("wait 3");
+        keys.VerticalScroll.value = 0.2f;
+        g.Run("frames 3");
+        Assert.Equal(0.2f, keys.VerticalScroll.value);
         g.Run("click ButtonKeyBindingsClose", "click ButtonSettingsClose");
         Assert.Contains("Confirm=Key:Return", FileBasedPrefs.GetString("Bindings"));
 
