@@ -129,9 +129,9 @@ public class WorldManager : MonoBehaviour {
 	}
 
 	System.Collections.IEnumerator VerticalLerp(float yPos) {
-		// Lerp only nears the target, so the loop may stop late; a new call stops any running
-		// coroutine first.
-		while (VerticalMap.value != yPos) {
+		// Lerp only nears the target, so the loop ends once within 0.001 of it; a new call stops
+		// any running coroutine first.
+		while (Mathf.Abs(VerticalMap.value - yPos) > 0.001f) {
 			VerticalMap.value = Mathf.Lerp(VerticalMap.value, yPos, 5 * Time.deltaTime);
 			yield return new WaitForEndOfFrame();
 		}

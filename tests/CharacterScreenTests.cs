@@ -203,6 +203,13 @@ public class CharacterScreenTests
             Assert.Equal("worldMap", Host.ActiveScene);
             Assert.Equal("Catacombs", Play.Shown(g, "LocationInfo", "LocationTitle"));
             Assert.Equal("-10% gold", Play.Shown(g, "LocationInfo", "LocationPrice"));
+            // The gamepad's pick of a location scrolls the map to it; once there, the map stays
+            // where the player scrolls it.
+            WorldManager world = UnityEngine.Object.FindObjectOfType<WorldManager>();
+            g.Run("call WorldManager.GamepadSelectLocation 3", "wait 3");
+            world.VerticalMap.value = 0.8f;
+            g.Run("frames 3");
+            Assert.Equal(0.8f, world.VerticalMap.value);
             // A fee of 500 or more asks first; cancel keeps the gold.
             g.Run("click ButtonNext");
             Assert.Contains("The entry costs 1000 gold.", g.Run("show EntryWarning"));
