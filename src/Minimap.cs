@@ -42,6 +42,8 @@ public class Minimap : MonoBehaviour {
             }
             text.filterMode = FilterMode.Point;
             text.Apply();
+            // The picture of the frame before is released as this one replaces it.
+            if (image.texture) Destroy(image.texture);
             image.texture = text;
         }
     }

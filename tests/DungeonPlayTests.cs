@@ -360,6 +360,12 @@ public class DungeonPlayTests
         // The full map stops the game until it is closed.
         g.Run("click ButtonFullMap");
         Assert.DoesNotContain("no active object", g.Run("show MapFullscreen"));
+        // It is drawn afresh each frame, the picture before released.
+        RawImage map = Live<Minimap>().GetComponent<RawImage>();
+        Texture drawn = map.texture;
+        g.Run("frames 2");
+        Assert.NotSame(drawn, map.texture);
+        Assert.False(drawn);
         Assert.Equal(GameManager.ScreenStates.OTHER, GM.screenState);
         Assert.Equal(0f, Time.timeScale);
         g.Run("click ButtonCloseMap");
