@@ -89,9 +89,9 @@ public class InventoryManager : MonoBehaviour {
 		if (character == null) {
 			character = GameObject.FindGameObjectWithTag ("Player").GetComponent<Character> ();
 		}
-		// The bag grid is 4 columns of 140-unit rows with integer division. A capacity of 18 gives
-		// 4 rows (560); the 2 leftover slots extend past the content height.
-		invSizeRect.sizeDelta = new Vector2 (0, (((int)character.invSize + character.inv_mod) / 4) * 140);
+		// The bag grid is 4 columns of 140-unit rows, a partial last row counted whole. A capacity
+		// of 18 gives 5 rows (700).
+		invSizeRect.sizeDelta = new Vector2 (0, (((int)character.invSize + character.inv_mod + 3) / 4) * 140);
 		// Slots past the current capacity are hidden. Capacity is the base invSize plus the
 		// inv_mod bonus, the same sum used by every capacity check in this class.
 		for (int i = inventoryMain.Length - 1; i >= (int)character.invSize + character.inv_mod; i--) {
@@ -129,10 +129,10 @@ public class InventoryManager : MonoBehaviour {
 		if (GameManager.Instance.inputType == GameManager.InputTypes.GAMEPAD) {
 			if (!character)
 				Init ();
-			int maxValue = ((int)character.invSize + character.inv_mod) / 4;
+			int maxValue = ((int)character.invSize + character.inv_mod + 3) / 4;
 			VerticalBar.value = 1f - (float)v / (float)maxValue;
-			Debug.Log ("v: " + v + ", other: " + (((int)character.invSize + character.inv_mod) / 4));
-			if (v + 1 == ((int)character.invSize + character.inv_mod) / 4)
+			Debug.Log ("v: " + v + ", other: " + (((int)character.invSize + character.inv_mod + 3) / 4));
+			if (v + 1 == ((int)character.invSize + character.inv_mod + 3) / 4)
 				VerticalBar.value = 0;
 			Debug.Log ("Max: " + maxValue + ", v: " + v + ", value: " + VerticalBar.value);
 		} 
