@@ -2,8 +2,8 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 
 /// <summary>
-/// Draggable on-screen button; positions are stored in 1280x800 reference units under id + "_x" and
-/// id + "_y" and scaled to the resolution on enable.
+/// Draggable on-screen button; positions, the default one too, are in 1280x800 reference units,
+/// stored under id + "_x" and id + "_y" and scaled to the resolution on enable.
 /// </summary>
 public class UI_move : MonoBehaviour, IDragHandler
 {
@@ -22,8 +22,8 @@ public class UI_move : MonoBehaviour, IDragHandler
 		float coefficientY = PlayerPrefs.GetInt("set_resY", Screen.currentResolution.height) / (float)800;
 
 		GetComponent<RectTransform>().position = new Vector2(
-			coefficientX * PlayerPrefs.GetFloat(id + "_x", PlayerPrefs.GetInt("set_resX", Screen.currentResolution.width) * defaultPosition.x),
-			coefficientY * PlayerPrefs.GetFloat(id + "_y", PlayerPrefs.GetInt("set_resY", Screen.currentResolution.height) * defaultPosition.y));
+			coefficientX * PlayerPrefs.GetFloat(id + "_x", defaultPosition.x),
+			coefficientY * PlayerPrefs.GetFloat(id + "_y", defaultPosition.y));
 	}
 
 	public void Reset()

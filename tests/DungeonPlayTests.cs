@@ -436,6 +436,10 @@ public class DungeonPlayTests
         Assert.Equal(GameManager.InputTypes.STICK, GM.inputType);
         Assert.Equal(0, FileBasedPrefs.GetInt("input"));
         Assert.DoesNotContain("no active object", g.Run("show StickUI"));
+        // Its skill buttons, never moved yet, stand at their default place on the screen.
+        Vector3 place = GM.skillsButtons[0].transform.position;
+        Assert.InRange(place.x, 0f, Screen.width);
+        Assert.InRange(place.y, 0f, Screen.height);
         // A game option: the pointer switches blood off; closing the settings keeps it.
         g.Run("click ButtonSetMain");
         GameObject.Find("main_blood").GetComponent<Toggle>().isOn = false;

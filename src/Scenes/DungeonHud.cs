@@ -243,7 +243,7 @@ public static class DungeonHud
             Image button = SceneKit.Image(buttons.transform, "Button" + skills[i]);
             UI_move move = SceneKit.Add<UI_move>(button);
             move.id = "butt_" + skills[i];
-            move.defaultPosition = new Vector2(0.8f + 0.05f * i, 0.15f);
+            move.defaultPosition = new Vector2(1024f + 64f * i, 120f);
             move.clampPositionMax = new Vector2(1280f, 800f);
             gm.skillsButtons[i] = button;
             gm.skillsButtonsIcons[i] = SceneKit.Image(button.transform, "Icon");
