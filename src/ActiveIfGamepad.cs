@@ -24,16 +24,16 @@ public class ActiveIfGamepad : MonoBehaviour {
 		time_delay = Random.Range(0.5f, 1.5f);
 
 		if (image) {
-			if (show && image.enabled==false) {
+			if (show && image.enabled==deactive) {
 				image.enabled = !deactive;
-			} else if (!show && image.enabled) {
+			} else if (!show && image.enabled != deactive) {
 				image.enabled = deactive;
 			}
 		} else if (this.GetComponent<Text>()) {
 			text = this.GetComponent<Text>();
-			if (show && text.enabled == false) {
+			if (show && text.enabled == deactive) {
 				text.enabled = !deactive;
-			} else if (!show && text.enabled) {
+			} else if (!show && text.enabled != deactive) {
 				text.enabled = deactive;
 			}
 		}
@@ -46,15 +46,15 @@ public class ActiveIfGamepad : MonoBehaviour {
 	void FixedUpdate () {
 		if (Time.time > time) {
 			if (image) {
-				if (show && image.enabled == false){
+				if (show && image.enabled == deactive){
 					image.enabled = !deactive;
-				} else if (!show && image.enabled) {
+				} else if (!show && image.enabled != deactive) {
 					image.enabled = deactive;
 				}
 			} else if (text) {
-				if (show && text.enabled == false){
+				if (show && text.enabled == deactive){
 					text.enabled = !deactive;
-				} else if (!show && text.enabled) {
+				} else if (!show && text.enabled != deactive) {
 					text.enabled = deactive;
 				}
 			}
