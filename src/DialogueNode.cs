@@ -43,12 +43,13 @@ public class DialogueNode : ScriptableObject
     public static void Save(DialogueNode node, string path = "/Resources/DialoguesData/")
     {
         System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(typeof(DialogueNode));
-        // The English text is the file name, so two nodes with the same English line overwrite
-        // each other.
-        var stream = new System.IO.FileStream(Application.dataPath + path + node.dialogueEN + ".xml", System.IO.FileMode.Create);
+        // The English text, each character a file name cannot hold made '_', is the file name,
+        // so two nodes with the same English line overwrite each other.
+        string name = string.Join("_", node.dialogueEN.Split(System.IO.Path.GetInvalidFileNameChars()));
+        var stream = new System.IO.FileStream(Application.dataPath + path + name + ".xml", System.IO.FileMode.Create);
         serializer.Serialize(stream, node);
         stream.Close();
-        Debug.LogFormat("Saved Successfully ({0})", Application.dataPath + path + node.dialogueEN + ".xml");
+        Debug.LogFormat("Saved Successfully ({0})", Application.dataPath + path + name + ".xml");
     }
 }
 
