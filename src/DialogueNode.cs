@@ -34,6 +34,7 @@ public class DialogueNode : ScriptableObject
 
         XmlSerializer serializer = new XmlSerializer(typeof(DialogueNode));
         System.IO.MemoryStream stream = new System.IO.MemoryStream(www.bytes);
+        www.Dispose();
         // DTDs are refused and no resolver is set, so the file cannot pull in outside entities.
         XmlReader reader = XmlReader.Create(stream, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null });
         DialogueNode dialogueNode = serializer.Deserialize(reader) as DialogueNode;

@@ -4,7 +4,7 @@ using System.IO;
 
 namespace UnityEngine
 {
-    public class WWW : CustomYieldInstruction
+    public class WWW : CustomYieldInstruction, IDisposable
     {
         readonly byte[] m_Bytes = Array.Empty<byte>();
 
@@ -26,5 +26,7 @@ namespace UnityEngine
         public string error { get; }
         public bool isDone => true;
         public override bool keepWaiting => !isDone;
+        // Frees the request's native resources in Unity: nothing is held here.
+        public void Dispose() { }
     }
 }
