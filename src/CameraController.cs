@@ -341,5 +341,7 @@ public class CameraController : MonoBehaviour {
             
             controled = true;
         }
+        // An ended shake has nothing left for the next one to stop.
+        tempCoroutineShake = null;
     }
 }
