@@ -867,9 +867,9 @@ public class InventoryManager : MonoBehaviour {
 				}
 			} else {
 				for (int i = 0; i < character.usables.Length; i++) {
-					// A quick slot is cleared only when its last unit leaves. The count is checked
-					// after the decrement above, so a stack that went from 2 to 1 keeps its slot.
-					if (character.usables [i] == item && character.usables [i].count <= 1)
+					// A quick slot is cleared only when its last unit leaves the bag, so a stack
+					// that went from 2 to 1 keeps its slot.
+					if (character.usables [i] == item && !character.inventory.Contains (item))
 						character.usables [i] = null;
 				}
 			}
