@@ -1188,7 +1188,7 @@ public class ItemsShopManager : MonoBehaviour
                 CrystalShop.SetActive(false);
                 break;
             case ShopTabs.Pets:
-                Title.text = LanguageManager.Instance.GetTextValue("ui_shopEquipment");
+                Title.text = LanguageManager.Instance.GetTextValue("ui_shopPets");
                 PetStatsScreen.SetActive(true);
                 CrystalShop.SetActive(false);
                 InventorySlotsScreen.SetActive(false);
