@@ -103,6 +103,8 @@ public class UI_RightTopBar : MonoBehaviour
 				index = (int)States.quests;
 			else index = 0;
 		}
+		// A shut quests tab is skipped the same way, to disabled.
+		if (index == (int)States.quests && !buttons[2].interactable) index = 0;
 
 		// Choosing the open tab again closes the panel.
 		if (cur_state == (States)index) cur_state = States.disabled;

@@ -402,9 +402,9 @@ public class DungeonPlayTests
         Assert.Equal(UI_RightTopBar.States.disabled, bar.cur_state);
         Assert.Contains("button ButtonRTB_Map is not interactable", g.Run("click ButtonRTB_Map"));
         Assert.Contains("button ButtonRTB_Quests is not interactable", g.Run("click ButtonRTB_Quests"));
-        // The gamepad's "next tab" skips the shut map tab to the quests, and closes from there.
+        // The gamepad's "next tab" skips the shut map and quests tabs, and wraps round closed.
         g.Run("call UI_RightTopBar.ChangeTab 1");
-        Assert.Equal(UI_RightTopBar.States.quests, bar.cur_state);
+        Assert.Equal(UI_RightTopBar.States.disabled, bar.cur_state);
         g.Run("call UI_RightTopBar.ChangeTab 4");
         Assert.Equal(UI_RightTopBar.States.disabled, bar.cur_state);
         g.AssertNoException();
