@@ -34,6 +34,7 @@ public class DialogueNode : ScriptableObject
 
         XmlSerializer serializer = new XmlSerializer(typeof(DialogueNode));
         System.IO.MemoryStream stream = new System.IO.MemoryStream(www.bytes);
+        www.Dispose();
         // DTDs are refused and no resolver is set, so the file cannot pull in outside entities.
         XmlReader reader = XmlReader.Create(stream, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null });
         DialogueNode dialogueNode = serializer.Deserialize(reader) as DialogueNode;
@@ -43,12 +44,13 @@ public class DialogueNode : ScriptableObject
     public static void Save(DialogueNode node, string path = "/Resources/DialoguesData/")
     {
         System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(typeof(DialogueNode));
-        // The English text is the file name, so two nodes with the same English line overwrite
-        // each other.
-        var stream = new System.IO.FileStream(Application.dataPath + path + node.dialogueEN + ".xml", System.IO.FileMode.Create);
+        // The English text, each character a file name cannot hold made '_', is the file name,
+        // so two nodes with the same English line overwrite each other.
+        string name = string.Join("_", node.dialogueEN.Split(System.IO.Path.GetInvalidFileNameChars()));
+        var stream = new System.IO.FileStream(Application.dataPath + path + name + ".xml", System.IO.FileMode.Create);
         serializer.Serialize(stream, node);
         stream.Close();
-        Debug.LogFormat("Saved Successfully ({0})", Application.dataPath + path + node.dialogueEN + ".xml");
+        Debug.LogFormat("Saved Successfully ({0})", Application.dataPath + path + name + ".xml");
     }
 }
 

@@ -247,15 +247,13 @@ public class DialogueSystem : MonoBehaviour
             {
                 DialogueButton button = Instantiate(AnswerButtonPrefab, AnswersContainer).GetComponent<DialogueButton>();
                 button.clickSound = clickSound;
-                // The number is the place in the full list, so hidden answers leave gaps such as 1
-                // and 3, while number keys follow shown buttons.
-                button.SetNode(node.answersList[i], i + 1);
+                // The number is the place among the shown buttons, as the number keys follow them.
+                button.SetNode(node.answersList[i], currentButtons.Count + 1);
                 currentButtons.Add(button);
                 if(GameManager.Instance.inputType == GameManager.InputTypes.GAMEPAD)
                 {
-                    // Only answer 0 is lit; if it was hidden, no shown button starts highlighted
-                    // even though the index is 0.
-                    if (i == 0)
+                    // The first shown answer is lit and selected, even when earlier ones are hidden.
+                    if (currentButtons.Count == 1)
                     {
                         selectedGamepadIndex = 0;
                         button.GetComponent<Image>().color = Color.white;

@@ -131,6 +131,8 @@ public class DungeonPlayTests
         SO_Item[] copies = hero.inventory.Where(i => i.Name == twice.Name).ToArray();
 
         g.Run("key Tab", "click Slot" + hero.inventory.IndexOf(twice), "click ButtonDestroyAll");
+        // The ten slots take three rows of the bag's grid, the last one half full.
+        Assert.Equal(3 * 140f, GM.Inventory.invSizeRect.sizeDelta.y);
         // Equipment is worth a fifth of its price here: 5 % to 30 % of that for each copy.
         Assert.IsAssignableFrom<SO_ItemEquip>(twice);
         int min = (int)copies.Sum(i => i.Price / 5 * 0.05f), max = (int)copies.Sum(i => i.Price / 5 * 0.3f);
@@ -360,6 +362,12 @@ public class DungeonPlayTests
         // The full map stops the game until it is closed.
         g.Run("click ButtonFullMap");
         Assert.DoesNotContain("no active object", g.Run("show MapFullscreen"));
+        // It is drawn afresh each frame, the picture before released.
+        RawImage map = Live<Minimap>().GetComponent<RawImage>();
+        Texture drawn = map.texture;
+        g.Run("frames 2");
+        Assert.NotSame(drawn, map.texture);
+        Assert.False(drawn);
         Assert.Equal(GameManager.ScreenStates.OTHER, GM.screenState);
         Assert.Equal(0f, Time.timeScale);
         g.Run("click ButtonCloseMap");
@@ -394,9 +402,9 @@ public class DungeonPlayTests
         Assert.Equal(UI_RightTopBar.States.disabled, bar.cur_state);
         Assert.Contains("button ButtonRTB_Map is not interactable", g.Run("click ButtonRTB_Map"));
         Assert.Contains("button ButtonRTB_Quests is not interactable", g.Run("click ButtonRTB_Quests"));
-        // The gamepad's "next tab" skips the shut map tab to the quests, and closes from there.
+        // The gamepad's "next tab" skips the shut map and quests tabs, and wraps round closed.
         g.Run("call UI_RightTopBar.ChangeTab 1");
-        Assert.Equal(UI_RightTopBar.States.quests, bar.cur_state);
+        Assert.Equal(UI_RightTopBar.States.disabled, bar.cur_state);
         g.Run("call UI_RightTopBar.ChangeTab 4");
         Assert.Equal(UI_RightTopBar.States.disabled, bar.cur_state);
         g.AssertNoException();
@@ -428,6 +436,10 @@ public class DungeonPlayTests
         Assert.Equal(GameManager.InputTypes.STICK, GM.inputType);
         Assert.Equal(0, FileBasedPrefs.GetInt("input"));
         Assert.DoesNotContain("no active object", g.Run("show StickUI"));
+        // Its skill buttons, never moved yet, stand at their default place on the screen.
+        Vector3 place = GM.skillsButtons[0].transform.position;
+        Assert.InRange(place.x, 0f, Screen.width);
+        Assert.InRange(place.y, 0f, Screen.height);
         // A game option: the pointer switches blood off; closing the settings keeps it.
         g.Run("click ButtonSetMain");
         GameObject.Find("main_blood").GetComponent<Toggle>().isOn = false;
@@ -460,6 +472,14 @@ public class DungeonPlayTests
         Assert.Equal("...", Play.Shown(g, "Key1", "Text"));
         g.Run("key Return", "wait 0.2");
         Assert.Equal("Return", Play.Shown(g, "Key1", "Text"));
+        // A selected row scrolls the list to it; once there, the list stays where the player
+        // scrolls it.
+        KeyBinding_UI keys = Live<KeyBinding_UI>();
+        keys.ContainerTransform.GetChild(10).GetComponent<KeyContainer>().SelectVertical();
+        g.Run("wait 3");
+        keys.VerticalScroll.value = 0.2f;
+        g.Run("frames 3");
+        Assert.Equal(0.2f, keys.VerticalScroll.value);
         g.Run("click ButtonKeyBindingsClose", "click ButtonSettingsClose");
         Assert.Contains("Confirm=Key:Return", FileBasedPrefs.GetString("Bindings"));
 
