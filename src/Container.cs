@@ -143,14 +143,14 @@ public class Container : MonoBehaviour {
 
 			List<int> toRemove = new List<int>();
 
-			while (curPrice < price) {
+			while (curPrice < price && (coinsDrop.Count > 0 || itemsList.Count > 0)) {
 				if (coinsDrop.Count > 0) {
 					// A higher itemDropMod lowers the coin-branch chance and raises the filler
 					// chance, shifting rolls toward items.
 					if (Random.value < 0.45f - itemDropMod) {
-						// Each coin-branch roll counts price/15 even when no coin spawns, so the
-						// loop always ends; e.g. price 300 adds 20.
-						curPrice += Mathf.FloorToInt(price / 15);
+						// Each coin-branch roll counts price/15, at least 1, even when no coin
+						// spawns, so the loop always ends; e.g. price 300 adds 20.
+						curPrice += Mathf.Max(1, Mathf.FloorToInt(price / 15));
 
 						if (coinsDrop.Count > 0 && Random.value < 0.5f && coinddrops < maxCoins) {
 							int t = coinsDrop.Count == 1 ? 0 : Random.Range(0, coinsDrop.Count);
@@ -172,16 +172,21 @@ public class Container : MonoBehaviour {
 					}
 				}
 
-				// With no coins and no available items, only the filler roll can advance curPrice.
+				// With no coins, the filler roll and the item draws, failed ones included, advance
+				// curPrice; the loop ends once neither coins nor items are left.
 				if (itemsList.Count > 0) {
 					int t = 0;
 					int ch = 0;
 
 					do {
-						// After more than 30 draws without a generable item, price rises by 50 and
-						// the loop falls through with ch 31, skipping creation.
+						// After more than 30 draws without a generable item, price rises by 50 (more
+						// coin rolls), or curPrice when there are no coins, and the loop falls
+						// through with ch 31, skipping creation.
 						if (itemsList.Count == 0 || ch > 30) {
-							price += 50;
+							if (coinsDrop.Count > 0)
+								price += 50;
+							else
+								curPrice += 50;
 							break;
 						}
 
