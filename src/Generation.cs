@@ -383,9 +383,9 @@ public class Generation : MonoBehaviour
             charPos = FindObjectOfType<Character>().transform.position;
         }
 
-        // The stairs are meant to land at least ddd tiles from the player. Each too-close sample
-        // lowers ddd by 0.005, and after 1000 such samples distance is no longer checked, so the
-        // loop still ends on a crowded map.
+        // The stairs land at least ddd tiles from the player. Each too-close sample lowers ddd by
+        // 0.005, and after 1000 such samples distance is no longer checked, so the loop still ends
+        // on a crowded map.
         float ddd = 20;
         Vector2 gg;
         int ss = 0;
@@ -394,16 +394,16 @@ public class Generation : MonoBehaviour
         {
             gg.x = Random.Range(0, floor.GetWidth());
             gg.y = Random.Range(0, floor.GetHeight());
-            // continue in a do-while jumps to the condition, so a too-close sample is rejected
-            // only if it also fails the floor and occupancy test. Otherwise the loop exits with
-            // that sample.
+            // continue in a do-while jumps to the condition, which therefore rejects a sample
+            // still too close to the player as well.
             if (!character && Vector2.Distance(charPos, gg) < ddd && ss < 1000)
             {
                 ss++;
                 ddd -= 0.005f;
                 continue;
             }
-        } while (floor.GetTile((int)gg.x, (int)gg.y) != c.TileTypes.floor || occupieds[(int)gg.x, (int)gg.y]);
+        } while (floor.GetTile((int)gg.x, (int)gg.y) != c.TileTypes.floor || occupieds[(int)gg.x, (int)gg.y]
+            || (!character && Vector2.Distance(charPos, gg) < ddd && ss < 1000));
 
         if (character)
         {

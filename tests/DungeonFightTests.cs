@@ -177,6 +177,10 @@ public class DungeonFightTests
         Assert.NotEmpty(GameManager.Instance.mobsGo);
         Assert.All(GameManager.Instance.mobsGo, m => Assert.Contains(m.GetComponent<Mob>().creatureID, new[] { "mummy", "skeleton" }));
         Assert.Single(UnityEngine.Object.FindObjectsOfType<UO_Stairs>());
+        // A cave grown cell by cell (this seed's) puts the stairs well away from the hero.
+        DungeonPlay.Seed(1);
+        g.Run("scene floor_tomb", "frames 2");
+        Assert.True((UnityEngine.Object.FindObjectOfType<UO_Stairs>().transform.position - Hero.transform.position).magnitude >= 15f);
         g.AssertNoException();
     }
 
