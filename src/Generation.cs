@@ -945,7 +945,11 @@ public class Generation : MonoBehaviour
                         g = Instantiate(decorations[decorations.Length == 1 ? 0 : Random.Range(0, decorations.Length)], new Vector2(i + Random.Range(-0.5f, 0.5f), j + Random.Range(-0.5f, 0.5f)), Quaternion.identity);
                     }
 
-                    g.transform.parent = transform;
+                    if (g != null)
+                    {
+                        g.transform.parent = transform;
+                        g = null;
+                    }
                 }
             }
         }
@@ -984,6 +988,8 @@ public class Generation : MonoBehaviour
             {
                 GameObject go = new GameObject("child " + i);
                 go.transform.SetParent(shadowsContainer);
+                // It takes index i, so GetChild(i) below finds it and not a child without one.
+                go.transform.SetSiblingIndex(i);
                 go.AddComponent<SFPolygon>();
                 go.transform.localPosition = Vector3.zero;
             }

@@ -102,6 +102,13 @@ namespace UnityEngine
             m_Parent.children.Add(this);
         }
 
+        public void SetSiblingIndex(int index)
+        {
+            if (m_Parent == null) return;
+            m_Parent.children.Remove(this);
+            m_Parent.children.Insert(Math.Max(0, Math.Min(index, m_Parent.children.Count)), this);
+        }
+
         public void Translate(Vector3 translation) => position += rotation * translation;
         public void Rotate(Vector3 eulers) => m_LocalRotation = m_LocalRotation * Quaternion.Euler(eulers);
         public void Rotate(Vector3 axis, float angle) => m_LocalRotation = m_LocalRotation * Quaternion.AngleAxis(angle, axis);
