@@ -40,6 +40,7 @@ public class RandomMob : MonoBehaviour
                 location = c.MapTypes.TOMB;
                 break;
             case "floor_waterDung":
+            case "floor_waterDungBoss":
                 location = c.MapTypes.WATERDUNG;
                 break;
             case "floor_ruins":

@@ -246,6 +246,11 @@ public class DungeonPlayTests
         Assert.Equal("floor_crypt", Host.ActiveScene);
         Assert.Equal(2, FileBasedPrefs.GetInt("realDeep"));
         Assert.Equal(1, FileBasedPrefs.GetInt("clearsList"));
+        // An ambush on the way to the flooded dungeon's depths holds the flooded dungeon's mobs.
+        FileBasedPrefs.SetString("loc", "floor_waterDungBoss");
+        g.Run("scene _ambush", "wait 0.5");
+        Assert.NotEmpty(GM.mobsGo);
+        Assert.All(GM.mobsGo, m => Assert.Contains(m.GetComponent<Mob>().creatureID, new[] { "drowned", "crab" }));
         g.AssertNoException();
     }
 
