@@ -205,8 +205,8 @@ public class SO_Item : ScriptableObject
 			     (GameManager.Instance.curDungLvl < 3 && this.PriceNormal > 600)
 			     || (GameManager.Instance.curDungLvl  < 5 && this.PriceNormal > 1000)
 			     || (GameManager.Instance.curDungLvl  < 10 && this.PriceNormal > 1400)
+			     || (GameManager.Instance.curDungLvl  < 16 && this.PriceNormal > 2000)
 				)
-			   || (GameManager.Instance.curDungLvl  < 16 && this.PriceNormal > 2000)
 		)
 			return false;
 
