@@ -2,30 +2,28 @@ public static class ItemCopy
 {
     public static ItemEquip CopyBase(ItemEquip item)
     {
-        // Price is read through the getter, so the copy stores the shop-marked-up price as its raw
-        // price.
-        return new ItemEquip
-        {
-            Name = item.Name,
-            Icon = item.Icon,
-            Price = item.Price,
-            Quality = item.Quality,
-            EquipSlot = item.EquipSlot
-        };
+        // The copy is a component on a new GameObject, as in Item.Copy. Price takes the raw price,
+        // so the shop markup is added once when Price is read.
+        ItemEquip copy = new UnityEngine.GameObject().AddComponent<ItemEquip>();
+        copy.Name = item.Name;
+        copy.Icon = item.Icon;
+        copy.Price = item.PriceNormal;
+        copy.Quality = item.Quality;
+        copy.EquipSlot = item.EquipSlot;
+        return copy;
     }
 
     public static ItemWeapon Copy(ItemWeapon item)
     {
-        ItemWeapon weaponCopy = new ItemWeapon
-        {
-            Name = item.Name,
-            Icon = item.Icon,
-            Price = item.Price,
-            Quality = item.Quality,
-            EquipSlot = item.EquipSlot
-        };
+        ItemWeapon weaponCopy = new UnityEngine.GameObject().AddComponent<ItemWeapon>();
+        weaponCopy.Name = item.Name;
+        weaponCopy.Icon = item.Icon;
+        weaponCopy.Price = item.PriceNormal;
+        weaponCopy.Quality = item.Quality;
+        weaponCopy.EquipSlot = item.EquipSlot;
 
-        weaponCopy.Damage = item.Damage;
+        weaponCopy._damageMin = item._damageMin;
+        weaponCopy._damageMax = item._damageMax;
         weaponCopy.CriticalChance = item.CriticalChance;
         weaponCopy.SpeedAttack = item.SpeedAttack;
 

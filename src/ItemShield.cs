@@ -39,7 +39,7 @@ public class ItemShield : ItemEquip
     public void Init(ItemWeapon item)
     {
         this.Name = item.Name;
-        this.Price = item.Price;
+        this.Price = item.PriceNormal;
         this.Icon = item.Icon;
         this.Quality = item.Quality;
         this.characterClass = item.characterClass;

@@ -52,33 +52,36 @@ public class ItemWeapon : ItemEquip
     public override void ChangeQuality(Qualities Quality)
     {
         base.ChangeQuality(Quality);
+        float damageUp = 1f;
         switch (Quality)
         {
             case Qualities.COMMON1:
                 
                 break;
             case Qualities.UNCOMMON2:
-                // A quality upgrade therefore rolls a damage value, scales it and stores it in
-                // _damage, leaving _damageMin and _damageMax as they were.
-                Damage = (int)(Damage * (1f + UnityEngine.Random.Range(0.2f, 0.4f)));
+                // A quality upgrade rolls one factor by which both ends of the damage range,
+                // _damageMin and _damageMax, are scaled after the switch.
+                damageUp += UnityEngine.Random.Range(0.2f, 0.4f);
                 break;
             case Qualities.RARE3:
-                Damage = (int)(Damage * (1f + UnityEngine.Random.Range(0.6f, 0.8f)));
+                damageUp += UnityEngine.Random.Range(0.6f, 0.8f);
                 // Higher tiers add flat critical chance, +1, +2 or +3, with no clamp to the 0 to
                 // 20 range.
                 CriticalChance++;
                 break;
             case Qualities.EPIC4:
-                Damage = (int)(Damage * (1f + UnityEngine.Random.Range(1f, 1.5f)));
+                damageUp += UnityEngine.Random.Range(1f, 1.5f);
                 CriticalChance += 2;
                 break;
             case Qualities.LEGENDARY5:
-                Damage = (int)(Damage * (1f + UnityEngine.Random.Range(2f, 3f)));
+                damageUp += UnityEngine.Random.Range(2f, 3f);
                 CriticalChance += 3;
                 break;
             default:
                 
                 break;
         }
+        _damageMin *= damageUp;
+        _damageMax *= damageUp;
     }
 }
