@@ -28,9 +28,8 @@ public class SO_ItemShield : SO_ItemEquip
 	public void Init(SO_ItemWeapon item)
 	{
 		Name = item.Name;
-		// Price reads the weapon's shop-adjusted value and stores it as PriceNormal, so the shop
-		// bonus can compound.
-		Price = item.Price;
+		// The weapon's raw price, so the shop bonus is added once when Price is read.
+		Price = item.PriceNormal;
 		Icon = item.Icon;
 		Quality = item.Quality;
 		
@@ -60,6 +59,7 @@ public class SO_ItemShield : SO_ItemEquip
 		itemOut.characterClass = item.characterClass;
 		itemOut.characterClasses = item.characterClasses;
 		itemOut.effects = item.effects;
+		itemOut.effectsWeapon = item.effectsWeapon;
 		itemOut.allEffects = item.allEffects;
 		
 		return itemOut;
