@@ -149,14 +149,21 @@ public class DungeonSaving : MonoBehaviour
         {
             if (obj.drop)
             {
-                // Drops are rebuilt from the item resource, then given its icon and, for
-                // equipment, the saved quality and effects.
-                GameObject item = Instantiate(Resources.Load<SO_Item>(obj.path).CreateDrop(), obj.position, obj.rotation);
+                // Drops are rebuilt from the item resource (CreateDrop makes the one drop, which is
+                // moved to its place), then given its icon and, for equipment, the saved quality and
+                // effects, for usables the saved stack count.
+                GameObject item = Resources.Load<SO_Item>(obj.path).CreateDrop();
+                item.transform.position = obj.position;
+                item.transform.rotation = obj.rotation;
                 item.GetComponentInChildren<SpriteRenderer>().sprite = Resources.Load<SO_Item>(obj.path).Icon;
 
                 if (item.GetComponent<ItemDrop>().item is SO_ItemEquip)
                 {
                     GetEffects((SO_ItemEquip)item.GetComponent<ItemDrop>().item, obj.dropItem);
+                }
+                else if (item.GetComponent<ItemDrop>().item is SO_ItemUsable)
+                {
+                    ((SO_ItemUsable)item.GetComponent<ItemDrop>().item).count = obj.dropItem.count;
                 }
             }
             else
