@@ -43,7 +43,7 @@ public class MainMenuManager : MonoBehaviour {
             Screen.SetResolution(PlayerPrefs.GetInt("set_resX", 1920), PlayerPrefs.GetInt("set_resY", 1080), PlayerPrefs.GetInt("set_fullscreen", 1) == 1);
             Instantiate(CAMERA);
 
-            PlayerPrefs.SetFloat("lastRecipeTime", 0f);
+            FileBasedPrefs.SetFloat("lastRecipeTime", 0f);
         }
         else
         {

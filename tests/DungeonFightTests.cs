@@ -522,9 +522,12 @@ public class DungeonFightTests
         // Without automatic pick-up, and a bag (the small one, 8) full of eight kinds of potion:
         // the use button offers the axe greyed, and Space leaves it on the floor.
         var prefs = new[] { "potionHP", "potionST", "antidote", "ressurection", "oblivion", "oblivionGreat", "addXP", "addXPGreat" }
-            .Select(p => (p, (object)2)).Append(("main_autoGetDrop", (object)0)).ToArray();
+            .Select(p => (p, (object)2)).Append(("main_autoGetDrop", (object)0)).Append(("lastRecipeTime", (object)5000f)).ToArray();
         using (var g = InScene("_tutorial_light", prefs))
         {
+            // The last recipe's time, 5000 s into an earlier session, is cleared as the game
+            // starts, so it holds back no recipe of this one.
+            Assert.Equal(0f, FileBasedPrefs.GetFloat("lastRecipeTime"));
             g.Run("key Space", "wait 1", "key Space", "wait 1", "key Space", "wait 1");
             GameManager gm = GameManager.Instance;
             Assert.Equal(8, Hero.inventory.Count);

@@ -331,6 +331,7 @@ static class Play
         foreach (var (key, value) in prefs)
         {
             if (value is string s) FileBasedPrefs.SetString(key, s);
+            else if (value is float f) FileBasedPrefs.SetFloat(key, f);
             else FileBasedPrefs.SetInt(key, (int)value);
         }
         FileBasedPrefs.ManualySave();
