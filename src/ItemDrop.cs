@@ -235,6 +235,7 @@ public class ItemDrop : MonoBehaviour
             if (isActiveLoot)
             {
                 GM.activeLoot--;
+                isActiveLoot = false;
             }
 
             gameObject.SetActive(false);
@@ -246,7 +247,7 @@ public class ItemDrop : MonoBehaviour
             canGet = true;
 
             // No more than about 26 drops run the idle animation at once, and 30% never do;
-            // activeLoot counts only the animated ones, so it is decremented only when
+            // activeLoot counts only the animated ones, each once, so it is decremented only when
             // isActiveLoot is set.
             if (GM.activeLoot > 25 || UnityEngine.Random.value < 0.3f)
             {
@@ -254,7 +255,10 @@ public class ItemDrop : MonoBehaviour
             }
             else
             {
-                GM.activeLoot++;
+                if (!isActiveLoot)
+                {
+                    GM.activeLoot++;
+                }
                 isActiveLoot = true;
                 anim.clip = anim.GetClip("drop_idle");
                 anim.wrapMode = WrapMode.Loop;
@@ -477,6 +481,7 @@ public class ItemDrop : MonoBehaviour
                 if (isActiveLoot)
                 {
                     GM.activeLoot--;
+                    isActiveLoot = false;
                 }
 
                 gameObject.SetActive(false);
