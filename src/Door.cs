@@ -59,8 +59,11 @@ public class Door : MonoBehaviour
     {
         if(collision.tag == "Player")
         {
-            // Clears the current door on exit even if a different door was registered since.
-            FindObjectOfType<GameManager>().doorObj = null;
+            // Clears the current door on exit only if it is still this one.
+            if (FindObjectOfType<GameManager>().doorObj == this)
+            {
+                FindObjectOfType<GameManager>().doorObj = null;
+            }
         }
         FindObjectOfType<GameManager>().CheckDoors();
     }

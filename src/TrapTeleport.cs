@@ -82,7 +82,7 @@ public class TrapTeleport : MonoBehaviour
                     {
                         FindObjectOfType<SFXController>().PlaySFX(DestroySound, transform.position);
                     }
-                    Destroy(Instantiate(UseParticles, c.transform.position, Quaternion.identity));
+                    Destroy(Instantiate(UseParticles, c.transform.position, Quaternion.identity), 1.2f);
                 }
                 else
                 {

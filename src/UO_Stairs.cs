@@ -125,6 +125,7 @@ public class UO_Stairs : IUO
                     FileBasedPrefs.SetInt("curDeep", 1);
                     if (FileBasedPrefs.GetInt("waterDungBoss") == 0)
                         FileBasedPrefs.SetInt("waterDungBoss", 1);
+                    FindObjectOfType<MusicController>().ChangeState(MusicController.MUSIC_STATE.BOSS);
                     Fading.LoadScene("floor_waterDungBoss", false);
                 }
                 break;
