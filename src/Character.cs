@@ -62,6 +62,7 @@ public class Character : Creature
     const float xp_max_normal = 150;
     public float xp_max = xp_max_normal;
     private float xp_mod;
+    private IEnumerator xpCoroutine;
     public float defaultMP;
     public string helpID;
     private CameraController CC;
@@ -500,8 +501,9 @@ public class Character : Creature
         Popup.CreatePopupText((Vector2)Camera.main.WorldToScreenPoint(transform.position), "+" + value.ToString() + "XP", Color.yellow, 1.2f);
         xp_mod += value;
 
-        StopCoroutine(XPCoroutine());
-        StartCoroutine(XPCoroutine());
+        if (xpCoroutine != null) StopCoroutine(xpCoroutine);
+        xpCoroutine = XPCoroutine();
+        StartCoroutine(xpCoroutine);
     }
 
     private int XP_Bonus(int i)
@@ -527,6 +529,11 @@ public class Character : Creature
         float step = xp_mod / 30;
         while (xp_mod > 0)
         {
+            // The last step adds only what is left.
+            if (step > xp_mod)
+            {
+                step = xp_mod;
+            }
             xp_cur += step;
             xp_mod -= step;
 

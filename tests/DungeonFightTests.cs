@@ -460,6 +460,13 @@ public class DungeonFightTests
         Assert.Equal(alive.Length - dead.Length, gm.mobsGo.Count(m => m.activeInHierarchy));
         Assert.Equal(0, FileBasedPrefs.GetInt("thisIsClear"));
         Assert.False(gm.HealButton.activeInHierarchy);
+        // A gain while the last one still fills the bar adds just its own XP.
+        float before = hero.xp_cur;
+        g.Run("call Character.AddXP 20", "wait 2");
+        float gain = hero.xp_cur - before;
+        before = hero.xp_cur;
+        g.Run("call Character.AddXP 20", "frames 10", "call Character.AddXP 20", "wait 2");
+        Assert.Equal(2 * gain, hero.xp_cur - before, 1);
 
         // The rest (the pause menu's cheat): the floor is cleared.
         g.Run("click ButtonPause", "click ButtonSettings", "click ButtonKillThemAll", "click ButtonSettingsClose", "click ButtonContinue", "wait 1.5");
