@@ -1664,8 +1664,8 @@ public class Creature : MonoBehaviour
 
     /// <summary>
     /// Clears a debuff by type: the fields are reset to neutral, not reduced by the value, and only
-    /// one list entry is removed. Stun is not reset, so movement and particles stay until the stun
-    /// expires normally. PIM must be set for Characters.
+    /// one list entry is removed. A stun frees movement and hides its particles at once. PIM must
+    /// be set for Characters.
     /// </summary>
     public void RemoveEffect(DebuffTypes debuffType)
     {
@@ -1689,6 +1689,9 @@ public class Creature : MonoBehaviour
                 }
                 break;
             case DebuffTypes.Stun:
+                ctrl.Staing(1f);
+                if (stuningParticles)
+                    stuningParticles.SetActive(false);
                 ctrl.anim.SetBool("stun", false);
                 break;
             case DebuffTypes.HunterSign:

@@ -741,6 +741,16 @@ public class DungeonPlayTests
         }
         Assert.Equal(2f, Spring(Find<ManaRegen>(1, null, 20), () => hero.ST_cur, Enumerable.Repeat(new[] { "key Mouse1", "wait 0.5" }, 6).SelectMany(c => c).ToArray()), 0.3f);
         Assert.Equal(2f, Spring(Find<HealthRegen>(1, null, 20), () => hero.HP_cur), 0.3f);
+
+        // A hero who sets out again with an antidote in his pocket drinks it against a rune's
+        // stun, and swings again at once.
+        g.Run("key Escape", "frames 5", "click ButtonLeave", "frames 10", "click ButtonLeaveConfirm", "wait 8");
+        foreach (var (key, value) in new[] { ("antidote", 2), ("bld_pockets", 1), ("curDeep", 4) }) FileBasedPrefs.SetInt(key, value);
+        Tread(Find<TrapRune>(1), true);
+        g.Run("click QuickSlot0");
+        float st = Hero.ST_cur;
+        g.Run("key Mouse0", "wait 0.3");
+        Assert.True(Hero.ST_cur < st);
         g.AssertNoException();
     }
 
