@@ -367,8 +367,9 @@ public class ArrowController : MonoBehaviour {
                 }
             }
 
-            // Piercing loses 20% damage per creature still to go: 10, then 8, then 6.4.
-            if(maxTargets > 0) {
+            // Piercing loses 20% damage per creature still to go: 10, then 8, then 6.4. A
+            // neighbour-seeking projectile already lost it when re-aimed above.
+            if(maxTargets > 0 && !findNeighbours) {
                 dmg *= 0.8f;
             }
 

@@ -348,6 +348,27 @@ public class DungeonFightTests
         g.AssertNoException();
     }
 
+    [Fact]
+    public void Job26_AWizardsLightballLeapsToTheNextMobAtFourFifthsOfItsDamage()
+    {
+        // The ambush's mobs close in on the hero, so a lightball that hits one finds another near.
+        using var g = InScene("_ambush", ("bld_wzrd", 1), ("curChar", 2), ("curSkill2_spd", 1));
+        var leaps = new List<float>();
+        for (int shot = 0; shot < 10 && leaps.Count < 2; shot++)
+        {
+            Aim(g, NearestMob().transform.position);
+            g.Run("key Mouse0");
+            leaps.Clear();
+            for (ArrowController[] balls = Shots(g); balls.Length > 0 && balls[0]; g.Run("frames 1"))
+            {
+                if (leaps.Count == 0 || leaps.Last() != ShotDamage(g)) leaps.Add(ShotDamage(g));
+            }
+            g.Run("wait 0.5");
+        }
+        Assert.Equal(leaps[0] * 0.8f, leaps[1], 3);
+        g.AssertNoException();
+    }
+
     // ---- job 27: take damage, effects, regen, die -----------------------------------------------
 
     /// <summary>
