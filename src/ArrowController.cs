@@ -219,11 +219,11 @@ public class ArrowController : MonoBehaviour {
                         , parent
                         , dmg * 0.8f
                         , stunMod
-                        , neighbourController ? maxTargets : 0
+                        , neighbourController != null && maxTargets > 0 ? maxTargets : 0
                         , criticalChance
                         , criticalMod
                         , explRadius
-                        , neighbourController ? maxNeighbours : 0, SFX,
+                        , neighbourController != null && maxTargets > 0 ? maxNeighbours : 0, SFX,
                         strAttack, source);
 
                     
