@@ -345,7 +345,8 @@ public class ArrowController : MonoBehaviour {
 
                 } else if (maxTargets <= 0 || (findNeighbours && (maxNeighbours <= 0 || (findNeighbours && neighbourController == null)))) {
                     if (returnToFather) {
-                        Init(Vector3.zero, parent, dmg * 0.8f, stunMod, 0, criticalChance, criticalMod, explRadius, 0, SFX, strAttack, source);
+                        // One already sent home above (par set) flies on.
+                        if (!par) Init(Vector3.zero, parent, dmg * 0.8f, stunMod, 0, criticalChance, criticalMod, explRadius, 0, SFX, strAttack, source);
                     } else {
                         Destroy(gameObject);
                     }
