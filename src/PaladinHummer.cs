@@ -38,18 +38,18 @@ public class PaladinHummer : MonoBehaviour {
             if (follow)
             {
                 // Velocity is proportional to distance, so the hammer slows as it closes in.
-                rigid.velocity = (targetTransform.position - transform.position) * 50 * Time.deltaTime;
+                rigid.velocity = (targetTransform.position - transform.position) * 50 * Time.fixedDeltaTime;
             }
             else
             {
-                rigid.velocity = (targetPos - transform.position) * 120 * Time.deltaTime;
+                rigid.velocity = (targetPos - transform.position) * 120 * Time.fixedDeltaTime;
             }
         }
         else
         {
             // After timeToActive the hammer flies back to parent and is disabled once within about
             // 0.7 units (squared distance 0.5).
-            rigid.velocity = (parent.position - transform.position) * 150 * Time.deltaTime;
+            rigid.velocity = (parent.position - transform.position) * 150 * Time.fixedDeltaTime;
             if((parent.position - transform.position).sqrMagnitude < 0.5f)
             {
                 StopCoroutine(TimedDamage());

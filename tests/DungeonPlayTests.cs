@@ -284,6 +284,13 @@ public class DungeonPlayTests
         GameObject hammer = paladin.hummer.gameObject;
         DungeonPlay.WaitFor(g, () => hammer.activeInHierarchy, 3);
         Assert.True(anim.GetBool("Block"));
+        // It flies at the same speed (for the way left) on a device that draws twice the frames.
+        float Speed() => hammer.GetComponent<Rigidbody2D>().velocity.magnitude / (hammer.transform.position - Hero.transform.position).magnitude;
+        float speed = Speed();
+        Host.FrameTime = 1f / 120f;
+        g.Run("frames 2");
+        Assert.Equal(speed, Speed(), 3);
+        Host.FrameTime = 1f / 60f;
         g.Run("wait 0.5");
         Vector3 hero = Hero.transform.position;
         Assert.True((hammer.transform.position - hero).magnitude < (paladin.transform.position - hero).magnitude - 1f);
