@@ -103,7 +103,7 @@ public class PlayerController : Controller {
                     {
                         foreach (var curPet in Pets)
                         {
-                            if (string.Equals(curPet.GetComponent<Mob>().creatureID, ((PetsDB.Pets)i).ToString()))
+                            if (curPet && string.Equals(curPet.GetComponent<Mob>().creatureID, ((PetsDB.Pets)i).ToString()))
                             {
                                 // The early returns skip CheckPetsUiRightButton, which only runs
                                 // when no saved pet matched.
@@ -360,7 +360,7 @@ public class PlayerController : Controller {
 
                         foreach (var curPet in Pets)
                         {
-                            if (string.Equals(curPet.GetComponent<Mob>().creatureID, ((PetsDB.Pets)i).ToString()))
+                            if (curPet && string.Equals(curPet.GetComponent<Mob>().creatureID, ((PetsDB.Pets)i).ToString()))
                             {
                                 return true;
                             }
@@ -386,14 +386,14 @@ public class PlayerController : Controller {
         {
             foreach (var curPet in Pets)
             {
-                if (curPet.GetComponent<Creature>().creatureID == name)
+                if (curPet && curPet.GetComponent<Creature>().creatureID == name)
                 {
                     return true;
                 }
             }
             foreach (var curMob in SpawnedMobs)
             {
-                if (curMob.GetComponent<Creature>().creatureID == name)
+                if (curMob && curMob.GetComponent<Creature>().creatureID == name)
                 {
                     return true;
                 }
