@@ -1973,9 +1973,9 @@ public class Controller : MonoBehaviour
         Destroy(Instantiate(rollParticles, transform.position, transform.rotation), 1);
 
         transform.GetComponent<Collider2D>().enabled = false;
-        // The dash moves at 35 units per second until within about 0.22 units of the target. If
-        // the target is destroyed mid-dash, target.position throws.
-        while ((target.position - transform.position).sqrMagnitude > 0.05f)
+        // The dash moves at 35 units per second until within about 0.22 units of the target, or
+        // stops where it is if the target is destroyed mid-dash.
+        while (target && (target.position - transform.position).sqrMagnitude > 0.05f)
         {
             transform.position = Vector2.MoveTowards(transform.position, target.position, Time.deltaTime * 35);
             yield return new WaitForEndOfFrame();
@@ -2001,11 +2001,12 @@ public class Controller : MonoBehaviour
             }
         }
 
-        Creature trueTarget = target.GetComponent<Creature>();
+        Creature trueTarget = target ? target.GetComponent<Creature>() : null;
         float damage = (_creature.Damage * attackDamageMod + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0)) * (1 + 0.05f * bersStrAtck2);
         bool _playerAttack = this is AIController;
 
-        trueTarget.SetDamage(damage, 1, _playerAttack, this, true, false, null, _creature is Character && ((Character)_creature).Weapon ? ((Character)_creature).Weapon.effects : null);
+        if (trueTarget)
+            trueTarget.SetDamage(damage, 1, _playerAttack, this, true, false, null, _creature is Character && ((Character)_creature).Weapon ? ((Character)_creature).Weapon.effects : null);
 
         Destroy(Instantiate(rollParticles, transform.position, transform.rotation), 1);
 
