@@ -41,10 +41,9 @@ public class Skill : MonoBehaviour
             }
             foreach (UpgradeClass u in upgrades)
             {
-                // Custom strings are used when Custom_RU is long enough for this level; the
-                // matching EN or RU array then needs indexes up to lvl+1, or up to 25 at the top
-                // level.
-                if (u.Custom_RU != null && u.Custom_RU.Length >= lvl && lvl > 0)
+                // Custom strings are used when Custom_RU is long enough for this level: it (and
+                // the matching EN array) is read up to index lvl+1, or up to 25 at the top level.
+                if (u.Custom_RU != null && u.Custom_RU.Length > (lvl < 25 ? lvl + 1 : 25) && lvl > 0)
                 {
                     // Saved language 0 reads the EN array; any other value reads the RU array.
                     switch (FileBasedPrefs.GetInt("lang", 0))
