@@ -211,7 +211,8 @@ public class Skill : MonoBehaviour
                                         text += "\n";
                                     }
 
-                                    text += Mathf.FloorToInt(u.valueDefault + u.valuePerLvl * (lvl) - 1).ToString();
+                                    // Even values show one lower, as the next level's value does.
+                                    text += (Mathf.FloorToInt(u.valueDefault + u.valuePerLvl * (lvl)) % 2 == 0 ? Mathf.FloorToInt(u.valueDefault + u.valuePerLvl * (lvl) - 1) : Mathf.FloorToInt(u.valueDefault + u.valuePerLvl * (lvl))).ToString();
                                     if (lvl < 25)
                                     {
                                         text += ")";
