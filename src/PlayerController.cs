@@ -73,10 +73,12 @@ public class PlayerController : Controller {
             cam.orthographicSize = ((Character)_creature).FOV_normal;
         }
         RP = FindObjectOfType<RightPanel>();
-        // A new cursor instance is created on every call, and Update calls Init each time the
-        // camera is lost.
-        tC = Instantiate(targetCursor);
-        tC.SetActive(false);
+        // Update calls Init each time the camera is lost, so the cursor is made only when there is
+        // none (the last one went with its scene).
+        if (!tC) {
+            tC = Instantiate(targetCursor);
+            tC.SetActive(false);
+        }
         SetSpawnedMobsPositions();
     }
 
