@@ -941,13 +941,14 @@ public class Creature : MonoBehaviour
 
     /// <summary>
     /// Counts down timed effects. time 0 means permanent. After one expires it recurses to rescan
-    /// the changed list, then returns, so each outer call removes expired entries in a cascade.
+    /// the changed list from that place on (those before it are counted down already), then
+    /// returns, so each outer call removes expired entries in a cascade.
     /// </summary>
-    void UpdateBuffs()
+    void UpdateBuffs(int from = 0)
     {
         if (buffsList.Count > 0)
         {
-            for (int i = 0; i < buffsList.Count; i++)
+            for (int i = from; i < buffsList.Count; i++)
             {
                 if (buffsList[i].time != 0)
                 {
@@ -958,7 +959,7 @@ public class Creature : MonoBehaviour
                     else
                     {
                         RemoveEffect(buffsList[i]);
-                        UpdateBuffs();
+                        UpdateBuffs(i);
                         if (PIM == null)
                         {
                             PIM = GameManager.Instance.PIM;
