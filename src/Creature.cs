@@ -1759,13 +1759,13 @@ public class Creature : MonoBehaviour
                 }
                 break;
             case BuffTypes.damageMod:
+            case BuffTypes.XP_Mod_Temp:
                 damageMod = 0;
                 break;
             case BuffTypes.FullDefence:
                 maxDefence = false;
                 break;
             case BuffTypes.XP_mod:
-            case BuffTypes.XP_Mod_Temp:
                 xpMod = 0;
                 break;
             case BuffTypes.XP_And_Armor_Temp:
