@@ -1077,6 +1077,7 @@ public class Controller : MonoBehaviour
                         if (!ObstacleToTarget(c.transform.position))
                         {
                             c.stunningMod = attackStunningMod;
+                            float raceMod = 0f;
 
                             if (this is AIController)
                             {
@@ -1146,17 +1147,15 @@ public class Controller : MonoBehaviour
                                 {
                                     if (warriorSkill_Speed == WarriorSkillsSpeed.spd1_Humanoid && c is Mob && ((Mob)c).mobClass == Mob.MobClassess.humanoid)
                                     {
-                                        // The race bonuses add to attackDamageMod for the rest of
-                                        // this swing, so with several victims each later one gets
-                                        // the sum. Example: three humanoids get +0.25, +0.5 and
-                                        // +0.75.
-                                        attackDamageMod += 0.25f;
+                                        // The race bonuses add to attackDamageMod for this victim
+                                        // only. Example: three humanoids get +0.25 each.
+                                        raceMod = 0.25f;
                                     }
                                     else if (warriorSkill_Speed == WarriorSkillsSpeed.spd2_Undead && c is Mob)
                                     {
                                         if (((Mob)c).mobClass == Mob.MobClassess.undead || ((Mob)c).mobClass == Mob.MobClassess.demon)
                                         {
-                                            attackDamageMod += 0.1f;
+                                            raceMod = 0.1f;
                                         }
                                     }
                                     else if (warriorSkill_Speed == WarriorSkillsSpeed.spd3_Blood && Random.value < 0.15f + 0.01f * warSpAtck3)
@@ -1197,7 +1196,7 @@ public class Controller : MonoBehaviour
                             {
                                 // The crit chance falls back to 5 for non-casual mobs and 1 for
                                 // casual mobs.
-                                c.SetDamage((_creature.Damage + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0)) * attackDamageMod, _creature is Character ? ((Character)_creature).CriticalChance : _creature is Mob && ((Mob)_creature).mobPriority != Mob.MobPriority.normal ? 5 : 1, false, this, isCrit, false, null, effects);
+                                c.SetDamage((_creature.Damage + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0)) * (attackDamageMod + raceMod), _creature is Character ? ((Character)_creature).CriticalChance : _creature is Mob && ((Mob)_creature).mobPriority != Mob.MobPriority.normal ? 5 : 1, false, this, isCrit, false, null, effects);
                             }
 
                             if (stunAttack)
