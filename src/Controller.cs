@@ -2819,8 +2819,8 @@ public class Controller : MonoBehaviour
         mob.faction = _creature.faction;
 
         // Non-MaxPets shield buffs change the summon. Lvl_mod is applied before Init so it affects
-        // stats. Other buffs are applied after Init, with value set to a tenth of max HP, and that
-        // value is written into the shared shield buff.
+        // stats. Other buffs are applied after Init, as a copy of the shield's buff whose value is
+        // a tenth of the summon's max HP.
         if(this is PlayerController && ((Character)_creature).Shield != null && ((Character)_creature).Shield.newPetsBuff != null && ((Character)_creature).Shield.newPetsBuff.buffType != BuffTypes.MaxPets)
         {
             if(((Character)_creature).Shield.newPetsBuff.buffType == BuffTypes.Lvl_mod)
@@ -2831,7 +2831,7 @@ public class Controller : MonoBehaviour
             else
             {
                 mob.Init();
-                Buff buff = ((Character)_creature).Shield.newPetsBuff;
+                Buff buff = new Buff(((Character)_creature).Shield.newPetsBuff);
                 buff.value = mob.HP_max / 10;
                 mob.AddEffect(buff);
             }
