@@ -219,11 +219,11 @@ public class ArrowController : MonoBehaviour {
                         , parent
                         , dmg * 0.8f
                         , stunMod
-                        , neighbourController ? maxTargets : 0
+                        , neighbourController != null && maxTargets > 0 ? maxTargets : 0
                         , criticalChance
                         , criticalMod
                         , explRadius
-                        , neighbourController ? maxNeighbours : 0, SFX,
+                        , neighbourController != null && maxTargets > 0 ? maxNeighbours : 0, SFX,
                         strAttack, source);
 
                     
@@ -345,7 +345,8 @@ public class ArrowController : MonoBehaviour {
 
                 } else if (maxTargets <= 0 || (findNeighbours && (maxNeighbours <= 0 || (findNeighbours && neighbourController == null)))) {
                     if (returnToFather) {
-                        Init(Vector3.zero, parent, dmg * 0.8f, stunMod, 0, criticalChance, criticalMod, explRadius, 0, SFX, strAttack, source);
+                        // One already sent home above (par set) flies on.
+                        if (!par) Init(Vector3.zero, parent, dmg * 0.8f, stunMod, 0, criticalChance, criticalMod, explRadius, 0, SFX, strAttack, source);
                     } else {
                         Destroy(gameObject);
                     }
@@ -367,8 +368,9 @@ public class ArrowController : MonoBehaviour {
                 }
             }
 
-            // Piercing loses 20% damage per creature still to go: 10, then 8, then 6.4.
-            if(maxTargets > 0) {
+            // Piercing loses 20% damage per creature still to go: 10, then 8, then 6.4. A
+            // neighbour-seeking projectile already lost it when re-aimed above.
+            if(maxTargets > 0 && !findNeighbours) {
                 dmg *= 0.8f;
             }
 

@@ -1077,6 +1077,7 @@ public class Controller : MonoBehaviour
                         if (!ObstacleToTarget(c.transform.position))
                         {
                             c.stunningMod = attackStunningMod;
+                            float raceMod = 0f;
 
                             if (this is AIController)
                             {
@@ -1146,17 +1147,15 @@ public class Controller : MonoBehaviour
                                 {
                                     if (warriorSkill_Speed == WarriorSkillsSpeed.spd1_Humanoid && c is Mob && ((Mob)c).mobClass == Mob.MobClassess.humanoid)
                                     {
-                                        // The race bonuses add to attackDamageMod for the rest of
-                                        // this swing, so with several victims each later one gets
-                                        // the sum. Example: three humanoids get +0.25, +0.5 and
-                                        // +0.75.
-                                        attackDamageMod += 0.25f;
+                                        // The race bonuses add to attackDamageMod for this victim
+                                        // only. Example: three humanoids get +0.25 each.
+                                        raceMod = 0.25f;
                                     }
                                     else if (warriorSkill_Speed == WarriorSkillsSpeed.spd2_Undead && c is Mob)
                                     {
                                         if (((Mob)c).mobClass == Mob.MobClassess.undead || ((Mob)c).mobClass == Mob.MobClassess.demon)
                                         {
-                                            attackDamageMod += 0.1f;
+                                            raceMod = 0.1f;
                                         }
                                     }
                                     else if (warriorSkill_Speed == WarriorSkillsSpeed.spd3_Blood && Random.value < 0.15f + 0.01f * warSpAtck3)
@@ -1197,7 +1196,7 @@ public class Controller : MonoBehaviour
                             {
                                 // The crit chance falls back to 5 for non-casual mobs and 1 for
                                 // casual mobs.
-                                c.SetDamage((_creature.Damage + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0)) * attackDamageMod, _creature is Character ? ((Character)_creature).CriticalChance : _creature is Mob && ((Mob)_creature).mobPriority != Mob.MobPriority.normal ? 5 : 1, false, this, isCrit, false, null, effects);
+                                c.SetDamage((_creature.Damage + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0)) * (attackDamageMod + raceMod), _creature is Character ? ((Character)_creature).CriticalChance : _creature is Mob && ((Mob)_creature).mobPriority != Mob.MobPriority.normal ? 5 : 1, false, this, isCrit, false, null, effects);
                             }
 
                             if (stunAttack)
@@ -1973,9 +1972,9 @@ public class Controller : MonoBehaviour
         Destroy(Instantiate(rollParticles, transform.position, transform.rotation), 1);
 
         transform.GetComponent<Collider2D>().enabled = false;
-        // The dash moves at 35 units per second until within about 0.22 units of the target. If
-        // the target is destroyed mid-dash, target.position throws.
-        while ((target.position - transform.position).sqrMagnitude > 0.05f)
+        // The dash moves at 35 units per second until within about 0.22 units of the target, or
+        // stops where it is if the target is destroyed mid-dash.
+        while (target && (target.position - transform.position).sqrMagnitude > 0.05f)
         {
             transform.position = Vector2.MoveTowards(transform.position, target.position, Time.deltaTime * 35);
             yield return new WaitForEndOfFrame();
@@ -2001,11 +2000,12 @@ public class Controller : MonoBehaviour
             }
         }
 
-        Creature trueTarget = target.GetComponent<Creature>();
+        Creature trueTarget = target ? target.GetComponent<Creature>() : null;
         float damage = (_creature.Damage * attackDamageMod + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0)) * (1 + 0.05f * bersStrAtck2);
         bool _playerAttack = this is AIController;
 
-        trueTarget.SetDamage(damage, 1, _playerAttack, this, true, false, null, _creature is Character && ((Character)_creature).Weapon ? ((Character)_creature).Weapon.effects : null);
+        if (trueTarget)
+            trueTarget.SetDamage(damage, 1, _playerAttack, this, true, false, null, _creature is Character && ((Character)_creature).Weapon ? ((Character)_creature).Weapon.effects : null);
 
         Destroy(Instantiate(rollParticles, transform.position, transform.rotation), 1);
 
@@ -2819,8 +2819,8 @@ public class Controller : MonoBehaviour
         mob.faction = _creature.faction;
 
         // Non-MaxPets shield buffs change the summon. Lvl_mod is applied before Init so it affects
-        // stats. Other buffs are applied after Init, with value set to a tenth of max HP, and that
-        // value is written into the shared shield buff.
+        // stats. Other buffs are applied after Init, as a copy of the shield's buff whose value is
+        // a tenth of the summon's max HP.
         if(this is PlayerController && ((Character)_creature).Shield != null && ((Character)_creature).Shield.newPetsBuff != null && ((Character)_creature).Shield.newPetsBuff.buffType != BuffTypes.MaxPets)
         {
             if(((Character)_creature).Shield.newPetsBuff.buffType == BuffTypes.Lvl_mod)
@@ -2831,7 +2831,7 @@ public class Controller : MonoBehaviour
             else
             {
                 mob.Init();
-                Buff buff = ((Character)_creature).Shield.newPetsBuff;
+                Buff buff = new Buff(((Character)_creature).Shield.newPetsBuff);
                 buff.value = mob.HP_max / 10;
                 mob.AddEffect(buff);
             }

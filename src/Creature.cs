@@ -941,13 +941,14 @@ public class Creature : MonoBehaviour
 
     /// <summary>
     /// Counts down timed effects. time 0 means permanent. After one expires it recurses to rescan
-    /// the changed list, then returns, so each outer call removes expired entries in a cascade.
+    /// the changed list from that place on (those before it are counted down already), then
+    /// returns, so each outer call removes expired entries in a cascade.
     /// </summary>
-    void UpdateBuffs()
+    void UpdateBuffs(int from = 0)
     {
         if (buffsList.Count > 0)
         {
-            for (int i = 0; i < buffsList.Count; i++)
+            for (int i = from; i < buffsList.Count; i++)
             {
                 if (buffsList[i].time != 0)
                 {
@@ -958,7 +959,7 @@ public class Creature : MonoBehaviour
                     else
                     {
                         RemoveEffect(buffsList[i]);
-                        UpdateBuffs();
+                        UpdateBuffs(i);
                         if (PIM == null)
                         {
                             PIM = GameManager.Instance.PIM;
@@ -1664,8 +1665,8 @@ public class Creature : MonoBehaviour
 
     /// <summary>
     /// Clears a debuff by type: the fields are reset to neutral, not reduced by the value, and only
-    /// one list entry is removed. Stun is not reset, so movement and particles stay until the stun
-    /// expires normally. PIM must be set for Characters.
+    /// one list entry is removed. A stun frees movement and hides its particles at once. PIM must
+    /// be set for Characters.
     /// </summary>
     public void RemoveEffect(DebuffTypes debuffType)
     {
@@ -1689,6 +1690,9 @@ public class Creature : MonoBehaviour
                 }
                 break;
             case DebuffTypes.Stun:
+                ctrl.Staing(1f);
+                if (stuningParticles)
+                    stuningParticles.SetActive(false);
                 ctrl.anim.SetBool("stun", false);
                 break;
             case DebuffTypes.HunterSign:
@@ -1755,13 +1759,13 @@ public class Creature : MonoBehaviour
                 }
                 break;
             case BuffTypes.damageMod:
+            case BuffTypes.XP_Mod_Temp:
                 damageMod = 0;
                 break;
             case BuffTypes.FullDefence:
                 maxDefence = false;
                 break;
             case BuffTypes.XP_mod:
-            case BuffTypes.XP_Mod_Temp:
                 xpMod = 0;
                 break;
             case BuffTypes.XP_And_Armor_Temp:

@@ -73,10 +73,12 @@ public class PlayerController : Controller {
             cam.orthographicSize = ((Character)_creature).FOV_normal;
         }
         RP = FindObjectOfType<RightPanel>();
-        // A new cursor instance is created on every call, and Update calls Init each time the
-        // camera is lost.
-        tC = Instantiate(targetCursor);
-        tC.SetActive(false);
+        // Update calls Init each time the camera is lost, so the cursor is made only when there is
+        // none (the last one went with its scene).
+        if (!tC) {
+            tC = Instantiate(targetCursor);
+            tC.SetActive(false);
+        }
         SetSpawnedMobsPositions();
     }
 
@@ -103,7 +105,7 @@ public class PlayerController : Controller {
                     {
                         foreach (var curPet in Pets)
                         {
-                            if (string.Equals(curPet.GetComponent<Mob>().creatureID, ((PetsDB.Pets)i).ToString()))
+                            if (curPet && string.Equals(curPet.GetComponent<Mob>().creatureID, ((PetsDB.Pets)i).ToString()))
                             {
                                 // The early returns skip CheckPetsUiRightButton, which only runs
                                 // when no saved pet matched.
@@ -360,7 +362,7 @@ public class PlayerController : Controller {
 
                         foreach (var curPet in Pets)
                         {
-                            if (string.Equals(curPet.GetComponent<Mob>().creatureID, ((PetsDB.Pets)i).ToString()))
+                            if (curPet && string.Equals(curPet.GetComponent<Mob>().creatureID, ((PetsDB.Pets)i).ToString()))
                             {
                                 return true;
                             }
@@ -386,14 +388,14 @@ public class PlayerController : Controller {
         {
             foreach (var curPet in Pets)
             {
-                if (curPet.GetComponent<Creature>().creatureID == name)
+                if (curPet && curPet.GetComponent<Creature>().creatureID == name)
                 {
                     return true;
                 }
             }
             foreach (var curMob in SpawnedMobs)
             {
-                if (curMob.GetComponent<Creature>().creatureID == name)
+                if (curMob && curMob.GetComponent<Creature>().creatureID == name)
                 {
                     return true;
                 }

@@ -352,6 +352,27 @@ public class DungeonFightTests
         g.AssertNoException();
     }
 
+    [Fact]
+    public void Job26_AWizardsLightballLeapsToTheNextMobAtFourFifthsOfItsDamage()
+    {
+        // The ambush's mobs close in on the hero, so a lightball that hits one finds another near.
+        using var g = InScene("_ambush", ("bld_wzrd", 1), ("curChar", 2), ("curSkill2_spd", 1));
+        var leaps = new List<float>();
+        for (int shot = 0; shot < 10 && leaps.Count < 2; shot++)
+        {
+            Aim(g, NearestMob().transform.position);
+            g.Run("key Mouse0");
+            leaps.Clear();
+            for (ArrowController[] balls = Shots(g); balls.Length > 0 && balls[0]; g.Run("frames 1"))
+            {
+                if (leaps.Count == 0 || leaps.Last() != ShotDamage(g)) leaps.Add(ShotDamage(g));
+            }
+            g.Run("wait 0.5");
+        }
+        Assert.Equal(leaps[0] * 0.8f, leaps[1], 3);
+        g.AssertNoException();
+    }
+
     // ---- job 27: take damage, effects, regen, die -----------------------------------------------
 
     /// <summary>
@@ -464,6 +485,13 @@ public class DungeonFightTests
         Assert.Equal(alive.Length - dead.Length, gm.mobsGo.Count(m => m.activeInHierarchy));
         Assert.Equal(0, FileBasedPrefs.GetInt("thisIsClear"));
         Assert.False(gm.HealButton.activeInHierarchy);
+        // A gain while the last one still fills the bar adds just its own XP.
+        float before = hero.xp_cur;
+        g.Run("call Character.AddXP 20", "wait 2");
+        float gain = hero.xp_cur - before;
+        before = hero.xp_cur;
+        g.Run("call Character.AddXP 20", "frames 10", "call Character.AddXP 20", "wait 2");
+        Assert.Equal(2 * gain, hero.xp_cur - before, 1);
 
         // The rest (the pause menu's cheat): the floor is cleared.
         g.Run("click ButtonPause", "click ButtonSettings", "click ButtonKillThemAll", "click ButtonSettingsClose", "click ButtonContinue", "wait 1.5");
