@@ -327,6 +327,21 @@ public class DungeonFightTests
     }
 
     [Fact]
+    public void Job26_TheWarriorsThrownShieldComesBackWhenCalled()
+    {
+        // The third strength skill throws the shield; a second press calls it back to the hand.
+        using var g = InScene("_treasury1", ("curSkill0_str", 2));
+        Character hero = Hero;
+        g.Run("key Mouse1");
+        Assert.Single(Shots(g));
+        Assert.Equal(Color.clear, hero.RightHandSprite.color);
+        g.Run("frames 3", "key Mouse1", "wait 1.5");
+        Assert.Empty(UnityEngine.Object.FindObjectsOfType<ArrowController>());
+        Assert.Equal(Color.white, hero.RightHandSprite.color);
+        g.AssertNoException();
+    }
+
+    [Fact]
     public void Job26_ArcherVolleyShootsThreeArrowsAtThreeQuartersOfTheDamage()
     {
         using var g = OnFloor(("bld_arch", 1), ("curChar", 1), ("curSkill1_spd", 2), ("skill_spdArchMulti", 1));

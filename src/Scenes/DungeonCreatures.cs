@@ -202,7 +202,7 @@ public static class DungeonCreatures
                 pc.shield_DamageMod = DungeonPrefabs.ShieldDamageMod;
                 pc.shield_UndeadStun = DungeonPrefabs.ShieldUndeadStun;
                 pc.shield_PushOnDamage = DungeonPrefabs.ShieldPush;
-                pc.arrowGo = DungeonPrefabs.Arrow;
+                pc.arrowGo = DungeonPrefabs.ThrownShield;
                 break;
             case CharacterClasses.ARCHER:
                 pc.arrowGo = DungeonPrefabs.Arrow;

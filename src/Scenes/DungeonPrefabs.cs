@@ -55,7 +55,7 @@ public static class DungeonPrefabs
 
     // ---- projectiles --------------------------------------------------------------------------------
 
-    public static GameObject Arrow, SlowArrow, Knife, Fireball, Lightball, Lightsword, NecroSoul, TrapBolt;
+    public static GameObject Arrow, SlowArrow, Knife, Fireball, Lightball, Lightsword, NecroSoul, TrapBolt, ThrownShield;
     public static GameObject[] NecroArrows;
 
     // ---- world objects ------------------------------------------------------------------------------
@@ -232,6 +232,11 @@ public static class DungeonPrefabs
         Fireball = Projectile("Fireball", 0.15f, 0.8f, true);
         Lightball = Projectile("Lightball", 0.15f, 0.8f);
         Lightball.GetComponent<ArrowController>().findNeighbours = true;
+        // The warrior's thrown shield leaps to neighbours and flies home when called back
+        // (Controller.ShieldThrowReturns, ShieldThrowGet).
+        ThrownShield = Projectile("ThrownShield", 0.15f, 1f);
+        ThrownShield.GetComponent<ArrowController>().findNeighbours = true;
+        ThrownShield.GetComponent<ArrowController>().returnToFather = true;
         Lightsword = Projectile("Lightsword", 0.2f, 1.2f);
         NecroArrows = new GameObject[3];
         for (int i = 0; i < NecroArrows.Length; i++)
