@@ -393,6 +393,11 @@ public class DungeonPlayTests
         g.Run("call FileBasedPrefs.SetInt bld_map 3", "call FileBasedPrefs.SetInt curDeep 4");
         DungeonPlay.FloorWith(g, "floor_catacombs", 1, () => UnityEngine.Object.FindObjectsOfType<SpawnOnDestroy>().Any());
         Assert.All(UnityEngine.Object.FindObjectsOfType<Container>(), c => Assert.NotNull(Mark(c)));
+        // Opened first once the hero has fallen to the mobs (no hero on the floor), the full map still draws.
+        DungeonPlay.Walk(g, () => GM.mobsGo.Where(m => m && m.activeInHierarchy).OrderBy(m => (m.transform.position - Hero.transform.position).sqrMagnitude).First().transform.position, 0.8f);
+        DungeonPlay.WaitFor(g, () => !Hero, 120);
+        g.Run("click ButtonFullMap", "frames 2");
+        Assert.NotNull(Live<Minimap>().GetComponent<RawImage>().texture);
         g.AssertNoException();
     }
 
