@@ -7,7 +7,7 @@ using Xunit;
 public class BaseTests
 {
     [Fact]
-    public void Job9_BuildAndUpgradeBuildings()
+    public void BuildAndUpgradeBuildings()
     {
         using var g = new GameSession(Play.NewGameProfile(("money", 1000), ("bld_map", 3)));
         // The map house's panel names what its next level adds to the minimap.
@@ -40,7 +40,7 @@ public class BaseTests
     }
 
     [Fact]
-    public void Job10_CollectIdleGold()
+    public void CollectIdleGold()
     {
         // Ten hours since the last collection fill the tank to its 8 hours, no further.
         DateTime away = DateTime.Now.AddHours(-10);
@@ -71,7 +71,7 @@ public class BaseTests
     }
 
     [Fact]
-    public void Job11_DailyQuestsAfterSixRaidsAndTheirReward()
+    public void DailyQuestsAfterSixRaidsAndTheirReward()
     {
         using (var g = new GameSession(Play.NewGameProfile()))
         {
@@ -102,7 +102,7 @@ public class BaseTests
     }
 
     [Fact]
-    public void Job12_DailyLoginStreakRunsWhenTheBaseStarts()
+    public void DailyLoginStreakRunsWhenTheBaseStarts()
     {
         using (var g = new GameSession(Play.NewGameProfile()))
         {
@@ -138,7 +138,7 @@ public class BaseTests
     }
 
     [Fact]
-    public void Job13_ChangelogRatingAndUltimateInvite()
+    public void ChangelogRatingAndUltimateInvite()
     {
         using var g = new GameSession(Play.NewGameProfile(("maxRaids", 5)));
         g.Run("wait 3");
@@ -166,7 +166,7 @@ public class BaseTests
     }
 
     [Fact]
-    public void Job13_CommunityRewardIsPaidOnce()
+    public void CommunityRewardIsPaidOnce()
     {
         // A new game has already had its reward: the community screen opens, no gems.
         using (var g = new GameSession(Play.NewGameProfile()))
@@ -190,7 +190,7 @@ public class BaseTests
     }
 
     [Fact]
-    public void Job14_AchievementsAndLeaderboards()
+    public void AchievementsAndLeaderboards()
     {
         using var g = new GameSession(Play.NewGameProfile(("bld_war", 24), ("money", 20000)));
         g.Run("wait 3", "click Building_war", "click ButtonBuy", "frames 2");
@@ -204,7 +204,7 @@ public class BaseTests
     }
 
     [Fact]
-    public void Job15_ResetAllProgress()
+    public void ResetAllProgress()
     {
         using var g = new GameSession(Play.NewGameProfile());
         g.Run("wait 3", "click Building_hsptl", "click ButtonSettings");
@@ -226,7 +226,7 @@ public class BaseTests
     }
 
     [Fact]
-    public void Job15_ASettingsToggleIsKeptAndTheResetRestoresIt()
+    public void ASettingsToggleIsKeptAndTheResetRestoresIt()
     {
         using var g = new GameSession(Play.NewGameProfile());
         g.Run("wait 3", "click ButtonSettings", "click main_blood", "click ButtonSettingsClose", "quit");
@@ -243,7 +243,7 @@ public class BaseTests
     }
 
     [Fact]
-    public void Job15_ExitGame()
+    public void ExitGame()
     {
         using var g = new GameSession(Play.NewGameProfile());
         g.Run("wait 3", "click ButtonExitGame", "click ButtonExitCancel");
@@ -260,7 +260,7 @@ public class BaseTests
     }
 
     [Fact]
-    public void Job16_GoToTheCharacterScreen()
+    public void GoToTheCharacterScreen()
     {
         using var g = new GameSession(Play.NewGameProfile(("bld_hsptl", 3)));
         g.Run("wait 3", "click ButtonNext");

@@ -17,7 +17,7 @@ public class CharacterScreenTests
     }
 
     [Fact]
-    public void Job17_ChooseClassSkillsAndSpendPoints()
+    public void ChooseClassSkillsAndSpendPoints()
     {
         using var g = AtCharacters(("curPoints0", 2), ("bld_arch", 1), ("bld_necr", 1));
         Assert.Equal("skill points: 2", Play.Shown(g, "Canvas", "SkillPoints"));
@@ -47,7 +47,7 @@ public class CharacterScreenTests
     }
 
     [Fact]
-    public void Job18_BuyEquipAndTakeOffEquipment()
+    public void BuyEquipAndTakeOffEquipment()
     {
         using (var g = AtCharacters(("NewHead", 1)))
         {
@@ -83,7 +83,7 @@ public class CharacterScreenTests
     }
 
     [Fact]
-    public void Job19_BuyConsumablesIntoTheStashAndSellThemBack()
+    public void BuyConsumablesIntoTheStashAndSellThemBack()
     {
         using var g = AtCharacters();
         var db = Object.FindObjectOfType<ItemsDataBase>();
@@ -114,7 +114,7 @@ public class CharacterScreenTests
     }
 
     [Fact]
-    public void Job20_ShopServicesAddLevelsAndResetSkills()
+    public void ShopServicesAddLevelsAndResetSkills()
     {
         using var g = AtCharacters(("gems", 350), ("skill_spdAtck", 3));
         g.Run("click TabUsables", "click TabUsables", "wait 0.3");
@@ -147,7 +147,7 @@ public class CharacterScreenTests
     }
 
     [Fact]
-    public void Job21_BuyAPetAndUpgradeIt()
+    public void BuyAPetAndUpgradeIt()
     {
         using var g = AtCharacters(("gems", 200), ("curPoints0", 2));
         g.Run("click TabPets");
@@ -182,7 +182,7 @@ public class CharacterScreenTests
     }
 
     [Fact]
-    public void Job22_BuyGoldWithGemsButNotGemsWithGold()
+    public void BuyGoldWithGemsButNotGemsWithGold()
     {
         using var g = AtCharacters(("gems", 150), ("money", 20000));
         g.Run("click TabCrystals");
@@ -196,7 +196,7 @@ public class CharacterScreenTests
     }
 
     [Fact]
-    public void Job23_WorldMapEntryFeeAndEndlessStart()
+    public void WorldMapEntryFeeAndEndlessStart()
     {
         // Before the catacombs' boss the map leads straight into the catacombs.
         using (var g = AtCharacters())

@@ -141,7 +141,7 @@ public class DungeonFightTests
     // ---- job 24: generate a floor ---------------------------------------------------------------
 
     [Fact]
-    public void Job24_AFloorIsBuiltForTheChosenHeroWithTheMobsOfItsDepth()
+    public void AFloorIsBuiltForTheChosenHeroWithTheMobsOfItsDepth()
     {
         using var g = new GameSession(Play.NewGameProfile(("bld_arch", 1), ("curChar", 1)));
         Seed(4);
@@ -187,7 +187,7 @@ public class DungeonFightTests
     // ---- job 25: move, run, aim, lock a target --------------------------------------------------
 
     [Fact]
-    public void Job25_WalkRunAimAndLockTheNearestTarget()
+    public void WalkRunAimAndLockTheNearestTarget()
     {
         using var g = OnFloor();
         Character hero = Hero;
@@ -263,7 +263,7 @@ public class DungeonFightTests
         float.Parse(g.Run("show ArrowController.dmg").Split('=').Last().Trim(), CultureInfo.InvariantCulture);
 
     [Fact]
-    public void Job26_WarriorSwingCostsLittleStaminaAndStrikeCostsItsPrice()
+    public void WarriorSwingCostsLittleStaminaAndStrikeCostsItsPrice()
     {
         using var g = OnFloor();
         Character hero = Hero;
@@ -283,7 +283,7 @@ public class DungeonFightTests
     }
 
     [Fact]
-    public void Job26_AHollowBlockAtLevelFifteenWalksAtFullSpeed()
+    public void AHollowBlockAtLevelFifteenWalksAtFullSpeed()
     {
         // The third special skill, learned to level 15 on the character screen, keeps the walking
         // speed while blocking (half at level 0).
@@ -301,7 +301,7 @@ public class DungeonFightTests
     }
 
     [Fact]
-    public void Job26_WarriorBlastAtSkillFiveTakesHalfOfEveryNearMobsHealth()
+    public void WarriorBlastAtSkillFiveTakesHalfOfEveryNearMobsHealth()
     {
         using var g = OnFloor(("curSkill0_str", 1), ("skill_strAtck360", 5));
         Character hero = Hero;
@@ -327,7 +327,7 @@ public class DungeonFightTests
     }
 
     [Fact]
-    public void Job26_TheWarriorsThrownShieldComesBackWhenCalled()
+    public void TheWarriorsThrownShieldComesBackWhenCalled()
     {
         // The third strength skill throws the shield; a second press calls it back to the hand.
         using var g = InScene("_treasury1", ("curSkill0_str", 2));
@@ -342,7 +342,7 @@ public class DungeonFightTests
     }
 
     [Fact]
-    public void Job26_ArcherVolleyShootsThreeArrowsAtThreeQuartersOfTheDamage()
+    public void ArcherVolleyShootsThreeArrowsAtThreeQuartersOfTheDamage()
     {
         using var g = OnFloor(("bld_arch", 1), ("curChar", 1), ("curSkill1_spd", 2), ("skill_spdArchMulti", 1));
         Character hero = Hero;
@@ -357,7 +357,7 @@ public class DungeonFightTests
     }
 
     [Fact]
-    public void Job26_HunterSingleShotFiresOneArrow()
+    public void HunterSingleShotFiresOneArrow()
     {
         using var g = OnFloor(("bld_hunt", 1), ("curChar", 3), ("curSkill3_str", 0));
         Mob mob = Engage(g, 2f);
@@ -368,7 +368,7 @@ public class DungeonFightTests
     }
 
     [Fact]
-    public void Job26_AWizardsLightballLeapsToTheNextMobAtFourFifthsOfItsDamage()
+    public void AWizardsLightballLeapsToTheNextMobAtFourFifthsOfItsDamage()
     {
         // The ambush's mobs close in on the hero, so a lightball that hits one finds another near.
         using var g = InScene("_ambush", ("bld_wzrd", 1), ("curChar", 2), ("curSkill2_spd", 1));
@@ -405,7 +405,7 @@ public class DungeonFightTests
     }
 
     [Fact]
-    public void Job27_HitsFromTheSideAndFromBehindHurtMore()
+    public void HitsFromTheSideAndFromBehindHurtMore()
     {
         using var g = AtTheDummy();
         Creature dummy = UnityEngine.Object.FindObjectOfType<LocationManager_TutorialLight>().Dummy;
@@ -430,7 +430,7 @@ public class DungeonFightTests
     }
 
     [Fact]
-    public void Job27_AMobsBitesHurtTheHeroWhoHealsSlowlyAfterTheFight()
+    public void AMobsBitesHurtTheHeroWhoHealsSlowlyAfterTheFight()
     {
         using var g = OnFloor();
         Character hero = Hero;
@@ -478,7 +478,7 @@ public class DungeonFightTests
     }
 
     [Fact]
-    public void Job28_KillsGiveXpAndLootAndTheLastOneClearsTheFloor()
+    public void KillsGiveXpAndLootAndTheLastOneClearsTheFloor()
     {
         using var g = OnFloor();
         Character hero = Hero;
@@ -528,7 +528,7 @@ public class DungeonFightTests
     // ---- job 29: pick up loot -------------------------------------------------------------------
 
     [Fact]
-    public void Job29_CoinsAreCollectedByWalkingOverThem()
+    public void CoinsAreCollectedByWalkingOverThem()
     {
         using var g = InScene("_treasury1");
         GameManager gm = GameManager.Instance;
@@ -549,7 +549,7 @@ public class DungeonFightTests
     }
 
     [Fact]
-    public void Job29_AnItemIsTakenAtOnceOrWithTheUseButtonWhenTheBagHasRoom()
+    public void AnItemIsTakenAtOnceOrWithTheUseButtonWhenTheBagHasRoom()
     {
         using (var g = AtTheDummy())
         {
@@ -600,7 +600,7 @@ public class DungeonFightTests
     // ---- job 30: break containers ---------------------------------------------------------------
 
     [Fact]
-    public void Job30_ACoffinBreaksAfterItsHitsAndLetsOutItsLoot()
+    public void ACoffinBreaksAfterItsHitsAndLetsOutItsLoot()
     {
         using var g = InScene("_treasury1");
         GameManager gm = GameManager.Instance;
@@ -652,7 +652,7 @@ public class DungeonFightTests
     // ---- job 31: use world objects --------------------------------------------------------------
 
     [Fact]
-    public void Job31_DoorsTablesTorchesAndTeleportsAnswerTheUseButton()
+    public void DoorsTablesTorchesAndTeleportsAnswerTheUseButton()
     {
         using var g = AtTheDummy();
         GameManager gm = GameManager.Instance;
@@ -742,7 +742,7 @@ public class DungeonFightTests
     // ---- job 32: dialogue with an NPC -----------------------------------------------------------
 
     [Fact]
-    public void Job32_TheMentorsAnswersDriveTheTutorialAndTheTalkEndsWhenTheHeroWalksOff()
+    public void TheMentorsAnswersDriveTheTutorialAndTheTalkEndsWhenTheHeroWalksOff()
     {
         using var g = new GameSession();
         Seed(1);
@@ -778,7 +778,7 @@ public class DungeonFightTests
     // ---- job 33: sell loot to a trader ----------------------------------------------------------
 
     [Fact]
-    public void Job33_TheTraderBuysEquipmentForATenthOfItsPriceOnlyFromTraderLevelThree()
+    public void TheTraderBuysEquipmentForATenthOfItsPriceOnlyFromTraderLevelThree()
     {
         // A worn leather cap (price 300, +10 % for shop level 2) and two potions in the bag.
         (string, object)[] prefs = { ("bld_shop", 2), ("leatherCap", 120), ("potionHP", 3) };
@@ -850,7 +850,7 @@ public class DungeonFightTests
     }
 
     [Fact]
-    public void Job34_AMercenaryIsHiredForItsPriceAndFollowsTheHero()
+    public void AMercenaryIsHiredForItsPriceAndFollowsTheHero()
     {
         using var g = InScene("_shop", ("mercenary_mercenary", 4), ("money", 2000));
         GameManager gm = GameManager.Instance;
@@ -878,7 +878,7 @@ public class DungeonFightTests
     }
 
     [Fact]
-    public void Job34_WithoutTheGoldTheHireButtonIsShut()
+    public void WithoutTheGoldTheHireButtonIsShut()
     {
         using var g = InScene("_shop", ("mercenary_mercenary", 4), ("money", 600));
         GameManager gm = GameManager.Instance;
@@ -892,7 +892,7 @@ public class DungeonFightTests
     }
 
     [Fact]
-    public void Job34_BeforeFloorFiveTheMercenaryMostlyLeavesAndItsCullsAreCounted()
+    public void BeforeFloorFiveTheMercenaryMostlyLeavesAndItsCullsAreCounted()
     {
         using var g = new GameSession(Play.NewGameProfile(("mercenary_mercenary", 1)));
         g.Run("wait 3", "scene _shop");
@@ -909,7 +909,7 @@ public class DungeonFightTests
         UnityEngine.Object.FindObjectsOfType<Mob>().Single(m => m.creatureID == id && m.faction == c.Factions.Player);
 
     [Fact]
-    public void Job35_TheChosenPetFollowsTheHeroFromFloorToFloor()
+    public void TheChosenPetFollowsTheHeroFromFloorToFloor()
     {
         using var g = OnFloor(("pet0", "dog0"), ("dog0", 1));
         Character hero = Hero;
@@ -937,7 +937,7 @@ public class DungeonFightTests
     }
 
     [Fact]
-    public void Job35_TheNecromancerRaisesSkeletonsUpToItsSkillsCap()
+    public void TheNecromancerRaisesSkeletonsUpToItsSkillsCap()
     {
         using var g = OnFloor(("bld_necr", 1), ("curChar", 5), ("curSkill5_spc", 0), ("skill_necrSpec_Skeletons", 6));
         Character hero = Hero;

@@ -18,7 +18,7 @@ public class DungeonPlayTests
     // ---- job 36: the inventory ------------------------------------------------------------------
 
     [Fact]
-    public void Job36_InventoryUnequipEquipUseDropAndDestroy()
+    public void InventoryUnequipEquipUseDropAndDestroy()
     {
         using var g = DungeonPlay.OnFloor(3, ("potionHP", 4), ("knightHelm", 141), ("bld_pockets", 2));
         Character hero = Hero;
@@ -77,7 +77,7 @@ public class DungeonPlayTests
     }
 
     [Fact]
-    public void Job36_ARareWeaponShowsItsQualityBesideItsCriticalChance()
+    public void ARareWeaponShowsItsQualityBesideItsCriticalChance()
     {
         // The mentor's axe is rolled as loot: this seed, set as he hands it over, makes it rare.
         using var g = new GameSession();
@@ -100,7 +100,7 @@ public class DungeonPlayTests
     }
 
     [Fact]
-    public void Job36_BonusSlotsHoldLootAndDestroyAllRemovesEveryCopyForTheSummedPayout()
+    public void BonusSlotsHoldLootAndDestroyAllRemovesEveryCopyForTheSummedPayout()
     {
         // The treasury's chests, coffin and crates are broken and their loot gathered: two plain
         // leather armours among it.
@@ -158,7 +158,7 @@ public class DungeonPlayTests
     // ---- job 37: quick slots --------------------------------------------------------------------
 
     [Fact]
-    public void Job37_QuickSlotsUseTheirPotionsAndTheArrowsMoveTheCursor()
+    public void QuickSlotsUseTheirPotionsAndTheArrowsMoveTheCursor()
     {
         using var g = DungeonPlay.OnFloor(1, ("potionHP", 3), ("potionST", 2), ("bld_pockets", 2));
         Character hero = Hero;
@@ -203,7 +203,7 @@ public class DungeonPlayTests
     // ---- job 38: stairs and the way through the locations -------------------------------------
 
     [Fact]
-    public void Job38_TheFifthFloorLeadsToTheBossAndTheBossToThePrison()
+    public void TheFifthFloorLeadsToTheBossAndTheBossToThePrison()
     {
         // A run on the fifth floor of the catacombs.
         using var g = DungeonPlay.InScene("floor_catacombs", 17, new[] { ("curDeep", 5), ("realDeep", 4) }, DungeonPlay.Knight);
@@ -228,7 +228,7 @@ public class DungeonPlayTests
     }
 
     [Fact]
-    public void Job38_DetoursLeadBackWithoutCountingAFloorAndTheClearedStreakNeedsEmptyRooms()
+    public void DetoursLeadBackWithoutCountingAFloorAndTheClearedStreakNeedsEmptyRooms()
     {
         // On the way from the third floor of the crypt to the next, Fading took an ambush.
         using var g = DungeonPlay.InScene("_ambush", 1, new[] { ("curDeep", 3), ("realDeep", 2), ("clearsList", 2) }, DungeonPlay.Knight);
@@ -257,7 +257,7 @@ public class DungeonPlayTests
     // ---- job 39: boss fights ---------------------------------------------------------------------
 
     [Fact]
-    public void Job39_KillingTheBossFreesTheArena()
+    public void KillingTheBossFreesTheArena()
     {
         using var g = DungeonPlay.InScene("floor_catacombsBoss", 1, DungeonPlay.Knight);
         Mob boss = GM.mobsGo[0].GetComponent<Mob>();
@@ -280,7 +280,7 @@ public class DungeonPlayTests
     }
 
     [Fact]
-    public void Job39_ThePaladinShieldsHimselfWhileHisHammerIsOut()
+    public void ThePaladinShieldsHimselfWhileHisHammerIsOut()
     {
         // The hero stays at the arena's foot, far out of the paladin's reach: he throws his hammer.
         using var g = DungeonPlay.InScene("floor_prisonBoss", 1);
@@ -308,7 +308,7 @@ public class DungeonPlayTests
     // ---- job 40: quests in a run ----------------------------------------------------------------
 
     [Fact]
-    public void Job40_ADailyQuestIsFollowedAndCompletedByKillsInTheRun()
+    public void ADailyQuestIsFollowedAndCompletedByKillsInTheRun()
     {
         // The base gives the day's three quests (its first: kill four animals), then the run starts.
         using var g = DungeonPlay.Session(40, ("maxRaids", 7));
@@ -349,7 +349,7 @@ public class DungeonPlayTests
     // ---- job 41: the right-top panel ---------------------------------------------------------
 
     [Fact]
-    public void Job41_RightTopPanelTabsMinimapZoomAndTheFullMap()
+    public void RightTopPanelTabsMinimapZoomAndTheFullMap()
     {
         using var g = DungeonPlay.OnFloor(1, ("bld_map", 2), ("maxRaids", 7));
         // The second level of the map house marks the hero and the mobs (red), not yet the containers.
@@ -402,7 +402,7 @@ public class DungeonPlayTests
     }
 
     [Fact]
-    public void Job41_TheMapNeedsTheMapHouseOutsideArenasAndQuestsNeedRaids()
+    public void TheMapNeedsTheMapHouseOutsideArenasAndQuestsNeedRaids()
     {
         // A profile with the map house that kept the minimap open: in a boss arena the map tab is
         // shut and the panel comes up closed; before the seventh raid the quests tab is shut too.
@@ -422,7 +422,7 @@ public class DungeonPlayTests
     // ---- job 42: pause menu and settings ------------------------------------------------------
 
     [Fact]
-    public void Job42_PauseMenuAndSettingsThatSurviveARestart()
+    public void PauseMenuAndSettingsThatSurviveARestart()
     {
         using var g = DungeonPlay.OnFloor(1);
         g.Run("key Escape");
@@ -471,7 +471,7 @@ public class DungeonPlayTests
     // ---- job 43: key binding -------------------------------------------------------------------
 
     [Fact]
-    public void Job43_ARebindIsSavedAndSurvivesARestart()
+    public void ARebindIsSavedAndSurvivesARestart()
     {
         using var g = DungeonPlay.OnFloor(1);
         g.Run("key Escape", "click ButtonSettings", "click ButtonKeyBindings", "wait 0.2");
@@ -509,7 +509,7 @@ public class DungeonPlayTests
     // ---- job 44: leave the dungeon --------------------------------------------------------------
 
     [Fact]
-    public void Job44_LeavingAppraisesTheBagAndEndsTheRun()
+    public void LeavingAppraisesTheBagAndEndsTheRun()
     {
         using var g = DungeonPlay.OnFloor(1, ("knightHelm", 141), ("potionHP", 3), ("money", 100));
         // An endless run that has passed three floors and cleared three.
@@ -544,7 +544,7 @@ public class DungeonPlayTests
     // ---- job 45: death --------------------------------------------------------------------------
 
     [Fact]
-    public void Job45_APhoenixFeatherRaisesTheHeroElseTheDeathScreenLeaves()
+    public void APhoenixFeatherRaisesTheHeroElseTheDeathScreenLeaves()
     {
         // Standing still before the rat king ends the hero; the feather he carries raises him once.
         using (var g = DungeonPlay.InScene("floor_catacombsBoss", 1, ("ressurection", 2)))
@@ -588,7 +588,7 @@ public class DungeonPlayTests
     // ---- job 46: heal after clearing ---------------------------------------------------------------
 
     [Fact]
-    public void Job46_ABeatenAmbushOffersAHealHeldOnTheUseKey()
+    public void ABeatenAmbushOffersAHealHeldOnTheUseKey()
     {
         using var g = DungeonPlay.OnFloor(1, DungeonPlay.Knight);
         g.Run("scene _ambush", "wait 0.5");
@@ -616,7 +616,7 @@ public class DungeonPlayTests
     // ---- job 47: help and pointers --------------------------------------------------------------
 
     [Fact]
-    public void Job47_HelpPagesAndTheArrowToTheStairs()
+    public void HelpPagesAndTheArrowToTheStairs()
     {
         using var g = DungeonPlay.Session(1, DungeonPlay.Knight);
         g.Run("wait 3", "click ButtonHelp");
@@ -660,7 +660,7 @@ public class DungeonPlayTests
     // ---- job 48: traps -----------------------------------------------------------------------------
 
     [Fact]
-    public void Job48_TrapsHurtOrTeleportTheHeroAndSpringsRestoreIt()
+    public void TrapsHurtOrTeleportTheHeroAndSpringsRestoreIt()
     {
         // Floors of the catacombs, the fourth depth (the sixth floor passed in this run), then the
         // second: each below is the first from its seed on with the object in question a few steps
@@ -790,7 +790,7 @@ public class DungeonPlayTests
     // ---- job 49: debug cheats -------------------------------------------------------------------
 
     [Fact]
-    public void Job49_CheatsOnePunchKillThemAllAndClearThePrefs()
+    public void CheatsOnePunchKillThemAllAndClearThePrefs()
     {
         using var g = DungeonPlay.InScene("floor_catacombsBoss", 1);
         Character hero = Hero;

@@ -10,7 +10,7 @@ using Xunit;
 public class StartMenuTests
 {
     [Fact]
-    public void Job1_BootAsksNewPlayerForLanguageAndSendsSavedPlayerToBase()
+    public void BootAsksNewPlayerForLanguageAndSendsSavedPlayerToBase()
     {
         using (var g = new GameSession())
         {
@@ -38,7 +38,7 @@ public class StartMenuTests
     }
 
     [Fact]
-    public void Job2_NewGameWritesTheStartingProfileAndStartsTheTutorial()
+    public void NewGameWritesTheStartingProfileAndStartsTheTutorial()
     {
         using var g = new GameSession();
         string shown = g.Run("click ButtonEnglish", "frames 2", "show InputPanel");
@@ -59,7 +59,7 @@ public class StartMenuTests
     }
 
     [Fact]
-    public void Job2_RussianAndGamepadChoices()
+    public void RussianAndGamepadChoices()
     {
         using var g = new GameSession();
         string shown = g.Run("click ButtonRussian", "frames 2", "show InputPanel");
@@ -73,7 +73,7 @@ public class StartMenuTests
     }
 
     [Fact]
-    public void Job3_SkipTheTutorialToTheBaseOrStartIt()
+    public void SkipTheTutorialToTheBaseOrStartIt()
     {
         // The new game's controls panel leads to the tutorial alone, not to a base without the
         // starting profile; the tutorial's pause menu leaves it for the base.
@@ -88,7 +88,7 @@ public class StartMenuTests
     }
 
     [Fact]
-    public void Job4_TheScriptedTutorialIsPlayedThroughToTheCatacombs()
+    public void TheScriptedTutorialIsPlayedThroughToTheCatacombs()
     {
         using var g = new GameSession();
         DungeonPlay.Seed(1);
@@ -204,7 +204,7 @@ public class StartMenuTests
     }
 
     [Fact]
-    public void Job5_ContinuePromptNeedsUltimateAndCancelHidesIt()
+    public void ContinuePromptNeedsUltimateAndCancelHidesIt()
     {
         // A saved seed without Ultimate: no prompt, the base loads.
         using (var g = new GameSession(Play.NewGameProfile(("SeedJSON", "{}"), ("loc", "floor_catacombs"))))
@@ -226,7 +226,7 @@ public class StartMenuTests
     }
 
     [Fact]
-    public void Job6_SaveAndExitOfAFloorIsLockedWithoutUltimate()
+    public void SaveAndExitOfAFloorIsLockedWithoutUltimate()
     {
         using var g = new GameSession(Play.NewGameProfile());
         g.Run("wait 3", "click ButtonNext", "wait 2", "click ButtonNext", "wait 4");
@@ -239,7 +239,7 @@ public class StartMenuTests
     }
 
     [Fact]
-    public void Job7_LocalSaveRestoresTheProfile()
+    public void LocalSaveRestoresTheProfile()
     {
         using var g = new GameSession(Play.NewGameProfile(("guildLvl", 2)));
         g.Run("wait 3", "click ButtonSettings", "click ButtonLocalSave");
@@ -268,7 +268,7 @@ public class StartMenuTests
     }
 
     [Fact]
-    public void Job8_LoadingScreenShowsATipAndProgressThenLoadsTheScene()
+    public void LoadingScreenShowsATipAndProgressThenLoadsTheScene()
     {
         using var g = new GameSession(Play.NewGameProfile());
         g.Run("frames 40");
@@ -284,7 +284,7 @@ public class StartMenuTests
     }
 
     [Fact]
-    public void Job8_QuittingOnTheLoadingScreenCountsTheRaid()
+    public void QuittingOnTheLoadingScreenCountsTheRaid()
     {
         using var g = new GameSession(Play.NewGameProfile(("maxRaids", 2)));
         g.Run("frames 40");
