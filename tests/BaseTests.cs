@@ -1,4 +1,4 @@
-// Jobs 9-16: the guild base.
+// The guild base.
 using System;
 using System.IO;
 using UnityEngine;

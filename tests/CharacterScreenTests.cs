@@ -1,4 +1,4 @@
-// Jobs 17-23: the character screen (classes, skills, shop, pets, exchange) and the world map.
+// The character screen (classes, skills, shop, pets, exchange) and the world map.
 using System.IO;
 using System.Linq;
 using System.Text.Json;

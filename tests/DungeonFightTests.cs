@@ -1,4 +1,4 @@
-// Jobs 24-35: floor generation, moving and aiming, the attacks of each class, damage and death,
+// Floor generation, moving and aiming, the attacks of each class, damage and death,
 // kills and their rewards, loot, containers, world objects, dialogue, selling, hiring, companions.
 using System;
 using System.Collections.Generic;
@@ -138,7 +138,7 @@ public class DungeonFightTests
             .Where(m => which == null || which(m))
             .OrderBy(m => (m.transform.position - Hero.transform.position).sqrMagnitude).First();
 
-    // ---- job 24: generate a floor ---------------------------------------------------------------
+    // ---- generate a floor ---------------------------------------------------------------
 
     [Fact]
     public void AFloorIsBuiltForTheChosenHeroWithTheMobsOfItsDepth()
@@ -184,7 +184,7 @@ public class DungeonFightTests
         g.AssertNoException();
     }
 
-    // ---- job 25: move, run, aim, lock a target --------------------------------------------------
+    // ---- move, run, aim, lock a target --------------------------------------------------
 
     [Fact]
     public void WalkRunAimAndLockTheNearestTarget()
@@ -241,7 +241,7 @@ public class DungeonFightTests
         g.AssertNoException();
     }
 
-    // ---- job 26: attacks of each class ----------------------------------------------------------
+    // ---- attacks of each class ----------------------------------------------------------
 
     /// <summary>
     /// The projectiles in flight, counted frame by frame from the attack's trigger until the
@@ -388,7 +388,7 @@ public class DungeonFightTests
         g.AssertNoException();
     }
 
-    // ---- job 27: take damage, effects, regen, die -----------------------------------------------
+    // ---- take damage, effects, regen, die -----------------------------------------------
 
     /// <summary>
     /// A new game in the tutorial, its opening messages paged, and the mentor's first answer
@@ -464,7 +464,7 @@ public class DungeonFightTests
         g.AssertNoException();
     }
 
-    // ---- job 28: kills give XP and loot, the last one clears the floor ----------------------------
+    // ---- kills give XP and loot, the last one clears the floor ----------------------------
 
     /// <summary>Swings at a mob until it falls.</summary>
     static void Kill(GameSession g, Mob mob)
@@ -525,7 +525,7 @@ public class DungeonFightTests
         g.AssertNoException();
     }
 
-    // ---- job 29: pick up loot -------------------------------------------------------------------
+    // ---- pick up loot -------------------------------------------------------------------
 
     [Fact]
     public void CoinsAreCollectedByWalkingOverThem()
@@ -597,7 +597,7 @@ public class DungeonFightTests
         }
     }
 
-    // ---- job 30: break containers ---------------------------------------------------------------
+    // ---- break containers ---------------------------------------------------------------
 
     [Fact]
     public void ACoffinBreaksAfterItsHitsAndLetsOutItsLoot()
@@ -649,7 +649,7 @@ public class DungeonFightTests
         g.AssertNoException();
     }
 
-    // ---- job 31: use world objects --------------------------------------------------------------
+    // ---- use world objects --------------------------------------------------------------
 
     [Fact]
     public void DoorsTablesTorchesAndTeleportsAnswerTheUseButton()
@@ -739,7 +739,7 @@ public class DungeonFightTests
     /// </summary>
     internal static int Cells(Vector3 to) => DungeonPlay.Path(Hero.transform.position, to).Count;
 
-    // ---- job 32: dialogue with an NPC -----------------------------------------------------------
+    // ---- dialogue with an NPC -----------------------------------------------------------
 
     [Fact]
     public void TheMentorsAnswersDriveTheTutorialAndTheTalkEndsWhenTheHeroWalksOff()
@@ -775,7 +775,7 @@ public class DungeonFightTests
         g.AssertNoException();
     }
 
-    // ---- job 33: sell loot to a trader ----------------------------------------------------------
+    // ---- sell loot to a trader ----------------------------------------------------------
 
     [Fact]
     public void TheTraderBuysEquipmentForATenthOfItsPriceOnlyFromTraderLevelThree()
@@ -833,7 +833,7 @@ public class DungeonFightTests
         }
     }
 
-    // ---- job 34: hire a mercenary ---------------------------------------------------------------
+    // ---- hire a mercenary ---------------------------------------------------------------
 
     /// <summary>
     /// The shop's mercenary, kept (four culls in a row make the fifth stay), levelled to the floor
@@ -903,7 +903,7 @@ public class DungeonFightTests
         g.AssertNoException();
     }
 
-    // ---- job 35: companions ---------------------------------------------------------------------
+    // ---- companions ---------------------------------------------------------------------
 
     static Mob Companion(string id) =>
         UnityEngine.Object.FindObjectsOfType<Mob>().Single(m => m.creatureID == id && m.faction == c.Factions.Player);

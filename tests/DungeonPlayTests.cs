@@ -1,4 +1,4 @@
-// Jobs 36-49: in the dungeon: the inventory, quick slots, stairs and the way through the locations,
+// In the dungeon: the inventory, quick slots, stairs and the way through the locations,
 // bosses, quests of a run, the right-top panel, pause and settings, key binding, leaving, death,
 // healing, help, traps and the debug cheats.
 using System;
@@ -15,7 +15,7 @@ public class DungeonPlayTests
     static GameManager GM => GameManager.Instance;
     static T Live<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
 
-    // ---- job 36: the inventory ------------------------------------------------------------------
+    // ---- the inventory ------------------------------------------------------------------
 
     [Fact]
     public void InventoryUnequipEquipUseDropAndDestroy()
@@ -155,7 +155,7 @@ public class DungeonPlayTests
         g.AssertNoException();
     }
 
-    // ---- job 37: quick slots --------------------------------------------------------------------
+    // ---- quick slots --------------------------------------------------------------------
 
     [Fact]
     public void QuickSlotsUseTheirPotionsAndTheArrowsMoveTheCursor()
@@ -200,7 +200,7 @@ public class DungeonPlayTests
         g.AssertNoException();
     }
 
-    // ---- job 38: stairs and the way through the locations -------------------------------------
+    // ---- stairs and the way through the locations -------------------------------------
 
     [Fact]
     public void TheFifthFloorLeadsToTheBossAndTheBossToThePrison()
@@ -254,7 +254,7 @@ public class DungeonPlayTests
         g.AssertNoException();
     }
 
-    // ---- job 39: boss fights ---------------------------------------------------------------------
+    // ---- boss fights ---------------------------------------------------------------------
 
     [Fact]
     public void KillingTheBossFreesTheArena()
@@ -305,7 +305,7 @@ public class DungeonPlayTests
         g.AssertNoException();
     }
 
-    // ---- job 40: quests in a run ----------------------------------------------------------------
+    // ---- quests in a run ----------------------------------------------------------------
 
     [Fact]
     public void ADailyQuestIsFollowedAndCompletedByKillsInTheRun()
@@ -346,7 +346,7 @@ public class DungeonPlayTests
         g.AssertNoException();
     }
 
-    // ---- job 41: the right-top panel ---------------------------------------------------------
+    // ---- the right-top panel ---------------------------------------------------------
 
     [Fact]
     public void RightTopPanelTabsMinimapZoomAndTheFullMap()
@@ -419,7 +419,7 @@ public class DungeonPlayTests
         g.AssertNoException();
     }
 
-    // ---- job 42: pause menu and settings ------------------------------------------------------
+    // ---- pause menu and settings ------------------------------------------------------
 
     [Fact]
     public void PauseMenuAndSettingsThatSurviveARestart()
@@ -468,7 +468,7 @@ public class DungeonPlayTests
         Assert.Contains("\"main_blood\": 0", File.ReadAllText(Path.Combine(g.Folder, "Persistent", "FileBasedPrefs.json")));
     }
 
-    // ---- job 43: key binding -------------------------------------------------------------------
+    // ---- key binding -------------------------------------------------------------------
 
     [Fact]
     public void ARebindIsSavedAndSurvivesARestart()
@@ -506,7 +506,7 @@ public class DungeonPlayTests
         Assert.Contains("scene name: mainMenu", output.Substring(afterReturn));
     }
 
-    // ---- job 44: leave the dungeon --------------------------------------------------------------
+    // ---- leave the dungeon --------------------------------------------------------------
 
     [Fact]
     public void LeavingAppraisesTheBagAndEndsTheRun()
@@ -541,7 +541,7 @@ public class DungeonPlayTests
         g.AssertNoException();
     }
 
-    // ---- job 45: death --------------------------------------------------------------------------
+    // ---- death --------------------------------------------------------------------------
 
     [Fact]
     public void APhoenixFeatherRaisesTheHeroElseTheDeathScreenLeaves()
@@ -585,7 +585,7 @@ public class DungeonPlayTests
         }
     }
 
-    // ---- job 46: heal after clearing ---------------------------------------------------------------
+    // ---- heal after clearing ---------------------------------------------------------------
 
     [Fact]
     public void ABeatenAmbushOffersAHealHeldOnTheUseKey()
@@ -613,7 +613,7 @@ public class DungeonPlayTests
         g.AssertNoException();
     }
 
-    // ---- job 47: help and pointers --------------------------------------------------------------
+    // ---- help and pointers --------------------------------------------------------------
 
     [Fact]
     public void HelpPagesAndTheArrowToTheStairs()
@@ -657,7 +657,7 @@ public class DungeonPlayTests
         g.AssertNoException();
     }
 
-    // ---- job 48: traps -----------------------------------------------------------------------------
+    // ---- traps -----------------------------------------------------------------------------
 
     [Fact]
     public void TrapsHurtOrTeleportTheHeroAndSpringsRestoreIt()
@@ -787,7 +787,7 @@ public class DungeonPlayTests
         g.AssertNoException();
     }
 
-    // ---- job 49: debug cheats -------------------------------------------------------------------
+    // ---- debug cheats -------------------------------------------------------------------
 
     [Fact]
     public void CheatsOnePunchKillThemAllAndClearThePrefs()

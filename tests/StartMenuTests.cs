@@ -1,4 +1,4 @@
-// Jobs 1-8: start-up, the main menu, new game, tutorial, saved floors and profiles, scene loading.
+// Start-up, the main menu, new game, tutorial, saved floors and profiles, scene loading.
 using System;
 using System.IO;
 using System.Linq;
