@@ -832,9 +832,6 @@ public class DungeonPlayTests
 }
 
 /// <summary>
-/// Playing in the dungeon}
-
-/// <summary>
 /// Playing in the dungeon as a keyboard-and-mouse player does: walking with the keys, aiming and
 /// striking with the mouse, from a seeded start.
 /// </summary>
