@@ -444,8 +444,6 @@ public class DungeonFightTests
         g.Run("frames 1");
         Assert.True(hud.damageScreen.color.a > 0f);
         Assert.Equal(hero.HP_cur / hero.HP_max, hud.HP_bar.fillAmount, 2);
-        // The fight over (the pause menu's cheat ends the others), health comes back at its
-        // regeneration rate.
         // The hero's hits show their damage as floating texts.
         string popups = "";
         for (int i = 0; i < 20 && mob.gameObject.activeInHierarchy; i++)
@@ -456,6 +454,8 @@ public class DungeonFightTests
         }
         Assert.False(mob.gameObject.activeInHierarchy);
         Assert.Contains("PopupText(Clone): -", popups);
+        // The fight over (the pause menu's cheat ends the others), health comes back at its
+        // regeneration rate.
         g.Run("click ButtonPause", "click ButtonSettings", "click ButtonKillThemAll", "click ButtonSettingsClose", "click ButtonContinue", "wait 1.5");
         Assert.Empty(GameManager.Instance.mobsGo);
         float hp = hero.HP_cur;
