@@ -48,7 +48,7 @@ public class DungeonFightTests
 
     static Vector3Int Cell(Vector3 p) => new Vector3Int(Mathf.RoundToInt(p.x), Mathf.RoundToInt(p.y), 0);
 
-    static string F(float v) => v.ToString(CultureInfo.InvariantCulture);
+    static string Invariant(float v) => v.ToString(CultureInfo.InvariantCulture);
 
     /// <summary>
     /// Walks the hero with the movement axes (the stick or the keys) towards a point until it is
@@ -91,7 +91,7 @@ public class DungeonFightTests
                 g.Run("axis Horizontal 0", "axis Vertical 0", "frames 2");
                 continue;
             }
-            g.Run("axis Horizontal " + F(d.x), "axis Vertical " + F(d.y), "frames 2");
+            g.Run("axis Horizontal " + Invariant(d.x), "axis Vertical " + Invariant(d.y), "frames 2");
         }
         g.Run("axis Horizontal 0", "axis Vertical 0");
     }
@@ -105,7 +105,7 @@ public class DungeonFightTests
         for (int i = 0; i < 15; i++)
         {
             Vector3 s = Camera.main.WorldToScreenPoint(at);
-            g.Run("mouse " + F(s.x) + " " + F(s.y));
+            g.Run("mouse " + Invariant(s.x) + " " + Invariant(s.y));
         }
     }
 
