@@ -1,6 +1,6 @@
 // The example host: it does Unity's part and no more. It starts the game (GameStart.Boot builds the
 // first scene, "mainMenu"), runs the engine stand-in's frame loop on simulated time and takes typed
-// commands, one per line, from a file or standard input, so that the jobs can be played headless.
+// commands, one per line, from a file or standard input, so that the game can be played headless.
 using System;
 using System.Globalization;
 using System.IO;
