@@ -35,38 +35,38 @@ public static class HostCommands
         line = line.Trim();
         if (line.Length == 0 || line.StartsWith("#")) return;
         output.WriteLine("> " + line);
-        string[] w = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+        string[] words = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
         try
         {
-            switch (w[0])
+            switch (words[0])
             {
-                case "frames": Host.Frames(int.Parse(w[1], Inv)); break;
-                case "wait": Host.Wait(float.Parse(w[1], Inv)); break;
+                case "frames": Host.Frames(int.Parse(words[1], Inv)); break;
+                case "wait": Host.Wait(float.Parse(words[1], Inv)); break;
                 case "key":
-                    KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), w[1], true);
+                    KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), words[1], true);
                     Host.SetKey(key, true);
-                    Host.Frames(w.Length > 2 ? int.Parse(w[2], Inv) : 1);
+                    Host.Frames(words.Length > 2 ? int.Parse(words[2], Inv) : 1);
                     Host.SetKey(key, false);
                     Host.Frame();
                     break;
-                case "axis": Host.SetAxis(w[1], float.Parse(w[2], Inv)); Host.Frame(); break;
+                case "axis": Host.SetAxis(words[1], float.Parse(words[2], Inv)); Host.Frame(); break;
                 case "mouse":
-                    Host.SetMouse(new Vector3(float.Parse(w[1], Inv), float.Parse(w[2], Inv), 0f));
-                    if (w.Length > 3)
+                    Host.SetMouse(new Vector3(float.Parse(words[1], Inv), float.Parse(words[2], Inv), 0f));
+                    if (words.Length > 3)
                     {
-                        int button = int.Parse(w[3], Inv);
+                        int button = int.Parse(words[3], Inv);
                         Host.SetMouseButton(button, true);
                         Host.Frame();
                         Host.SetMouseButton(button, false);
                     }
                     Host.Frame();
                     break;
-                case "click": Click(w[1], output); Host.Frame(); break;
-                case "call": Call(w[1], w.Skip(2).ToArray(), output); Host.Frame(); break;
-                case "show": Show(w.Length > 1 ? w[1] : null, output); break;
-                case "scene": SceneManager.LoadScene(w[1]); Host.Frame(); break;
+                case "click": Click(words[1], output); Host.Frame(); break;
+                case "call": Call(words[1], words.Skip(2).ToArray(), output); Host.Frame(); break;
+                case "show": Show(words.Length > 1 ? words[1] : null, output); break;
+                case "scene": SceneManager.LoadScene(words[1]); Host.Frame(); break;
                 case "quit": Application.Quit(); break;
-                default: output.WriteLine("unknown command: " + w[0]); break;
+                default: output.WriteLine("unknown command: " + words[0]); break;
             }
         }
         catch (Exception e)
