@@ -18,7 +18,7 @@ public static class DungeonDetours
 
     public static void BuildShop()
     {
-        DungeonScenes.Dungeon d = Room(Locations._shop, c.MapTypes._SHOP);
+        Room(Locations._shop, c.MapTypes._SHOP);
         NPC trader = Object.Instantiate(DungeonCreatures.Trader, new Vector3(4f, 8.5f, 0f), Quaternion.Euler(0f, 0f, -90f)).GetComponent<NPC>();
         Object.Instantiate(DungeonCreatures.Mercenary, new Vector3(10f, 8.5f, 0f), Quaternion.Euler(0f, 0f, -90f));
         // The trader's own barrel and crate: breaking either turns it hostile.
@@ -28,7 +28,7 @@ public static class DungeonDetours
 
     public static void BuildAmbush()
     {
-        DungeonScenes.Dungeon d = Room(Locations._ambush, c.MapTypes._AMBUSH);
+        Room(Locations._ambush, c.MapTypes._AMBUSH);
         Vector3[] spots = { new Vector3(3f, 3f, 0f), new Vector3(11f, 3f, 0f), new Vector3(3f, 8.5f, 0f), new Vector3(11f, 8.5f, 0f), new Vector3(7f, 9f, 0f) };
         foreach (Vector3 spot in spots)
         {
@@ -38,7 +38,7 @@ public static class DungeonDetours
 
     public static void BuildTreasury()
     {
-        DungeonScenes.Dungeon d = Room(Locations._treasury, c.MapTypes._TREASURY);
+        Room(Locations._treasury, c.MapTypes._TREASURY);
         Object.Instantiate(DungeonPrefabs.Chest, new Vector3(3f, 8.5f, 0f), Quaternion.identity);
         Object.Instantiate(DungeonPrefabs.Chest, new Vector3(11f, 8.5f, 0f), Quaternion.identity);
         Object.Instantiate(DungeonPrefabs.Coffin, new Vector3(7f, 9f, 0f), Quaternion.identity);
