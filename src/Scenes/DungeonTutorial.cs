@@ -38,8 +38,7 @@ public static class DungeonTutorial
             new int[] { 70, 23, 2, 3 },     // door 5
             new int[] { 72, 21, 5, 7 });    // stairs room
 
-        GameObject managerGo = SceneKit.Object("LocationManager");
-        LocationManager_TutorialLight lm = SceneKit.Add<LocationManager_TutorialLight>(managerGo);
+        LocationManager_TutorialLight lm = SceneKit.Add<LocationManager_TutorialLight>(SceneKit.Object("LocationManager"));
         lm.AxeItem = (SO_Item)Resources.Load("Items/Weapon/ironAxe");
 
         // The people and the dummy in the hall.
