@@ -266,9 +266,9 @@ public static class DungeonCreatures
     /// </summary>
     static GameObject Summon(string id)
     {
-        GameObject own = Mobs[id];
-        Mob mob = own.GetComponent<Mob>();
-        AIController ai = own.GetComponent<AIController>();
+        GameObject dungeonMob = Mobs[id];
+        Mob mob = dungeonMob.GetComponent<Mob>();
+        AIController ai = dungeonMob.GetComponent<AIController>();
         GameObject go = MobBody(id, mob.mobClass, mob.HP_max, mob.attackDamage, ai.speed_move, ai.animSpeed, 0, 0, mob.normalLvl, ai.behaviorsList.ToArray());
         go.layer = DungeonPrefabs.PetsLayer;
         go.GetComponent<AIController>().targets = DungeonPrefabs.PlayerTargets;
