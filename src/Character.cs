@@ -152,7 +152,7 @@ public class Character : Creature
         
         // The saved upgrade level picks the bag size: 1 to 4 map to middle through giant, and any
         // other value, including 0, gives small. Capacity is later read as (int)invSize + inv_mod.
-        switch ((int)FileBasedPrefs.GetInt("bld_boat", 0))
+        switch (FileBasedPrefs.GetInt("bld_boat", 0))
         {
             case 1:
                 invSize = InventorySize.middle;
@@ -172,7 +172,7 @@ public class Character : Creature
         }
         // The pocket upgrade level is the number of quick-use slots. At 0 the array is empty and
         // AddItem never fills a slot.
-        usablesSize = (int)FileBasedPrefs.GetInt("bld_pockets", 0);
+        usablesSize = FileBasedPrefs.GetInt("bld_pockets", 0);
         usables = new SO_ItemUsable[usablesSize];
 
         // Initial level
@@ -184,11 +184,11 @@ public class Character : Creature
 
         // Max HP, ST and Damage
 
-        HP_max = HP_max * (1f + 0.03f * (int)FileBasedPrefs.GetInt("bld_hsptl", 0));
-        ST_max = ST_max * (1f + 0.03f * (int)FileBasedPrefs.GetInt("bld_crit", 0));
+        HP_max = HP_max * (1f + 0.03f * FileBasedPrefs.GetInt("bld_hsptl", 0));
+        ST_max = ST_max * (1f + 0.03f * FileBasedPrefs.GetInt("bld_crit", 0));
 
 
-        attackDamage = attackDamage * (1f + 0.03f * (int)FileBasedPrefs.GetInt("bld_fght", 0));
+        attackDamage = attackDamage * (1f + 0.03f * FileBasedPrefs.GetInt("bld_fght", 0));
     }
 
     /// <summary>
@@ -228,7 +228,7 @@ public class Character : Creature
         {
             // The stored count is one more than the number held. A value of 3 adds two items, and
             // 0 or 1 adds none.
-            num = (int)FileBasedPrefs.GetInt(item.Name, 0);
+            num = FileBasedPrefs.GetInt(item.Name, 0);
 
             while (num > 1)
             {
@@ -241,7 +241,7 @@ public class Character : Creature
         // Passive
         foreach (SO_ItemUsable item in ItemsDB.passiveItems)
         {
-            num = (int)FileBasedPrefs.GetInt(item.Name, 0);
+            num = FileBasedPrefs.GetInt(item.Name, 0);
 
             // Only one passive item is restored, whatever the count. The counter is then written
             // back as 1, so the next load restores nothing.
@@ -269,10 +269,10 @@ public class Character : Creature
             // A counter above 100 marks an equipped item. It is decremented by one on each load.
             // If several items in a slot qualify, each is equipped in turn and the last one stays
             // in the field.
-            if ((int)FileBasedPrefs.GetInt(item.Name, 0) > 100)
+            if (FileBasedPrefs.GetInt(item.Name, 0) > 100)
             {
                 Head = item;
-                FileBasedPrefs.SetInt(item.Name, (int)FileBasedPrefs.GetInt(item.Name, 0) - 1);
+                FileBasedPrefs.SetInt(item.Name, FileBasedPrefs.GetInt(item.Name, 0) - 1);
                 EquipItem(item);
             }
         }
@@ -281,10 +281,10 @@ public class Character : Creature
         #region BODY
         foreach (SO_ItemBody item in ItemsDB.equipmentBody)
         {
-            if ((int)FileBasedPrefs.GetInt(item.Name, 0) > 100)
+            if (FileBasedPrefs.GetInt(item.Name, 0) > 100)
             {
                 Body = item;
-                FileBasedPrefs.SetInt(item.Name, (int)FileBasedPrefs.GetInt(item.Name, 0) - 1);
+                FileBasedPrefs.SetInt(item.Name, FileBasedPrefs.GetInt(item.Name, 0) - 1);
                 EquipItem(item);
             }
         }
@@ -297,20 +297,20 @@ public class Character : Creature
         {
             foreach (SO_ItemWeapon item in ItemsDB.equipmentWeapon_WARRIOR)
             {
-                if ((int)FileBasedPrefs.GetInt(item.Name, 0) > 100)
+                if (FileBasedPrefs.GetInt(item.Name, 0) > 100)
                 {
                     Weapon = item;
-                    FileBasedPrefs.SetInt(item.Name, (int)FileBasedPrefs.GetInt(item.Name, 0) - 1);
+                    FileBasedPrefs.SetInt(item.Name, FileBasedPrefs.GetInt(item.Name, 0) - 1);
                     EquipItem(item);
                 }
             }
 
             foreach (SO_ItemShield item in ItemsDB.equipmentSecondWeapon_WARRIOR)
             {
-                if ((int)FileBasedPrefs.GetInt(item.Name, 0) > 100)
+                if (FileBasedPrefs.GetInt(item.Name, 0) > 100)
                 {
                     Shield = item;
-                    FileBasedPrefs.SetInt(item.Name, (int)FileBasedPrefs.GetInt(item.Name, 0) - 1);
+                    FileBasedPrefs.SetInt(item.Name, FileBasedPrefs.GetInt(item.Name, 0) - 1);
                     EquipItem(item);
                 }
             }
@@ -319,20 +319,20 @@ public class Character : Creature
         {
             foreach (SO_ItemWeapon item in ItemsDB.equipmentWeapon_ARCHER)
             {
-                if ((int)FileBasedPrefs.GetInt(item.Name, 0) > 100)
+                if (FileBasedPrefs.GetInt(item.Name, 0) > 100)
                 {
                     Weapon = item;
-                    FileBasedPrefs.SetInt(item.Name, (int)FileBasedPrefs.GetInt(item.Name, 0) - 1);
+                    FileBasedPrefs.SetInt(item.Name, FileBasedPrefs.GetInt(item.Name, 0) - 1);
                     EquipItem(item);
                 }
             }
 
             foreach (SO_ItemShield item in ItemsDB.equipmentSecondWeapon_ARCHER)
             {
-                if ((int)FileBasedPrefs.GetInt(item.Name, 0) > 100)
+                if (FileBasedPrefs.GetInt(item.Name, 0) > 100)
                 {
                     Shield = item;
-                    FileBasedPrefs.SetInt(item.Name, (int)FileBasedPrefs.GetInt(item.Name, 0) - 1);
+                    FileBasedPrefs.SetInt(item.Name, FileBasedPrefs.GetInt(item.Name, 0) - 1);
                     EquipItem(item);
                 }
             }
@@ -341,20 +341,20 @@ public class Character : Creature
         {
             foreach (SO_ItemWeapon item in ItemsDB.equipmentWeapon_WIZARD)
             {
-                if ((int)FileBasedPrefs.GetInt(item.Name, 0) > 100)
+                if (FileBasedPrefs.GetInt(item.Name, 0) > 100)
                 {
                     Weapon = item;
-                    FileBasedPrefs.SetInt(item.Name, (int)FileBasedPrefs.GetInt(item.Name, 0) - 1);
+                    FileBasedPrefs.SetInt(item.Name, FileBasedPrefs.GetInt(item.Name, 0) - 1);
                     EquipItem(item);
                 }
             }
 
             foreach (SO_ItemShield item in ItemsDB.equipmentSecondWeapon_WIZARD)
             {
-                if ((int)FileBasedPrefs.GetInt(item.Name, 0) > 100)
+                if (FileBasedPrefs.GetInt(item.Name, 0) > 100)
                 {
                     Shield = item;
-                    FileBasedPrefs.SetInt(item.Name, (int)FileBasedPrefs.GetInt(item.Name, 0) - 1);
+                    FileBasedPrefs.SetInt(item.Name, FileBasedPrefs.GetInt(item.Name, 0) - 1);
                     EquipItem(item);
                 }
             }
@@ -363,20 +363,20 @@ public class Character : Creature
         {
             foreach (SO_ItemWeapon item in ItemsDB.equipmentWeapon_HUNTER)
             {
-                if ((int)FileBasedPrefs.GetInt(item.Name, 0) > 100)
+                if (FileBasedPrefs.GetInt(item.Name, 0) > 100)
                 {
                     Weapon = item;
-                    FileBasedPrefs.SetInt(item.Name, (int)FileBasedPrefs.GetInt(item.Name, 0) - 1);
+                    FileBasedPrefs.SetInt(item.Name, FileBasedPrefs.GetInt(item.Name, 0) - 1);
                     EquipItem(item);
                 }
             }
 
             foreach (SO_ItemShield item in ItemsDB.equipmentSecondWeapon_HUNTER)
             {
-                if ((int)FileBasedPrefs.GetInt(item.Name, 0) > 100)
+                if (FileBasedPrefs.GetInt(item.Name, 0) > 100)
                 {
                     Shield = item;
-                    FileBasedPrefs.SetInt(item.Name, (int)FileBasedPrefs.GetInt(item.Name, 0) - 1);
+                    FileBasedPrefs.SetInt(item.Name, FileBasedPrefs.GetInt(item.Name, 0) - 1);
                     EquipItem(item);
                 }
             }
@@ -385,10 +385,10 @@ public class Character : Creature
         {
             foreach (SO_ItemWeapon item in ItemsDB.equipmentWeapon_BERSERKER)
             {
-                if ((int)FileBasedPrefs.GetInt(item.Name, 0) > 100)
+                if (FileBasedPrefs.GetInt(item.Name, 0) > 100)
                 {
                     Weapon = item;
-                    FileBasedPrefs.SetInt(item.Name, (int)FileBasedPrefs.GetInt(item.Name, 0) - 1);
+                    FileBasedPrefs.SetInt(item.Name, FileBasedPrefs.GetInt(item.Name, 0) - 1);
                     EquipItem(item);
                 }
             }
@@ -397,20 +397,20 @@ public class Character : Creature
         {
             foreach (SO_ItemWeapon item in ItemsDB.equipmentWeapon_NECROMANCER)
             {
-                if ((int)FileBasedPrefs.GetInt(item.Name, 0) > 100)
+                if (FileBasedPrefs.GetInt(item.Name, 0) > 100)
                 {
                     Weapon = item;
-                    FileBasedPrefs.SetInt(item.Name, (int)FileBasedPrefs.GetInt(item.Name, 0) - 1);
+                    FileBasedPrefs.SetInt(item.Name, FileBasedPrefs.GetInt(item.Name, 0) - 1);
                     EquipItem(item);
                 }
             }
 
             foreach (SO_ItemShield item in ItemsDB.equipmentSecondWeapon_NECROMANCER)
             {
-                if ((int)FileBasedPrefs.GetInt(item.Name, 0) > 100)
+                if (FileBasedPrefs.GetInt(item.Name, 0) > 100)
                 {
                     Shield = item;
-                    FileBasedPrefs.SetInt(item.Name, (int)FileBasedPrefs.GetInt(item.Name, 0) - 1);
+                    FileBasedPrefs.SetInt(item.Name, FileBasedPrefs.GetInt(item.Name, 0) - 1);
                     EquipItem(item);
                 }
             }
@@ -498,7 +498,7 @@ public class Character : Creature
         // (int)(130 * 1.2) = 156.
         value = (int)(value*(1f + xpMod/100f));
         
-        Popup.CreatePopupText((Vector2)Camera.main.WorldToScreenPoint(transform.position), "+" + value.ToString() + "XP", Color.yellow, 1.2f);
+        Popup.CreatePopupText(Camera.main.WorldToScreenPoint(transform.position), "+" + value.ToString() + "XP", Color.yellow, 1.2f);
         xp_mod += value;
 
         if (xpCoroutine != null) StopCoroutine(xpCoroutine);
@@ -553,11 +553,11 @@ public class Character : Creature
 
                 lvl++;                
 
-                Popup.CreatePopupText((Vector2)Camera.main.WorldToScreenPoint(transform.position), LanguageManager.Instance.GetTextValue("LEVEL_UP"), Color.yellow, UnityEngine.Random.Range(2f, 3f));
+                Popup.CreatePopupText(Camera.main.WorldToScreenPoint(transform.position), LanguageManager.Instance.GetTextValue("LEVEL_UP"), Color.yellow, UnityEngine.Random.Range(2f, 3f));
 
                 UpdateXPmax();
                 
-                FileBasedPrefs.SetInt("LvlUp", (int)FileBasedPrefs.GetInt("LvlUp", 0) + 1);
+                FileBasedPrefs.SetInt("LvlUp", FileBasedPrefs.GetInt("LvlUp", 0) + 1);
             }
             
             yield return null;
@@ -574,7 +574,7 @@ public class Character : Creature
             foreach (var i in inventory)
             {
                 // Passive items never stack, so they always need a free bag slot.
-                if (i is SO_ItemUsable && i.Name == item.Name && !((SO_ItemUsable)item).passive && ((SO_ItemUsable)i).count < (3 + (int)FileBasedPrefs.GetInt("bld_stacks", 0)))
+                if (i is SO_ItemUsable && i.Name == item.Name && !((SO_ItemUsable)item).passive && ((SO_ItemUsable)i).count < (3 + FileBasedPrefs.GetInt("bld_stacks", 0)))
                 {
                     usbl = true;
                     break;
@@ -632,27 +632,27 @@ public class Character : Creature
                         }
 
                         // Text                        
-                        mess += (!string.IsNullOrEmpty(item.TitleEN) ? (int)FileBasedPrefs.GetInt("lang", 0) == 0 ? item.TitleEN : item.TitleRU : LanguageManager.Instance.GetTextValue("item_" + item.Name));
+                        mess += (!string.IsNullOrEmpty(item.TitleEN) ? FileBasedPrefs.GetInt("lang", 0) == 0 ? item.TitleEN : item.TitleRU : LanguageManager.Instance.GetTextValue("item_" + item.Name));
                         // Only the first effect's modifier title is appended to the name.
                         if (item is SO_ItemWeapon && ((SO_ItemWeapon)item).effects != null && ((SO_ItemWeapon)item).effects.Count > 0)
                         {
-                            mess += " " + (((int)FileBasedPrefs.GetInt("lang", 0) == 0 ? ((SO_ItemWeapon)item).effects[0].TitleMod_EN : ((SO_ItemWeapon)item).effects[0].TitleMod_RU));
+                            mess += " " + ((FileBasedPrefs.GetInt("lang", 0) == 0 ? ((SO_ItemWeapon)item).effects[0].TitleMod_EN : ((SO_ItemWeapon)item).effects[0].TitleMod_RU));
                         }
                         else if (item is SO_ItemBody && ((SO_ItemBody)item).effects != null && ((SO_ItemBody)item).effects.Count > 0)
                         {
-                            mess += " " + (((int)FileBasedPrefs.GetInt("lang", 0) == 0 ? ((SO_ItemBody)item).effects[0].TitleMod_EN : ((SO_ItemBody)item).effects[0].TitleMod_RU));
+                            mess += " " + ((FileBasedPrefs.GetInt("lang", 0) == 0 ? ((SO_ItemBody)item).effects[0].TitleMod_EN : ((SO_ItemBody)item).effects[0].TitleMod_RU));
                         }
                         else if (item is SO_ItemHead && ((SO_ItemHead)item).effects != null && ((SO_ItemHead)item).effects.Count > 0)
                         {
-                            mess += " " + (((int)FileBasedPrefs.GetInt("lang", 0) == 0 ? ((SO_ItemHead)item).effects[0].TitleMod_EN : ((SO_ItemHead)item).effects[0].TitleMod_RU));
+                            mess += " " + ((FileBasedPrefs.GetInt("lang", 0) == 0 ? ((SO_ItemHead)item).effects[0].TitleMod_EN : ((SO_ItemHead)item).effects[0].TitleMod_RU));
                         }
                         else if (item is SO_ItemShield && ((SO_ItemShield)item).effects != null && ((SO_ItemShield)item).effects.Count > 0)
                         {
-                            mess += " " + (((int)FileBasedPrefs.GetInt("lang", 0) == 0 ? ((SO_ItemShield)item).effects[0].TitleMod_EN : ((SO_ItemShield)item).effects[0].TitleMod_RU));
+                            mess += " " + ((FileBasedPrefs.GetInt("lang", 0) == 0 ? ((SO_ItemShield)item).effects[0].TitleMod_EN : ((SO_ItemShield)item).effects[0].TitleMod_RU));
                         }
 
                         // Create
-                        Popup.CreatePopupText((Vector2)Camera.main.WorldToScreenPoint(transform.position), mess, col, 1f);
+                        Popup.CreatePopupText(Camera.main.WorldToScreenPoint(transform.position), mess, col, 1f);
                     }
                     // Flags the inventory as having something new, both for this session and in
                     // saved prefs.
@@ -666,11 +666,11 @@ public class Character : Creature
                         // Create
                         if (!string.IsNullOrEmpty(item.TitleEN))
                         {
-                            Popup.CreatePopupText((Vector2)Camera.main.WorldToScreenPoint(transform.position), (int)FileBasedPrefs.GetInt("lang", 0) == 0 ? item.TitleEN : item.TitleRU, Color.white , 1.5f);
+                            Popup.CreatePopupText(Camera.main.WorldToScreenPoint(transform.position), FileBasedPrefs.GetInt("lang", 0) == 0 ? item.TitleEN : item.TitleRU, Color.white , 1.5f);
                         }
                         else
                         {
-                            Popup.CreatePopupText((Vector2)Camera.main.WorldToScreenPoint(transform.position), LanguageManager.Instance.GetTextValue("trash_" + item.Name), Color.white, 1.5f);
+                            Popup.CreatePopupText(Camera.main.WorldToScreenPoint(transform.position), LanguageManager.Instance.GetTextValue("trash_" + item.Name), Color.white, 1.5f);
                         }
                     }
 
@@ -692,7 +692,7 @@ public class Character : Creature
                 {
                     foreach (var i in inventory)
                     {
-                        if (i is SO_ItemUsable && i.Name == item.Name && !((SO_ItemUsable)item).passive && ((SO_ItemUsable)i).count < (3 + (int)FileBasedPrefs.GetInt("bld_stacks", 0)))
+                        if (i is SO_ItemUsable && i.Name == item.Name && !((SO_ItemUsable)item).passive && ((SO_ItemUsable)i).count < (3 + FileBasedPrefs.GetInt("bld_stacks", 0)))
                         {
                             ((SO_ItemUsable)i).count++;
                             PIM.UpdateSlots();
@@ -771,11 +771,11 @@ public class Character : Creature
                 #region POPUP
                 if (!string.IsNullOrEmpty(item.TitleEN))
                 {
-                    Popup.CreatePopupText((Vector2)Camera.main.WorldToScreenPoint(transform.position), LanguageManager.Instance.GetTextValue("itemGetRecipe") + ": " + ((int)FileBasedPrefs.GetInt("lang", 0) == 0 ? item.TitleEN : item.TitleRU), new Color(0.6f, 0.1f, 0.8f), 2f);
+                    Popup.CreatePopupText(Camera.main.WorldToScreenPoint(transform.position), LanguageManager.Instance.GetTextValue("itemGetRecipe") + ": " + (FileBasedPrefs.GetInt("lang", 0) == 0 ? item.TitleEN : item.TitleRU), new Color(0.6f, 0.1f, 0.8f), 2f);
                 }
                 else
                 {
-                    Popup.CreatePopupText((Vector2)Camera.main.WorldToScreenPoint(transform.position), LanguageManager.Instance.GetTextValue("itemGetRecipe") + ": " + LanguageManager.Instance.GetTextValue("trash_" + item.Name), new Color(0.6f, 0.1f, 0.8f), 2f);
+                    Popup.CreatePopupText(Camera.main.WorldToScreenPoint(transform.position), LanguageManager.Instance.GetTextValue("itemGetRecipe") + ": " + LanguageManager.Instance.GetTextValue("trash_" + item.Name), new Color(0.6f, 0.1f, 0.8f), 2f);
                 }
                 #endregion
                 // Passive recipe items apply their effect immediately, with a popup.
