@@ -61,7 +61,7 @@ public class Character : Creature
     public float xp_cur;
     const float xp_max_normal = 150;
     public float xp_max = xp_max_normal;
-    private float xp_mod;
+    private float xp_pending;
     private IEnumerator xpCoroutine;
     public float defaultMP;
     public string helpID;
@@ -220,7 +220,7 @@ public class Character : Creature
     /// </summary>
     private void LoadItems()
     {
-        int num = 0;
+        int count = 0;
         ItemsDB = (Resources.Load("ItemsDB") as GameObject).GetComponent<ItemsDataBase>();
 
         // Regular items
@@ -228,24 +228,24 @@ public class Character : Creature
         {
             // The stored count is one more than the number held. A value of 3 adds two items, and
             // 0 or 1 adds none.
-            num = FileBasedPrefs.GetInt(item.Name, 0);
+            count = FileBasedPrefs.GetInt(item.Name, 0);
 
-            while (num > 1)
+            while (count > 1)
             {
                 // False suppresses the popup for restored items. Null plays no pickup sound.
                 AddItem(item, null, false);
-                num--;
+                count--;
             }
         }
 
         // Passive
         foreach (SO_ItemUsable item in ItemsDB.passiveItems)
         {
-            num = FileBasedPrefs.GetInt(item.Name, 0);
+            count = FileBasedPrefs.GetInt(item.Name, 0);
 
             // Only one passive item is restored, whatever the count. The counter is then written
             // back as 1, so the next load restores nothing.
-            if (num > 1)
+            if (count > 1)
             {
                 if (!item.destroyOnUsePassive) // not destroy
                 {
@@ -257,7 +257,7 @@ public class Character : Creature
                     // reapplied.
                     AddEffect(item.effect, false);
                 }
-                num--;
+                count--;
                 FileBasedPrefs.SetInt(item.Name, 1);
             }
         }
@@ -426,9 +426,9 @@ public class Character : Creature
     {
         if (inventory != null && inventory.Count > 0 && item != null)
         {
-            foreach (var a in inventory)
+            foreach (var owned in inventory)
             {
-                if (item.Name == a.Name)
+                if (item.Name == owned.Name)
                 {
                     return true;
                 }
@@ -499,7 +499,7 @@ public class Character : Creature
         value = (int)(value*(1f + xpMod/100f));
         
         Popup.CreatePopupText(Camera.main.WorldToScreenPoint(transform.position), "+" + value.ToString() + "XP", Color.yellow, 1.2f);
-        xp_mod += value;
+        xp_pending += value;
 
         if (xpCoroutine != null) StopCoroutine(xpCoroutine);
         xpCoroutine = XPCoroutine();
@@ -526,21 +526,21 @@ public class Character : Creature
     /// <summary> Smooth gain of xp </summary>
     private IEnumerator XPCoroutine()
     {
-        float step = xp_mod / 30;
-        while (xp_mod > 0)
+        float step = xp_pending / 30;
+        while (xp_pending > 0)
         {
             // The last step adds only what is left.
-            if (step > xp_mod)
+            if (step > xp_pending)
             {
-                step = xp_mod;
+                step = xp_pending;
             }
             xp_cur += step;
-            xp_mod -= step;
+            xp_pending -= step;
 
             // Clamps float remainders so the loop ends.
-            if (xp_mod < 0)
+            if (xp_pending < 0)
             {
-                xp_mod = 0;
+                xp_pending = 0;
             }
             // Only one level can be gained per step, and the threshold must be strictly exceeded.
             // The LvlUp counter records each level gained for other systems.
@@ -567,7 +567,7 @@ public class Character : Creature
     #region INVENTORY
     public void AddItem(SO_Item item, AudioClip SFX_OnGet = null, bool showPoput = true)
     {
-        bool usbl = false;
+        bool canStack = false;
 
         if (item is SO_ItemUsable && inventory.Count > 0)
         {
@@ -576,7 +576,7 @@ public class Character : Creature
                 // Passive items never stack, so they always need a free bag slot.
                 if (i is SO_ItemUsable && i.Name == item.Name && !((SO_ItemUsable)item).passive && ((SO_ItemUsable)i).count < (3 + FileBasedPrefs.GetInt("bld_stacks", 0)))
                 {
-                    usbl = true;
+                    canStack = true;
                     break;
                 }
             }
@@ -585,7 +585,7 @@ public class Character : Creature
         if (item != null)
         {
             // A null item is ignored entirely.
-            if (inventory.Count < ((int)(invSize) + inv_mod) || usbl)
+            if (inventory.Count < ((int)(invSize) + inv_mod) || canStack)
             {
                 if (!PIM)
                 {
@@ -1026,11 +1026,11 @@ public class Character : Creature
     /// Releases the controlled mob only when it is the given controller, and clears the Control
     /// buff with it.
     /// </summary>
-    public void CheckControlled(AIController c)
+    public void CheckControlled(AIController mob)
     {
         if (ctrl.controlledMob != null)
         {
-            if (ctrl.controlledMob == c)
+            if (ctrl.controlledMob == mob)
             { 
                 ctrl.controlledMob = null;
                 RemoveEffect(BuffTypes.Control);
