@@ -395,11 +395,10 @@ public class Creature : MonoBehaviour
                                 else
                                     if (source is Controller)
                                 {
-                                    var _tmp_creat = ((Controller)source)._creature;
                                     // A critical of 0 keeps the reflected hit from crit. Passing
                                     // ctrl as source makes the attacker's own on-hit logic treat
                                     // this creature as the origin.
-                                    _tmp_creat.SetDamage(dmg * (0.25f + (0.02f * warSpec1)), 0f, source: ctrl);
+                                    ((Controller)source)._creature.SetDamage(dmg * (0.25f + (0.02f * warSpec1)), 0f, source: ctrl);
                                 }
                             }
 
