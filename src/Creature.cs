@@ -727,17 +727,17 @@ public class Creature : MonoBehaviour
         if (bloodGo != null && (!(this is Mob) || ((Mob)this).mobClass != Mob.MobClassess.undead) && (SettingsManager.Instance.main_blood.isOn || (this is Mob && ((Mob)this).mobClass == Mob.MobClassess.mutant)))
         {
 
-            int num = Random.Range(1, 4);
-            float _tmp = 1f;
+            int count = Random.Range(1, 4);
+            float spread = 1f;
             // On a killing blow the decal count doubles and the decals spread 1.5x wider.
             if (HP_cur <= 0)
             {
-                num *= 2;
-                _tmp = 1.5f;
+                count *= 2;
+                spread = 1.5f;
             }
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < count; i++)
             {
-                var GB = Instantiate(bloodGo, (Vector2)transform.position + new Vector2(Random.Range(-0.5f, 0.5f), Random.Range(-0.5f, 0.5f)) * _tmp, Quaternion.Euler(0, 0, Random.Range(0, 360)));
+                var GB = Instantiate(bloodGo, (Vector2)transform.position + new Vector2(Random.Range(-0.5f, 0.5f), Random.Range(-0.5f, 0.5f)) * spread, Quaternion.Euler(0, 0, Random.Range(0, 360)));
                 float GB_randomG = Random.Range(0f, 0.5f);
                 float GB_randomA = Random.Range(0f, 0.2f);
                 Color GB_col = GB.GetComponent<SpriteRenderer>().color;
@@ -816,18 +816,18 @@ public class Creature : MonoBehaviour
             // The resurrected copy is a player pet: Human faction, no reward, same level. Its
             // hpDamagePerSecond comes from the NecroRessurection value, so it wastes away over
             // time.
-            var go = Instantiate((GameObject)Resources.Load(GetComponentInChildren<SavingObject>().path), transform.position, transform.rotation).GetComponent<Mob>();
-            if (go)
+            var risen = Instantiate((GameObject)Resources.Load(GetComponentInChildren<SavingObject>().path), transform.position, transform.rotation).GetComponent<Mob>();
+            if (risen)
             {
-                go.faction = c.Factions.Human;
-                go.mobPrice = 0;
-                go.XP_price = 0;
-                go.lvl = lvl;
-                go.Init();
-                go.hpDamagePerSecond = hpDamagePerSecond_temp;
-                go.uncheckInGM = true;
-                go.GetComponentInChildren<SpriteRenderer>().color = Color.black;
-                ((PlayerController)GameManager.Instance.playerChar.ctrl).AddPet(go.gameObject, true);
+                risen.faction = c.Factions.Human;
+                risen.mobPrice = 0;
+                risen.XP_price = 0;
+                risen.lvl = lvl;
+                risen.Init();
+                risen.hpDamagePerSecond = hpDamagePerSecond_temp;
+                risen.uncheckInGM = true;
+                risen.GetComponentInChildren<SpriteRenderer>().color = Color.black;
+                ((PlayerController)GameManager.Instance.playerChar.ctrl).AddPet(risen.gameObject, true);
             }
         }
         else
@@ -1048,13 +1048,13 @@ public class Creature : MonoBehaviour
         {
             NormalizeEffects(effect);
 
-            IEffect _b;
+            IEffect copy;
 
             if (effect is Buff)
             {
-                _b = ScriptableObject.CreateInstance<Buff>();
-                ((Buff)_b).buffType = ((Buff)effect).buffType;
-                _b.OnUseGo = ((Buff)effect).OnUseGo;
+                copy = ScriptableObject.CreateInstance<Buff>();
+                ((Buff)copy).buffType = ((Buff)effect).buffType;
+                copy.OnUseGo = ((Buff)effect).OnUseGo;
             }
             else
             {
@@ -1062,24 +1062,24 @@ public class Creature : MonoBehaviour
                 if (((Debuff)effect).debuffType == DebuffTypes.Stun && Random.value < 0.3f && ArmorEffect_Contains(ArmorEffect.stoneForce))
                     return;
 
-                _b = ScriptableObject.CreateInstance<Debuff>();
+                copy = ScriptableObject.CreateInstance<Debuff>();
 
-                ((Debuff)_b).debuffType = ((Debuff)effect).debuffType;
+                ((Debuff)copy).debuffType = ((Debuff)effect).debuffType;
             }
-            _b.icon = effect.icon;
-            _b.time = effect.time;
-            _b.timeReal = effect.timeReal;
-            _b.value = effect.value;
+            copy.icon = effect.icon;
+            copy.time = effect.time;
+            copy.timeReal = effect.timeReal;
+            copy.value = effect.value;
             if (buffsList.Count > 0)
-                if (BuffsContains(_b))
+                if (BuffsContains(copy))
                 {
-                    RemoveEffect(_b);
+                    RemoveEffect(copy);
                     if (this is Character)
                     {
                         PIM.UpdateBuffsList();
                     }
                 }
-            UseEffect(_b, pop);
+            UseEffect(copy, pop);
         }
     }
 
@@ -1887,24 +1887,24 @@ public class Creature : MonoBehaviour
     {
         if (this is Character)
         {
-            Controller _tmp = null;
+            Controller attacker = null;
             if (source is Controller)
-                _tmp = (Controller)source;
+                attacker = (Controller)source;
             if (((Character)this).Body && ((Character)this).Body.effects != null)
             {
-                ArmorEffect_CheckEffects(((Character)this).Body.effects, ref _tmp, ref damage);
+                ArmorEffect_CheckEffects(((Character)this).Body.effects, ref attacker, ref damage);
             }
             if (((Character)this).Head && ((Character)this).Head.effects != null)
             {
-                ArmorEffect_CheckEffects(((Character)this).Head.effects, ref _tmp, ref damage);
+                ArmorEffect_CheckEffects(((Character)this).Head.effects, ref attacker, ref damage);
             }
             if (((Character)this).Shield && ((Character)this).Shield.effects != null)
             {
-                ArmorEffect_CheckEffects(((Character)this).Shield.effects, ref _tmp, ref damage);
+                ArmorEffect_CheckEffects(((Character)this).Shield.effects, ref attacker, ref damage);
             }
 
             if (source is Controller)
-                source = _tmp;
+                source = attacker;
         }
     }
 
