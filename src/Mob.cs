@@ -178,23 +178,23 @@ public class Mob : Creature
 
                 if (UnityEngine.Random.value < 0.7f)
                 {
-                    float value2 = UnityEngine.Random.value;
-                    if (value2 < mobPrice / 600f && Coin5 != null)
+                    float coinRoll = UnityEngine.Random.value;
+                    if (coinRoll < mobPrice / 600f && Coin5 != null)
                     {
                         loot += Coin5.GetComponent<ItemDrop>().PricePerUnit * Coin5.GetComponent<ItemDrop>().Value;
                         dropedGo.Add(Instantiate(Coin5, transform.position, Quaternion.identity));
                     }
-                    else if (value2 < mobPrice / 400f && Coin4 != null)
+                    else if (coinRoll < mobPrice / 400f && Coin4 != null)
                     {
                         loot += Coin4.GetComponent<ItemDrop>().PricePerUnit * Coin4.GetComponent<ItemDrop>().Value;
                         dropedGo.Add(Instantiate(Coin4, transform.position, Quaternion.identity));
                     }
-                    else if (value2 < mobPrice / 240f && Coin3 != null)
+                    else if (coinRoll < mobPrice / 240f && Coin3 != null)
                     {
                         loot += Coin3.GetComponent<ItemDrop>().PricePerUnit * Coin3.GetComponent<ItemDrop>().Value;
                         dropedGo.Add(Instantiate(Coin3, transform.position, Quaternion.identity));
                     }
-                    else if (value2 < mobPrice / 115f && Coin2 != null)
+                    else if (coinRoll < mobPrice / 115f && Coin2 != null)
                     {
                         loot += Coin2.GetComponent<ItemDrop>().PricePerUnit * Coin2.GetComponent<ItemDrop>().Value;
                         dropedGo.Add(Instantiate(Coin2, transform.position, Quaternion.identity));
