@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class MoveToPlayer : MonoBehaviour {
 
-    float distance;
+    float sqrDistance;
     Transform target;
 
     void FixedUpdate() {
@@ -15,8 +15,8 @@ public class MoveToPlayer : MonoBehaviour {
             target = FindObjectOfType<PlayerController>().transform;
         }
 
-        distance = (target.transform.position - transform.position).sqrMagnitude;
-        if (distance < 4f)
+        sqrDistance = (target.transform.position - transform.position).sqrMagnitude;
+        if (sqrDistance < 4f)
             transform.parent.Translate((target.transform.position - transform.position) * Time.deltaTime);
     }
 }
