@@ -367,8 +367,8 @@ public class Creature : MonoBehaviour
                         SFX.PlaySFX(ShieldHit, SFX.transform.position);
                     }
                     // Blocking always costs stamina. The cost is 1.5x when warriorSkill_Special is
-                    // 0. At 0 stamina the block breaks, but this hit is still reduced.
-                    ST_cur -= dmg * (ctrl.warriorSkill_Special == 0 ? 1.5f : 1);
+                    // spec1_block. At 0 stamina the block breaks, but this hit is still reduced.
+                    ST_cur -= dmg * (ctrl.warriorSkill_Special == WarriorSkillsSpecial.spec1_block ? 1.5f : 1);
                     if (ST_cur <= 0f)
                     {
                         ctrl.Block(false);
@@ -616,7 +616,7 @@ public class Creature : MonoBehaviour
         {
             ((Controller)source).CheckBerserkerSpecials(HP_max);
 
-            if (str && ((Controller)source).warriorSkill_Strength == 0)
+            if (str && ((Controller)source).warriorSkill_Strength == WarriorSkillsStrength.str1_Attack)
             {
                 ((Controller)source)._creature.AddHP(HP_max * 0.05f);
             }
