@@ -304,8 +304,8 @@ public class Mob : Creature
     /// </summary>
     protected void GetUpper()
     {
-        // Range is exclusive at 8, so ghostly through strong can roll but _endValue never does.
-        upper = (MobUppers)UnityEngine.Random.Range(1, 8);
+        // Range excludes its upper bound, so ghostly through strong can roll but _endValue never does.
+        upper = (MobUppers)UnityEngine.Random.Range((int)MobUppers.ghostly, (int)MobUppers._endValue);
         if (!ctrl)
         {
             ctrl = GetComponent<Controller>();
