@@ -483,12 +483,12 @@ public partial class GameManager : MonoBehaviour {
 
     
     if (screenState == ScreenStates.INVENTORY) {
-      if (KeyBinding.GetButtonDown(11, false) || Input.GetKeyDown(KeyCode.Escape)) {
+      if (KeyBinding.GetButtonDown((int)AllButtons.Inventory, false) || Input.GetKeyDown(KeyCode.Escape)) {
         ShowInventory(false);
       }
     } else
     if (screenState == ScreenStates.PAUSE) {
-      if (KeyBinding.GetButtonDown(10, false) || KeyBinding.GetButtonDown(7, false) || Input.GetKeyDown(KeyCode.Escape)) {
+      if (KeyBinding.GetButtonDown((int)AllButtons.Pause, false) || KeyBinding.GetButtonDown((int)AllButtons.Attack_Str, false) || Input.GetKeyDown(KeyCode.Escape)) {
         if (SettingsGO.activeInHierarchy) {
           if (SettingsManager.Instance.warningGo.activeInHierarchy) {
             SettingsManager.Instance.WarningClose();
@@ -502,7 +502,7 @@ public partial class GameManager : MonoBehaviour {
         } else if (HiringScreen.activeInHierarchy) {
           ShowHiringScreen(false);
         }
-      } else if (KeyBinding.GetButtonDown(0, false)) {
+      } else if (KeyBinding.GetButtonDown((int)AllButtons.Confirm, false)) {
         if (LeaveWarning.activeInHierarchy) {
           ButtonLeave();
         } else if (SaveWarning.activeInHierarchy) {
@@ -513,10 +513,10 @@ public partial class GameManager : MonoBehaviour {
       }
     } else
     if (screenState == ScreenStates.GAME) {
-      if (KeyBinding.GetButtonDown(10, false) || Input.GetKeyDown(KeyCode.Escape)) {
+      if (KeyBinding.GetButtonDown((int)AllButtons.Pause, false) || Input.GetKeyDown(KeyCode.Escape)) {
         ShowPauseMenu(true);
       } else
-      if (KeyBinding.GetButtonDown(11, false)) {
+      if (KeyBinding.GetButtonDown((int)AllButtons.Inventory, false)) {
         ShowInventory(true);
       }
 
@@ -524,12 +524,12 @@ public partial class GameManager : MonoBehaviour {
       // confirming a menu does not also trigger them.
       if (ES.currentSelectedGameObject == null) {
         //BUTTON LONG PRESS
-        if (KeyBinding.GetButtonDown(0, false)) {
+        if (KeyBinding.GetButtonDown((int)AllButtons.Confirm, false)) {
           b_press = true;
           B_Long.fillAmount = 0;
           b_time = 0;
         } else
-        if (KeyBinding.GetButtonUp(0, false)) {
+        if (KeyBinding.GetButtonUp((int)AllButtons.Confirm, false)) {
           b_press = false;
           B_Long.fillAmount = 0;
         }
@@ -549,7 +549,7 @@ public partial class GameManager : MonoBehaviour {
         } else {
           // This release branch runs only after b_press has been cleared, which happens in the
           // same frame as GetButtonUp above; b_time still holds the press's length here.
-          if (KeyBinding.GetButtonUp(0, false)) {
+          if (KeyBinding.GetButtonUp((int)AllButtons.Confirm, false)) {
             if (usableObjectTarget || tempItem) {
               if (UseButton.interactable && b_time < 0.2f) {
                 UseIUO();
@@ -566,7 +566,7 @@ public partial class GameManager : MonoBehaviour {
         b_time = 0;
       }
     } else if (screenState == ScreenStates.OTHER) {
-      if (KeyBinding.GetButtonDown(7, false) || KeyBinding.GetButtonDown(1, false)) {
+      if (KeyBinding.GetButtonDown((int)AllButtons.Attack_Str, false) || KeyBinding.GetButtonDown((int)AllButtons.Cancel, false)) {
         if (HiringScreen.activeInHierarchy) {
           ShowHiringScreen(false);
         } else {
@@ -580,7 +580,7 @@ public partial class GameManager : MonoBehaviour {
             return;
           }
         }
-      } else if (KeyBinding.GetButtonDown(0, false)) {
+      } else if (KeyBinding.GetButtonDown((int)AllButtons.Confirm, false)) {
         if (HiringScreen.activeInHierarchy) {
           if (hiringPet && curMoney >= hiringPet.mobPrice) HiringBuy();
         } else {
