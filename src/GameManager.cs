@@ -847,11 +847,11 @@ public partial class GameManager : MonoBehaviour {
   }
 
   public void UpdateTranslation () {
-    Text[] g = FindObjectsOfType <Text>();
+    Text[] texts = FindObjectsOfType <Text>();
     
-    for (int i = 0; i < g.Length; i++) {
-      if (LanguageManager.Instance.HasKey(g[i].name)) {
-        g[i].text = LanguageManager.Instance.GetTextValue(g[i].name);
+    for (int i = 0; i < texts.Length; i++) {
+      if (LanguageManager.Instance.HasKey(texts[i].name)) {
+        texts[i].text = LanguageManager.Instance.GetTextValue(texts[i].name);
       }
     }
 
@@ -909,9 +909,9 @@ public partial class GameManager : MonoBehaviour {
   }
 
   void ActivateSpawners(bool enable) {
-    Spawner[] s = FindObjectsOfType <Spawner>();
-    for (int i = 0; i < s.Length; i++) {
-      s[i].enabled = enable;
+    Spawner[] spawners = FindObjectsOfType <Spawner>();
+    for (int i = 0; i < spawners.Length; i++) {
+      spawners[i].enabled = enable;
     }
   }
 
@@ -1105,12 +1105,12 @@ public partial class GameManager : MonoBehaviour {
         }
       }
 
-      Collider2D[] _col = Physics2D.OverlapCircleAll(playerChar.transform.position, 5f, playerChar.ctrl.targets);
-      foreach (var w in _col) {
+      Collider2D[] nearby = Physics2D.OverlapCircleAll(playerChar.transform.position, 5f, playerChar.ctrl.targets);
+      foreach (var collider in nearby) {
         // Mobs within 5 units drop the player as their target, so they stop attacking the body
         // during the death or revive sequence.
-        if (w.GetComponent <AIController> () && w.GetComponent <AIController> ()._target == playerChar.transform) {
-          w.GetComponent <AIController> ()._target = null;
+        if (collider.GetComponent <AIController> () && collider.GetComponent <AIController> ()._target == playerChar.transform) {
+          collider.GetComponent <AIController> ()._target = null;
         }
       }
 
@@ -1543,10 +1543,10 @@ public partial class GameManager : MonoBehaviour {
       // valid while removing.
       if (list[i].Name == obj.Name) {
         if (obj is SO_ItemEquip && list[i] is SO_ItemEquip) {
-          SO_ItemEquip I = (SO_ItemEquip)obj;
-          SO_ItemEquip I2 = (SO_ItemEquip)list[i];
+          SO_ItemEquip wanted = (SO_ItemEquip)obj;
+          SO_ItemEquip listed = (SO_ItemEquip)list[i];
 
-          if (I2.Quality == I.Quality) {
+          if (listed.Quality == wanted.Quality) {
             list.RemoveAt(i);
           } else {
             // Same-name equipment of a different quality is skipped and does not count as a match.
@@ -1567,10 +1567,10 @@ public partial class GameManager : MonoBehaviour {
     foreach(SO_Item item in list) {
       if (item && obj && item.Name == obj.Name) {
         if (obj is SO_ItemEquip && item is SO_ItemEquip) {
-          SO_ItemEquip I = (SO_ItemEquip)obj;
-          SO_ItemEquip I2 = (SO_ItemEquip)item;
+          SO_ItemEquip wanted = (SO_ItemEquip)obj;
+          SO_ItemEquip listed = (SO_ItemEquip)item;
 
-          if (I2.Quality == I.Quality) {
+          if (listed.Quality == wanted.Quality) {
             return true;
           }
         } else {
@@ -1586,10 +1586,10 @@ public partial class GameManager : MonoBehaviour {
     foreach(SO_Item item in list) {
       if (item.Name == obj.Name) {
         if (obj is SO_ItemEquip && item is SO_ItemEquip) {
-          SO_ItemEquip I = (SO_ItemEquip)obj;
-          SO_ItemEquip I2 = (SO_ItemEquip)item;
+          SO_ItemEquip wanted = (SO_ItemEquip)obj;
+          SO_ItemEquip listed = (SO_ItemEquip)item;
 
-          if (I2.Quality == I.Quality) {
+          if (listed.Quality == wanted.Quality) {
             return true;
           }
         } else {
@@ -1977,9 +1977,9 @@ public partial class GameManager : MonoBehaviour {
   }
 
   public void ChangeBrightness () {
-    SpriteRenderer[] s = FindObjectsOfType <SpriteRenderer>();
-    foreach (var r in s) {
-      r.material.SetColor("Tint", Color.white * brightnessSlider.value);
+    SpriteRenderer[] renderers = FindObjectsOfType <SpriteRenderer>();
+    foreach (var spriteRenderer in renderers) {
+      spriteRenderer.material.SetColor("Tint", Color.white * brightnessSlider.value);
     }
 
     print(Color.white * brightnessSlider.value);
