@@ -267,13 +267,11 @@ public partial class GameManager : MonoBehaviour {
     // Save-and-exit is greyed out without Ultimate and in boss arenas. UpdateTranslation repeats
     // this whenever text is rebuilt.
     if (FileBasedPrefs.GetInt("Ultimate", 0) == 0) {
-      var g = ButtonExitAndSave.GetComponentInChildren<Text>();
-      g.text += "\n<size=18><color=GREY>" + LanguageManager.Instance.GetTextValue("ui_exitSaveUltimate") + "\n</color></size>";
+      ButtonExitAndSave.GetComponentInChildren<Text>().text += "\n<size=18><color=GREY>" + LanguageManager.Instance.GetTextValue("ui_exitSaveUltimate") + "\n</color></size>";
       ButtonExitAndSave.interactable = false;
     } else
     if (BossArena) {
-      var g = ButtonExitAndSave.GetComponentInChildren<Text>();
-      g.text += "\n<size=18><color=GREY>" + LanguageManager.Instance.GetTextValue("ui_exitSaveBossArena") + "\n</color></size>";
+      ButtonExitAndSave.GetComponentInChildren<Text>().text += "\n<size=18><color=GREY>" + LanguageManager.Instance.GetTextValue("ui_exitSaveBossArena") + "\n</color></size>";
       ButtonExitAndSave.interactable = false;
     }
 
@@ -858,13 +856,11 @@ public partial class GameManager : MonoBehaviour {
     ButtonExitAndSave.GetComponentInChildren<Text>().text = LanguageManager.Instance.GetTextValue("ui_exitSave");
 
     if (FileBasedPrefs.GetInt("Ultimate", 0) == 0) {
-      var q = ButtonExitAndSave.GetComponentInChildren<Text>();
-      q.text += "\n<size=18><color=GREY>" + LanguageManager.Instance.GetTextValue("ui_exitSaveUltimate") + "\n</color></size>";
+      ButtonExitAndSave.GetComponentInChildren<Text>().text += "\n<size=18><color=GREY>" + LanguageManager.Instance.GetTextValue("ui_exitSaveUltimate") + "\n</color></size>";
       ButtonExitAndSave.interactable = false;
     } else
     if (BossArena) {
-      var q = ButtonExitAndSave.GetComponentInChildren<Text>();
-      q.text += "\n<size=18><color=GREY>" + LanguageManager.Instance.GetTextValue("ui_exitSaveBossArena") + "\n</color></size>";
+      ButtonExitAndSave.GetComponentInChildren<Text>().text += "\n<size=18><color=GREY>" + LanguageManager.Instance.GetTextValue("ui_exitSaveBossArena") + "\n</color></size>";
       ButtonExitAndSave.interactable = false;
     }
   }
@@ -887,7 +883,7 @@ public partial class GameManager : MonoBehaviour {
   }
 
   public void ShowMessage (string message, AudioClip sound = null) {
-		Debug.Log("Instance : " + Instance + " (this is " + gameObject.name + "; this == Instance: " + (Instance.gameObject == this.gameObject.gameObject));
+		Debug.Log("Instance : " + Instance + " (this is " + gameObject.name + "; this == Instance: " + (Instance.gameObject == gameObject));
     Debug.Log("message: " + messageText);
     Debug.Log("message.Text: " + messageText.text);
     messageText.text = message;
@@ -1315,7 +1311,7 @@ public partial class GameManager : MonoBehaviour {
       value = 0;
       while (value < curGems) {
         if (InputPress) {
-          deathResults[index].text = "+" + (curGems < 10 ? ((int)curGems).ToString() : string.Format("{0:0,0}", curGems.ToString())) + " " + LanguageManager.Instance.GetTextValue("ui_gems");
+          deathResults[index].text = "+" + (curGems < 10 ? curGems.ToString() : string.Format("{0:0,0}", curGems.ToString())) + " " + LanguageManager.Instance.GetTextValue("ui_gems");
           InputPress = false;
           break;
         }
