@@ -191,7 +191,7 @@ public partial class GameManager : MonoBehaviour {
   [HideInInspector] public bool showInvNew;
   public bool deathOnce;
 
-  ItemDrop tempItem;
+  ItemDrop itemDropTarget;
 
   public GameObject HiringScreen;
   public Creature hiringPet;
@@ -548,7 +548,7 @@ public partial class GameManager : MonoBehaviour {
           // This release branch runs only after b_press has been cleared, which happens in the
           // same frame as GetButtonUp above; b_time still holds the press's length here.
           if (KeyBinding.GetButtonUp((int)AllButtons.Confirm, false)) {
-            if (usableObjectTarget || tempItem) {
+            if (usableObjectTarget || itemDropTarget) {
               if (UseButton.interactable && b_time < 0.2f) {
                 UseIUO();
               }
@@ -1606,22 +1606,22 @@ public partial class GameManager : MonoBehaviour {
         UseButton.gameObject.SetActive(false);
       }
     } else
-    if (tempItem) {
-      if (!tempItem.isPlayerDrop) {
-        QM.SendCondition(QuestTypes.FIND_ITEM, tempItem.item.Name, 0);
+    if (itemDropTarget) {
+      if (!itemDropTarget.isPlayerDrop) {
+        QM.SendCondition(QuestTypes.FIND_ITEM, itemDropTarget.item.Name, 0);
       }
 
-      playerChar.AddItem(tempItem.item, tempItem.SFX_OnGet);
+      playerChar.AddItem(itemDropTarget.item, itemDropTarget.SFX_OnGet);
       activeLoot--;
 
-      tempItem.gameObject.SetActive(false);
-      tempItem = null;
+      itemDropTarget.gameObject.SetActive(false);
+      itemDropTarget = null;
       UseButton.gameObject.SetActive(false);
     }
   }
 
   public void SetIUO (UsableObject target) {
-    tempItem = null;
+    itemDropTarget = null;
     usableObjectTarget = target;
 
     UseButton.image.sprite = target.Icon;
@@ -1668,10 +1668,10 @@ public partial class GameManager : MonoBehaviour {
 
   public void UO_GetItem (ItemDrop drop) {
     usableObjectTarget = null;
-    tempItem = drop;
+    itemDropTarget = drop;
 
     UseButton.image.sprite = drop.item.Icon;
-    UseButton.gameObject.SetActive(tempItem != null);
+    UseButton.gameObject.SetActive(itemDropTarget != null);
     UseButtonText.text = GetItemTitleAndColor(drop.item, out drop.item.itemColor);
 
     if (SettingsManager.Instance.input_type == InputTypes.PC) {
@@ -1696,11 +1696,11 @@ public partial class GameManager : MonoBehaviour {
   }
 
   public void UO_DisableObject (ItemDrop item) {
-    if (tempItem) {
-      if (tempItem == item) {
+    if (itemDropTarget) {
+      if (itemDropTarget == item) {
         if (!usableObjectTarget) {
           UseButton.gameObject.SetActive(false);
-          tempItem = null;
+          itemDropTarget = null;
         }
       }
     }
