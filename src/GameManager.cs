@@ -338,7 +338,7 @@ public partial class GameManager : MonoBehaviour {
 
   void Start() {
     // Toggling the inventory on and off a few times lets its children run their Awake and OnEnable
-    // before the player opens it. The count of 5 comes from the code as it stands.
+    // before the player opens it.
     for (int i = 0; i < 5; i++) {
       InventoryGO.SetActive(true);
       InventoryGO.SetActive(false);
