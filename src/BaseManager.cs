@@ -27,7 +27,7 @@ public class BaseManager : MonoBehaviour {
 	public Text txt_gems;
 	public List<Building> buildingsDB;
 	public Button[] buildButtonsDB;
-	private Building temp;
+	private Building selectedBuilding;
 	private int selectedIndex;
 
 	//Building selection Window
@@ -1168,45 +1168,45 @@ public class BaseManager : MonoBehaviour {
 
 	public void ButtBuilding (int index) {
 		if (SFX) SFX.PlaySFX (UI_effect, SFX.transform.position);
-		temp = buildingsDB[index];
+		selectedBuilding = buildingsDB[index];
 		selectedIndex = index;
-		if (!temp) return;
-		if (LanguageManager.Instance.HasKey ("bld_" + temp.nameID)) {
-			nameText.text = LanguageManager.Instance.GetTextValue ("bld_" + temp.nameID);
+		if (!selectedBuilding) return;
+		if (LanguageManager.Instance.HasKey ("bld_" + selectedBuilding.nameID)) {
+			nameText.text = LanguageManager.Instance.GetTextValue ("bld_" + selectedBuilding.nameID);
 			// The level suffix is shown only for built buildings that are below their last level.
-			if (temp.lvl > 0 && temp.lvl < temp.levels.Length) {
-				nameText.text += " (" + temp.lvl.ToString () + " " + LanguageManager.Instance.GetTextValue ("main_lvl_short") + ")";
+			if (selectedBuilding.lvl > 0 && selectedBuilding.lvl < selectedBuilding.levels.Length) {
+				nameText.text += " (" + selectedBuilding.lvl.ToString () + " " + LanguageManager.Instance.GetTextValue ("main_lvl_short") + ")";
 			}
 		} else Debug.LogWarning ("Name " + index + " not found");
-		descText.text = LanguageManager.Instance.GetTextValue ("bld_dsc_" + temp.nameID);
+		descText.text = LanguageManager.Instance.GetTextValue ("bld_dsc_" + selectedBuilding.nameID);
 
-		iconImage.sprite = temp.icon;
-		if (temp.lvl == 0) {
+		iconImage.sprite = selectedBuilding.icon;
+		if (selectedBuilding.lvl == 0) {
 			// Numeric buildings add 3 per level, so the next upgrade shows (lvl+1)×3, e.g. level 2
 			// shows +9.
-			if (temp.updType == Building.UpdTypes.numeric) updText.text = " +" + 3 + LanguageManager.Instance.GetTextValue("bld_dsc_" + temp.nameID + "_value");
-			else updText.text = LanguageManager.Instance.GetTextValue("bld_dsc_" + temp.nameID + temp.lvl);
+			if (selectedBuilding.updType == Building.UpdTypes.numeric) updText.text = " +" + 3 + LanguageManager.Instance.GetTextValue("bld_dsc_" + selectedBuilding.nameID + "_value");
+			else updText.text = LanguageManager.Instance.GetTextValue("bld_dsc_" + selectedBuilding.nameID + selectedBuilding.lvl);
 
 			butBuyText.transform.parent.gameObject.SetActive (true);
 			butBuyText.text = LanguageManager.Instance.GetTextValue ("ui_buyBut");
-			if (temp.FirstByGems) {
+			if (selectedBuilding.FirstByGems) {
 				butBuyText.transform.parent.GetComponent<Button>().interactable =
 					FileBasedPrefs.GetInt ("gems", 0) >= buildingsDB[selectedIndex].levels[buildingsDB[selectedIndex].lvl].gems;
-				butPriceText.text = temp.levels[temp.lvl].gems.ToString () + " " + LanguageManager.Instance.GetTextValue ("ui_gemsCaps");
+				butPriceText.text = selectedBuilding.levels[selectedBuilding.lvl].gems.ToString () + " " + LanguageManager.Instance.GetTextValue ("ui_gemsCaps");
 			} else {
 				butBuyText.transform.parent.GetComponent<Button>().interactable =
 					FileBasedPrefs.GetInt ("money", 0) >= buildingsDB[selectedIndex].levels[buildingsDB[selectedIndex].lvl].price;
 				// A price of 0 shows as "0", because "{0:0,0}" would print "00".
-				butPriceText.text = temp.levels[temp.lvl].price == 0 ? "0" : string.Format ("{0:0,0}", temp.levels[temp.lvl].price) + " " + LanguageManager.Instance.GetTextValue ("ui_coinsCaps");
+				butPriceText.text = selectedBuilding.levels[selectedBuilding.lvl].price == 0 ? "0" : string.Format ("{0:0,0}", selectedBuilding.levels[selectedBuilding.lvl].price) + " " + LanguageManager.Instance.GetTextValue ("ui_coinsCaps");
 			}
 
-			if (temp.FirstByGems && FileBasedPrefs.GetInt ("gems", 0) >= buildingsDB[selectedIndex].levels[buildingsDB[selectedIndex].lvl].gems) {
+			if (selectedBuilding.FirstByGems && FileBasedPrefs.GetInt ("gems", 0) >= buildingsDB[selectedIndex].levels[buildingsDB[selectedIndex].lvl].gems) {
 				butBuyText.color = new Color (0.8f, 0.8f, 0.8f);
 				butPriceText.color = new Color (0.6f, 0.8f, 0.1f);
-			} else if (!temp.FirstByGems && FileBasedPrefs.GetInt ("money", 0) >= buildingsDB[selectedIndex].levels[buildingsDB[selectedIndex].lvl].price) {
+			} else if (!selectedBuilding.FirstByGems && FileBasedPrefs.GetInt ("money", 0) >= buildingsDB[selectedIndex].levels[buildingsDB[selectedIndex].lvl].price) {
 				butBuyText.color = new Color (0.8f, 0.8f, 0.8f);
 				butPriceText.color = new Color (0.8f, 0.8f, 0.8f);
-			} else if (temp.FirstByGems) {
+			} else if (selectedBuilding.FirstByGems) {
 				butBuyText.color = new Color (0.4f, 0.4f, 0.4f);
 				butPriceText.color = new Color (0.3f, 0.4f, 0f);
 			} else {
@@ -1214,16 +1214,16 @@ public class BaseManager : MonoBehaviour {
 				butPriceText.color = new Color (0.4f, 0.4f, 0.4f);
 			}
 		} else {
-			if (temp.lvl < temp.levels.Length) {
-				if (temp.updType == Building.UpdTypes.numeric) updText.text = LanguageManager.Instance.GetTextValue("ui_nextUpd") + ":  +" + ((temp.lvl + 1) * 3) + LanguageManager.Instance.GetTextValue("bld_dsc_" + temp.nameID + "_value");
-				else if(temp.updType == Building.UpdTypes.manual || temp.lvl == 1) updText.text = LanguageManager.Instance.GetTextValue("ui_nextUpd") + ": " + LanguageManager.Instance.GetTextValue("bld_dsc_" + temp.nameID + temp.lvl);
-				else updText.text = LanguageManager.Instance.GetTextValue("ui_nextUpd") + ": " + LanguageManager.Instance.GetTextValue("bld_dsc_char") + " " + (temp.lvl + 1);
+			if (selectedBuilding.lvl < selectedBuilding.levels.Length) {
+				if (selectedBuilding.updType == Building.UpdTypes.numeric) updText.text = LanguageManager.Instance.GetTextValue("ui_nextUpd") + ":  +" + ((selectedBuilding.lvl + 1) * 3) + LanguageManager.Instance.GetTextValue("bld_dsc_" + selectedBuilding.nameID + "_value");
+				else if(selectedBuilding.updType == Building.UpdTypes.manual || selectedBuilding.lvl == 1) updText.text = LanguageManager.Instance.GetTextValue("ui_nextUpd") + ": " + LanguageManager.Instance.GetTextValue("bld_dsc_" + selectedBuilding.nameID + selectedBuilding.lvl);
+				else updText.text = LanguageManager.Instance.GetTextValue("ui_nextUpd") + ": " + LanguageManager.Instance.GetTextValue("bld_dsc_char") + " " + (selectedBuilding.lvl + 1);
 
 				butBuyText.transform.parent.gameObject.SetActive (true);
 				butBuyText.transform.parent.GetComponent<Button>().interactable =
 					FileBasedPrefs.GetInt ("money", 0) >= buildingsDB[selectedIndex].levels[buildingsDB[selectedIndex].lvl].price;
 				butBuyText.text = LanguageManager.Instance.GetTextValue ("ui_updBut");
-				butPriceText.text = temp.levels[temp.lvl].price == 0 ? "0" : string.Format ("{0:0,0}", temp.levels[temp.lvl].price) + " " + LanguageManager.Instance.GetTextValue ("ui_coinsCaps");
+				butPriceText.text = selectedBuilding.levels[selectedBuilding.lvl].price == 0 ? "0" : string.Format ("{0:0,0}", selectedBuilding.levels[selectedBuilding.lvl].price) + " " + LanguageManager.Instance.GetTextValue ("ui_coinsCaps");
 				if (FileBasedPrefs.GetInt ("money", 0) >= buildingsDB[selectedIndex].levels[buildingsDB[selectedIndex].lvl].price) {
 					butBuyText.color = new Color (0.8f, 0.8f, 0.8f);
 					butPriceText.color = new Color (0.8f, 0.8f, 0.8f);
@@ -1234,15 +1234,15 @@ public class BaseManager : MonoBehaviour {
 
 			} else {
 				butBuyText.transform.parent.gameObject.SetActive (false);
-				if (temp.updType == Building.UpdTypes.numeric) updText.text = "+" + (temp.lvl * 3) + LanguageManager.Instance.GetTextValue("bld_dsc_" + temp.nameID + "_value");
-				else updText.text = LanguageManager.Instance.GetTextValue("bld_dsc_" + temp.nameID + (temp.lvl - 1));
+				if (selectedBuilding.updType == Building.UpdTypes.numeric) updText.text = "+" + (selectedBuilding.lvl * 3) + LanguageManager.Instance.GetTextValue("bld_dsc_" + selectedBuilding.nameID + "_value");
+				else updText.text = LanguageManager.Instance.GetTextValue("bld_dsc_" + selectedBuilding.nameID + (selectedBuilding.lvl - 1));
 
 				// The text set just above is replaced by the max-level label.
 				updText.text = LanguageManager.Instance.GetTextValue ("ui_skills_max");
 			}
 		}
 
-		temp.LoadBuilding ();
+		selectedBuilding.LoadBuilding ();
 	}
 
 	public void ButBuy () {
