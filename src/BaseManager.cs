@@ -581,13 +581,13 @@ public class BaseManager : MonoBehaviour {
 
 	private IEnumerator GemsSpawnCoroutine (GameObject go, Vector2 position, int times)
     {
-		Transform tempCanvas = FindObjectOfType<Canvas> ().transform;
+		Transform canvas = FindObjectOfType<Canvas> ().transform;
 		while (times > 0) {
-			GameObject temp = Instantiate (go, tempCanvas);
+			GameObject gem = Instantiate (go, canvas);
 			// The same random value is used on both axes, so the spread runs along a diagonal.
-			temp.transform.position = position + Vector2.one * UnityEngine.Random.Range (-60, 60); 
-			temp.GetComponent<BaseCoinsUpper> ().active = true;
-			temp.GetComponent<BaseCoinsUpper> ().Initialize ();
+			gem.transform.position = position + Vector2.one * UnityEngine.Random.Range (-60, 60); 
+			gem.GetComponent<BaseCoinsUpper> ().active = true;
+			gem.GetComponent<BaseCoinsUpper> ().Initialize ();
 			times--;
 			yield return new WaitForSecondsRealtime (0.05f);
 		}
@@ -1041,13 +1041,13 @@ public class BaseManager : MonoBehaviour {
 	}
 
 	private void GoldPool () {
-		Transform tempCanvas = FindObjectOfType<Canvas> ().transform;
+		Transform canvas = FindObjectOfType<Canvas> ().transform;
 		int value = perHGold / 2;
 		// When perHGold is 0 this division throws, so UpdateGold only calls GoldPool while curGold
 		// > 0.
 		for (int i = 0; i < curGold / value; i++) {
 			goldPool.Add (Instantiate (goldGo));
-			goldPool[goldPool.Count - 1].transform.SetParent (tempCanvas);
+			goldPool[goldPool.Count - 1].transform.SetParent (canvas);
 			goldPool[goldPool.Count - 1].transform.localPosition = coinsMainPosition + Vector2.one * UnityEngine.Random.Range (-30, 30);
 			goldPool[goldPool.Count - 1].GetComponent<BaseCoinsUpper> ().value = value;
 			goldPool[goldPool.Count - 1].SetActive (false);
