@@ -434,8 +434,7 @@ public class BaseManager : MonoBehaviour {
 	/// With all false, only the first unfinished quest is completed before returning.
 	/// </summary>
 	public void CompleteQuests (bool all) {
-		List<Quest> curQuests = new List<Quest> ();
-		curQuests = FindObjectOfType<QuestManager> ().GetRadiantQuestsList ();
+		List<Quest> curQuests = FindObjectOfType<QuestManager> ().GetRadiantQuestsList ();
 		foreach (Quest q in curQuests) {
 			if (!q.IsReady) {
 				q.SetValue (q.conditionValue);
@@ -1009,7 +1008,7 @@ public class BaseManager : MonoBehaviour {
 		txtGold.text = (curGold > 0 ? "+" : string.Empty) + curGold.ToString ();
 		// Fill ratio of stored gold to capacity, e.g. 600 / 1600 = 0.375 after three hours at
 		// level 3.
-		imgGold.fillAmount = (float)curGold / (float)(maxGoldTime * perHGold);
+		imgGold.fillAmount = (float)curGold / (maxGoldTime * perHGold);
 		btnGold.interactable = curGold > 0;
 		btnGold.GetComponent<Animator> ().SetBool ("Ready", btnGold.interactable);
 
