@@ -95,20 +95,20 @@ public class LoadingManager : MonoBehaviour
     /// </summary>
     void NextTip()
     {
-        int num = 0;
+        int index = 0;
         int counter = 0;
         do
         {
-            num = UnityEngine.Random.Range(0, TipsArrayString.Length);
+            index = UnityEngine.Random.Range(0, TipsArrayString.Length);
             counter++;
             if (counter > 40) return;
-        } while (oldIndexArray.Contains(num));
+        } while (oldIndexArray.Contains(index));
 
-        TipsArrayText.text = LanguageManager.Instance.GetTextValue(TipsArrayString[num]);
+        TipsArrayText.text = LanguageManager.Instance.GetTextValue(TipsArrayString[index]);
         TipsArrayText.gameObject.SetActive(true);
         // Starting transparent lets Update fade the tip in toward white.
         TipsArrayText.color = Color.clear;
-        oldIndexArray.Add(num);
+        oldIndexArray.Add(index);
         tipsIndex++;
     }
 }

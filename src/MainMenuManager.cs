@@ -210,11 +210,11 @@ public class MainMenuManager : MonoBehaviour {
             CheckInput.SetActive(true);
             CheckInput.GetComponent<Animator>().SetBool("Show", true);
 
-            SimpleTextLanguage[] t = FindObjectsOfType<SimpleTextLanguage>();
+            SimpleTextLanguage[] texts = FindObjectsOfType<SimpleTextLanguage>();
 
-            foreach (SimpleTextLanguage i in t)
+            foreach (SimpleTextLanguage text in texts)
             {
-                i.ChangeLanguage();
+                text.ChangeLanguage();
             }
 
             EventSystem.current.SetSelectedGameObject(def_input);

@@ -73,30 +73,30 @@ public class TutorialNew : MonoBehaviour
 			this.right = right;
 			index = 0;
 
-            string s = String.Empty;
+            string closeString = String.Empty;
 			if (canClose)
 			{
 				if (GameManager.Instance.inputType == GameManager.InputTypes.PC)
-					s = (FileBasedPrefs.GetInt("lang", 0) == 0 ?
+					closeString = (FileBasedPrefs.GetInt("lang", 0) == 0 ?
 						"\n\n<color=white> -press SPACE to continue- </color>"
 						: "\n\n<color=white> -нажмите ПРОБЕЛ чтобы продолжить- </color>");
 				else if (GameManager.Instance.inputType == GameManager.InputTypes.GAMEPAD)
-					s = (FileBasedPrefs.GetInt("lang", 0) == 0 ?
+					closeString = (FileBasedPrefs.GetInt("lang", 0) == 0 ?
 						"\n\n<color=white> -press A to continue- </color>"
 						: "\n\n<color=white> -нажмите A чтобы продолжить- </color>");
 				else
-					s = (FileBasedPrefs.GetInt("lang", 0) == 0 ?
+					closeString = (FileBasedPrefs.GetInt("lang", 0) == 0 ?
 						"\n\n<color=white> -press to continue- </color>"
 						: "\n\n<color=white> -нажмите чтобы продолжить- </color>");
 				
 			}else if (right)
             {
 				if (GameManager.Instance.inputType == GameManager.InputTypes.PC)
-					s = (FileBasedPrefs.GetInt("lang", 0) == 0 ?
+					closeString = (FileBasedPrefs.GetInt("lang", 0) == 0 ?
 						"\n\n<color=white> -press TAB to continue- </color>"
 						: "\n\n<color=white> -нажмите TAB чтобы продолжить- </color>");
 				else if (GameManager.Instance.inputType == GameManager.InputTypes.GAMEPAD)
-					s = (FileBasedPrefs.GetInt("lang", 0) == 0 ?
+					closeString = (FileBasedPrefs.GetInt("lang", 0) == 0 ?
 						"\n\n<color=white> -press BACK to continue- </color>"
 						: "\n\n<color=white> -нажмите BACK чтобы продолжить- </color>");
 			}
@@ -106,13 +106,13 @@ public class TutorialNew : MonoBehaviour
             {
 				animator.Play(show);
 
-				tutorialText.text = strs[index] + s;
+				tutorialText.text = strs[index] + closeString;
 			}
 			else
             {
 				print(showLeft);
 				animator.Play(showLeft);
-				tutorialTextLeft.text = strs[index] + s;
+				tutorialTextLeft.text = strs[index] + closeString;
             }
 				
 
@@ -124,9 +124,9 @@ public class TutorialNew : MonoBehaviour
 		this.canClose = canClose;
 	}
 
-	public void ShowTutorialMessage(string s, float delay = 1.8f)
+	public void ShowTutorialMessage(string message, float delay = 1.8f)
     {
-		tutMessageText.text = s;
+		tutMessageText.text = message;
 		Invoke(nameof(ShowTutorialMessageInvoke), delay);
     }
 
