@@ -31,9 +31,9 @@ public class TipsManager : MonoBehaviour
 			Destroy(this);
     }
 
-	public void OnObjectSelected(Vector2 position, string s, bool left)
+	public void OnObjectSelected(Vector2 position, string text, bool left)
 	{
-		tip.text = s;
+		tip.text = text;
 		tip.transform.position = position;
 		tip.alignment = left?TextAnchor.UpperRight:TextAnchor.UpperLeft;
 		// For left tips the pivot is the top-right corner, so the text grows leftward from the
