@@ -18,8 +18,7 @@ public class TipsManager : MonoBehaviour
 	{
 		if (Instance == null)
 		{
-			GameObject g = Instantiate(tipPrefab, canvasTransform);
-			tip = g.GetComponent<Text>();
+			tip = Instantiate(tipPrefab, canvasTransform).GetComponent<Text>();
 
 			// Runs before Instance is set, so the tip starts hidden regardless of how the prefab
 			// was saved.
