@@ -1651,13 +1651,13 @@ public partial class GameManager : MonoBehaviour {
   public void CheckDoors () {
   }
 
-  public void HelpShow (string s) {
+  public void HelpShow (string helpID) {
     TextBox.SetActive(true);
     // An empty help key falls back to the player's current help ID.
-    if (s == string.Empty && playerChar.helpID != string.Empty) {
-      s = playerChar.helpID;
+    if (helpID == string.Empty && playerChar.helpID != string.Empty) {
+      helpID = playerChar.helpID;
     }
-    TextBox.GetComponentInChildren <Text>().text = LanguageManager.Instance.GetTextValue(s);
+    TextBox.GetComponentInChildren <Text>().text = LanguageManager.Instance.GetTextValue(helpID);
     ChangeState(ScreenStates.OTHER);
   }
 

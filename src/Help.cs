@@ -30,14 +30,14 @@ public class Help : MonoBehaviour
     /// An empty id falls back to the Character's helpID. Pauses the game until HelpClose sets the
     /// time scale back to 1.
     /// </summary>
-    public void HelpShow(string s)
+    public void HelpShow(string helpID)
     {
         if (SFX)
             SFX.PlaySFX(ClickSound, SFX.transform.position);
         TextBox.SetActive(true);
-        if (s == string.Empty && FindObjectOfType<Character>())
-            s = FindObjectOfType<Character>().helpID;
-        TextBox.GetComponentInChildren<Text>().text = SmartLocalization.LanguageManager.Instance.GetTextValue(s);
+        if (helpID == string.Empty && FindObjectOfType<Character>())
+            helpID = FindObjectOfType<Character>().helpID;
+        TextBox.GetComponentInChildren<Text>().text = SmartLocalization.LanguageManager.Instance.GetTextValue(helpID);
         Time.timeScale = 0f;
     }
 
