@@ -1371,17 +1371,17 @@ public partial class GameManager : MonoBehaviour {
   }
 
   string charClass (int index) {
-    if (index == 0) {
+    if (index == (int)CharacterClasses.WARRIOR) {
       return LanguageManager.Instance.GetTextValue("WARRIOR");
-    } else if (index == 1) {
+    } else if (index == (int)CharacterClasses.ARCHER) {
       return LanguageManager.Instance.GetTextValue("ARCHER");
-    } else if (index == 2) {
+    } else if (index == (int)CharacterClasses.WIZARD) {
       return LanguageManager.Instance.GetTextValue("WIZARD");
-    } else if (index == 3) {
+    } else if (index == (int)CharacterClasses.HUNTER) {
       return LanguageManager.Instance.GetTextValue("HUNTER");
-    } else if (index == 4) {
+    } else if (index == (int)CharacterClasses.BERSERKER) {
       return LanguageManager.Instance.GetTextValue("BERSERKER");
-    } else if (index == 5) {
+    } else if (index == (int)CharacterClasses.NECROM) {
       return LanguageManager.Instance.GetTextValue("NECROMANCER");
     } else {
       return "???";
