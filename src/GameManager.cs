@@ -191,7 +191,7 @@ public partial class GameManager : MonoBehaviour {
   [HideInInspector] public bool showInvNew;
   public bool deathOnce;
 
-  ItemDrop tempItem;
+  ItemDrop itemDropTarget;
 
   public GameObject HiringScreen;
   public Creature hiringPet;
@@ -267,13 +267,11 @@ public partial class GameManager : MonoBehaviour {
     // Save-and-exit is greyed out without Ultimate and in boss arenas. UpdateTranslation repeats
     // this whenever text is rebuilt.
     if (FileBasedPrefs.GetInt("Ultimate", 0) == 0) {
-      var g = ButtonExitAndSave.GetComponentInChildren<Text>();
-      g.text += "\n<size=18><color=GREY>" + LanguageManager.Instance.GetTextValue("ui_exitSaveUltimate") + "\n</color></size>";
+      ButtonExitAndSave.GetComponentInChildren<Text>().text += "\n<size=18><color=GREY>" + LanguageManager.Instance.GetTextValue("ui_exitSaveUltimate") + "\n</color></size>";
       ButtonExitAndSave.interactable = false;
     } else
     if (BossArena) {
-      var g = ButtonExitAndSave.GetComponentInChildren<Text>();
-      g.text += "\n<size=18><color=GREY>" + LanguageManager.Instance.GetTextValue("ui_exitSaveBossArena") + "\n</color></size>";
+      ButtonExitAndSave.GetComponentInChildren<Text>().text += "\n<size=18><color=GREY>" + LanguageManager.Instance.GetTextValue("ui_exitSaveBossArena") + "\n</color></size>";
       ButtonExitAndSave.interactable = false;
     }
 
@@ -340,7 +338,7 @@ public partial class GameManager : MonoBehaviour {
 
   void Start() {
     // Toggling the inventory on and off a few times lets its children run their Awake and OnEnable
-    // before the player opens it. The count of 5 comes from the code as it stands.
+    // before the player opens it.
     for (int i = 0; i < 5; i++) {
       InventoryGO.SetActive(true);
       InventoryGO.SetActive(false);
@@ -483,12 +481,12 @@ public partial class GameManager : MonoBehaviour {
 
     
     if (screenState == ScreenStates.INVENTORY) {
-      if (KeyBinding.GetButtonDown(11, false) || Input.GetKeyDown(KeyCode.Escape)) {
+      if (KeyBinding.GetButtonDown((int)AllButtons.Inventory, false) || Input.GetKeyDown(KeyCode.Escape)) {
         ShowInventory(false);
       }
     } else
     if (screenState == ScreenStates.PAUSE) {
-      if (KeyBinding.GetButtonDown(10, false) || KeyBinding.GetButtonDown(7, false) || Input.GetKeyDown(KeyCode.Escape)) {
+      if (KeyBinding.GetButtonDown((int)AllButtons.Pause, false) || KeyBinding.GetButtonDown((int)AllButtons.Attack_Str, false) || Input.GetKeyDown(KeyCode.Escape)) {
         if (SettingsGO.activeInHierarchy) {
           if (SettingsManager.Instance.warningGo.activeInHierarchy) {
             SettingsManager.Instance.WarningClose();
@@ -502,7 +500,7 @@ public partial class GameManager : MonoBehaviour {
         } else if (HiringScreen.activeInHierarchy) {
           ShowHiringScreen(false);
         }
-      } else if (KeyBinding.GetButtonDown(0, false)) {
+      } else if (KeyBinding.GetButtonDown((int)AllButtons.Confirm, false)) {
         if (LeaveWarning.activeInHierarchy) {
           ButtonLeave();
         } else if (SaveWarning.activeInHierarchy) {
@@ -513,10 +511,10 @@ public partial class GameManager : MonoBehaviour {
       }
     } else
     if (screenState == ScreenStates.GAME) {
-      if (KeyBinding.GetButtonDown(10, false) || Input.GetKeyDown(KeyCode.Escape)) {
+      if (KeyBinding.GetButtonDown((int)AllButtons.Pause, false) || Input.GetKeyDown(KeyCode.Escape)) {
         ShowPauseMenu(true);
       } else
-      if (KeyBinding.GetButtonDown(11, false)) {
+      if (KeyBinding.GetButtonDown((int)AllButtons.Inventory, false)) {
         ShowInventory(true);
       }
 
@@ -524,12 +522,12 @@ public partial class GameManager : MonoBehaviour {
       // confirming a menu does not also trigger them.
       if (ES.currentSelectedGameObject == null) {
         //BUTTON LONG PRESS
-        if (KeyBinding.GetButtonDown(0, false)) {
+        if (KeyBinding.GetButtonDown((int)AllButtons.Confirm, false)) {
           b_press = true;
           B_Long.fillAmount = 0;
           b_time = 0;
         } else
-        if (KeyBinding.GetButtonUp(0, false)) {
+        if (KeyBinding.GetButtonUp((int)AllButtons.Confirm, false)) {
           b_press = false;
           B_Long.fillAmount = 0;
         }
@@ -549,8 +547,8 @@ public partial class GameManager : MonoBehaviour {
         } else {
           // This release branch runs only after b_press has been cleared, which happens in the
           // same frame as GetButtonUp above; b_time still holds the press's length here.
-          if (KeyBinding.GetButtonUp(0, false)) {
-            if (usableObjectTarget || tempItem) {
+          if (KeyBinding.GetButtonUp((int)AllButtons.Confirm, false)) {
+            if (usableObjectTarget || itemDropTarget) {
               if (UseButton.interactable && b_time < 0.2f) {
                 UseIUO();
               }
@@ -566,7 +564,7 @@ public partial class GameManager : MonoBehaviour {
         b_time = 0;
       }
     } else if (screenState == ScreenStates.OTHER) {
-      if (KeyBinding.GetButtonDown(7, false) || KeyBinding.GetButtonDown(1, false)) {
+      if (KeyBinding.GetButtonDown((int)AllButtons.Attack_Str, false) || KeyBinding.GetButtonDown((int)AllButtons.Cancel, false)) {
         if (HiringScreen.activeInHierarchy) {
           ShowHiringScreen(false);
         } else {
@@ -580,7 +578,7 @@ public partial class GameManager : MonoBehaviour {
             return;
           }
         }
-      } else if (KeyBinding.GetButtonDown(0, false)) {
+      } else if (KeyBinding.GetButtonDown((int)AllButtons.Confirm, false)) {
         if (HiringScreen.activeInHierarchy) {
           if (hiringPet && curMoney >= hiringPet.mobPrice) HiringBuy();
         } else {
@@ -847,24 +845,22 @@ public partial class GameManager : MonoBehaviour {
   }
 
   public void UpdateTranslation () {
-    Text[] g = FindObjectsOfType <Text>();
+    Text[] texts = FindObjectsOfType <Text>();
     
-    for (int i = 0; i < g.Length; i++) {
-      if (LanguageManager.Instance.HasKey(g[i].name)) {
-        g[i].text = LanguageManager.Instance.GetTextValue(g[i].name);
+    for (int i = 0; i < texts.Length; i++) {
+      if (LanguageManager.Instance.HasKey(texts[i].name)) {
+        texts[i].text = LanguageManager.Instance.GetTextValue(texts[i].name);
       }
     }
 
     ButtonExitAndSave.GetComponentInChildren<Text>().text = LanguageManager.Instance.GetTextValue("ui_exitSave");
 
     if (FileBasedPrefs.GetInt("Ultimate", 0) == 0) {
-      var q = ButtonExitAndSave.GetComponentInChildren<Text>();
-      q.text += "\n<size=18><color=GREY>" + LanguageManager.Instance.GetTextValue("ui_exitSaveUltimate") + "\n</color></size>";
+      ButtonExitAndSave.GetComponentInChildren<Text>().text += "\n<size=18><color=GREY>" + LanguageManager.Instance.GetTextValue("ui_exitSaveUltimate") + "\n</color></size>";
       ButtonExitAndSave.interactable = false;
     } else
     if (BossArena) {
-      var q = ButtonExitAndSave.GetComponentInChildren<Text>();
-      q.text += "\n<size=18><color=GREY>" + LanguageManager.Instance.GetTextValue("ui_exitSaveBossArena") + "\n</color></size>";
+      ButtonExitAndSave.GetComponentInChildren<Text>().text += "\n<size=18><color=GREY>" + LanguageManager.Instance.GetTextValue("ui_exitSaveBossArena") + "\n</color></size>";
       ButtonExitAndSave.interactable = false;
     }
   }
@@ -887,7 +883,7 @@ public partial class GameManager : MonoBehaviour {
   }
 
   public void ShowMessage (string message, AudioClip sound = null) {
-		Debug.Log("Instance : " + Instance + " (this is " + gameObject.name + "; this == Instance: " + (Instance.gameObject == this.gameObject.gameObject));
+		Debug.Log("Instance : " + Instance + " (this is " + gameObject.name + "; this == Instance: " + (Instance.gameObject == gameObject));
     Debug.Log("message: " + messageText);
     Debug.Log("message.Text: " + messageText.text);
     messageText.text = message;
@@ -909,9 +905,9 @@ public partial class GameManager : MonoBehaviour {
   }
 
   void ActivateSpawners(bool enable) {
-    Spawner[] s = FindObjectsOfType <Spawner>();
-    for (int i = 0; i < s.Length; i++) {
-      s[i].enabled = enable;
+    Spawner[] spawners = FindObjectsOfType <Spawner>();
+    for (int i = 0; i < spawners.Length; i++) {
+      spawners[i].enabled = enable;
     }
   }
 
@@ -1105,12 +1101,12 @@ public partial class GameManager : MonoBehaviour {
         }
       }
 
-      Collider2D[] _col = Physics2D.OverlapCircleAll(playerChar.transform.position, 5f, playerChar.ctrl.targets);
-      foreach (var w in _col) {
+      Collider2D[] nearby = Physics2D.OverlapCircleAll(playerChar.transform.position, 5f, playerChar.ctrl.targets);
+      foreach (var collider in nearby) {
         // Mobs within 5 units drop the player as their target, so they stop attacking the body
         // during the death or revive sequence.
-        if (w.GetComponent <AIController> () && w.GetComponent <AIController> ()._target == playerChar.transform) {
-          w.GetComponent <AIController> ()._target = null;
+        if (collider.GetComponent <AIController> () && collider.GetComponent <AIController> ()._target == playerChar.transform) {
+          collider.GetComponent <AIController> ()._target = null;
         }
       }
 
@@ -1315,7 +1311,7 @@ public partial class GameManager : MonoBehaviour {
       value = 0;
       while (value < curGems) {
         if (InputPress) {
-          deathResults[index].text = "+" + (curGems < 10 ? ((int)curGems).ToString() : string.Format("{0:0,0}", curGems.ToString())) + " " + LanguageManager.Instance.GetTextValue("ui_gems");
+          deathResults[index].text = "+" + (curGems < 10 ? curGems.ToString() : string.Format("{0:0,0}", curGems.ToString())) + " " + LanguageManager.Instance.GetTextValue("ui_gems");
           InputPress = false;
           break;
         }
@@ -1375,17 +1371,17 @@ public partial class GameManager : MonoBehaviour {
   }
 
   string charClass (int index) {
-    if (index == 0) {
+    if (index == (int)CharacterClasses.WARRIOR) {
       return LanguageManager.Instance.GetTextValue("WARRIOR");
-    } else if (index == 1) {
+    } else if (index == (int)CharacterClasses.ARCHER) {
       return LanguageManager.Instance.GetTextValue("ARCHER");
-    } else if (index == 2) {
+    } else if (index == (int)CharacterClasses.WIZARD) {
       return LanguageManager.Instance.GetTextValue("WIZARD");
-    } else if (index == 3) {
+    } else if (index == (int)CharacterClasses.HUNTER) {
       return LanguageManager.Instance.GetTextValue("HUNTER");
-    } else if (index == 4) {
+    } else if (index == (int)CharacterClasses.BERSERKER) {
       return LanguageManager.Instance.GetTextValue("BERSERKER");
-    } else if (index == 5) {
+    } else if (index == (int)CharacterClasses.NECROM) {
       return LanguageManager.Instance.GetTextValue("NECROMANCER");
     } else {
       return "???";
@@ -1543,10 +1539,10 @@ public partial class GameManager : MonoBehaviour {
       // valid while removing.
       if (list[i].Name == obj.Name) {
         if (obj is SO_ItemEquip && list[i] is SO_ItemEquip) {
-          SO_ItemEquip I = (SO_ItemEquip)obj;
-          SO_ItemEquip I2 = (SO_ItemEquip)list[i];
+          SO_ItemEquip wanted = (SO_ItemEquip)obj;
+          SO_ItemEquip listed = (SO_ItemEquip)list[i];
 
-          if (I2.Quality == I.Quality) {
+          if (listed.Quality == wanted.Quality) {
             list.RemoveAt(i);
           } else {
             // Same-name equipment of a different quality is skipped and does not count as a match.
@@ -1567,10 +1563,10 @@ public partial class GameManager : MonoBehaviour {
     foreach(SO_Item item in list) {
       if (item && obj && item.Name == obj.Name) {
         if (obj is SO_ItemEquip && item is SO_ItemEquip) {
-          SO_ItemEquip I = (SO_ItemEquip)obj;
-          SO_ItemEquip I2 = (SO_ItemEquip)item;
+          SO_ItemEquip wanted = (SO_ItemEquip)obj;
+          SO_ItemEquip listed = (SO_ItemEquip)item;
 
-          if (I2.Quality == I.Quality) {
+          if (listed.Quality == wanted.Quality) {
             return true;
           }
         } else {
@@ -1586,10 +1582,10 @@ public partial class GameManager : MonoBehaviour {
     foreach(SO_Item item in list) {
       if (item.Name == obj.Name) {
         if (obj is SO_ItemEquip && item is SO_ItemEquip) {
-          SO_ItemEquip I = (SO_ItemEquip)obj;
-          SO_ItemEquip I2 = (SO_ItemEquip)item;
+          SO_ItemEquip wanted = (SO_ItemEquip)obj;
+          SO_ItemEquip listed = (SO_ItemEquip)item;
 
-          if (I2.Quality == I.Quality) {
+          if (listed.Quality == wanted.Quality) {
             return true;
           }
         } else {
@@ -1610,22 +1606,22 @@ public partial class GameManager : MonoBehaviour {
         UseButton.gameObject.SetActive(false);
       }
     } else
-    if (tempItem) {
-      if (!tempItem.isPlayerDrop) {
-        QM.SendCondition(QuestTypes.FIND_ITEM, tempItem.item.Name, 0);
+    if (itemDropTarget) {
+      if (!itemDropTarget.isPlayerDrop) {
+        QM.SendCondition(QuestTypes.FIND_ITEM, itemDropTarget.item.Name, 0);
       }
 
-      playerChar.AddItem(tempItem.item, tempItem.SFX_OnGet);
+      playerChar.AddItem(itemDropTarget.item, itemDropTarget.SFX_OnGet);
       activeLoot--;
 
-      tempItem.gameObject.SetActive(false);
-      tempItem = null;
+      itemDropTarget.gameObject.SetActive(false);
+      itemDropTarget = null;
       UseButton.gameObject.SetActive(false);
     }
   }
 
   public void SetIUO (UsableObject target) {
-    tempItem = null;
+    itemDropTarget = null;
     usableObjectTarget = target;
 
     UseButton.image.sprite = target.Icon;
@@ -1655,13 +1651,13 @@ public partial class GameManager : MonoBehaviour {
   public void CheckDoors () {
   }
 
-  public void HelpShow (string s) {
+  public void HelpShow (string helpID) {
     TextBox.SetActive(true);
     // An empty help key falls back to the player's current help ID.
-    if (s == string.Empty && playerChar.helpID != string.Empty) {
-      s = playerChar.helpID;
+    if (helpID == string.Empty && playerChar.helpID != string.Empty) {
+      helpID = playerChar.helpID;
     }
-    TextBox.GetComponentInChildren <Text>().text = LanguageManager.Instance.GetTextValue(s);
+    TextBox.GetComponentInChildren <Text>().text = LanguageManager.Instance.GetTextValue(helpID);
     ChangeState(ScreenStates.OTHER);
   }
 
@@ -1672,10 +1668,10 @@ public partial class GameManager : MonoBehaviour {
 
   public void UO_GetItem (ItemDrop drop) {
     usableObjectTarget = null;
-    tempItem = drop;
+    itemDropTarget = drop;
 
     UseButton.image.sprite = drop.item.Icon;
-    UseButton.gameObject.SetActive(tempItem != null);
+    UseButton.gameObject.SetActive(itemDropTarget != null);
     UseButtonText.text = GetItemTitleAndColor(drop.item, out drop.item.itemColor);
 
     if (SettingsManager.Instance.input_type == InputTypes.PC) {
@@ -1700,11 +1696,11 @@ public partial class GameManager : MonoBehaviour {
   }
 
   public void UO_DisableObject (ItemDrop item) {
-    if (tempItem) {
-      if (tempItem == item) {
+    if (itemDropTarget) {
+      if (itemDropTarget == item) {
         if (!usableObjectTarget) {
           UseButton.gameObject.SetActive(false);
-          tempItem = null;
+          itemDropTarget = null;
         }
       }
     }
@@ -1977,9 +1973,9 @@ public partial class GameManager : MonoBehaviour {
   }
 
   public void ChangeBrightness () {
-    SpriteRenderer[] s = FindObjectsOfType <SpriteRenderer>();
-    foreach (var r in s) {
-      r.material.SetColor("Tint", Color.white * brightnessSlider.value);
+    SpriteRenderer[] renderers = FindObjectsOfType <SpriteRenderer>();
+    foreach (var spriteRenderer in renderers) {
+      spriteRenderer.material.SetColor("Tint", Color.white * brightnessSlider.value);
     }
 
     print(Color.white * brightnessSlider.value);
