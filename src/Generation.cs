@@ -186,8 +186,8 @@ public class Generation : MonoBehaviour
 
     /// <summary>
     /// Builds an L-shaped corridor: first along x at the left room's centre row, then along y at
-    /// the right room's centre column. Only tiles whose type value is 0 are turned to floor, so
-    /// room floors and earlier corridors are left as they are.
+    /// the right room's centre column. Only empty tiles are turned to floor, so room floors and
+    /// earlier corridors are left as they are.
     /// </summary>
     protected void CreateCorridor(Room left, Room right)
     {
@@ -198,7 +198,7 @@ public class Generation : MonoBehaviour
             // The step direction comes from the centre difference clamped to -1..1. Because
             // centres are whole numbers, x always reaches the target exactly and the loop ends.
             x += (int)Mathf.Clamp(right.centerX - left.centerX, -1, 1);
-            if ((int)floor.GetTile(x, y) == 0)
+            if (floor.GetTile(x, y) == c.TileTypes.empty)
             {
                 floor.SetTile(x, y, c.TileTypes.floor);
             }
@@ -206,7 +206,7 @@ public class Generation : MonoBehaviour
         while (y != (int)right.centerY)
         {
             y += (int)Mathf.Clamp(right.centerY - left.centerY, -1, 1);
-            if ((int)floor.GetTile(x, y) == 0)
+            if (floor.GetTile(x, y) == c.TileTypes.empty)
             {
                 floor.SetTile(x, y, c.TileTypes.floor);
             }
@@ -1047,9 +1047,9 @@ public class Generation : MonoBehaviour
                 {
                     for (int y = 0; y < sizeY; ++y)
                     {
-                        // Editor view only: black for type value 0, blue for walls, grey for
+                        // Editor view only: black for empty tiles, blue for walls, grey for
                         // everything else.
-                        Gizmos.color = ((int)floor.GetTile(x, y) == 0) ? Color.black : ((floor.GetTile(x, y) == c.TileTypes.wall) ? Color.blue : Color.grey);
+                        Gizmos.color = (floor.GetTile(x, y) == c.TileTypes.empty) ? Color.black : ((floor.GetTile(x, y) == c.TileTypes.wall) ? Color.blue : Color.grey);
                         Gizmos.DrawCube(new Vector2(x, y), Vector3.one);
                     }
                 }

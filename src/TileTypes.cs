@@ -1,8 +1,8 @@
 namespace c
 {
     /// <summary>
-    /// empty must stay 0: a new Floor starts with every cell empty, and generation tests
-    /// (int)GetTile(x, y) == 0 for unset cells.
+    /// empty must stay 0: a new Floor starts with every cell at the default value, so unset cells
+    /// read as empty.
     /// </summary>
     public enum TileTypes
     {
