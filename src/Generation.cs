@@ -284,24 +284,18 @@ public class Generation : MonoBehaviour
 
     public void GenerateCorridors()
     {
-        Room maxRoom;
-        Room minRoom;
-
         // For each room with no neighbour yet, a corridor goes to the first other room that also
         // has none. The links form a chain in list order.
         foreach (Room r in rooms)
         {
             if (r.neighbour == null)
             {
-                maxRoom = r;
                 foreach (Room r2 in rooms)
                 {
                     if (r2 != r)
                         if (r2.neighbour == null)
                         {
-                            minRoom = r2;
-
-                            CreateCorridor(maxRoom, minRoom);
+                            CreateCorridor(r, r2);
 
                             break;
                         }
