@@ -306,17 +306,17 @@ public class Generation : MonoBehaviour
 
     public void BuildOtherForRooms()
     {
-        float sss = 0;
-        int bigRoomIndex = 0;
+        float farthest = 0;
+        int stairsRoomIndex = 0;
 
         // The room whose centre is farthest from room 0 is chosen for the stairs, and room 0 gets
         // the player. With a single room both indices are 0.
         for (int i = 0; i < rooms.Count; i++)
         {
-            if (Vector2.Distance(rooms[0].Center, rooms[i].Center) > sss)
+            if (Vector2.Distance(rooms[0].Center, rooms[i].Center) > farthest)
             {
-                bigRoomIndex = i;
-                sss = Vector2.Distance(rooms[0].Center, rooms[i].Center);
+                stairsRoomIndex = i;
+                farthest = Vector2.Distance(rooms[0].Center, rooms[i].Center);
             }
         }
 
@@ -324,7 +324,7 @@ public class Generation : MonoBehaviour
         {
             // Creatures are placed before the altar and the containers, so the player and stairs
             // tiles are already occupied when those steps check the grid.
-            BuildCreatures(rooms[i], i == 0, i == bigRoomIndex);
+            BuildCreatures(rooms[i], i == 0, i == stairsRoomIndex);
         }
 
         // Build altar
@@ -335,7 +335,7 @@ public class Generation : MonoBehaviour
             {
                 // The largest room that holds neither the player nor the stairs, and whose centre
                 // tile is still free, gets the altar. max stays -1 when no room qualifies.
-                if (rooms[i2].S > maxS && i2 != 0 && i2 != bigRoomIndex && !occupieds[(int)rooms[i2].centerX, (int)rooms[i2].centerY])
+                if (rooms[i2].S > maxS && i2 != 0 && i2 != stairsRoomIndex && !occupieds[(int)rooms[i2].centerX, (int)rooms[i2].centerY])
                 {
                     maxS = rooms[i2].S;
                     max = i2;
