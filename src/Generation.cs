@@ -358,56 +358,56 @@ public class Generation : MonoBehaviour
 
     /// <summary>
     /// This path ignores the room list: it places the player, then the stairs, then enemies, then
-    /// containers, then decorations on any floor tiles. Gen2(true) must run first because
-    /// Gen2(false) reads the player's position.
+    /// containers, then decorations on any floor tiles. PlaceCharacterOrStairs(true) must run
+    /// first because PlaceCharacterOrStairs(false) reads the player's position.
     /// </summary>
     public void RandomGen()
     {
-        Gen2(true);
-        Gen2(false);
+        PlaceCharacterOrStairs(true);
+        PlaceCharacterOrStairs(false);
         RandomEnemies();
         RandomEnvironment();
         BuildDecorations();
     }
 
-    void Gen2(bool character)
+    void PlaceCharacterOrStairs(bool character)
     {
         if (!character)
         {
             charPos = FindObjectOfType<Character>().transform.position;
         }
 
-        // The stairs land at least ddd tiles from the player. Each too-close sample lowers ddd by
-        // 0.005, and after 1000 such samples distance is no longer checked, so the loop still ends
-        // on a crowded map.
-        float ddd = 20;
-        Vector2 gg;
-        int ss = 0;
+        // The stairs land at least minDistance tiles from the player. Each too-close sample lowers
+        // minDistance by 0.005, and after 1000 such samples distance is no longer checked, so the
+        // loop still ends on a crowded map.
+        float minDistance = 20;
+        Vector2 cell;
+        int closeSamples = 0;
 
         do
         {
-            gg.x = Random.Range(0, floor.GetWidth());
-            gg.y = Random.Range(0, floor.GetHeight());
+            cell.x = Random.Range(0, floor.GetWidth());
+            cell.y = Random.Range(0, floor.GetHeight());
             // continue in a do-while jumps to the condition, which therefore rejects a sample
             // still too close to the player as well.
-            if (!character && Vector2.Distance(charPos, gg) < ddd && ss < 1000)
+            if (!character && Vector2.Distance(charPos, cell) < minDistance && closeSamples < 1000)
             {
-                ss++;
-                ddd -= 0.005f;
+                closeSamples++;
+                minDistance -= 0.005f;
                 continue;
             }
-        } while (floor.GetTile((int)gg.x, (int)gg.y) != c.TileTypes.floor || occupieds[(int)gg.x, (int)gg.y]
-            || (!character && Vector2.Distance(charPos, gg) < ddd && ss < 1000));
+        } while (floor.GetTile((int)cell.x, (int)cell.y) != c.TileTypes.floor || occupieds[(int)cell.x, (int)cell.y]
+            || (!character && Vector2.Distance(charPos, cell) < minDistance && closeSamples < 1000));
 
         if (character)
         {
-            CreatreCharacter(new Vector2((int) gg.x, (int) gg.y));
+            CreatreCharacter(new Vector2((int) cell.x, (int) cell.y));
         }
         else
         {
-            Instantiate(stairs, new Vector2((int)gg.x, (int)gg.y), Quaternion.identity);
+            Instantiate(stairs, new Vector2((int)cell.x, (int)cell.y), Quaternion.identity);
         }
-        occupieds[(int)gg.x, (int)gg.y] = true;
+        occupieds[(int)cell.x, (int)cell.y] = true;
     }
 
     void RandomEnvironment()
