@@ -421,12 +421,12 @@ public class Generation : MonoBehaviour
                     continue;
                 }
 
-                // About 3.5% of free floor tiles get a container. ff picks the tier: 82% tier 1,
-                // 14% tier 2, 4% tier 3.
+                // About 3.5% of free floor tiles get a container. tierRoll picks the tier: 82%
+                // tier 1, 14% tier 2, 4% tier 3.
                 if (!occupieds[x, y] && Random.value < 0.035f)
                 {
-                    float ff = Random.value;
-                    if (ff < 0.82f)
+                    float tierRoll = Random.value;
+                    if (tierRoll < 0.82f)
                     {
                         // The wall sides are tested in the order left, down, right, up. The first
                         // wall found decides the rotation in steps of 90 degrees, so a corner tile
@@ -458,7 +458,7 @@ public class Generation : MonoBehaviour
                             CreateContainer(destrObjects1, new Vector2(x, y), Quaternion.identity);
                         }
                     }
-                    else if (ff < 0.96f)
+                    else if (tierRoll < 0.96f)
                     {
                         if (destrObjectsOnWall_2.Length > 0 && floor.GetTile(x - 1, y) == c.TileTypes.wall) // Left
                         {
@@ -596,15 +596,15 @@ public class Generation : MonoBehaviour
                             g = Instantiate(monstersLevelLists[FileBasedPrefs.GetInt("curDeep", 1) - 1].mobsList[Random.Range(0, monstersLevelLists[FileBasedPrefs.GetInt("curDeep", 1) - 1].mobsList.Length)], new Vector3(x, y), Quaternion.identity);
                         }
 
-                        // kk adds a level bonus only when it comes out positive. Random.Range(-16,
-                        // 10) gives -16..9, so about a third of mobs get a bonus. On depth 1 it is
+                        // levelBonus counts only when it comes out positive. Random.Range(-16, 10)
+                        // gives -16..9, so about a third of mobs get a bonus. On depth 1 it is
                         // lowered further by 3 to 5.
-                        int kk = Random.Range(-16, 10);
+                        int levelBonus = Random.Range(-16, 10);
                         if (FileBasedPrefs.GetInt("curDeep", 1) == 1)
                         {
-                            kk -= Random.Range(3, 6);
+                            levelBonus -= Random.Range(3, 6);
                         }
-                        g.GetComponent<Creature>().lvl = Random.Range(1, GameManager.Instance.curDungLvl) + Random.Range(0, GameManager.Instance.curDungLvl / 2) + (kk > 0 ? kk : 0);
+                        g.GetComponent<Creature>().lvl = Random.Range(1, GameManager.Instance.curDungLvl) + Random.Range(0, GameManager.Instance.curDungLvl / 2) + (levelBonus > 0 ? levelBonus : 0);
                         g.GetComponent<Creature>().Init();
                         GameManager.Instance.AddMob(g.GetComponent<AIController>());
                         occupieds[x, y] = true;
@@ -629,8 +629,8 @@ public class Generation : MonoBehaviour
     {
         if (Altars.Length > 0)
         {
-            int o = Altars.Length == 1 ? 0 : Random.Range(0, Altars.Length);
-            Instantiate(Altars[o], room.Center, Quaternion.identity);
+            int altarIndex = Altars.Length == 1 ? 0 : Random.Range(0, Altars.Length);
+            Instantiate(Altars[altarIndex], room.Center, Quaternion.identity);
             // The 3x3 block around the altar is marked occupied so no container is placed next to
             // it. Because the room is at least 3 tiles wide, this block stays within the map.
             for (int x = (int)room.centerX - 1; x <= room.centerX + 1; ++x)
@@ -753,9 +753,8 @@ public class Generation : MonoBehaviour
     void BuildCreatures(Room room, bool character = false, bool stairsRoom = false)
     {
         GameObject g = null;
-        // x counts the mobs placed in this room, not a coordinate. It drives the 15% early bonus
-        // and the per-room cap below.
-        int x = 0;
+        // mobsPlaced drives the 15% early bonus and the per-room cap below.
+        int mobsPlaced = 0;
 
         for (int i = room.x1; i < room.x2; ++i)
         {
@@ -831,9 +830,9 @@ public class Generation : MonoBehaviour
                         }
                         
                     }
-                    else if (Random.value < 0.06f + Mathf.Clamp(0.005f * (FileBasedPrefs.GetInt("curDeep", 0) - 1), 0, 0.2f) + (x < 3 ? 0.15f : 0) + (GameManager.Instance.mobsGo.Count < 10 ? 0.015f : 0) && !character)
+                    else if (Random.value < 0.06f + Mathf.Clamp(0.005f * (FileBasedPrefs.GetInt("curDeep", 0) - 1), 0, 0.2f) + (mobsPlaced < 3 ? 0.15f : 0) + (GameManager.Instance.mobsGo.Count < 10 ? 0.015f : 0) && !character)
                     {
-                        if (x >= GM.maxMobsDefault / rooms.Count) { continue; }
+                        if (mobsPlaced >= GM.maxMobsDefault / rooms.Count) { continue; }
                         if (GameManager.Instance.mobsGo.Count > GM.maxMobsDefault + (FileBasedPrefs.GetInt("curDeep", 0) / 3)) { continue; }
 
                         if (GenerateOnAnyFloor != null && GenerateOnAnyFloor.mobsList != null && GenerateOnAnyFloor.mobsList.Length > 0 && Random.value < 0.05f)
@@ -849,35 +848,35 @@ public class Generation : MonoBehaviour
                             g = Instantiate(monstersLevelLists[FileBasedPrefs.GetInt("curDeep", 1) - 1].mobsList[Random.Range(0, monstersLevelLists[FileBasedPrefs.GetInt("curDeep", 1) - 1].mobsList.Length)], new Vector3(i, j), Quaternion.identity);
                         }
 
-                        int k = 0;
+                        int halfPlayerLevel = 0;
                         if (FindObjectOfType<Character>())
                         {
-                            k = FindObjectOfType<Character>().lvl / 2;
+                            halfPlayerLevel = FindObjectOfType<Character>().lvl / 2;
                         }
 
-                        // k is half the player's level when a player exists, so stronger players
-                        // raise the upper bound of the bonus.
-                        int kk = Random.Range(-16, 5 + k);
+                        // halfPlayerLevel stays 0 when no player exists; stronger players raise the
+                        // upper bound of the bonus.
+                        int levelBonus = Random.Range(-16, 5 + halfPlayerLevel);
                         if (stairsRoom)
                         {
-                            kk += Random.Range(5, 12);
+                            levelBonus += Random.Range(5, 12);
                         }
 
                         if (FileBasedPrefs.GetInt("curDeep", 1) <= 2)
                         {
-                            kk -= Random.Range(3, 8);
+                            levelBonus -= Random.Range(3, 8);
                         }
                         else if (FileBasedPrefs.GetInt("curDeep", 1) > 5)
                         {
-                            kk += Random.Range(3, 8);
+                            levelBonus += Random.Range(3, 8);
                         }
                         // curDungLvl is overwritten from the saved depth before the level formula
                         // reads it.
                         GameManager.Instance.curDungLvl = FileBasedPrefs.GetInt("curDeep", 1);
-                        // Level = depth/3 + rand[1, depth) + rand[0, depth/d) + positive kk, where
-                        // d is 2 below depth 3 and 1 otherwise. At depth 6 with kk <= 0 that is 2
-                        // + 1..5 + 0..5.
-                        g.GetComponent<Creature>().lvl = (GameManager.Instance.curDungLvl / 3) + Random.Range(1, GameManager.Instance.curDungLvl) + Random.Range(0, GameManager.Instance.curDungLvl / (FileBasedPrefs.GetInt("curDeep", 0) < 3 ? 2 : 1)) + (kk > 0 ? kk : 0);
+                        // Level = depth/3 + rand[1, depth) + rand[0, depth/d) + positive levelBonus,
+                        // where d is 2 below depth 3 and 1 otherwise. At depth 6 with levelBonus <= 0
+                        // that is 2 + 1..5 + 0..5.
+                        g.GetComponent<Creature>().lvl = (GameManager.Instance.curDungLvl / 3) + Random.Range(1, GameManager.Instance.curDungLvl) + Random.Range(0, GameManager.Instance.curDungLvl / (FileBasedPrefs.GetInt("curDeep", 0) < 3 ? 2 : 1)) + (levelBonus > 0 ? levelBonus : 0);
                         // Outside endless mode, first-depth mobs are kept to levels 1 to 10.
                         if (GameManager.Instance.curDungLvl <= 1 && FileBasedPrefs.GetInt("Endless", 0) != 1)
                         {
@@ -889,7 +888,7 @@ public class Generation : MonoBehaviour
                         // tier in BuildEnvironment.
                         room.price += g.GetComponent<Mob>().mobPrice;
                         occupieds[i, j] = true;
-                        x++;
+                        mobsPlaced++;
 
                         g = null;
                     }
