@@ -45,7 +45,7 @@ public class ItemEquip : Item
         get
         {
             // The price shown is a fifth of Price, truncated, e.g. 249 shows as 49.
-            return (LanguageManager.Instance.GetTextValue("ui_price") + ": " + (int)(Price / 5) + " " + (LanguageManager.Instance.GetTextValue("ui_coins")));
+            return (LanguageManager.Instance.GetTextValue("ui_price") + ": " + (Price / 5) + " " + (LanguageManager.Instance.GetTextValue("ui_coins")));
         }
     }
 

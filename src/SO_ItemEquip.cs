@@ -159,19 +159,19 @@ public class SO_ItemEquip : SO_Item
         {
             case Qualities.UNCOMMON2:
                 itemColor = rare1_color;
-                PriceNormal = (int)((float)PriceNormal * 1.8f);
+                PriceNormal = (int)(PriceNormal * 1.8f);
                 break;
             case Qualities.RARE3:
                 itemColor = rare2_color;
-                PriceNormal = (int)((float)PriceNormal * 2.6f);
+                PriceNormal = (int)(PriceNormal * 2.6f);
                 break;
             case Qualities.EPIC4:
                 itemColor = rare3_color;
-                PriceNormal = (int)((float)PriceNormal * 3.8f);
+                PriceNormal = (int)(PriceNormal * 3.8f);
                 break;
             case Qualities.LEGENDARY5:
                 itemColor = rare4_color;
-                PriceNormal = (int)((float)PriceNormal * 5.6f);
+                PriceNormal = (int)(PriceNormal * 5.6f);
                 break;
             default:
                 break;

@@ -63,22 +63,22 @@ public class SO_ItemHead : SO_ItemEquip
 		switch(quality)
 		{
 			case Qualities.UNCOMMON2:
-				Armor = (int)((float)Armor*1.25f);
+				Armor = (int)(Armor*1.25f);
 			
 				AddRandomEffect(1);
 				break;
 			case Qualities.RARE3:
-				Armor = (int)((float)Armor*1.4f);
+				Armor = (int)(Armor*1.4f);
 			
 				AddRandomEffect(2);
 				break;
 			case Qualities.EPIC4:
-				Armor = (int)((float)Armor*1.75f);
+				Armor = (int)(Armor*1.75f);
 
 				AddRandomEffect(3);
 				break;
 			case Qualities.LEGENDARY5:
-				Armor = (int)((float)Armor*2.25f);
+				Armor = (int)(Armor*2.25f);
 
 				AddRandomEffect(4);
 				break;
@@ -108,7 +108,7 @@ public class SO_ItemHead : SO_ItemEquip
 			{
                 if (I > 30)
                 {
-                    Armor = (int)System.Math.Round((Armor * (1 + (float)count / 5f)), 1);
+                    Armor = (int)System.Math.Round((Armor * (1 + count / 5f)), 1);
                     return;
                 }
 

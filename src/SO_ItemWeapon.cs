@@ -172,8 +172,8 @@ public class SO_ItemWeapon : SO_ItemEquip
 			{
                 if (I > 30)
                 {
-                    _damageMin = (float)System.Math.Round(_damageMin * (1 + (float)count / 10f), 1);
-                    _damageMax = (float)System.Math.Round(_damageMax * (1 + (float)count / 10f), 1);
+                    _damageMin = (float)System.Math.Round(_damageMin * (1 + count / 10f), 1);
+                    _damageMax = (float)System.Math.Round(_damageMax * (1 + count / 10f), 1);
 
                     return;
                 }
