@@ -93,8 +93,8 @@ public class SO_ItemEquip : SO_Item
 
 	/// <summary>
 	/// Bonus grows by 0.00045 per dungeon level, plus 0.005 on the boss arena, clamped to 0.077.
-	/// Location 8 or higher adds 0.015 after the clamp, for a top of 0.092. Tiers are tried from
-	/// highest to lowest, and each higher tier also needs its own extra roll.
+	/// Locations from waterDung (8) on add 0.015 after the clamp, for a top of 0.092. Tiers are
+	/// tried from highest to lowest, and each higher tier also needs its own extra roll.
 	/// </summary>
 	public static void RandomQuality(SO_ItemEquip item)
 	{
@@ -107,7 +107,7 @@ public class SO_ItemEquip : SO_Item
 		r_mod += GameManager.Instance.BossArena ? 0.005f : 0;
 		r_mod = Mathf.Clamp(r_mod, 0, 0.077f);
 					
-		if ((int)GameManager.Instance.location >= 8)
+		if (GameManager.Instance.location >= Locations.waterDung)
 			r_mod += 0.015f;
 					
 		float chance = Random.value + r_mod;
