@@ -390,7 +390,7 @@ public class ItemDrop : MonoBehaviour
                     {
                         if (item != null)
                         {
-                            bool __used = false;
+                            bool stacked = false;
                             if (SettingsManager.Instance.main_autoGetDrop.isOn)
                             {
                                 get = true;
@@ -404,9 +404,9 @@ public class ItemDrop : MonoBehaviour
                                 // and it is added as a new item only when no stack has room.
                                 if (effect == DropEffect.ITEM_USABLE && player.InventoryContainsItem(item))
                                 {
-                                    InventoryAddUsable(player, ref get, ref __used);
+                                    InventoryAddUsable(player, ref get, ref stacked);
                                 }
-                                if (!__used)
+                                if (!stacked)
                                 {
                                     player.AddItem(item, SFX_OnGet);
                                     get = true;
@@ -414,9 +414,9 @@ public class ItemDrop : MonoBehaviour
                             }else{
                                 if (effect == DropEffect.ITEM_USABLE && player.InventoryContainsItem(item))
                                 {
-                                    InventoryAddUsable(player, ref get, ref __used);
+                                    InventoryAddUsable(player, ref get, ref stacked);
                                 }
-                                if (!__used)
+                                if (!stacked)
                                 {
                                     GM.UO_GetItem(this);
                                 }
@@ -426,14 +426,14 @@ public class ItemDrop : MonoBehaviour
                     }
                     else if (effect == DropEffect.ITEM_USABLE && player.InventoryContainsItem(item))
                     {
-                        bool _used = false;
+                        bool stacked = false;
                         if ((item is SO_ItemUsable) && player.inventory.Count > 0) {
-                            InventoryAddUsable(player, ref get, ref _used);
+                            InventoryAddUsable(player, ref get, ref stacked);
                         }
 
                         // The drop stays on the floor, unfrozen apart from rotation so it can be
                         // pushed, and it returns before the deactivation below.
-                        if (!_used)
+                        if (!stacked)
                         {
                             rigid.constraints = RigidbodyConstraints2D.None;
                             rigid.constraints = RigidbodyConstraints2D.FreezeRotation;
