@@ -98,24 +98,24 @@ public class Spawner : MonoBehaviour
                 }
             }
 
-            GameObject Mob = Instantiate(mobs[Random.Range(0, mobs.Length)], transform.position + dist, Quaternion.identity);
+            GameObject mob = Instantiate(mobs[Random.Range(0, mobs.Length)], transform.position + dist, Quaternion.identity);
             // Spawned mobs get 70 percent of their prefab's maximum HP.
-            Mob.GetComponent<global::Mob>().HP_max *= 0.7f;
+            mob.GetComponent<Mob>().HP_max *= 0.7f;
 
-            mobsList.Add(Mob);
-            if (Mob.GetComponent<global::Mob>().bloodParticle || Mob.GetComponent<global::Mob>().bloodSlimeParticle)
+            mobsList.Add(mob);
+            if (mob.GetComponent<Mob>().bloodParticle || mob.GetComponent<Mob>().bloodSlimeParticle)
             {
-                Destroy(Instantiate(Mob.GetComponent<global::Mob>().bloodParticle ? Mob.GetComponent<global::Mob>().bloodParticle : Mob.GetComponent<global::Mob>().bloodSlimeParticle, transform.position, transform.rotation), 1);
+                Destroy(Instantiate(mob.GetComponent<Mob>().bloodParticle ? mob.GetComponent<Mob>().bloodParticle : mob.GetComponent<Mob>().bloodSlimeParticle, transform.position, transform.rotation), 1);
             }
 
             // Non-player mobs are handed to the GameManager; player-faction mobs are ticked here.
-            if (Mob.GetComponent<global::Mob>().faction != c.Factions.Player)
+            if (mob.GetComponent<Mob>().faction != c.Factions.Player)
             {
-                GameManager.Instance.AddMob(Mob.GetComponent<AIController>());
+                GameManager.Instance.AddMob(mob.GetComponent<AIController>());
             }
             else
             {
-                mobsFriendly.Add(Mob.GetComponent<AIController>());
+                mobsFriendly.Add(mob.GetComponent<AIController>());
             }
 
 			spawnedCount++;
@@ -140,12 +140,12 @@ public class Spawner : MonoBehaviour
     {
         if(killAllOnDestroy && mobsList.Count > 0)
         {
-            foreach (GameObject Mob in mobsList)
+            foreach (GameObject mob in mobsList)
             {
-                if (Mob && Mob.GetComponent<Creature>())
+                if (mob && mob.GetComponent<Creature>())
                 {
                     // Deals damage equal to current HP to kill the remaining spawned mobs.
-                    Mob.GetComponent<Creature>().SetDamage(Mob.GetComponent<Creature>().HP_cur, 1.0f, true, null, false, true);
+                    mob.GetComponent<Creature>().SetDamage(mob.GetComponent<Creature>().HP_cur, 1.0f, true, null, false, true);
                 }
             }
         }
