@@ -328,28 +328,28 @@ public class DungeonSaving : MonoBehaviour
             new DungItem(GM.playerChar.Shield.savingObjectPath, 1, GetEffects(GM.playerChar.Shield), (int)GM.playerChar.Shield.Quality) : null;
 
 
-        string json, json2, json3;
-        json = JsonHelper.ToJson(DO.ToArray());
-        json2 = JsonHelper.ToJson(inv.ToArray());
-        json3 = JsonHelper.ToJson(DO_mob.ToArray());
+        string objectsJson, inventoryJson, mobsJson;
+        objectsJson = JsonHelper.ToJson(DO.ToArray());
+        inventoryJson = JsonHelper.ToJson(inv.ToArray());
+        mobsJson = JsonHelper.ToJson(DO_mob.ToArray());
 
-        var jsonFF = JsonUtility.ToJson(dung);
+        var dungJson = JsonUtility.ToJson(dung);
         string saveFile = Path.Combine(Application.persistentDataPath + "/data/", "_data1.json");
 
         if (!Directory.Exists(Application.persistentDataPath + "/data/"))
         {
             Directory.CreateDirectory(Application.persistentDataPath + "/data/");
         }
-        File.WriteAllBytes(saveFile, Encoding.UTF8.GetBytes(json));
+        File.WriteAllBytes(saveFile, Encoding.UTF8.GetBytes(objectsJson));
 
         saveFile = Path.Combine(Application.persistentDataPath + "/data/", "_data2.json");
-        File.WriteAllBytes(saveFile, Encoding.UTF8.GetBytes(json3));
+        File.WriteAllBytes(saveFile, Encoding.UTF8.GetBytes(mobsJson));
 
         saveFile = Path.Combine(Application.persistentDataPath + "/data/", "_data3.json");
-        File.WriteAllBytes(saveFile, Encoding.UTF8.GetBytes(json2));
+        File.WriteAllBytes(saveFile, Encoding.UTF8.GetBytes(inventoryJson));
 
         saveFile = Path.Combine(Application.persistentDataPath + "/data/", "_data0.json");
-        File.WriteAllBytes(saveFile, Encoding.UTF8.GetBytes(jsonFF));
+        File.WriteAllBytes(saveFile, Encoding.UTF8.GetBytes(dungJson));
         Debug.Log("Path: " + saveFile);
     }
 
