@@ -295,7 +295,7 @@ public class DungeonSaving : MonoBehaviour
                 DO.Add(new DungObject(so.transform, new DungItem(so.GetComponent<ItemDrop>().item.savingObjectPath,
                     so.GetComponent<ItemDrop>().item is SO_ItemUsable ? ((SO_ItemUsable)so.GetComponent<ItemDrop>().item).count : 1,
                     GetEffects(so.GetComponent<ItemDrop>().item),
-                    (int)(so.GetComponent<ItemDrop>().item is SO_ItemEquip ? ((SO_ItemEquip)so.GetComponent<ItemDrop>().item).Quality : Qualities.COMMON1)), true)); ;
+                    (int)(so.GetComponent<ItemDrop>().item is SO_ItemEquip ? ((SO_ItemEquip)so.GetComponent<ItemDrop>().item).Quality : Qualities.COMMON1)), true));
             }
             else
             {
