@@ -112,36 +112,36 @@ public class DungeonSaving : MonoBehaviour
         GM.playerChar.xp_cur = dung.xp_cur;
         GM.playerChar.inv_mod = dung.inv_mod;
         // A slot saved as empty has no path and is left unequipped. Each item is copied from its
-        // resource, so effects added by GetEffects do not touch the shared asset.
+        // resource, so effects added by ApplyEffects do not touch the shared asset.
         if (!string.IsNullOrEmpty(dung.head.path))
         {
             SO_ItemHead newHead = SO_ItemHead.Copy(Resources.Load<SO_ItemHead>(dung.head.path), null);
-            GetEffects(newHead, dung.head);
+            ApplyEffects(newHead, dung.head);
             GM.Inventory.EquipItem(newHead);
         }
         if (!string.IsNullOrEmpty(dung.body.path))
         {
             SO_ItemBody newBody = SO_ItemBody.Copy(Resources.Load<SO_ItemBody>(dung.body.path), null);
-            GetEffects(newBody, dung.body);
+            ApplyEffects(newBody, dung.body);
             GM.Inventory.EquipItem(newBody);
         }
         if (!string.IsNullOrEmpty(dung.weapon.path))
         {
             SO_ItemWeapon newWeapon = SO_ItemWeapon.Copy(Resources.Load<SO_ItemWeapon>(dung.weapon.path), null);
-            GetEffects(newWeapon, dung.weapon);
+            ApplyEffects(newWeapon, dung.weapon);
             GM.Inventory.EquipItem(newWeapon);
         }
         if (!string.IsNullOrEmpty(dung.shieldWeapon.path))
         {
             SO_ItemWeapon newWeapon = SO_ItemWeapon.Copy(Resources.Load<SO_ItemWeapon>(dung.shieldWeapon.path), null);
-            GetEffects(newWeapon, dung.shieldWeapon);
+            ApplyEffects(newWeapon, dung.shieldWeapon);
             GM.Inventory.EquipItem(newWeapon);
         }
         // A berserker never gets the saved shield back.
         if (!string.IsNullOrEmpty(dung.shield.path) && GM.playerChar.charClass != CharacterClasses.BERSERKER)
         {
             SO_ItemShield newShield = SO_ItemShield.Copy(Resources.Load<SO_ItemShield>(dung.shield.path), null);
-            GetEffects(newShield, dung.shield);
+            ApplyEffects(newShield, dung.shield);
             GM.Inventory.EquipItem(newShield);
         }
 
@@ -159,7 +159,7 @@ public class DungeonSaving : MonoBehaviour
 
                 if (item.GetComponent<ItemDrop>().item is SO_ItemEquip)
                 {
-                    GetEffects((SO_ItemEquip)item.GetComponent<ItemDrop>().item, obj.dropItem);
+                    ApplyEffects((SO_ItemEquip)item.GetComponent<ItemDrop>().item, obj.dropItem);
                 }
                 else if (item.GetComponent<ItemDrop>().item is SO_ItemUsable)
                 {
@@ -213,7 +213,7 @@ public class DungeonSaving : MonoBehaviour
 
                     if (item is SO_ItemEquip)
                     {
-                        GetEffects((SO_ItemEquip)item, d_item);
+                        ApplyEffects((SO_ItemEquip)item, d_item);
                     }
 
                     GM.playerChar.AddItem(item);
@@ -394,7 +394,7 @@ public class DungeonSaving : MonoBehaviour
     /// Applies saved quality and effects to a freshly copied item. Random quality is turned off
     /// first so the saved quality is kept. Effects are added to any the item already has.
     /// </summary>
-    public void GetEffects(SO_ItemEquip item, DungItem d_item)
+    public void ApplyEffects(SO_ItemEquip item, DungItem d_item)
     {
         item.useRandomQuality = false;
         item.ChangeQuality((Qualities)d_item.quality);
