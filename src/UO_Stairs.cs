@@ -146,8 +146,8 @@ public class UO_Stairs : IUO
                 }
                 else
                 {
-                    // Past floor 5 of the ruins, Endless becomes 1. The shown code never clears
-                    // it, so later stairs in every area skip bosses.
+                    // Past floor 5 of the ruins, Endless becomes 1 and stays so until the world
+                    // map is next opened, so the ruins go on floor after floor.
                     FileBasedPrefs.SetInt("curDeep", GM.curDungLvl + 1);
                     FileBasedPrefs.SetInt("clearFloors", 0);
                     if (FileBasedPrefs.GetInt("altarOfLight") == 0)
