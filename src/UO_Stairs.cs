@@ -24,8 +24,7 @@ public class UO_Stairs : IUO
         // The achievement needs Steam running and no Container left in the scene.
         if (SteamManager.Initialized)
         {
-            Container[] cons = FindObjectsOfType<Container>();
-            if (cons.Length == 0)
+            if (FindObjectsOfType<Container>().Length == 0)
                 SteamStatsAndAchievements.UnlockAchievement("CgkIzsr18IICEAIQEw");
         }
         // clearsList counts floors cleared in a row. Leaving with mobs alive, and thisIsClear not
