@@ -17,7 +17,7 @@ public class KeyContainer : MonoBehaviour {
     private int index;
     private KeyBinding_UI KB;
     private PlayerAction action;
-    private IEnumerator temp;
+    private IEnumerator bindingWait;
 
     public void OnEnable() {
         // Refreshes the labels on re-enable, but only after SetKey has supplied an action.
@@ -75,11 +75,11 @@ public class KeyContainer : MonoBehaviour {
         }
         this.index = index;
         // Stops any earlier wait so that only one coroutine rebuilds the menu.
-        if (temp != null) {
-            StopCoroutine(temp);
+        if (bindingWait != null) {
+            StopCoroutine(bindingWait);
         }
-        temp = SetNewKeyCoroutine();
-        StartCoroutine(temp);
+        bindingWait = SetNewKeyCoroutine();
+        StartCoroutine(bindingWait);
     }
 
     IEnumerator SetNewKeyCoroutine() {
