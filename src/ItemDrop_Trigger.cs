@@ -6,28 +6,28 @@ using UnityEngine;
 /// </summary>
 public class ItemDrop_Trigger : MonoBehaviour
 {
-    ItemDrop ID;
+    ItemDrop itemDrop;
 
     void OnEnable()
     {
-        ID = transform.GetComponentInParent<ItemDrop>();
+        itemDrop = transform.GetComponentInParent<ItemDrop>();
     }
 
 
     void OnTriggerExit2D(Collider2D collision)
     {
-        if (ID == null) {
-            ID = transform.GetComponentInParent<ItemDrop>();
+        if (itemDrop == null) {
+            itemDrop = transform.GetComponentInParent<ItemDrop>();
         }
 
-        ID.OnTriggerExit2D_Function(collision);
+        itemDrop.OnTriggerExit2D_Function(collision);
     }
     void OnTriggerEnter2D(Collider2D collision)
     {
-        if (ID == null) {
-            ID = transform.GetComponentInParent<ItemDrop>();
+        if (itemDrop == null) {
+            itemDrop = transform.GetComponentInParent<ItemDrop>();
         }
 
-        ID.OnTriggerEnter2D_Function(collision);
+        itemDrop.OnTriggerEnter2D_Function(collision);
     }
 }
