@@ -101,20 +101,20 @@ public class SO_ItemBody : SO_ItemEquip
 		for (int i = 0; i < count; i++)
 		{
             ItemEffectArmor effect;
-            int I = 0;
+            int draws = 0;
             if (allEffects == null || allEffects.Count == 0)
-                I = 31;
+                draws = 31;
 
 			do
 			{
-                if (I > 30)
+                if (draws > 30)
                 {
                     Armor = (int)System.Math.Round((Armor * (1 + count / 5f)), 1);
                     return;
                 }
 
 				effect = allEffects[Random.Range(0, allEffects.Count)];
-				I++;
+				draws++;
 			}
 			while(effects.Contains(effect));
 

@@ -130,13 +130,13 @@ public class SO_ItemShield : SO_ItemEquip
 		for (int i = 0; i < count; i++)
 		{
             ItemEffectArmor effect;
-            int I = 0;
+            int draws = 0;
             if (allEffects == null || allEffects.Count == 0)
-                I = 31;
+                draws = 31;
 
 			do
 			{
-                if (I > 30)
+                if (draws > 30)
                 {
                     Armor = (int)System.Math.Round((Armor * (1 + count / 10f)), 1);
                     DamageDefence = (float)System.Math.Round((DamageDefence * (1 + count / 10f)), 1);
@@ -145,7 +145,7 @@ public class SO_ItemShield : SO_ItemEquip
                 }
 
 				effect = allEffects[Random.Range(0, allEffects.Count)];
-                I++;
+                draws++;
 			}
 			while(effects.Contains(effect));
 

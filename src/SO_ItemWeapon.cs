@@ -164,13 +164,13 @@ public class SO_ItemWeapon : SO_ItemEquip
 		for (int i = 0; i < count; i++)
 		{
 			ItemEffectWeapon effect;
-            int I = 0;
+            int draws = 0;
             if (allPossibleEffects == null || allPossibleEffects.Count == 0)
-                I = 31;
+                draws = 31;
 
 			do
 			{
-                if (I > 30)
+                if (draws > 30)
                 {
                     _damageMin = (float)System.Math.Round(_damageMin * (1 + count / 10f), 1);
                     _damageMax = (float)System.Math.Round(_damageMax * (1 + count / 10f), 1);
@@ -179,7 +179,7 @@ public class SO_ItemWeapon : SO_ItemEquip
                 }
 
 				effect = allPossibleEffects[Random.Range(0, allPossibleEffects.Count)];
-				I++;
+				draws++;
 			}
 			while(effects.Contains(effect));
 
