@@ -176,13 +176,13 @@ public class Container : MonoBehaviour {
 				// curPrice; the loop ends once neither coins nor items are left.
 				if (itemsList.Count > 0) {
 					int t = 0;
-					int ch = 0;
+					int draws = 0;
 
 					do {
 						// After more than 30 draws without a generable item, price rises by 50 (more
 						// coin rolls), or curPrice when there are no coins, and the loop falls
-						// through with ch 31, skipping creation.
-						if (itemsList.Count == 0 || ch > 30) {
+						// through with draws 31, skipping creation.
+						if (itemsList.Count == 0 || draws > 30) {
 							if (coinsDrop.Count > 0)
 								price += 50;
 							else
@@ -191,12 +191,12 @@ public class Container : MonoBehaviour {
 						}
 
 						t = itemsList.Count == 1 ? 0 : Random.Range(0, itemsList.Count);
-						ch++;
+						draws++;
 					}
 					while (itemsList[t] && !itemsList[t].CanGenerateItem());
 
 					try {
-						if (ch <= 30) {
+						if (draws <= 30) {
 							GameObject created = itemsList[t].CreateDrop();
 							// Each generated item is taken out of the list so it cannot roll
 							// again.
