@@ -27,9 +27,9 @@ public class PoisonTrigger : MonoBehaviour
         // in the blood list.
         if (defaultPoison)
         {
-            float v_r = Random.Range(0f, 0.5f);
-            float c_r = Random.Range(0f, 0.2f);
-            GetComponent<SpriteRenderer>().color = new Color(c_r, 1f - v_r, c_r, Random.Range(0.75f, 1));
+            float greenLoss = Random.Range(0f, 0.5f);
+            float redBlue = Random.Range(0f, 0.2f);
+            GetComponent<SpriteRenderer>().color = new Color(redBlue, 1f - greenLoss, redBlue, Random.Range(0.75f, 1));
             GetComponent<CircleCollider2D>().enabled = true;
             GameManager.Instance.UpdateBloodList();
             GameManager.Instance.bloodsGo.Add(gameObject);
