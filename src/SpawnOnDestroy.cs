@@ -17,8 +17,8 @@ public class SpawnOnDestroy : MonoBehaviour
     {
         objects = new List<GameObject>();
         // The int Random.Range excludes the maximum, so min 2 and max 4 yields 2 or 3.
-        int itens = Mathf.RoundToInt(Random.Range(minMobsCount, maxMobsCount));
-        while (itens > 0)
+        int mobsLeft = Mathf.RoundToInt(Random.Range(minMobsCount, maxMobsCount));
+        while (mobsLeft > 0)
         {
             int times = 0;
             Vector3 dist = Vector3.zero;
@@ -44,7 +44,7 @@ public class SpawnOnDestroy : MonoBehaviour
             // the loop never ends.
             if(go.GetComponent<Mob>())
             {
-                itens--;
+                mobsLeft--;
             }
             go.SetActive(false);
             objects.Add(go);
