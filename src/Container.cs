@@ -78,9 +78,7 @@ public class Container : MonoBehaviour {
 				GM.SFX.PlaySFX(DestroySound, transform.position);
 
 			if (explRange > 0) {
-				Collider2D[] c = Physics2D.OverlapCircleAll(transform.position, explRange);
-
-				foreach (Collider2D col in c) {
+				foreach (Collider2D col in Physics2D.OverlapCircleAll(transform.position, explRange)) {
 					if (col.GetComponent<Creature>()) {
 						col.GetComponent<Creature>().AddPoison(AttackDebuff);
 					}				

@@ -961,8 +961,7 @@ public class Generation : MonoBehaviour
         }
         else
         {
-            int ind = FileBasedPrefs.GetInt("curChar", 0);
-            Instantiate(characters[ind], position, Quaternion.identity).GetComponent<Creature>().Init();
+            Instantiate(characters[FileBasedPrefs.GetInt("curChar", 0)], position, Quaternion.identity).GetComponent<Creature>().Init();
         }
     }
 

@@ -134,8 +134,7 @@ public class GenerationManager : MonoBehaviour
                 // Fixed-layout rooms: tiles and mobs already in the scene take the stored "loc"
                 // value.
                 string loc = FileBasedPrefs.GetString("loc", string.Empty);
-                RandomTile[] tls = FindObjectsOfType<RandomTile>();
-                foreach (RandomTile t in tls)
+                foreach (RandomTile t in FindObjectsOfType<RandomTile>())
                 {
                     t.next = loc;
                     t.Init();
