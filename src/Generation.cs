@@ -186,8 +186,8 @@ public class Generation : MonoBehaviour
 
     /// <summary>
     /// Builds an L-shaped corridor: first along x at the left room's centre row, then along y at
-    /// the right room's centre column. Only tiles whose type value is 0 are turned to floor, so
-    /// room floors and earlier corridors are left as they are.
+    /// the right room's centre column. Only empty tiles are turned to floor, so room floors and
+    /// earlier corridors are left as they are.
     /// </summary>
     protected void CreateCorridor(Room left, Room right)
     {
@@ -198,7 +198,7 @@ public class Generation : MonoBehaviour
             // The step direction comes from the centre difference clamped to -1..1. Because
             // centres are whole numbers, x always reaches the target exactly and the loop ends.
             x += (int)Mathf.Clamp(right.centerX - left.centerX, -1, 1);
-            if ((int)floor.GetTile(x, y) == 0)
+            if (floor.GetTile(x, y) == c.TileTypes.empty)
             {
                 floor.SetTile(x, y, c.TileTypes.floor);
             }
@@ -206,7 +206,7 @@ public class Generation : MonoBehaviour
         while (y != (int)right.centerY)
         {
             y += (int)Mathf.Clamp(right.centerY - left.centerY, -1, 1);
-            if ((int)floor.GetTile(x, y) == 0)
+            if (floor.GetTile(x, y) == c.TileTypes.empty)
             {
                 floor.SetTile(x, y, c.TileTypes.floor);
             }
@@ -284,24 +284,18 @@ public class Generation : MonoBehaviour
 
     public void GenerateCorridors()
     {
-        Room maxRoom;
-        Room minRoom;
-
         // For each room with no neighbour yet, a corridor goes to the first other room that also
         // has none. The links form a chain in list order.
         foreach (Room r in rooms)
         {
             if (r.neighbour == null)
             {
-                maxRoom = r;
                 foreach (Room r2 in rooms)
                 {
                     if (r2 != r)
                         if (r2.neighbour == null)
                         {
-                            minRoom = r2;
-
-                            CreateCorridor(maxRoom, minRoom);
+                            CreateCorridor(r, r2);
 
                             break;
                         }
@@ -312,17 +306,17 @@ public class Generation : MonoBehaviour
 
     public void BuildOtherForRooms()
     {
-        float sss = 0;
-        int bigRoomIndex = 0;
+        float farthest = 0;
+        int stairsRoomIndex = 0;
 
         // The room whose centre is farthest from room 0 is chosen for the stairs, and room 0 gets
         // the player. With a single room both indices are 0.
         for (int i = 0; i < rooms.Count; i++)
         {
-            if (Vector2.Distance(rooms[0].Center, rooms[i].Center) > sss)
+            if (Vector2.Distance(rooms[0].Center, rooms[i].Center) > farthest)
             {
-                bigRoomIndex = i;
-                sss = Vector2.Distance(rooms[0].Center, rooms[i].Center);
+                stairsRoomIndex = i;
+                farthest = Vector2.Distance(rooms[0].Center, rooms[i].Center);
             }
         }
 
@@ -330,7 +324,7 @@ public class Generation : MonoBehaviour
         {
             // Creatures are placed before the altar and the containers, so the player and stairs
             // tiles are already occupied when those steps check the grid.
-            BuildCreatures(rooms[i], i == 0, i == bigRoomIndex);
+            BuildCreatures(rooms[i], i == 0, i == stairsRoomIndex);
         }
 
         // Build altar
@@ -341,7 +335,7 @@ public class Generation : MonoBehaviour
             {
                 // The largest room that holds neither the player nor the stairs, and whose centre
                 // tile is still free, gets the altar. max stays -1 when no room qualifies.
-                if (rooms[i2].S > maxS && i2 != 0 && i2 != bigRoomIndex && !occupieds[(int)rooms[i2].centerX, (int)rooms[i2].centerY])
+                if (rooms[i2].S > maxS && i2 != 0 && i2 != stairsRoomIndex && !occupieds[(int)rooms[i2].centerX, (int)rooms[i2].centerY])
                 {
                     maxS = rooms[i2].S;
                     max = i2;
@@ -364,56 +358,56 @@ public class Generation : MonoBehaviour
 
     /// <summary>
     /// This path ignores the room list: it places the player, then the stairs, then enemies, then
-    /// containers, then decorations on any floor tiles. Gen2(true) must run first because
-    /// Gen2(false) reads the player's position.
+    /// containers, then decorations on any floor tiles. PlaceCharacterOrStairs(true) must run
+    /// first because PlaceCharacterOrStairs(false) reads the player's position.
     /// </summary>
     public void RandomGen()
     {
-        Gen2(true);
-        Gen2(false);
+        PlaceCharacterOrStairs(true);
+        PlaceCharacterOrStairs(false);
         RandomEnemies();
         RandomEnvironment();
         BuildDecorations();
     }
 
-    void Gen2(bool character)
+    void PlaceCharacterOrStairs(bool character)
     {
         if (!character)
         {
             charPos = FindObjectOfType<Character>().transform.position;
         }
 
-        // The stairs land at least ddd tiles from the player. Each too-close sample lowers ddd by
-        // 0.005, and after 1000 such samples distance is no longer checked, so the loop still ends
-        // on a crowded map.
-        float ddd = 20;
-        Vector2 gg;
-        int ss = 0;
+        // The stairs land at least minDistance tiles from the player. Each too-close sample lowers
+        // minDistance by 0.005, and after 1000 such samples distance is no longer checked, so the
+        // loop still ends on a crowded map.
+        float minDistance = 20;
+        Vector2 cell;
+        int closeSamples = 0;
 
         do
         {
-            gg.x = Random.Range(0, floor.GetWidth());
-            gg.y = Random.Range(0, floor.GetHeight());
+            cell.x = Random.Range(0, floor.GetWidth());
+            cell.y = Random.Range(0, floor.GetHeight());
             // continue in a do-while jumps to the condition, which therefore rejects a sample
             // still too close to the player as well.
-            if (!character && Vector2.Distance(charPos, gg) < ddd && ss < 1000)
+            if (!character && Vector2.Distance(charPos, cell) < minDistance && closeSamples < 1000)
             {
-                ss++;
-                ddd -= 0.005f;
+                closeSamples++;
+                minDistance -= 0.005f;
                 continue;
             }
-        } while (floor.GetTile((int)gg.x, (int)gg.y) != c.TileTypes.floor || occupieds[(int)gg.x, (int)gg.y]
-            || (!character && Vector2.Distance(charPos, gg) < ddd && ss < 1000));
+        } while (floor.GetTile((int)cell.x, (int)cell.y) != c.TileTypes.floor || occupieds[(int)cell.x, (int)cell.y]
+            || (!character && Vector2.Distance(charPos, cell) < minDistance && closeSamples < 1000));
 
         if (character)
         {
-            CreatreCharacter(new Vector2((int) gg.x, (int) gg.y));
+            CreatreCharacter(new Vector2((int) cell.x, (int) cell.y));
         }
         else
         {
-            Instantiate(stairs, new Vector2((int)gg.x, (int)gg.y), Quaternion.identity);
+            Instantiate(stairs, new Vector2((int)cell.x, (int)cell.y), Quaternion.identity);
         }
-        occupieds[(int)gg.x, (int)gg.y] = true;
+        occupieds[(int)cell.x, (int)cell.y] = true;
     }
 
     void RandomEnvironment()
@@ -427,12 +421,12 @@ public class Generation : MonoBehaviour
                     continue;
                 }
 
-                // About 3.5% of free floor tiles get a container. ff picks the tier: 82% tier 1,
-                // 14% tier 2, 4% tier 3.
+                // About 3.5% of free floor tiles get a container. tierRoll picks the tier: 82%
+                // tier 1, 14% tier 2, 4% tier 3.
                 if (!occupieds[x, y] && Random.value < 0.035f)
                 {
-                    float ff = Random.value;
-                    if (ff < 0.82f)
+                    float tierRoll = Random.value;
+                    if (tierRoll < 0.82f)
                     {
                         // The wall sides are tested in the order left, down, right, up. The first
                         // wall found decides the rotation in steps of 90 degrees, so a corner tile
@@ -464,7 +458,7 @@ public class Generation : MonoBehaviour
                             CreateContainer(destrObjects1, new Vector2(x, y), Quaternion.identity);
                         }
                     }
-                    else if (ff < 0.96f)
+                    else if (tierRoll < 0.96f)
                     {
                         if (destrObjectsOnWall_2.Length > 0 && floor.GetTile(x - 1, y) == c.TileTypes.wall) // Left
                         {
@@ -602,15 +596,15 @@ public class Generation : MonoBehaviour
                             g = Instantiate(monstersLevelLists[FileBasedPrefs.GetInt("curDeep", 1) - 1].mobsList[Random.Range(0, monstersLevelLists[FileBasedPrefs.GetInt("curDeep", 1) - 1].mobsList.Length)], new Vector3(x, y), Quaternion.identity);
                         }
 
-                        // kk adds a level bonus only when it comes out positive. Random.Range(-16,
-                        // 10) gives -16..9, so about a third of mobs get a bonus. On depth 1 it is
+                        // levelBonus counts only when it comes out positive. Random.Range(-16, 10)
+                        // gives -16..9, so about a third of mobs get a bonus. On depth 1 it is
                         // lowered further by 3 to 5.
-                        int kk = Random.Range(-16, 10);
+                        int levelBonus = Random.Range(-16, 10);
                         if (FileBasedPrefs.GetInt("curDeep", 1) == 1)
                         {
-                            kk -= Random.Range(3, 6);
+                            levelBonus -= Random.Range(3, 6);
                         }
-                        g.GetComponent<Creature>().lvl = Random.Range(1, GameManager.Instance.curDungLvl) + Random.Range(0, GameManager.Instance.curDungLvl / 2) + (kk > 0 ? kk : 0);
+                        g.GetComponent<Creature>().lvl = Random.Range(1, GameManager.Instance.curDungLvl) + Random.Range(0, GameManager.Instance.curDungLvl / 2) + (levelBonus > 0 ? levelBonus : 0);
                         g.GetComponent<Creature>().Init();
                         GameManager.Instance.AddMob(g.GetComponent<AIController>());
                         occupieds[x, y] = true;
@@ -635,8 +629,8 @@ public class Generation : MonoBehaviour
     {
         if (Altars.Length > 0)
         {
-            int o = Altars.Length == 1 ? 0 : Random.Range(0, Altars.Length);
-            Instantiate(Altars[o], room.Center, Quaternion.identity);
+            int altarIndex = Altars.Length == 1 ? 0 : Random.Range(0, Altars.Length);
+            Instantiate(Altars[altarIndex], room.Center, Quaternion.identity);
             // The 3x3 block around the altar is marked occupied so no container is placed next to
             // it. Because the room is at least 3 tiles wide, this block stays within the map.
             for (int x = (int)room.centerX - 1; x <= room.centerX + 1; ++x)
@@ -759,9 +753,8 @@ public class Generation : MonoBehaviour
     void BuildCreatures(Room room, bool character = false, bool stairsRoom = false)
     {
         GameObject g = null;
-        // x counts the mobs placed in this room, not a coordinate. It drives the 15% early bonus
-        // and the per-room cap below.
-        int x = 0;
+        // mobsPlaced drives the 15% early bonus and the per-room cap below.
+        int mobsPlaced = 0;
 
         for (int i = room.x1; i < room.x2; ++i)
         {
@@ -837,9 +830,9 @@ public class Generation : MonoBehaviour
                         }
                         
                     }
-                    else if (Random.value < 0.06f + Mathf.Clamp(0.005f * (FileBasedPrefs.GetInt("curDeep", 0) - 1), 0, 0.2f) + (x < 3 ? 0.15f : 0) + (GameManager.Instance.mobsGo.Count < 10 ? 0.015f : 0) && !character)
+                    else if (Random.value < 0.06f + Mathf.Clamp(0.005f * (FileBasedPrefs.GetInt("curDeep", 0) - 1), 0, 0.2f) + (mobsPlaced < 3 ? 0.15f : 0) + (GameManager.Instance.mobsGo.Count < 10 ? 0.015f : 0) && !character)
                     {
-                        if (x >= GM.maxMobsDefault / rooms.Count) { continue; }
+                        if (mobsPlaced >= GM.maxMobsDefault / rooms.Count) { continue; }
                         if (GameManager.Instance.mobsGo.Count > GM.maxMobsDefault + (FileBasedPrefs.GetInt("curDeep", 0) / 3)) { continue; }
 
                         if (GenerateOnAnyFloor != null && GenerateOnAnyFloor.mobsList != null && GenerateOnAnyFloor.mobsList.Length > 0 && Random.value < 0.05f)
@@ -855,35 +848,35 @@ public class Generation : MonoBehaviour
                             g = Instantiate(monstersLevelLists[FileBasedPrefs.GetInt("curDeep", 1) - 1].mobsList[Random.Range(0, monstersLevelLists[FileBasedPrefs.GetInt("curDeep", 1) - 1].mobsList.Length)], new Vector3(i, j), Quaternion.identity);
                         }
 
-                        int k = 0;
+                        int halfPlayerLevel = 0;
                         if (FindObjectOfType<Character>())
                         {
-                            k = FindObjectOfType<Character>().lvl / 2;
+                            halfPlayerLevel = FindObjectOfType<Character>().lvl / 2;
                         }
 
-                        // k is half the player's level when a player exists, so stronger players
-                        // raise the upper bound of the bonus.
-                        int kk = Random.Range(-16, 5 + k);
+                        // halfPlayerLevel stays 0 when no player exists; stronger players raise the
+                        // upper bound of the bonus.
+                        int levelBonus = Random.Range(-16, 5 + halfPlayerLevel);
                         if (stairsRoom)
                         {
-                            kk += Random.Range(5, 12);
+                            levelBonus += Random.Range(5, 12);
                         }
 
                         if (FileBasedPrefs.GetInt("curDeep", 1) <= 2)
                         {
-                            kk -= Random.Range(3, 8);
+                            levelBonus -= Random.Range(3, 8);
                         }
                         else if (FileBasedPrefs.GetInt("curDeep", 1) > 5)
                         {
-                            kk += Random.Range(3, 8);
+                            levelBonus += Random.Range(3, 8);
                         }
                         // curDungLvl is overwritten from the saved depth before the level formula
                         // reads it.
                         GameManager.Instance.curDungLvl = FileBasedPrefs.GetInt("curDeep", 1);
-                        // Level = depth/3 + rand[1, depth) + rand[0, depth/d) + positive kk, where
-                        // d is 2 below depth 3 and 1 otherwise. At depth 6 with kk <= 0 that is 2
-                        // + 1..5 + 0..5.
-                        g.GetComponent<Creature>().lvl = (GameManager.Instance.curDungLvl / 3) + Random.Range(1, GameManager.Instance.curDungLvl) + Random.Range(0, GameManager.Instance.curDungLvl / (FileBasedPrefs.GetInt("curDeep", 0) < 3 ? 2 : 1)) + (kk > 0 ? kk : 0);
+                        // Level = depth/3 + rand[1, depth) + rand[0, depth/d) + positive levelBonus,
+                        // where d is 2 below depth 3 and 1 otherwise. At depth 6 with levelBonus <= 0
+                        // that is 2 + 1..5 + 0..5.
+                        g.GetComponent<Creature>().lvl = (GameManager.Instance.curDungLvl / 3) + Random.Range(1, GameManager.Instance.curDungLvl) + Random.Range(0, GameManager.Instance.curDungLvl / (FileBasedPrefs.GetInt("curDeep", 0) < 3 ? 2 : 1)) + (levelBonus > 0 ? levelBonus : 0);
                         // Outside endless mode, first-depth mobs are kept to levels 1 to 10.
                         if (GameManager.Instance.curDungLvl <= 1 && FileBasedPrefs.GetInt("Endless", 0) != 1)
                         {
@@ -895,7 +888,7 @@ public class Generation : MonoBehaviour
                         // tier in BuildEnvironment.
                         room.price += g.GetComponent<Mob>().mobPrice;
                         occupieds[i, j] = true;
-                        x++;
+                        mobsPlaced++;
 
                         g = null;
                     }
@@ -968,8 +961,7 @@ public class Generation : MonoBehaviour
         }
         else
         {
-            int ind = FileBasedPrefs.GetInt("curChar", 0);
-            Instantiate(characters[ind], position, Quaternion.identity).GetComponent<Creature>().Init();
+            Instantiate(characters[FileBasedPrefs.GetInt("curChar", 0)], position, Quaternion.identity).GetComponent<Creature>().Init();
         }
     }
 
@@ -1047,9 +1039,9 @@ public class Generation : MonoBehaviour
                 {
                     for (int y = 0; y < sizeY; ++y)
                     {
-                        // Editor view only: black for type value 0, blue for walls, grey for
+                        // Editor view only: black for empty tiles, blue for walls, grey for
                         // everything else.
-                        Gizmos.color = ((int)floor.GetTile(x, y) == 0) ? Color.black : ((floor.GetTile(x, y) == c.TileTypes.wall) ? Color.blue : Color.grey);
+                        Gizmos.color = (floor.GetTile(x, y) == c.TileTypes.empty) ? Color.black : ((floor.GetTile(x, y) == c.TileTypes.wall) ? Color.blue : Color.grey);
                         Gizmos.DrawCube(new Vector2(x, y), Vector3.one);
                     }
                 }

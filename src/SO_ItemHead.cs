@@ -63,22 +63,22 @@ public class SO_ItemHead : SO_ItemEquip
 		switch(quality)
 		{
 			case Qualities.UNCOMMON2:
-				Armor = (int)((float)Armor*1.25f);
+				Armor = (int)(Armor*1.25f);
 			
 				AddRandomEffect(1);
 				break;
 			case Qualities.RARE3:
-				Armor = (int)((float)Armor*1.4f);
+				Armor = (int)(Armor*1.4f);
 			
 				AddRandomEffect(2);
 				break;
 			case Qualities.EPIC4:
-				Armor = (int)((float)Armor*1.75f);
+				Armor = (int)(Armor*1.75f);
 
 				AddRandomEffect(3);
 				break;
 			case Qualities.LEGENDARY5:
-				Armor = (int)((float)Armor*2.25f);
+				Armor = (int)(Armor*2.25f);
 
 				AddRandomEffect(4);
 				break;
@@ -100,20 +100,20 @@ public class SO_ItemHead : SO_ItemEquip
 		for (int i = 0; i < count; i++)
 		{
             ItemEffectArmor effect;
-            int I = 0;
+            int draws = 0;
             if (allEffects == null || allEffects.Count == 0)
-                I = 31;
+                draws = 31;
 
 			do
 			{
-                if (I > 30)
+                if (draws > 30)
                 {
-                    Armor = (int)System.Math.Round((Armor * (1 + (float)count / 5f)), 1);
+                    Armor = (int)System.Math.Round((Armor * (1 + count / 5f)), 1);
                     return;
                 }
 
 				effect = allEffects[Random.Range(0, allEffects.Count)];
-				I++;
+				draws++;
 			}
 			while(effects.Contains(effect));
 

@@ -24,8 +24,7 @@ public class UO_Stairs : IUO
         // The achievement needs Steam running and no Container left in the scene.
         if (SteamManager.Initialized)
         {
-            Container[] cons = FindObjectsOfType<Container>();
-            if (cons.Length == 0)
+            if (FindObjectsOfType<Container>().Length == 0)
                 SteamStatsAndAchievements.UnlockAchievement("CgkIzsr18IICEAIQEw");
         }
         // clearsList counts floors cleared in a row. Leaving with mobs alive, and thisIsClear not
@@ -146,8 +145,8 @@ public class UO_Stairs : IUO
                 }
                 else
                 {
-                    // Past floor 5 of the ruins, Endless becomes 1. The shown code never clears
-                    // it, so later stairs in every area skip bosses.
+                    // Past floor 5 of the ruins, Endless becomes 1 and stays so until the world
+                    // map is next opened, so the ruins go on floor after floor.
                     FileBasedPrefs.SetInt("curDeep", GM.curDungLvl + 1);
                     FileBasedPrefs.SetInt("clearFloors", 0);
                     if (FileBasedPrefs.GetInt("altarOfLight") == 0)
