@@ -1341,10 +1341,8 @@ public class ItemsShopManager : MonoBehaviour
     /// </summary>
     public void BuyItemButton()
     {
-        char[] charArray = EventSystem.current.currentSelectedGameObject.name.ToCharArray();
-        string str = new string(charArray);
-        string[] ext = str.Split(new char[1] { '~' });
-        int i = (int.Parse(ext[ext.Length - 1].ToString()));
+        string[] ext = EventSystem.current.currentSelectedGameObject.name.Split(new char[1] { '~' });
+        int i = int.Parse(ext[ext.Length - 1]);
         index = i;
         if (tab == ShopTabs.Usables)
         {
@@ -1386,10 +1384,8 @@ public class ItemsShopManager : MonoBehaviour
     /// </summary>
     public void BuyPetButton()
     {
-        char[] charArray = EventSystem.current.currentSelectedGameObject.name.ToCharArray();
-        string str = new string(charArray);
-        string[] ext = str.Split(new char[1] { '~' });
-        int i = (int.Parse(ext[ext.Length - 1].ToString()));
+        string[] ext = EventSystem.current.currentSelectedGameObject.name.Split(new char[1] { '~' });
+        int i = int.Parse(ext[ext.Length - 1]);
         index = i;
 
         Mob item = PetsDB.Instance.GetPet((PetsDB.Pets)index).GetComponent<Mob>();
@@ -1420,10 +1416,8 @@ public class ItemsShopManager : MonoBehaviour
     /// </summary>
     public void BuyEquipmentButton()
     {
-        char[] charArray = EventSystem.current.currentSelectedGameObject.name.ToCharArray();
-        string str = new string(charArray);
-        string[] ext = str.Split(new char[1] { '~' });
-        int i = (int.Parse(ext[ext.Length - 1].ToString()));
+        string[] ext = EventSystem.current.currentSelectedGameObject.name.Split(new char[1] { '~' });
+        int i = int.Parse(ext[ext.Length - 1]);
         index = i;
         switch (equipmentTab)
         {
