@@ -444,9 +444,9 @@ public class ItemsShopManager : MonoBehaviour
             BuyGemsAdsWarn.text = (FileBasedPrefs.GetInt("ads", 0) == -1 || FileBasedPrefs.GetInt("Ultimate", 0) == 1) ? string.Empty : LanguageManager.Instance.GetTextValue("ui_adsWand");
         }
 
-        // Input mode 2 has no pointer, so focus goes back to the current tab's button after
+        // A gamepad has no pointer, so focus goes back to the current tab's button after
         // closing.
-        if (!show && PlayerPrefs.GetInt("input") == 2)
+        if (!show && PlayerPrefs.GetInt("input") == (int)GameManager.InputTypes.GAMEPAD)
         {
             FindObjectOfType<EventSystem>().SetSelectedGameObject(tabs[(int)FindObjectOfType<ItemsShopManager>().tab].gameObject);
         }
@@ -466,7 +466,7 @@ public class ItemsShopManager : MonoBehaviour
         // The list opens directly when the tab clicked again is the current one, or when moving
         // among Usables (1), Passives (2) and Crystals (4). Any other switch only shows the tab's
         // start screen.
-        if (((int)tab == index) || ((tab == ShopTabs.Usables || tab == ShopTabs.Passives || tab == ShopTabs.Crystals) && (index == 1 || index == 2 || index == 4)))
+        if (((int)tab == index) || ((tab == ShopTabs.Usables || tab == ShopTabs.Passives || tab == ShopTabs.Crystals) && (index == (int)ShopTabs.Usables || index == (int)ShopTabs.Passives || index == (int)ShopTabs.Crystals)))
         {
             showShop = true;
         }
@@ -605,7 +605,7 @@ public class ItemsShopManager : MonoBehaviour
         Title.text = LanguageManager.Instance.GetTextValue("ui_shopEquipment");
         BuyGemsAdsWarn.transform.parent.gameObject.SetActive(Shop.activeInHierarchy);
 
-        if (index == 0)//HEAD
+        if (index == (int)equipmentTypes.Head)
         {
             equipmentTab = equipmentTypes.Head;
             // Opening the list clears the "new item" marker that UpdateEquipmentSlots shows on the
@@ -679,7 +679,7 @@ public class ItemsShopManager : MonoBehaviour
             }
             BuyGemsAdsWarn.text = LanguageManager.Instance.GetTextValue("ui_itemFoundedAll") + ": " + SO_ItemsDB.itemsHead.Count + " " + LanguageManager.Instance.GetTextValue("_outOf_CAPS") + " " + SO_ItemsDB.equipmentHead.Length;
         }
-        if (index == 1)//BODY
+        if (index == (int)equipmentTypes.Body)
         {
             equipmentTab = equipmentTypes.Body;
             FileBasedPrefs.SetInt("NewBody", 0);
@@ -742,7 +742,7 @@ public class ItemsShopManager : MonoBehaviour
             }
             BuyGemsAdsWarn.text = LanguageManager.Instance.GetTextValue("ui_itemFoundedAll") + ": " + SO_ItemsDB.itemsBody.Count + " " + LanguageManager.Instance.GetTextValue("_outOf_CAPS") + " " + SO_ItemsDB.equipmentBody.Length;
         }
-        if (index == 2)//WEAPON
+        if (index == (int)equipmentTypes.Weapon)
         {
             equipmentTab = equipmentTypes.Weapon;
             FileBasedPrefs.SetInt("NewWeapon" + curClass, 0);
@@ -831,7 +831,7 @@ public class ItemsShopManager : MonoBehaviour
                   curClass == 4 ? SO_ItemsDB.equipmentWeapon_BERSERKER.Length :
                   SO_ItemsDB.equipmentWeapon_NECROMANCER.Length);
         }
-        if (index == 3)//SECOND_WEAPON
+        if (index == (int)equipmentTypes.SecondWeapon)
         {
             equipmentTab = equipmentTypes.SecondWeapon;
             FileBasedPrefs.SetInt("NewShield" + curClass, 0);
