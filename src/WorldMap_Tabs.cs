@@ -44,7 +44,7 @@ public class WorldMap_Tabs : MonoBehaviour
 
 	private void Update()
 	{
-		if (KeyBinding.GetButtonDown(8))
+		if (KeyBinding.GetButtonDown((int)AllButtons.Attack_Spec))
         {
 			Debug.Log(_tab);
 			SelectTab((int)_tab + 1);
