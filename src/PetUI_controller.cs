@@ -86,7 +86,7 @@ public class PetUI_controller : MonoBehaviour {
 
         icon.color = Color.white;
         icon.sprite = m.icon;
-        lvl.text = m.lvl.ToString(); ;
+        lvl.text = m.lvl.ToString();
         Title.text = LanguageManager.Instance.GetTextValue($"mobName_{pet}");
 
         stats_value[0].text = $"{LanguageManager.Instance.GetTextValue("skillUI_hp0")}: {m.HP_max.ToString("F1")}";
@@ -99,9 +99,9 @@ public class PetUI_controller : MonoBehaviour {
         stats_percent[1].text = $"+{(FileBasedPrefs.GetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar") + "_dmg", 0) * 12).ToString()}%";
         stats_percent[2].text = $"+{FileBasedPrefs.GetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar") + "_spd", 0).ToString()}%";
 
-        stats_slider[0].value = (float)FileBasedPrefs.GetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar") + "_hp", 0);
-        stats_slider[1].value = (float)FileBasedPrefs.GetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar") + "_dmg", 0);
-        stats_slider[2].value = (float)FileBasedPrefs.GetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar") + "_spd", 0);
+        stats_slider[0].value = FileBasedPrefs.GetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar") + "_hp", 0);
+        stats_slider[1].value = FileBasedPrefs.GetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar") + "_dmg", 0);
+        stats_slider[2].value = FileBasedPrefs.GetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar") + "_spd", 0);
         Debug.Log($"HP STRING: {pet}{FileBasedPrefs.GetInt("curChar")}_hp");
         Debug.Log($"HP VALUE: {FileBasedPrefs.GetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar") + "_hp", 0).ToString()}");
 
