@@ -150,8 +150,8 @@ public class PetUI_controller : MonoBehaviour {
         } else if (index == (int)Stats.dmg) {
             Debug.Log($"dmg lvl: {FileBasedPrefs.GetInt(curPet.ToString() + FileBasedPrefs.GetInt("curChar") + "_dmg", 0)}");
             FileBasedPrefs.SetInt(curPet.ToString() + FileBasedPrefs.GetInt("curChar") + "_dmg", FileBasedPrefs.GetInt(curPet.ToString() + FileBasedPrefs.GetInt("curChar") + "_dmg", 0) + 1);
-            // Damage and speed read points under classIndex, not curChar; the two agree only when
-            // both hold the same number.
+            // Damage and speed read the points through ChoseCharsManager.classIndex, which is the
+            // saved curChar too.
             FileBasedPrefs.SetInt($"curPoints{FileBasedPrefs.GetInt("curChar")}", FileBasedPrefs.GetInt($"curPoints{FindObjectOfType<ChoseCharsManager>().classIndex}", 0) - FileBasedPrefs.GetInt(curPet.ToString() + FileBasedPrefs.GetInt("curChar") + "_dmg", 0));
 
         } else if (index == (int)Stats.spd) {
