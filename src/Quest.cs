@@ -86,9 +86,7 @@ public class Quest : ScriptableObject
     {
         get
         {
-            string rewardMessage = string.Empty;
-            
-            return rewardMessage;
+            return string.Empty;
         }
     }
 

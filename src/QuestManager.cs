@@ -161,7 +161,6 @@ public class QuestManager : MonoBehaviour {
         while (loop < 125);
         // Clamped to 3..26 after the loop, so low-count draws such as 1 still need 3.
         NewQuest.conditionValue = Mathf.Clamp(NewQuest.conditionValue, 3, 26);
-        rewardFloat /= 1f;
         // Rounds down to a multiple of 2.5, e.g. 18 becomes 17.5, then up to 18; the result is
         // clamped to 5..50.
         rewardFloat = Mathf.FloorToInt(rewardFloat / 2.5f);
@@ -295,7 +294,7 @@ public class QuestManager : MonoBehaviour {
                     Quest generateQuest = ScriptableObject.CreateInstance<Quest>();
                     
                     generateQuest.questID = str;
-                    generateQuest.QType = (QuestTypes)int.Parse(general[0].ToString());
+                    generateQuest.QType = (QuestTypes)int.Parse(general[0]);
                     generateQuest.conditionString = general[1];
                     generateQuest.conditionValue = FileBasedPrefs.GetInt(str, 0);
                     generateQuest.rewardStr = "gems";
