@@ -44,7 +44,7 @@ public class QuestManager : MonoBehaviour {
         NewQuest.rewardStr = "gems";
         float rewardFloat;
 
-        int loop = 0;
+        int attempts = 0;
 
         float difficult = 1f;
 
@@ -151,14 +151,14 @@ public class QuestManager : MonoBehaviour {
             // The ID is "<type number>~<conditionString>", which GetRadiantQuestsList splits back
             // on '~'.
             NewQuest.questID = ((int)NewQuest.QType).ToString() + "~" + NewQuest.conditionString;
-            loop++;
+            attempts++;
             if ((FileBasedPrefs.GetInt(NewQuest.questID, 0) <= 0) && !(NewQuest.QType == QuestTypes.KILLING_MONSTERS && (FileBasedPrefs.GetInt(mobsNames[randomizeNumber].creatureID, 0) == 0)) && 
                 !(NewQuest.QType == QuestTypes.MOVE_TO_FLOOR && FileBasedPrefs.GetInt(locationsArray[randomizeNumber].ToString() + "Endless", 0) == 0))
             {
                 break;
             }
         }
-        while (loop < 125);
+        while (attempts < 125);
         // Clamped to 3..26 after the loop, so low-count draws such as 1 still need 3.
         NewQuest.conditionValue = Mathf.Clamp(NewQuest.conditionValue, 3, 26);
         // Rounds down to a multiple of 2.5, e.g. 18 becomes 17.5, then up to 18; the result is
