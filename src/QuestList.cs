@@ -88,35 +88,35 @@ public class QuestList : MonoBehaviour
     public Quest[] CheckQuestsList(List<Quest> main, List<Quest> radiant)
     {
         Quest[] quests = new Quest[3];
-        int val = 0;
+        int slot = 0;
         foreach (Quest q in main)
         {
-            val = FileBasedPrefs.GetInt(q.questID + "_inList", 0);
-            if (val == 1)
+            slot = FileBasedPrefs.GetInt(q.questID + "_inList", 0);
+            if (slot == 1)
             {
                 quests[0] = q;
             }
-            else if (val == 2)
+            else if (slot == 2)
             {
                 quests[1] = q;
             }
-            else if (val == 3)
+            else if (slot == 3)
             {
                 quests[2] = q;
             }
         }
         foreach (Quest q in radiant)
         {
-            val = FileBasedPrefs.GetInt(q.questID + "_inList", 0);
-            if (val == 1)
+            slot = FileBasedPrefs.GetInt(q.questID + "_inList", 0);
+            if (slot == 1)
             {
                 quests[0] = q;
             }
-            else if (val == 2)
+            else if (slot == 2)
             {
                 quests[1] = q;
             }
-            else if (val == 3)
+            else if (slot == 3)
             {
                 quests[2] = q;
             }
