@@ -15,7 +15,7 @@ public class QuestBaseMenuButton : MonoBehaviour
     public Text rewardValue;
 
     public Image rewardIcon;
-    private Quest q;
+    private Quest quest;
 
     public Vector2 minDescrPosition;
     public Vector2 maxDescrPosition;
@@ -44,7 +44,7 @@ public class QuestBaseMenuButton : MonoBehaviour
         }
         questDescription.text = q.DescriptionID();   
         rewardValue.text = "+" + q.rewardValue.ToString();
-        this.q = q;
+        quest = q;
     }
 
     /// <summary>
@@ -59,7 +59,7 @@ public class QuestBaseMenuButton : MonoBehaviour
 
         foreach (string rid in rtodayQuestIDs)
         {
-            if (rid != q.questID)
+            if (rid != quest.questID)
             {
                 // Every kept entry, including the empty one after the trailing '*', is rewritten
                 // with a '*', so the string keeps a trailing separator.
@@ -67,8 +67,8 @@ public class QuestBaseMenuButton : MonoBehaviour
             }
         }
         FileBasedPrefs.SetString("radiantToday", newrstr);
-        BaseManager.Instance.GemsSpawn(FloatGemPREFAB, getRewardButton.GetComponent<RectTransform>().position, q.rewardValue);
-        q.DeleteQuest();
+        BaseManager.Instance.GemsSpawn(FloatGemPREFAB, getRewardButton.GetComponent<RectTransform>().position, quest.rewardValue);
+        quest.DeleteQuest();
         Destroy(gameObject, 0.05f);
         // Hides then shows the list so it is rebuilt without the claimed quest.
         if (reload)
