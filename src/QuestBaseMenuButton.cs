@@ -53,9 +53,8 @@ public class QuestBaseMenuButton : MonoBehaviour
     /// </summary>
     public void GetReward(bool reload = true)
     {
-        string rstr = FileBasedPrefs.GetString("radiantToday", string.Empty);
-        string[] rtodayQuestIDs = rstr.Split('*');
-        string newrstr = string.Empty;
+        string[] rtodayQuestIDs = FileBasedPrefs.GetString("radiantToday", string.Empty).Split('*');
+        string newRadiantToday = string.Empty;
 
         foreach (string rid in rtodayQuestIDs)
         {
@@ -63,10 +62,10 @@ public class QuestBaseMenuButton : MonoBehaviour
             {
                 // Every kept entry, including the empty one after the trailing '*', is rewritten
                 // with a '*', so the string keeps a trailing separator.
-                newrstr += rid + '*';
+                newRadiantToday += rid + '*';
             }
         }
-        FileBasedPrefs.SetString("radiantToday", newrstr);
+        FileBasedPrefs.SetString("radiantToday", newRadiantToday);
         BaseManager.Instance.GemsSpawn(FloatGemPREFAB, getRewardButton.GetComponent<RectTransform>().position, quest.rewardValue);
         quest.DeleteQuest();
         Destroy(gameObject, 0.05f);
