@@ -56,8 +56,7 @@ public class HiringController : MonoBehaviour {
     // effects must not be null; an empty array leaves the container empty.
     foreach (PetEffect effect in effects)
     {
-      GameObject go = Instantiate(EffectGO, EffectsContainer) as GameObject;
-      go.GetComponent<ItemEffectContainer>().Initialize(effect);
+      Instantiate(EffectGO, EffectsContainer).GetComponent<ItemEffectContainer>().Initialize(effect);
     }
   }
 
