@@ -16,8 +16,7 @@ public class WorldMap_QuestList : MonoBehaviour
 
 	public void Initialize()
 	{
-		quests = new List<Quest>();
-		// Replaces the empty list at once; the shown list is the manager's radiant quests.
+		// The shown list is the manager's radiant quests.
 		quests = FindObjectOfType<QuestManager>().GetRadiantQuestsList();
 
 		// Old items are destroyed in reverse so child indexes stay valid; Destroy is deferred to
