@@ -38,7 +38,7 @@ public class WorldManager : MonoBehaviour {
 	public LocationsClass[] locationsList;
 	public int locationIndex;
 
-	int count;
+	int openedCount;
 
 	/// <summary>
 	/// Lays out the map: restores the last chosen location, builds the buttons, selects a tab and
@@ -81,7 +81,7 @@ public class WorldManager : MonoBehaviour {
 
 		// The last entry in worldButtons is left out of the total, matching UpdateWorld, which
 		// never counts the last opened location.
-		locationsCounter.text = LanguageManager.Instance.GetTextValue("ui_locationsAll") + " " + count.ToString() + " " + LanguageManager.Instance.GetTextValue("_outOf") + " " + (worldButtons.Length - 1);
+		locationsCounter.text = LanguageManager.Instance.GetTextValue("ui_locationsAll") + " " + openedCount.ToString() + " " + LanguageManager.Instance.GetTextValue("_outOf") + " " + (worldButtons.Length - 1);
 	}
 
 
@@ -162,7 +162,7 @@ public class WorldManager : MonoBehaviour {
 				CreateChildImage(worldButtons[i].transform, locationsList[i].icon);
 
 				if (i < locationsList.Length - 1)
-					count++;
+					openedCount++;
 			}
 			else {
 				locationsList[i].iconImage.gameObject.SetActive(false);
