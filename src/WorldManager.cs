@@ -159,7 +159,7 @@ public class WorldManager : MonoBehaviour {
 			locationsList[i].Init();
 				
 			if (locationsList[i].Opened) {
-				CreateChildImage(worldButtons[i].transform, locationsList[i].icon);
+				DrawLocationIcon(worldButtons[i].transform, locationsList[i].icon);
 
 				if (i < locationsList.Length - 1)
 					openedCount++;
@@ -171,7 +171,7 @@ public class WorldManager : MonoBehaviour {
 		}
 	}
 
-	private void CreateChildImage(Transform parent, Sprite icon) {
+	private void DrawLocationIcon(Transform parent, Sprite icon) {
 		//Если произошла ошибка и иконка с индексом [i] отсутствует - НЕ рисуем иконку
 		if (icon == null) {
 			parent.GetComponent<LocationsClass>().iconImage.color = new Color(0f, 0f, 0f, 0f);
