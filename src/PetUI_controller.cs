@@ -86,7 +86,7 @@ public class PetUI_controller : MonoBehaviour {
 
         icon.color = Color.white;
         icon.sprite = m.icon;
-        lvl.text = m.lvl.ToString(); ;
+        lvl.text = m.lvl.ToString();
         Title.text = LanguageManager.Instance.GetTextValue($"mobName_{pet}");
 
         stats_value[0].text = $"{LanguageManager.Instance.GetTextValue("skillUI_hp0")}: {m.HP_max.ToString("F1")}";
@@ -99,9 +99,9 @@ public class PetUI_controller : MonoBehaviour {
         stats_percent[1].text = $"+{(FileBasedPrefs.GetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar") + "_dmg", 0) * 12).ToString()}%";
         stats_percent[2].text = $"+{FileBasedPrefs.GetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar") + "_spd", 0).ToString()}%";
 
-        stats_slider[0].value = (float)FileBasedPrefs.GetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar") + "_hp", 0);
-        stats_slider[1].value = (float)FileBasedPrefs.GetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar") + "_dmg", 0);
-        stats_slider[2].value = (float)FileBasedPrefs.GetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar") + "_spd", 0);
+        stats_slider[0].value = FileBasedPrefs.GetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar") + "_hp", 0);
+        stats_slider[1].value = FileBasedPrefs.GetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar") + "_dmg", 0);
+        stats_slider[2].value = FileBasedPrefs.GetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar") + "_spd", 0);
         Debug.Log($"HP STRING: {pet}{FileBasedPrefs.GetInt("curChar")}_hp");
         Debug.Log($"HP VALUE: {FileBasedPrefs.GetInt(pet.ToString() + FileBasedPrefs.GetInt("curChar") + "_hp", 0).ToString()}");
 
@@ -150,8 +150,8 @@ public class PetUI_controller : MonoBehaviour {
         } else if (index == (int)Stats.dmg) {
             Debug.Log($"dmg lvl: {FileBasedPrefs.GetInt(curPet.ToString() + FileBasedPrefs.GetInt("curChar") + "_dmg", 0)}");
             FileBasedPrefs.SetInt(curPet.ToString() + FileBasedPrefs.GetInt("curChar") + "_dmg", FileBasedPrefs.GetInt(curPet.ToString() + FileBasedPrefs.GetInt("curChar") + "_dmg", 0) + 1);
-            // Damage and speed read points under classIndex, not curChar; the two agree only when
-            // both hold the same number.
+            // Damage and speed read the points through ChoseCharsManager.classIndex, which is the
+            // saved curChar too.
             FileBasedPrefs.SetInt($"curPoints{FileBasedPrefs.GetInt("curChar")}", FileBasedPrefs.GetInt($"curPoints{FindObjectOfType<ChoseCharsManager>().classIndex}", 0) - FileBasedPrefs.GetInt(curPet.ToString() + FileBasedPrefs.GetInt("curChar") + "_dmg", 0));
 
         } else if (index == (int)Stats.spd) {

@@ -15,7 +15,7 @@ public class QuestBaseMenuButton : MonoBehaviour
     public Text rewardValue;
 
     public Image rewardIcon;
-    private Quest q;
+    private Quest quest;
 
     public Vector2 minDescrPosition;
     public Vector2 maxDescrPosition;
@@ -44,7 +44,7 @@ public class QuestBaseMenuButton : MonoBehaviour
         }
         questDescription.text = q.DescriptionID();   
         rewardValue.text = "+" + q.rewardValue.ToString();
-        this.q = q;
+        quest = q;
     }
 
     /// <summary>
@@ -53,22 +53,21 @@ public class QuestBaseMenuButton : MonoBehaviour
     /// </summary>
     public void GetReward(bool reload = true)
     {
-        string rstr = FileBasedPrefs.GetString("radiantToday", string.Empty);
-        string[] rtodayQuestIDs = rstr.Split('*');
-        string newrstr = string.Empty;
+        string[] rtodayQuestIDs = FileBasedPrefs.GetString("radiantToday", string.Empty).Split('*');
+        string newRadiantToday = string.Empty;
 
         foreach (string rid in rtodayQuestIDs)
         {
-            if (rid != q.questID)
+            if (rid != quest.questID)
             {
                 // Every kept entry, including the empty one after the trailing '*', is rewritten
                 // with a '*', so the string keeps a trailing separator.
-                newrstr += rid + '*';
+                newRadiantToday += rid + '*';
             }
         }
-        FileBasedPrefs.SetString("radiantToday", newrstr);
-        BaseManager.Instance.GemsSpawn(FloatGemPREFAB, getRewardButton.GetComponent<RectTransform>().position, q.rewardValue);
-        q.DeleteQuest();
+        FileBasedPrefs.SetString("radiantToday", newRadiantToday);
+        BaseManager.Instance.GemsSpawn(FloatGemPREFAB, getRewardButton.GetComponent<RectTransform>().position, quest.rewardValue);
+        quest.DeleteQuest();
         Destroy(gameObject, 0.05f);
         // Hides then shows the list so it is rebuilt without the claimed quest.
         if (reload)
