@@ -90,8 +90,6 @@ public class Skill : MonoBehaviour
                         text += "\n";
                         if (u.percents)
                         {
-                            // The conditional binds looser than +=, so text becomes either empty
-                            // or "+", dropping the header added earlier.
                             text += u.valueDefault + u.valuePerLvl < 0 ? string.Empty : "+";
                             text += (u.valueDefault + u.valuePerLvl * (lvl + 1)).ToString();
                             text += "%";
