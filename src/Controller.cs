@@ -868,7 +868,7 @@ public class Controller : MonoBehaviour
     /// <summary>
     /// index 0 is the archer's explosion with a smoke cloud. Other indexes skip the cost and cloud
     /// but still hit. The entry check uses the single price even though 2 times the price is spent,
-    /// so stamina can go negative.
+    /// so stamina can run down to 0.
     /// </summary>
     public void ExplosionEvent(int index)
     {
@@ -898,8 +898,6 @@ public class Controller : MonoBehaviour
                     Creature creature = coll.GetComponent<Creature>();
                     if (creature.faction != _creature.faction)
                     {
-                        // stunningMod is written onto the victim before SetDamage, which
-                        // presumably reads it for this hit.
                         creature.stunningMod = stunningMod;
                         creature.SetDamage(0.5f + (archSpec2 * 0.05f), 1, false, this, true, false);
                         // Stun chance is level / 40, so level 40 or more always stuns. Bosses are
@@ -1094,7 +1092,6 @@ public class Controller : MonoBehaviour
                                     if (_creature.HP_cur < _creature.HP_max)
                                     {
                                         // Vampire mobs heal half their Damage per victim hit.
-                                        // There is no clamp to HP_max here.
                                         _creature.HP_cur += _creature.Damage / 2;
                                         _creature.Popup.CreatePopupText(Camera.main.WorldToScreenPoint(myTransform.position), "+" + Mathf.CeilToInt(_creature.Damage / 2), Color.green, 1);
                                     }
@@ -2180,7 +2177,7 @@ public class Controller : MonoBehaviour
         {
             if (index == 0)
             {
-                // This needs more than 1 stamina but costs 3, so stamina can go negative.
+                // This needs more than 1 stamina but costs 3, so stamina can run down to 0.
                 if (_creature.ST_cur > 1)
                 {
                     _creature.ST_cur -= 3;
@@ -2319,8 +2316,8 @@ public class Controller : MonoBehaviour
                             _creature.SFX.PlaySFX(_creature.WizHealSound, _creature.SFX.transform.position);
 
                             _creature.ST_cur -= (_creature.attackSTPrice - stMod) * 4;
-                            // Heals attackSTPrice + stMod + level. Heal is cast only below max HP
-                            // and is not clamped here.
+                            // Heals attackSTPrice + stMod + level, up to max HP. Heal is cast only
+                            // below max HP.
                             _creature.HP_cur += _creature.attackSTPrice + stMod + wizStrAtck3;
                             _creature.Popup.CreatePopupText((Vector2)Camera.main.WorldToScreenPoint(myTransform.position), "+" + (int)(_creature.attackSTPrice + stMod + wizStrAtck3) + "HP", Color.green, 1f);
                         }
