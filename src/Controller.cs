@@ -1191,8 +1191,8 @@ public class Controller : MonoBehaviour
                             }
                             else
                             {
-                                // The crit chance falls back to 5 for non-casual mobs and 1 for
-                                // casual mobs.
+                                // The crit chance falls back to 5 for mobs above normal priority
+                                // and 1 for normal mobs.
                                 c.SetDamage((_creature.Damage + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0)) * (attackDamageMod + raceMod), _creature is Character ? ((Character)_creature).CriticalChance : _creature is Mob && ((Mob)_creature).mobPriority != Mob.MobPriority.normal ? 5 : 1, false, this, isCrit, false, null, effects);
                             }
 
@@ -1387,7 +1387,7 @@ public class Controller : MonoBehaviour
         {
             // Volley arrows ignore attackDamageMod, stun, crit chance and stealth bonus. Each uses
             // base attackDamageNow with neutral modifiers and no crit. Side arrows fan out by
-            // adding fractions of up to the direction vector.
+            // adding fractions of the up vector to the direction.
             arrowInstance = Instantiate(arrowGo, hitPos, Quaternion.identity);
             arrow = arrowInstance.GetComponent<ArrowController>();
             arrow.Init(myTransform.right, _creature.faction, attackDamageNow, 1, 1, 1, 1, 0, 1, GameManager.Instance.SFX, false, this, _creature is Character && ((Character)_creature).Weapon ? ((Character)_creature).Weapon.effects : null);
@@ -2226,7 +2226,7 @@ public class Controller : MonoBehaviour
                                 {
                                     // A target qualifies if the caster's level plus 2 per skill
                                     // level is at least the target's, or by a chance of 3% plus 1%
-                                    // per level. Only casual mobs in line of sight count.
+                                    // per level. Only normal mobs in line of sight count.
                                     if (_creature.lvl + wizStrAtck1 * 2 >= coll.GetComponent<Creature>().lvl || Random.value < 0.03f + wizStrAtck1 * 0.01f)
                                     {
                                         if (coll.GetComponent<Mob>().mobPriority == Mob.MobPriority.normal && !ObstacleToTarget(coll.transform.position))
