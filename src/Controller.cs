@@ -534,8 +534,7 @@ public class Controller : MonoBehaviour
 
         if ((direction != Vector2.zero) && canRotate)
         {
-            // 57.29578 is the radians-to-degrees factor, the same as Mathf.Rad2Deg.
-            float rotation = Mathf.Atan2(direction.y, direction.x) * 57.29578f;
+            float rotation = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg;
             myTransform.rotation = Quaternion.Slerp(myTransform.rotation, Quaternion.AngleAxis(rotation, Vector3.forward), staing * speed_rotate * 0.05f);
         }
     }
