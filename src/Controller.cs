@@ -1880,10 +1880,8 @@ public class Controller : MonoBehaviour
                 {
                     Creature creature = coll.GetComponent<Creature>();
                     float BersRotateAttackDamage = _creature.Damage * attackDamageMod * (0.3f + 0.05f * bersStrAtck1);
-                    // The playerAttack flag is true for AI attackers.
-                    bool playerAttack = this is AIController;
 
-                    creature.SetDamage(BersRotateAttackDamage, 1, playerAttack, this, false, false, null, _creature is Character && ((Character)_creature).Weapon ? ((Character)_creature).Weapon.effects : null);
+                    creature.SetDamage(BersRotateAttackDamage, 1, this is AIController, this, false, false, null, _creature is Character && ((Character)_creature).Weapon ? ((Character)_creature).Weapon.effects : null);
                 }
                 else if (coll.GetComponent<Container>())
                 {
@@ -1989,19 +1987,17 @@ public class Controller : MonoBehaviour
                 {
                     Creature creature = hit.transform.GetComponent<Creature>();
                     float BersRotateAttackDamage = (_creature.Damage * attackDamageMod + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0)) * (0.5f + 0.03f * bersStrAtck2);
-                    bool playerAttack = this is AIController;
 
-                    creature.SetDamage(BersRotateAttackDamage, 1, playerAttack, this, false);
+                    creature.SetDamage(BersRotateAttackDamage, 1, this is AIController, this, false);
                 }
             }
         }
 
         Creature trueTarget = target ? target.GetComponent<Creature>() : null;
         float damage = (_creature.Damage * attackDamageMod + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0)) * (1 + 0.05f * bersStrAtck2);
-        bool _playerAttack = this is AIController;
 
         if (trueTarget)
-            trueTarget.SetDamage(damage, 1, _playerAttack, this, true, false, null, _creature is Character && ((Character)_creature).Weapon ? ((Character)_creature).Weapon.effects : null);
+            trueTarget.SetDamage(damage, 1, this is AIController, this, true, false, null, _creature is Character && ((Character)_creature).Weapon ? ((Character)_creature).Weapon.effects : null);
 
         Destroy(Instantiate(rollParticles, transform.position, transform.rotation), 1);
 
