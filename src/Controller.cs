@@ -1986,9 +1986,9 @@ public class Controller : MonoBehaviour
                 if (hit.transform.GetComponent<Creature>() && hit.transform.GetComponent<Creature>().faction != _creature.faction)
                 {
                     Creature creature = hit.transform.GetComponent<Creature>();
-                    float BersRotateAttackDamage = (_creature.Damage * attackDamageMod + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0)) * (0.5f + 0.03f * bersStrAtck2);
+                    float passDamage = (_creature.Damage * attackDamageMod + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0)) * (0.5f + 0.03f * bersStrAtck2);
 
-                    creature.SetDamage(BersRotateAttackDamage, 1, this is AIController, this, false);
+                    creature.SetDamage(passDamage, 1, this is AIController, this, false);
                 }
             }
         }
@@ -2124,30 +2124,30 @@ public class Controller : MonoBehaviour
                         attackArrow = 1;
                     }
 
-                    GameObject fireBall = Instantiate(necroArrows[attackArrow], myTransform.position + myTransform.right / 2, Quaternion.identity);
-                    ArrowController fireRain = fireBall.GetComponent<ArrowController>();
-                    fireRain.Init(myTransform.right, _creature.faction, _creature.Damage * attackDamageMod * (1 + 0.02f * necrSpAtck1) + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0), attackStunningMod, 1, _creature is Character ? ((Character)_creature).CriticalChance : 1, stealthDamageMod, 0, 1, GameManager.Instance.SFX, false, this, _creature is Character && ((Character)_creature).Weapon ? ((Character)_creature).Weapon.effects : null);
-                    fireBall.GetComponent<ArrowController>().debuffChance = 3 + 0.5f * necrSpAtck1;
+                    GameObject necroArrowGo = Instantiate(necroArrows[attackArrow], myTransform.position + myTransform.right / 2, Quaternion.identity);
+                    ArrowController necroArrow = necroArrowGo.GetComponent<ArrowController>();
+                    necroArrow.Init(myTransform.right, _creature.faction, _creature.Damage * attackDamageMod * (1 + 0.02f * necrSpAtck1) + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0), attackStunningMod, 1, _creature is Character ? ((Character)_creature).CriticalChance : 1, stealthDamageMod, 0, 1, GameManager.Instance.SFX, false, this, _creature is Character && ((Character)_creature).Weapon ? ((Character)_creature).Weapon.effects : null);
+                    necroArrowGo.GetComponent<ArrowController>().debuffChance = 3 + 0.5f * necrSpAtck1;
                 }
                 else if (NecroSPD == NecromSkillSpeed.necrSpdSoul)
                 {
-                    ArrowController jumpbackGo = Instantiate(necroSoul, myTransform.position + myTransform.right / 2, Quaternion.identity).GetComponentInChildren<ArrowController>();
+                    ArrowController soul = Instantiate(necroSoul, myTransform.position + myTransform.right / 2, Quaternion.identity).GetComponentInChildren<ArrowController>();
 
-                    jumpbackGo.Init(myTransform.right, _creature.faction, _creature.Damage * attackDamageMod * (1 + 0.03f * necrSpAtck3) + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0), attackStunningMod, 1, _creature is Character ? ((Character)_creature).CriticalChance : 1, stealthDamageMod, 1.5f, 1, GameManager.Instance.SFX, false, this, _creature is Character && ((Character)_creature).Weapon ? ((Character)_creature).Weapon.effects : null);
+                    soul.Init(myTransform.right, _creature.faction, _creature.Damage * attackDamageMod * (1 + 0.03f * necrSpAtck3) + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0), attackStunningMod, 1, _creature is Character ? ((Character)_creature).CriticalChance : 1, stealthDamageMod, 1.5f, 1, GameManager.Instance.SFX, false, this, _creature is Character && ((Character)_creature).Weapon ? ((Character)_creature).Weapon.effects : null);
 
                     // At exactly level 25 the soul splits into three. At level 12 or more it adds
                     // one extra soul with a random small spread.
                     if(necrSpAtck3 == 25)
                     {
-                        jumpbackGo = Instantiate(necroSoul, myTransform.position + myTransform.right / 2, Quaternion.identity).GetComponentInChildren<ArrowController>();
-                        jumpbackGo.Init(myTransform.right + myTransform.up * 0.15f, _creature.faction, _creature.Damage * attackDamageMod * (1 + 0.03f * necrSpAtck3) + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0), attackStunningMod, 1, _creature is Character ? ((Character)_creature).CriticalChance : 1, stealthDamageMod, 1.5f, 1, GameManager.Instance.SFX, false, this, _creature is Character && ((Character)_creature).Weapon ? ((Character)_creature).Weapon.effects : null);
-                        jumpbackGo = Instantiate(necroSoul, myTransform.position + myTransform.right / 2, Quaternion.identity).GetComponentInChildren<ArrowController>();
-                        jumpbackGo.Init(myTransform.right - myTransform.up * 0.15f, _creature.faction, _creature.Damage * attackDamageMod * (1 + 0.03f * necrSpAtck3) + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0), attackStunningMod, 1, _creature is Character ? ((Character)_creature).CriticalChance : 1, stealthDamageMod, 1.5f, 1, GameManager.Instance.SFX, false, this, _creature is Character && ((Character)_creature).Weapon ? ((Character)_creature).Weapon.effects : null);
+                        soul = Instantiate(necroSoul, myTransform.position + myTransform.right / 2, Quaternion.identity).GetComponentInChildren<ArrowController>();
+                        soul.Init(myTransform.right + myTransform.up * 0.15f, _creature.faction, _creature.Damage * attackDamageMod * (1 + 0.03f * necrSpAtck3) + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0), attackStunningMod, 1, _creature is Character ? ((Character)_creature).CriticalChance : 1, stealthDamageMod, 1.5f, 1, GameManager.Instance.SFX, false, this, _creature is Character && ((Character)_creature).Weapon ? ((Character)_creature).Weapon.effects : null);
+                        soul = Instantiate(necroSoul, myTransform.position + myTransform.right / 2, Quaternion.identity).GetComponentInChildren<ArrowController>();
+                        soul.Init(myTransform.right - myTransform.up * 0.15f, _creature.faction, _creature.Damage * attackDamageMod * (1 + 0.03f * necrSpAtck3) + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0), attackStunningMod, 1, _creature is Character ? ((Character)_creature).CriticalChance : 1, stealthDamageMod, 1.5f, 1, GameManager.Instance.SFX, false, this, _creature is Character && ((Character)_creature).Weapon ? ((Character)_creature).Weapon.effects : null);
                     }
                     else if(necrSpAtck3 >= 12)
                     {
-                        jumpbackGo = Instantiate(necroSoul, myTransform.position + myTransform.right / 2, Quaternion.identity).GetComponentInChildren<ArrowController>();
-                        jumpbackGo.Init(myTransform.right + myTransform.up * Random.Range(-0.1f, 0.1f) * 3, _creature.faction, _creature.Damage * attackDamageMod * (1 + 0.03f * necrSpAtck3) + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0), attackStunningMod, 1, _creature is Character ? ((Character)_creature).CriticalChance : 1, stealthDamageMod, 1.5f, 1, GameManager.Instance.SFX, false, this, _creature is Character && ((Character)_creature).Weapon ? ((Character)_creature).Weapon.effects : null);
+                        soul = Instantiate(necroSoul, myTransform.position + myTransform.right / 2, Quaternion.identity).GetComponentInChildren<ArrowController>();
+                        soul.Init(myTransform.right + myTransform.up * Random.Range(-0.1f, 0.1f) * 3, _creature.faction, _creature.Damage * attackDamageMod * (1 + 0.03f * necrSpAtck3) + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0), attackStunningMod, 1, _creature is Character ? ((Character)_creature).CriticalChance : 1, stealthDamageMod, 1.5f, 1, GameManager.Instance.SFX, false, this, _creature is Character && ((Character)_creature).Weapon ? ((Character)_creature).Weapon.effects : null);
                     }
                 }
 
@@ -2178,8 +2178,8 @@ public class Controller : MonoBehaviour
                     _creature.ST_cur -= 3;
                     if (wizardSkill_Speed == WizardSkillsSpeed.speedWizFireball)
                     {
-                        ArrowController jumpbackGo = Instantiate(fireball, myTransform.position + myTransform.right / 2, Quaternion.identity).GetComponent<ArrowController>();
-                        jumpbackGo.Init(myTransform.right, _creature.faction, _creature.Damage * attackDamageMod * (1 + 0.05f * wizSpAtck1) + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0), attackStunningMod, 1, _creature is Character ? ((Character)_creature).CriticalChance : 1, stealthDamageMod, 1.5f, 1, GameManager.Instance.SFX, false, this, _creature is Character && ((Character)_creature).Weapon ? ((Character)_creature).Weapon.effects : null);
+                        ArrowController fireballArrow = Instantiate(fireball, myTransform.position + myTransform.right / 2, Quaternion.identity).GetComponent<ArrowController>();
+                        fireballArrow.Init(myTransform.right, _creature.faction, _creature.Damage * attackDamageMod * (1 + 0.05f * wizSpAtck1) + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0), attackStunningMod, 1, _creature is Character ? ((Character)_creature).CriticalChance : 1, stealthDamageMod, 1.5f, 1, GameManager.Instance.SFX, false, this, _creature is Character && ((Character)_creature).Weapon ? ((Character)_creature).Weapon.effects : null);
                     }
                     else if (wizardSkill_Speed == WizardSkillsSpeed.speedWizLightball)
                     {
@@ -2285,9 +2285,9 @@ public class Controller : MonoBehaviour
                                 {
                                     // Blood splats in range turn into poison pools with a random
                                     // green tint, and their trigger collider is switched on.
-                                    float mod = Random.Range(0f, 0.5f);
-                                    float mod2 = Random.Range(0f, 0.2f);
-                                    go.GetComponent<SpriteRenderer>().color = new Color(mod2, 1 - mod, mod2, Random.Range(0.75f, 1f));
+                                    float greenLoss = Random.Range(0f, 0.5f);
+                                    float redBlue = Random.Range(0f, 0.2f);
+                                    go.GetComponent<SpriteRenderer>().color = new Color(redBlue, 1 - greenLoss, redBlue, Random.Range(0.75f, 1f));
                                     go.GetComponent<CircleCollider2D>().enabled = true;
                                 }
                             }
