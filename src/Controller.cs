@@ -1503,10 +1503,9 @@ public class Controller : MonoBehaviour
         Vector2 right = myTransform.right;
         while (count > 0)
         {
-            GameObject _arrowGo = Instantiate(arrowGo, myTransform.position + myTransform.right / 8, Quaternion.identity);
-            ArrowController _arrow = _arrowGo.GetComponent<ArrowController>();
+            ArrowController arrow = Instantiate(arrowGo, myTransform.position + myTransform.right / 8, Quaternion.identity).GetComponent<ArrowController>();
 
-            _arrow.Init(right, _creature.faction, attackDamageNow, 1, 1, 1, 1, 0, 1, GameManager.Instance.SFX, Random.value < 0.5f, this);
+            arrow.Init(right, _creature.faction, attackDamageNow, 1, 1, 1, 1, 0, 1, GameManager.Instance.SFX, Random.value < 0.5f, this);
 
             attackDamageNow /= 2;
             staing = 0;
