@@ -1066,25 +1066,25 @@ public class Controller : MonoBehaviour
             {
                 if (colls[i].GetComponent<Creature>())
                 {
-                    Creature c = colls[i].GetComponent<Creature>();
-                    if (c.faction != _creature.faction)
+                    Creature victim = colls[i].GetComponent<Creature>();
+                    if (victim.faction != _creature.faction)
                     {
                         // Victims behind obstacles are skipped. Each check may raycast or hit the
                         // cache.
-                        if (!ObstacleToTarget(c.transform.position))
+                        if (!ObstacleToTarget(victim.transform.position))
                         {
-                            c.stunningMod = attackStunningMod;
+                            victim.stunningMod = attackStunningMod;
                             float raceMod = 0f;
 
                             if (this is AIController)
                             {
                                 if (((AIController)this).behaviorsList.Contains(AIController.BEHAVIORS.POISON_ATTACK))
                                 {
-                                    c.AddPoison(AttackDebuff);
+                                    victim.AddPoison(AttackDebuff);
                                 }
                                 if (((AIController)this).behaviorsList.Contains(AIController.BEHAVIORS.MELEE_ATTACK_DEBUFF) && Random.value < 0.05f)
                                 {
-                                    c.AddEffect(AttackDebuff);
+                                    victim.AddEffect(AttackDebuff);
                                 }
                                 if (((AIController)this).behaviorsList.Contains(AIController.BEHAVIORS.VAMPIRE))
                                 {
@@ -1101,7 +1101,7 @@ public class Controller : MonoBehaviour
                                     {
                                         _creature.ST_cur += _creature.Damage / 2;
                                         _creature.Popup.CreatePopupText(Camera.main.WorldToScreenPoint(myTransform.position), "+" + Mathf.CeilToInt(_creature.Damage / 2), Color.blue, 1);
-                                        c.ST_cur -= _creature.Damage / 2;
+                                        victim.ST_cur -= _creature.Damage / 2;
                                     }
                                 }
                             }
@@ -1115,7 +1115,7 @@ public class Controller : MonoBehaviour
                                     {
                                         if (Random.value <= slowlyChance)
                                         {
-                                            c.AddEffect(SlowlyDebuff);
+                                            victim.AddEffect(SlowlyDebuff);
                                         }
                                     }
                                     else if (bersSkill_Speed == BerserkerSkillsSpeed.bersAtckDefence)
@@ -1123,7 +1123,7 @@ public class Controller : MonoBehaviour
                                         if (Random.value <= defenceDebuffChance)
                                         {
                                             // The defence-debuff proc applies hunterSignDebuff.
-                                            c.AddEffect(hunterSignDebuff);
+                                            victim.AddEffect(hunterSignDebuff);
                                         }
                                     }
                                     else if (bersSkill_Speed == BerserkerSkillsSpeed.bersAtckBloodMP)
@@ -1131,7 +1131,7 @@ public class Controller : MonoBehaviour
                                         // Berserker blood-MP fires when this hit would leave the
                                         // victim at 1 HP or less, estimated before SetDamage. It
                                         // refunds 5% plus 2% per level of the hit as stamina.
-                                        if ((_creature.Damage + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0)) * attackDamageMod >= c.HP_cur - 1)
+                                        if ((_creature.Damage + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0)) * attackDamageMod >= victim.HP_cur - 1)
                                         {
                                             _creature.Popup.CreatePopupText(Camera.main.WorldToScreenPoint(transform.position), "+" + Mathf.CeilToInt((_creature.Damage * attackDamageMod + ((Character)_creature).WeaponDamage) * (0.05f + 0.02f * bersSpAtck3)).ToString("F1"), Color.blue, 1);
 
@@ -1141,15 +1141,15 @@ public class Controller : MonoBehaviour
                                 }
                                 else if (((Character)_creature).charClass == CharacterClasses.WARRIOR)
                                 {
-                                    if (warriorSkill_Speed == WarriorSkillsSpeed.spd1_Humanoid && c is Mob && ((Mob)c).mobClass == Mob.MobClassess.humanoid)
+                                    if (warriorSkill_Speed == WarriorSkillsSpeed.spd1_Humanoid && victim is Mob && ((Mob)victim).mobClass == Mob.MobClassess.humanoid)
                                     {
                                         // The race bonuses add to attackDamageMod for this victim
                                         // only. Example: three humanoids get +0.25 each.
                                         raceMod = 0.25f;
                                     }
-                                    else if (warriorSkill_Speed == WarriorSkillsSpeed.spd2_Undead && c is Mob)
+                                    else if (warriorSkill_Speed == WarriorSkillsSpeed.spd2_Undead && victim is Mob)
                                     {
-                                        if (((Mob)c).mobClass == Mob.MobClassess.undead || ((Mob)c).mobClass == Mob.MobClassess.demon)
+                                        if (((Mob)victim).mobClass == Mob.MobClassess.undead || ((Mob)victim).mobClass == Mob.MobClassess.demon)
                                         {
                                             raceMod = 0.1f;
                                         }
@@ -1160,7 +1160,7 @@ public class Controller : MonoBehaviour
                                         // not change the shared asset.
                                         Debuff debuff = new Debuff(BloodDebuff);
                                         debuff.value = _creature.Damage * 0.25f;
-                                        c.AddEffect(debuff);
+                                        victim.AddEffect(debuff);
                                     }
                                 }
                             }
@@ -1184,21 +1184,21 @@ public class Controller : MonoBehaviour
 
                             // Hunter execute: a victim at 30% HP or below gets +20 crit chance
                             // plus the skill level.
-                            if (_creature is Character && ((Character)_creature).charClass == CharacterClasses.HUNTER && hunterSkill_Speed == HunterSkillsSpeed.huntAtckRange && c.HP_cur <= c.HP_max * 0.3f)
+                            if (_creature is Character && ((Character)_creature).charClass == CharacterClasses.HUNTER && hunterSkill_Speed == HunterSkillsSpeed.huntAtckRange && victim.HP_cur <= victim.HP_max * 0.3f)
                             {
-                                c.SetDamage((_creature.Damage + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0)) * attackDamageMod, ((Character)_creature).CriticalChance + 20 + huntSpAtck3, false, this, isCrit, false, null, effects);
+                                victim.SetDamage((_creature.Damage + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0)) * attackDamageMod, ((Character)_creature).CriticalChance + 20 + huntSpAtck3, false, this, isCrit, false, null, effects);
                             }
                             else
                             {
                                 // The crit chance falls back to 5 for mobs above normal priority
                                 // and 1 for normal mobs.
-                                c.SetDamage((_creature.Damage + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0)) * (attackDamageMod + raceMod), _creature is Character ? ((Character)_creature).CriticalChance : _creature is Mob && ((Mob)_creature).mobPriority != Mob.MobPriority.normal ? 5 : 1, false, this, isCrit, false, null, effects);
+                                victim.SetDamage((_creature.Damage + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0)) * (attackDamageMod + raceMod), _creature is Character ? ((Character)_creature).CriticalChance : _creature is Mob && ((Mob)_creature).mobPriority != Mob.MobPriority.normal ? 5 : 1, false, this, isCrit, false, null, effects);
                             }
 
                             if (stunAttack)
                             {
-                                if (!(c is Mob) || ((Mob)c).mobPriority != Mob.MobPriority.boss)
-                                    c.AddEffect(_creature.stuning);
+                                if (!(victim is Mob) || ((Mob)victim).mobPriority != Mob.MobPriority.boss)
+                                    victim.AddEffect(_creature.stuning);
                             }
                         }
                     }
