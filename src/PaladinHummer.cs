@@ -69,15 +69,15 @@ public class PaladinHummer : MonoBehaviour {
     /// <summary>
     /// Only creatures of targetFaction take damage; any Container takes a fixed 1.
     /// </summary>
-    void SendDamage(Collider2D c, float damage)
+    void SendDamage(Collider2D coll, float damage)
     {
-        if(c.GetComponent<Creature>() && c.GetComponent<Creature>().faction == targetFaction)
+        if(coll.GetComponent<Creature>() && coll.GetComponent<Creature>().faction == targetFaction)
         {
-            c.GetComponent<Creature>().SetDamage(damage, 1.0f);
+            coll.GetComponent<Creature>().SetDamage(damage, 1.0f);
         }
-        else if(c.GetComponent<Container>())
+        else if(coll.GetComponent<Container>())
         {
-            c.GetComponent<Container>().SetDamage(1.0f);
+            coll.GetComponent<Container>().SetDamage(1.0f);
         }
     }
 
