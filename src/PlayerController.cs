@@ -207,16 +207,16 @@ public class PlayerController : Controller {
             if (playerTarget == null || !GameManager.Instance.autoTarget){
                 GameManager.Instance.mouseWorldPosition = Camera.main.ScreenToWorldPoint(Input.mousePosition);
 
-                Vector2 temp = (GameManager.Instance.mouseWorldPosition - (Vector2)transform.position).normalized;
+                Vector2 aimDirection = (GameManager.Instance.mouseWorldPosition - (Vector2)transform.position).normalized;
 
                 //auto-target
-                var hit = Physics2D.RaycastAll(transform.position, transform.right, (GameManager.Instance.mouseWorldPosition - (Vector2)transform.position).magnitude, targets);
-                bool temp2 = false;
+                var hits = Physics2D.RaycastAll(transform.position, transform.right, (GameManager.Instance.mouseWorldPosition - (Vector2)transform.position).magnitude, targets);
+                bool targetFound = false;
                 // Squared distance starts at 99, so only hits closer than about 9.9 units can be
                 // chosen, and the closest hit without an obstacle wins.
                 float prevMag = 99;
 
-                foreach (var curHit in hit)
+                foreach (var curHit in hits)
                 {
                     if (curHit.transform.GetComponent<Creature>() && curHit.transform.GetComponent<Creature>().faction != _creature.faction)
                     {
@@ -237,14 +237,14 @@ public class PlayerController : Controller {
                             }
 
                             prevMag = (transform.position - curHit.transform.position).sqrMagnitude;
-                            temp2 = true;
+                            targetFound = true;
 
                             counterForResetTarget = 0;
                         }
                     }
                 }
 
-                if (!temp2)
+                if (!targetFound)
                 {
                     // The target survives 24 consecutive frames without a hit before it is
                     // cleared, which stops flicker between frames.
@@ -259,7 +259,7 @@ public class PlayerController : Controller {
                     }
                 }
 
-                Rotate(temp);
+                Rotate(aimDirection);
             }
             else if (playerTarget != null)
             {
