@@ -2023,7 +2023,7 @@ public class Controller : MonoBehaviour
         bool crit = Random.value < 0.08f + bersSpec3 * 0.02f;
 
         _creature.HP_cur += crit ? newHP * 2 : newHP;
-        _creature.Popup.CreatePopupText((Vector2)Camera.main.WorldToScreenPoint(transform.position), "+" + (crit ? newHP * 2 : newHP), Color.green, 1);
+        _creature.Popup.CreatePopupText(Camera.main.WorldToScreenPoint(transform.position), "+" + (crit ? newHP * 2 : newHP), Color.green, 1);
     }
 
     public void BersSpecFunction(bool press)
@@ -2263,7 +2263,7 @@ public class Controller : MonoBehaviour
                             }
                             else
                             {
-                                _creature.Popup.CreatePopupText((Vector2)Camera.main.WorldToScreenPoint(myTransform.position), LanguageManager.Instance.GetTextValue("ui_fail"), Color.red, 1);
+                                _creature.Popup.CreatePopupText(Camera.main.WorldToScreenPoint(myTransform.position), LanguageManager.Instance.GetTextValue("ui_fail"), Color.red, 1);
                             }
                         }
                     }
@@ -2313,7 +2313,7 @@ public class Controller : MonoBehaviour
                             // Heals attackSTPrice + stMod + level, up to max HP. Heal is cast only
                             // below max HP.
                             _creature.HP_cur += _creature.attackSTPrice + stMod + wizStrAtck3;
-                            _creature.Popup.CreatePopupText((Vector2)Camera.main.WorldToScreenPoint(myTransform.position), "+" + (int)(_creature.attackSTPrice + stMod + wizStrAtck3) + "HP", Color.green, 1f);
+                            _creature.Popup.CreatePopupText(Camera.main.WorldToScreenPoint(myTransform.position), "+" + (int)(_creature.attackSTPrice + stMod + wizStrAtck3) + "HP", Color.green, 1f);
                         }
                     }
                     else
@@ -2429,7 +2429,7 @@ public class Controller : MonoBehaviour
     {
         if (this is PlayerController)
         {
-            _creature.Popup.CreatePopupText((Vector2)Camera.main.WorldToScreenPoint(myTransform.position), LanguageManager.Instance.GetTextValue("ui_noMP"), Color.cyan, 1.5f);
+            _creature.Popup.CreatePopupText(Camera.main.WorldToScreenPoint(myTransform.position), LanguageManager.Instance.GetTextValue("ui_noMP"), Color.cyan, 1.5f);
         }
     }
 
