@@ -179,30 +179,30 @@ public class ArrowController : MonoBehaviour {
 
                 Collider2D[] cols = Physics2D.OverlapCircleAll(transform.position, explRadius);
                 float minDist = 99;
-                Transform neighbourController = null;
+                Transform neighbour = null;
 
                 // A wall hit uses up one target and one neighbour step even though no creature was
                 // hurt.
                 maxTargets--;
                 maxNeighbours--;
 
-                foreach (Collider2D sr in cols) {
+                foreach (Collider2D nearby in cols) {
 
                     // Every candidate must carry both Creature and Controller components, or the
                     // ObstacleToTarget call throws. The line-of-sight test excludes creatures
                     // behind walls.
-                    if (sr != coll && sr.GetComponent<Creature>() && sr.GetComponent<Creature>().faction != parent && !sr.GetComponent<Controller>().ObstacleToTarget(transform.position)) {
+                    if (nearby != coll && nearby.GetComponent<Creature>() && nearby.GetComponent<Creature>().faction != parent && !nearby.GetComponent<Controller>().ObstacleToTarget(transform.position)) {
 
                         if (explOnDestr) {
-                            sr.GetComponent<Creature>().SetDamage(dmg, 1f);
+                            nearby.GetComponent<Creature>().SetDamage(dmg, 1f);
 
                         } else if (findNeighbours) {
 
                             // minDist starts at 99 as a squared distance, so only creatures closer
                             // than about 9.95 units can be chosen.
-                            if ((sr.transform.position - transform.position).sqrMagnitude < minDist) {
-                                neighbourController = sr.transform;
-                                minDist = (sr.transform.position - transform.position).sqrMagnitude;
+                            if ((nearby.transform.position - transform.position).sqrMagnitude < minDist) {
+                                neighbour = nearby.transform;
+                                minDist = (nearby.transform.position - transform.position).sqrMagnitude;
                             }
 
                         }
@@ -213,17 +213,17 @@ public class ArrowController : MonoBehaviour {
                 // returnToFather. A returning projectile with nothing left is re-inited with a
                 // zero direction and 0/0 counters, which then makes the Init branch at the top aim
                 // it home.
-                if(neighbourController != null && maxTargets > 0 || returnToFather) {
+                if(neighbour != null && maxTargets > 0 || returnToFather) {
 
-                    Init(neighbourController != null && maxTargets>0 ? ((neighbourController.position - transform.position).normalized * 3f) : Vector3.zero
+                    Init(neighbour != null && maxTargets>0 ? ((neighbour.position - transform.position).normalized * 3f) : Vector3.zero
                         , parent
                         , dmg * 0.8f
                         , stunMod
-                        , neighbourController != null && maxTargets > 0 ? maxTargets : 0
+                        , neighbour != null && maxTargets > 0 ? maxTargets : 0
                         , criticalChance
                         , criticalMod
                         , explRadius
-                        , neighbourController != null && maxTargets > 0 ? maxNeighbours : 0, SFX,
+                        , neighbour != null && maxTargets > 0 ? maxNeighbours : 0, SFX,
                         strAttack, source);
 
                     
@@ -310,40 +310,40 @@ public class ArrowController : MonoBehaviour {
 
                 Collider2D[] cols = Physics2D.OverlapCircleAll(transform.position, explRadius);
                 float minDist = 99;
-                Transform neighbourController = null;
+                Transform neighbour = null;
 
-                foreach (Collider2D sr in cols) {
+                foreach (Collider2D nearby in cols) {
 
-                    if (sr != coll && sr.GetComponent<Creature>() && sr.GetComponent<Creature>().faction != parent && !sr.GetComponent<Controller>().ObstacleToTarget(transform.position)) {
+                    if (nearby != coll && nearby.GetComponent<Creature>() && nearby.GetComponent<Creature>().faction != parent && !nearby.GetComponent<Controller>().ObstacleToTarget(transform.position)) {
 
                         if (explOnDestr) {
 
                             // Splash hurts the rest at half damage, or 75% against the
                             // doubleDamage class. For dmg 10 that is 5, or 7.5.
-                            if (useDoubleDamage && sr.GetComponent<Mob>() && doubleDamage == ((Mob)sr.GetComponent<Creature>()).mobClass) {
-                                sr.GetComponent<Creature>().SetDamage(dmg * .75f, 1f);
+                            if (useDoubleDamage && nearby.GetComponent<Mob>() && doubleDamage == ((Mob)nearby.GetComponent<Creature>()).mobClass) {
+                                nearby.GetComponent<Creature>().SetDamage(dmg * .75f, 1f);
                             } else {
-                                sr.GetComponent<Creature>().SetDamage(dmg * .5f, 1f);
+                                nearby.GetComponent<Creature>().SetDamage(dmg * .5f, 1f);
                             }
 
                         } else if (findNeighbours) {
 
-                            if ((sr.transform.position - transform.position).sqrMagnitude < minDist) {
-                                neighbourController = sr.transform;
-                                minDist = (sr.transform.position - transform.position).sqrMagnitude;
+                            if ((nearby.transform.position - transform.position).sqrMagnitude < minDist) {
+                                neighbour = nearby.transform;
+                                minDist = (nearby.transform.position - transform.position).sqrMagnitude;
                             }
                         }
                     }
                 }
 
-                if (findNeighbours && neighbourController != null && maxNeighbours > 0) {
+                if (findNeighbours && neighbour != null && maxNeighbours > 0) {
 
                     Debug.Log("find target (" + maxTargets + ", " + maxNeighbours + ")");
                     // Chains to the closest valid creature with a unit direction and 80% damage.
                     // For dmg 10 the next hit deals 8.
-                    Init((neighbourController.position - transform.position).normalized, parent, dmg * 0.8f, stunMod, maxTargets, criticalChance, criticalMod, explRadius, maxNeighbours, SFX, strAttack, source);
+                    Init((neighbour.position - transform.position).normalized, parent, dmg * 0.8f, stunMod, maxTargets, criticalChance, criticalMod, explRadius, maxNeighbours, SFX, strAttack, source);
 
-                } else if (maxTargets <= 0 || (findNeighbours && (maxNeighbours <= 0 || (findNeighbours && neighbourController == null)))) {
+                } else if (maxTargets <= 0 || (findNeighbours && (maxNeighbours <= 0 || (findNeighbours && neighbour == null)))) {
                     if (returnToFather) {
                         // One already sent home above (par set) flies on.
                         if (!par) Init(Vector3.zero, parent, dmg * 0.8f, stunMod, 0, criticalChance, criticalMod, explRadius, 0, SFX, strAttack, source);
@@ -403,35 +403,35 @@ public class ArrowController : MonoBehaviour {
 
                     Collider2D[] cols = Physics2D.OverlapCircleAll(transform.position, explRadius);
                     float minDist = 99;
-                    Transform neighbourController = null;
+                    Transform neighbour = null;
 
-                    foreach (Collider2D sr in cols) {
+                    foreach (Collider2D nearby in cols) {
 
-                        if (sr != coll && sr.GetComponent<Creature>() && sr.GetComponent<Creature>().faction != parent && !sr.GetComponent<Controller>().ObstacleToTarget(transform.position)) {
+                        if (nearby != coll && nearby.GetComponent<Creature>() && nearby.GetComponent<Creature>().faction != parent && !nearby.GetComponent<Controller>().ObstacleToTarget(transform.position)) {
 
                             if (explOnDestr) {
-                                sr.GetComponent<Creature>().SetDamage(dmg, 1f);
+                                nearby.GetComponent<Creature>().SetDamage(dmg, 1f);
 
                             } else if (findNeighbours) {
 
-                                if ((sr.transform.position - transform.position).sqrMagnitude < minDist) {
-                                    neighbourController = sr.transform;
-                                    minDist = (sr.transform.position - transform.position).sqrMagnitude;
+                                if ((nearby.transform.position - transform.position).sqrMagnitude < minDist) {
+                                    neighbour = nearby.transform;
+                                    minDist = (nearby.transform.position - transform.position).sqrMagnitude;
                                 }
                             }
                         }
                     }
 
-                    if (neighbourController != null && maxNeighbours > 0) {
+                    if (neighbour != null && maxNeighbours > 0) {
 
                         Debug.Log("find target (" + maxTargets + ")");
-                        Init((neighbourController.position - transform.position).normalized * 1.5f, parent, dmg * 0.8f, stunMod, maxTargets, criticalChance, criticalMod, explRadius, maxNeighbours, SFX, strAttack, source);
+                        Init((neighbour.position - transform.position).normalized * 1.5f, parent, dmg * 0.8f, stunMod, maxTargets, criticalChance, criticalMod, explRadius, maxNeighbours, SFX, strAttack, source);
 
                     } else if (returnToFather) {
                         Init(Vector3.zero, parent, dmg * 0.8f, stunMod
-                            , neighbourController ? maxTargets : 0
+                            , neighbour ? maxTargets : 0
                             , criticalChance, criticalMod, explRadius,
-                            neighbourController ? maxNeighbours : 0, SFX, strAttack, source);
+                            neighbour ? maxNeighbours : 0, SFX, strAttack, source);
                     } else {
                         Destroy(gameObject);
                     }
