@@ -387,12 +387,11 @@ public class ArrowController : MonoBehaviour {
                 }
 
                 Container cont = coll.GetComponent<Container>();
-                float contDmg = 1f;
                 // Containers always take 1 damage. The destroyContainers weapon effect decides
                 // whether that breaks them.
                 bool destroyFlag = Creature.WeaponEffects_Contains(effects, WeaponEffects.destroyContainers);
 
-                cont.SetDamage(contDmg, false, destroyFlag);
+                cont.SetDamage(1f, false, destroyFlag);
 
                 maxTargets--;
                 maxNeighbours--;
