@@ -969,8 +969,8 @@ public class Controller : MonoBehaviour
                 _creature.RemoveEffect(BuffTypes.GetWeapon_Torch);
             }
 
-            SpriteRenderer[] pl = transform.GetComponentsInChildren<SpriteRenderer>();
-            foreach (SpriteRenderer s in pl)
+            SpriteRenderer[] renderers = transform.GetComponentsInChildren<SpriteRenderer>();
+            foreach (SpriteRenderer s in renderers)
             {
                 // The ShieldEffect sprite keeps its alpha so the shield stays visible.
                 if (s.gameObject.name != "ShieldEffect")
@@ -993,8 +993,8 @@ public class Controller : MonoBehaviour
         }
         else
         {
-            SpriteRenderer[] pl = transform.GetComponentsInChildren<SpriteRenderer>();
-            foreach (SpriteRenderer s in pl)
+            SpriteRenderer[] renderers = transform.GetComponentsInChildren<SpriteRenderer>();
+            foreach (SpriteRenderer s in renderers)
             {
                 if (s.gameObject.name != "ShieldEffect")
                     s.color = new Color(1f, 1f, 1f, 1f);
@@ -1013,8 +1013,8 @@ public class Controller : MonoBehaviour
     /// </summary>
     public void AlphaOff()
     {
-        SpriteRenderer[] pl = transform.GetComponentsInChildren<SpriteRenderer>();
-        foreach (SpriteRenderer s in pl)
+        SpriteRenderer[] renderers = transform.GetComponentsInChildren<SpriteRenderer>();
+        foreach (SpriteRenderer s in renderers)
         {
             s.color = new Color(1f, 1f, 1f, 1f);
         }
@@ -2541,19 +2541,19 @@ public class Controller : MonoBehaviour
                     {
                         if (coll.transform.GetComponent<Creature>() && coll.transform.GetComponent<Creature>().faction != _creature.faction)
                         {
-                            float Damage = (_creature.Damage + (this is PlayerController ? ((Character)_creature).WeaponDamage * 0.5f : 0)) * attackDamageMod * (1 + 0.03f * necrSpAtck2);
+                            float damage = (_creature.Damage + (this is PlayerController ? ((Character)_creature).WeaponDamage * 0.5f : 0)) * attackDamageMod * (1 + 0.03f * necrSpAtck2);
                             
                             // Life-drain happens only below max HP. At full HP the hit is cut to
                             // 70% and heals nothing.
                             if (_creature.HP_cur < _creature.HP_max)
                             {
-                                coll.transform.GetComponent<Creature>().SetDamage(Damage * damageMod, 1, false, this, false, false, null, _creature is Character && ((Character)_creature).Weapon ? ((Character)_creature).Weapon.effects : null);
-                                Damage *= (0.06f + 0.01f * necrSpAtck2);
-                                _creature.AddHP(Damage * damageMod);
+                                coll.transform.GetComponent<Creature>().SetDamage(damage * damageMod, 1, false, this, false, false, null, _creature is Character && ((Character)_creature).Weapon ? ((Character)_creature).Weapon.effects : null);
+                                damage *= (0.06f + 0.01f * necrSpAtck2);
+                                _creature.AddHP(damage * damageMod);
                             }
                             else
                             {
-                                coll.transform.GetComponent<Creature>().SetDamage(Damage * 0.7f * damageMod, 1, false, this, false);
+                                coll.transform.GetComponent<Creature>().SetDamage(damage * 0.7f * damageMod, 1, false, this, false);
                             }
 
                             if (damageMod < 1)
@@ -2933,9 +2933,9 @@ public class Controller : MonoBehaviour
     /// </summary>
     public static bool ListContainsMob(List<GameObject> list, Mob mob)
     {
-        foreach (GameObject mo in list)
+        foreach (GameObject go in list)
         {
-            if (mo.GetComponent<Creature>() && (mo.GetComponent<Creature>().creatureID == mob.creatureID))
+            if (go.GetComponent<Creature>() && (go.GetComponent<Creature>().creatureID == mob.creatureID))
             {
                 return true;
             }
