@@ -14,7 +14,7 @@ public class ArrowController : MonoBehaviour {
     public float speedMod = 1f;
 
     Transform par;
-    bool once;
+    bool homed;
 
     public Debuff debuff;
     public Debuff[] randomDebuffArray;
@@ -141,7 +141,7 @@ public class ArrowController : MonoBehaviour {
         // Homing happens only once per projectile, toward the first target in the trigger. The
         // velocity uses the raw offset, not a normalized one, so a target 2 units away gives twice
         // the speed of one 1 unit away.
-        if(findTargetTrigger != null && findTargetTrigger.targetsList.Count > 0 && findTargetTrigger.targetsList[0] != null && !once) {
+        if(findTargetTrigger != null && findTargetTrigger.targetsList.Count > 0 && findTargetTrigger.targetsList[0] != null && !homed) {
 
             // The 30% boost stays in speedMod, so later Init calls launch faster too.
             speedMod *= 1.3f;
@@ -151,7 +151,7 @@ public class ArrowController : MonoBehaviour {
             float ang = Mathf.Atan2(dir.y, dir.x) * 180.0f / Mathf.PI;
             transform.rotation = Quaternion.AngleAxis(ang, Vector3.forward);
 
-            once = true;
+            homed = true;
 
         } 
 
