@@ -2083,7 +2083,7 @@ public class Controller : MonoBehaviour
     public void WizEvent(int index)
     {
         float stMod = 0;
-        if(_creature is Character && ((Character)_creature) && ((Character)_creature).Shield != null)
+        if(_creature is Character && _creature && ((Character)_creature).Shield != null)
         {
             // Example: attackSTPrice 10 with DamageDefence 0.2 gives stMod 2, so a 3x cost becomes
             // 24 instead of 30.
@@ -2368,7 +2368,7 @@ public class Controller : MonoBehaviour
     public void WizSpecial(bool press)
     {
         float stMod = 0;
-        if (_creature is Character && ((Character)_creature) && ((Character)_creature).Shield != null)
+        if (_creature is Character && _creature && ((Character)_creature).Shield != null)
         {
             stMod = _creature.attackSTPrice * ((Character)_creature).Shield.DamageDefence;
         }
@@ -2440,7 +2440,7 @@ public class Controller : MonoBehaviour
     IEnumerator FireTimedDamage(float cooldown)
     {
         float stMod = 0;
-        if (_creature is Character && ((Character)_creature) && ((Character)_creature).Shield != null)
+        if (_creature is Character && _creature && ((Character)_creature).Shield != null)
         {
             stMod = _creature.attackSTPrice * ((Character)_creature).Shield.DamageDefence;
         }
