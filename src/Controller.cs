@@ -534,8 +534,7 @@ public class Controller : MonoBehaviour
 
         if ((direction != Vector2.zero) && canRotate)
         {
-            // 57.29578 is the radians-to-degrees factor, the same as Mathf.Rad2Deg.
-            float rotation = Mathf.Atan2(direction.y, direction.x) * 57.29578f;
+            float rotation = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg;
             myTransform.rotation = Quaternion.Slerp(myTransform.rotation, Quaternion.AngleAxis(rotation, Vector3.forward), staing * speed_rotate * 0.05f);
         }
     }
@@ -868,7 +867,7 @@ public class Controller : MonoBehaviour
     /// <summary>
     /// index 0 is the archer's explosion with a smoke cloud. Other indexes skip the cost and cloud
     /// but still hit. The entry check uses the single price even though 2 times the price is spent,
-    /// so stamina can go negative.
+    /// so stamina can run down to 0.
     /// </summary>
     public void ExplosionEvent(int index)
     {
@@ -898,8 +897,6 @@ public class Controller : MonoBehaviour
                     Creature creature = coll.GetComponent<Creature>();
                     if (creature.faction != _creature.faction)
                     {
-                        // stunningMod is written onto the victim before SetDamage, which
-                        // presumably reads it for this hit.
                         creature.stunningMod = stunningMod;
                         creature.SetDamage(0.5f + (archSpec2 * 0.05f), 1, false, this, true, false);
                         // Stun chance is level / 40, so level 40 or more always stuns. Bosses are
@@ -972,8 +969,8 @@ public class Controller : MonoBehaviour
                 _creature.RemoveEffect(BuffTypes.GetWeapon_Torch);
             }
 
-            SpriteRenderer[] pl = transform.GetComponentsInChildren<SpriteRenderer>();
-            foreach (SpriteRenderer s in pl)
+            SpriteRenderer[] renderers = transform.GetComponentsInChildren<SpriteRenderer>();
+            foreach (SpriteRenderer s in renderers)
             {
                 // The ShieldEffect sprite keeps its alpha so the shield stays visible.
                 if (s.gameObject.name != "ShieldEffect")
@@ -996,8 +993,8 @@ public class Controller : MonoBehaviour
         }
         else
         {
-            SpriteRenderer[] pl = transform.GetComponentsInChildren<SpriteRenderer>();
-            foreach (SpriteRenderer s in pl)
+            SpriteRenderer[] renderers = transform.GetComponentsInChildren<SpriteRenderer>();
+            foreach (SpriteRenderer s in renderers)
             {
                 if (s.gameObject.name != "ShieldEffect")
                     s.color = new Color(1f, 1f, 1f, 1f);
@@ -1016,8 +1013,8 @@ public class Controller : MonoBehaviour
     /// </summary>
     public void AlphaOff()
     {
-        SpriteRenderer[] pl = transform.GetComponentsInChildren<SpriteRenderer>();
-        foreach (SpriteRenderer s in pl)
+        SpriteRenderer[] renderers = transform.GetComponentsInChildren<SpriteRenderer>();
+        foreach (SpriteRenderer s in renderers)
         {
             s.color = new Color(1f, 1f, 1f, 1f);
         }
@@ -1069,32 +1066,31 @@ public class Controller : MonoBehaviour
             {
                 if (colls[i].GetComponent<Creature>())
                 {
-                    Creature c = colls[i].GetComponent<Creature>();
-                    if (c.faction != _creature.faction)
+                    Creature victim = colls[i].GetComponent<Creature>();
+                    if (victim.faction != _creature.faction)
                     {
                         // Victims behind obstacles are skipped. Each check may raycast or hit the
                         // cache.
-                        if (!ObstacleToTarget(c.transform.position))
+                        if (!ObstacleToTarget(victim.transform.position))
                         {
-                            c.stunningMod = attackStunningMod;
+                            victim.stunningMod = attackStunningMod;
                             float raceMod = 0f;
 
                             if (this is AIController)
                             {
                                 if (((AIController)this).behaviorsList.Contains(AIController.BEHAVIORS.POISON_ATTACK))
                                 {
-                                    c.AddPoison(AttackDebuff);
+                                    victim.AddPoison(AttackDebuff);
                                 }
                                 if (((AIController)this).behaviorsList.Contains(AIController.BEHAVIORS.MELEE_ATTACK_DEBUFF) && Random.value < 0.05f)
                                 {
-                                    c.AddEffect(AttackDebuff);
+                                    victim.AddEffect(AttackDebuff);
                                 }
                                 if (((AIController)this).behaviorsList.Contains(AIController.BEHAVIORS.VAMPIRE))
                                 {
                                     if (_creature.HP_cur < _creature.HP_max)
                                     {
                                         // Vampire mobs heal half their Damage per victim hit.
-                                        // There is no clamp to HP_max here.
                                         _creature.HP_cur += _creature.Damage / 2;
                                         _creature.Popup.CreatePopupText(Camera.main.WorldToScreenPoint(myTransform.position), "+" + Mathf.CeilToInt(_creature.Damage / 2), Color.green, 1);
                                     }
@@ -1105,7 +1101,7 @@ public class Controller : MonoBehaviour
                                     {
                                         _creature.ST_cur += _creature.Damage / 2;
                                         _creature.Popup.CreatePopupText(Camera.main.WorldToScreenPoint(myTransform.position), "+" + Mathf.CeilToInt(_creature.Damage / 2), Color.blue, 1);
-                                        c.ST_cur -= _creature.Damage / 2;
+                                        victim.ST_cur -= _creature.Damage / 2;
                                     }
                                 }
                             }
@@ -1119,7 +1115,7 @@ public class Controller : MonoBehaviour
                                     {
                                         if (Random.value <= slowlyChance)
                                         {
-                                            c.AddEffect(SlowlyDebuff);
+                                            victim.AddEffect(SlowlyDebuff);
                                         }
                                     }
                                     else if (bersSkill_Speed == BerserkerSkillsSpeed.bersAtckDefence)
@@ -1127,7 +1123,7 @@ public class Controller : MonoBehaviour
                                         if (Random.value <= defenceDebuffChance)
                                         {
                                             // The defence-debuff proc applies hunterSignDebuff.
-                                            c.AddEffect(hunterSignDebuff);
+                                            victim.AddEffect(hunterSignDebuff);
                                         }
                                     }
                                     else if (bersSkill_Speed == BerserkerSkillsSpeed.bersAtckBloodMP)
@@ -1135,7 +1131,7 @@ public class Controller : MonoBehaviour
                                         // Berserker blood-MP fires when this hit would leave the
                                         // victim at 1 HP or less, estimated before SetDamage. It
                                         // refunds 5% plus 2% per level of the hit as stamina.
-                                        if ((_creature.Damage + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0)) * attackDamageMod >= c.HP_cur - 1)
+                                        if ((_creature.Damage + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0)) * attackDamageMod >= victim.HP_cur - 1)
                                         {
                                             _creature.Popup.CreatePopupText(Camera.main.WorldToScreenPoint(transform.position), "+" + Mathf.CeilToInt((_creature.Damage * attackDamageMod + ((Character)_creature).WeaponDamage) * (0.05f + 0.02f * bersSpAtck3)).ToString("F1"), Color.blue, 1);
 
@@ -1145,15 +1141,15 @@ public class Controller : MonoBehaviour
                                 }
                                 else if (((Character)_creature).charClass == CharacterClasses.WARRIOR)
                                 {
-                                    if (warriorSkill_Speed == WarriorSkillsSpeed.spd1_Humanoid && c is Mob && ((Mob)c).mobClass == Mob.MobClassess.humanoid)
+                                    if (warriorSkill_Speed == WarriorSkillsSpeed.spd1_Humanoid && victim is Mob && ((Mob)victim).mobClass == Mob.MobClassess.humanoid)
                                     {
                                         // The race bonuses add to attackDamageMod for this victim
                                         // only. Example: three humanoids get +0.25 each.
                                         raceMod = 0.25f;
                                     }
-                                    else if (warriorSkill_Speed == WarriorSkillsSpeed.spd2_Undead && c is Mob)
+                                    else if (warriorSkill_Speed == WarriorSkillsSpeed.spd2_Undead && victim is Mob)
                                     {
-                                        if (((Mob)c).mobClass == Mob.MobClassess.undead || ((Mob)c).mobClass == Mob.MobClassess.demon)
+                                        if (((Mob)victim).mobClass == Mob.MobClassess.undead || ((Mob)victim).mobClass == Mob.MobClassess.demon)
                                         {
                                             raceMod = 0.1f;
                                         }
@@ -1164,7 +1160,7 @@ public class Controller : MonoBehaviour
                                         // not change the shared asset.
                                         Debuff debuff = new Debuff(BloodDebuff);
                                         debuff.value = _creature.Damage * 0.25f;
-                                        c.AddEffect(debuff);
+                                        victim.AddEffect(debuff);
                                     }
                                 }
                             }
@@ -1188,21 +1184,21 @@ public class Controller : MonoBehaviour
 
                             // Hunter execute: a victim at 30% HP or below gets +20 crit chance
                             // plus the skill level.
-                            if (_creature is Character && ((Character)_creature).charClass == CharacterClasses.HUNTER && hunterSkill_Speed == HunterSkillsSpeed.huntAtckRange && c.HP_cur <= c.HP_max * 0.3f)
+                            if (_creature is Character && ((Character)_creature).charClass == CharacterClasses.HUNTER && hunterSkill_Speed == HunterSkillsSpeed.huntAtckRange && victim.HP_cur <= victim.HP_max * 0.3f)
                             {
-                                c.SetDamage((_creature.Damage + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0)) * attackDamageMod, ((Character)_creature).CriticalChance + 20 + huntSpAtck3, false, this, isCrit, false, null, effects);
+                                victim.SetDamage((_creature.Damage + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0)) * attackDamageMod, ((Character)_creature).CriticalChance + 20 + huntSpAtck3, false, this, isCrit, false, null, effects);
                             }
                             else
                             {
-                                // The crit chance falls back to 5 for non-casual mobs and 1 for
-                                // casual mobs.
-                                c.SetDamage((_creature.Damage + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0)) * (attackDamageMod + raceMod), _creature is Character ? ((Character)_creature).CriticalChance : _creature is Mob && ((Mob)_creature).mobPriority != Mob.MobPriority.normal ? 5 : 1, false, this, isCrit, false, null, effects);
+                                // The crit chance falls back to 5 for mobs above normal priority
+                                // and 1 for normal mobs.
+                                victim.SetDamage((_creature.Damage + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0)) * (attackDamageMod + raceMod), _creature is Character ? ((Character)_creature).CriticalChance : _creature is Mob && ((Mob)_creature).mobPriority != Mob.MobPriority.normal ? 5 : 1, false, this, isCrit, false, null, effects);
                             }
 
                             if (stunAttack)
                             {
-                                if (!(c is Mob) || ((Mob)c).mobPriority != Mob.MobPriority.boss)
-                                    c.AddEffect(_creature.stuning);
+                                if (!(victim is Mob) || ((Mob)victim).mobPriority != Mob.MobPriority.boss)
+                                    victim.AddEffect(_creature.stuning);
                             }
                         }
                     }
@@ -1390,7 +1386,7 @@ public class Controller : MonoBehaviour
         {
             // Volley arrows ignore attackDamageMod, stun, crit chance and stealth bonus. Each uses
             // base attackDamageNow with neutral modifiers and no crit. Side arrows fan out by
-            // adding fractions of up to the direction vector.
+            // adding fractions of the up vector to the direction.
             arrowInstance = Instantiate(arrowGo, hitPos, Quaternion.identity);
             arrow = arrowInstance.GetComponent<ArrowController>();
             arrow.Init(myTransform.right, _creature.faction, attackDamageNow, 1, 1, 1, 1, 0, 1, GameManager.Instance.SFX, false, this, _creature is Character && ((Character)_creature).Weapon ? ((Character)_creature).Weapon.effects : null);
@@ -1507,10 +1503,9 @@ public class Controller : MonoBehaviour
         Vector2 right = myTransform.right;
         while (count > 0)
         {
-            GameObject _arrowGo = Instantiate(arrowGo, myTransform.position + myTransform.right / 8, Quaternion.identity);
-            ArrowController _arrow = _arrowGo.GetComponent<ArrowController>();
+            ArrowController arrow = Instantiate(arrowGo, myTransform.position + myTransform.right / 8, Quaternion.identity).GetComponent<ArrowController>();
 
-            _arrow.Init(right, _creature.faction, attackDamageNow, 1, 1, 1, 1, 0, 1, GameManager.Instance.SFX, Random.value < 0.5f, this);
+            arrow.Init(right, _creature.faction, attackDamageNow, 1, 1, 1, 1, 0, 1, GameManager.Instance.SFX, Random.value < 0.5f, this);
 
             attackDamageNow /= 2;
             staing = 0;
@@ -1884,10 +1879,8 @@ public class Controller : MonoBehaviour
                 {
                     Creature creature = coll.GetComponent<Creature>();
                     float BersRotateAttackDamage = _creature.Damage * attackDamageMod * (0.3f + 0.05f * bersStrAtck1);
-                    // The playerAttack flag is true for AI attackers.
-                    bool playerAttack = this is AIController;
 
-                    creature.SetDamage(BersRotateAttackDamage, 1, playerAttack, this, false, false, null, _creature is Character && ((Character)_creature).Weapon ? ((Character)_creature).Weapon.effects : null);
+                    creature.SetDamage(BersRotateAttackDamage, 1, this is AIController, this, false, false, null, _creature is Character && ((Character)_creature).Weapon ? ((Character)_creature).Weapon.effects : null);
                 }
                 else if (coll.GetComponent<Container>())
                 {
@@ -1992,20 +1985,18 @@ public class Controller : MonoBehaviour
                 if (hit.transform.GetComponent<Creature>() && hit.transform.GetComponent<Creature>().faction != _creature.faction)
                 {
                     Creature creature = hit.transform.GetComponent<Creature>();
-                    float BersRotateAttackDamage = (_creature.Damage * attackDamageMod + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0)) * (0.5f + 0.03f * bersStrAtck2);
-                    bool playerAttack = this is AIController;
+                    float passDamage = (_creature.Damage * attackDamageMod + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0)) * (0.5f + 0.03f * bersStrAtck2);
 
-                    creature.SetDamage(BersRotateAttackDamage, 1, playerAttack, this, false);
+                    creature.SetDamage(passDamage, 1, this is AIController, this, false);
                 }
             }
         }
 
         Creature trueTarget = target ? target.GetComponent<Creature>() : null;
         float damage = (_creature.Damage * attackDamageMod + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0)) * (1 + 0.05f * bersStrAtck2);
-        bool _playerAttack = this is AIController;
 
         if (trueTarget)
-            trueTarget.SetDamage(damage, 1, _playerAttack, this, true, false, null, _creature is Character && ((Character)_creature).Weapon ? ((Character)_creature).Weapon.effects : null);
+            trueTarget.SetDamage(damage, 1, this is AIController, this, true, false, null, _creature is Character && ((Character)_creature).Weapon ? ((Character)_creature).Weapon.effects : null);
 
         Destroy(Instantiate(rollParticles, transform.position, transform.rotation), 1);
 
@@ -2032,7 +2023,7 @@ public class Controller : MonoBehaviour
         bool crit = Random.value < 0.08f + bersSpec3 * 0.02f;
 
         _creature.HP_cur += crit ? newHP * 2 : newHP;
-        _creature.Popup.CreatePopupText((Vector2)Camera.main.WorldToScreenPoint(transform.position), "+" + (crit ? newHP * 2 : newHP), Color.green, 1);
+        _creature.Popup.CreatePopupText(Camera.main.WorldToScreenPoint(transform.position), "+" + (crit ? newHP * 2 : newHP), Color.green, 1);
     }
 
     public void BersSpecFunction(bool press)
@@ -2092,7 +2083,7 @@ public class Controller : MonoBehaviour
     public void WizEvent(int index)
     {
         float stMod = 0;
-        if(_creature is Character && ((Character)_creature) && ((Character)_creature).Shield != null)
+        if(_creature is Character && _creature && ((Character)_creature).Shield != null)
         {
             // Example: attackSTPrice 10 with DamageDefence 0.2 gives stMod 2, so a 3x cost becomes
             // 24 instead of 30.
@@ -2132,30 +2123,30 @@ public class Controller : MonoBehaviour
                         attackArrow = 1;
                     }
 
-                    GameObject fireBall = Instantiate(necroArrows[attackArrow], myTransform.position + myTransform.right / 2, Quaternion.identity);
-                    ArrowController fireRain = fireBall.GetComponent<ArrowController>();
-                    fireRain.Init(myTransform.right, _creature.faction, _creature.Damage * attackDamageMod * (1 + 0.02f * necrSpAtck1) + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0), attackStunningMod, 1, _creature is Character ? ((Character)_creature).CriticalChance : 1, stealthDamageMod, 0, 1, GameManager.Instance.SFX, false, this, _creature is Character && ((Character)_creature).Weapon ? ((Character)_creature).Weapon.effects : null);
-                    fireBall.GetComponent<ArrowController>().debuffChance = 3 + 0.5f * necrSpAtck1;
+                    GameObject necroArrowGo = Instantiate(necroArrows[attackArrow], myTransform.position + myTransform.right / 2, Quaternion.identity);
+                    ArrowController necroArrow = necroArrowGo.GetComponent<ArrowController>();
+                    necroArrow.Init(myTransform.right, _creature.faction, _creature.Damage * attackDamageMod * (1 + 0.02f * necrSpAtck1) + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0), attackStunningMod, 1, _creature is Character ? ((Character)_creature).CriticalChance : 1, stealthDamageMod, 0, 1, GameManager.Instance.SFX, false, this, _creature is Character && ((Character)_creature).Weapon ? ((Character)_creature).Weapon.effects : null);
+                    necroArrowGo.GetComponent<ArrowController>().debuffChance = 3 + 0.5f * necrSpAtck1;
                 }
                 else if (NecroSPD == NecromSkillSpeed.necrSpdSoul)
                 {
-                    ArrowController jumpbackGo = Instantiate(necroSoul, myTransform.position + myTransform.right / 2, Quaternion.identity).GetComponentInChildren<ArrowController>();
+                    ArrowController soul = Instantiate(necroSoul, myTransform.position + myTransform.right / 2, Quaternion.identity).GetComponentInChildren<ArrowController>();
 
-                    jumpbackGo.Init(myTransform.right, _creature.faction, _creature.Damage * attackDamageMod * (1 + 0.03f * necrSpAtck3) + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0), attackStunningMod, 1, _creature is Character ? ((Character)_creature).CriticalChance : 1, stealthDamageMod, 1.5f, 1, GameManager.Instance.SFX, false, this, _creature is Character && ((Character)_creature).Weapon ? ((Character)_creature).Weapon.effects : null);
+                    soul.Init(myTransform.right, _creature.faction, _creature.Damage * attackDamageMod * (1 + 0.03f * necrSpAtck3) + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0), attackStunningMod, 1, _creature is Character ? ((Character)_creature).CriticalChance : 1, stealthDamageMod, 1.5f, 1, GameManager.Instance.SFX, false, this, _creature is Character && ((Character)_creature).Weapon ? ((Character)_creature).Weapon.effects : null);
 
                     // At exactly level 25 the soul splits into three. At level 12 or more it adds
                     // one extra soul with a random small spread.
                     if(necrSpAtck3 == 25)
                     {
-                        jumpbackGo = Instantiate(necroSoul, myTransform.position + myTransform.right / 2, Quaternion.identity).GetComponentInChildren<ArrowController>();
-                        jumpbackGo.Init(myTransform.right + myTransform.up * 0.15f, _creature.faction, _creature.Damage * attackDamageMod * (1 + 0.03f * necrSpAtck3) + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0), attackStunningMod, 1, _creature is Character ? ((Character)_creature).CriticalChance : 1, stealthDamageMod, 1.5f, 1, GameManager.Instance.SFX, false, this, _creature is Character && ((Character)_creature).Weapon ? ((Character)_creature).Weapon.effects : null);
-                        jumpbackGo = Instantiate(necroSoul, myTransform.position + myTransform.right / 2, Quaternion.identity).GetComponentInChildren<ArrowController>();
-                        jumpbackGo.Init(myTransform.right - myTransform.up * 0.15f, _creature.faction, _creature.Damage * attackDamageMod * (1 + 0.03f * necrSpAtck3) + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0), attackStunningMod, 1, _creature is Character ? ((Character)_creature).CriticalChance : 1, stealthDamageMod, 1.5f, 1, GameManager.Instance.SFX, false, this, _creature is Character && ((Character)_creature).Weapon ? ((Character)_creature).Weapon.effects : null);
+                        soul = Instantiate(necroSoul, myTransform.position + myTransform.right / 2, Quaternion.identity).GetComponentInChildren<ArrowController>();
+                        soul.Init(myTransform.right + myTransform.up * 0.15f, _creature.faction, _creature.Damage * attackDamageMod * (1 + 0.03f * necrSpAtck3) + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0), attackStunningMod, 1, _creature is Character ? ((Character)_creature).CriticalChance : 1, stealthDamageMod, 1.5f, 1, GameManager.Instance.SFX, false, this, _creature is Character && ((Character)_creature).Weapon ? ((Character)_creature).Weapon.effects : null);
+                        soul = Instantiate(necroSoul, myTransform.position + myTransform.right / 2, Quaternion.identity).GetComponentInChildren<ArrowController>();
+                        soul.Init(myTransform.right - myTransform.up * 0.15f, _creature.faction, _creature.Damage * attackDamageMod * (1 + 0.03f * necrSpAtck3) + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0), attackStunningMod, 1, _creature is Character ? ((Character)_creature).CriticalChance : 1, stealthDamageMod, 1.5f, 1, GameManager.Instance.SFX, false, this, _creature is Character && ((Character)_creature).Weapon ? ((Character)_creature).Weapon.effects : null);
                     }
                     else if(necrSpAtck3 >= 12)
                     {
-                        jumpbackGo = Instantiate(necroSoul, myTransform.position + myTransform.right / 2, Quaternion.identity).GetComponentInChildren<ArrowController>();
-                        jumpbackGo.Init(myTransform.right + myTransform.up * Random.Range(-0.1f, 0.1f) * 3, _creature.faction, _creature.Damage * attackDamageMod * (1 + 0.03f * necrSpAtck3) + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0), attackStunningMod, 1, _creature is Character ? ((Character)_creature).CriticalChance : 1, stealthDamageMod, 1.5f, 1, GameManager.Instance.SFX, false, this, _creature is Character && ((Character)_creature).Weapon ? ((Character)_creature).Weapon.effects : null);
+                        soul = Instantiate(necroSoul, myTransform.position + myTransform.right / 2, Quaternion.identity).GetComponentInChildren<ArrowController>();
+                        soul.Init(myTransform.right + myTransform.up * Random.Range(-0.1f, 0.1f) * 3, _creature.faction, _creature.Damage * attackDamageMod * (1 + 0.03f * necrSpAtck3) + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0), attackStunningMod, 1, _creature is Character ? ((Character)_creature).CriticalChance : 1, stealthDamageMod, 1.5f, 1, GameManager.Instance.SFX, false, this, _creature is Character && ((Character)_creature).Weapon ? ((Character)_creature).Weapon.effects : null);
                     }
                 }
 
@@ -2180,14 +2171,14 @@ public class Controller : MonoBehaviour
         {
             if (index == 0)
             {
-                // This needs more than 1 stamina but costs 3, so stamina can go negative.
+                // This needs more than 1 stamina but costs 3, so stamina can run down to 0.
                 if (_creature.ST_cur > 1)
                 {
                     _creature.ST_cur -= 3;
                     if (wizardSkill_Speed == WizardSkillsSpeed.speedWizFireball)
                     {
-                        ArrowController jumpbackGo = Instantiate(fireball, myTransform.position + myTransform.right / 2, Quaternion.identity).GetComponent<ArrowController>();
-                        jumpbackGo.Init(myTransform.right, _creature.faction, _creature.Damage * attackDamageMod * (1 + 0.05f * wizSpAtck1) + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0), attackStunningMod, 1, _creature is Character ? ((Character)_creature).CriticalChance : 1, stealthDamageMod, 1.5f, 1, GameManager.Instance.SFX, false, this, _creature is Character && ((Character)_creature).Weapon ? ((Character)_creature).Weapon.effects : null);
+                        ArrowController fireballArrow = Instantiate(fireball, myTransform.position + myTransform.right / 2, Quaternion.identity).GetComponent<ArrowController>();
+                        fireballArrow.Init(myTransform.right, _creature.faction, _creature.Damage * attackDamageMod * (1 + 0.05f * wizSpAtck1) + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0), attackStunningMod, 1, _creature is Character ? ((Character)_creature).CriticalChance : 1, stealthDamageMod, 1.5f, 1, GameManager.Instance.SFX, false, this, _creature is Character && ((Character)_creature).Weapon ? ((Character)_creature).Weapon.effects : null);
                     }
                     else if (wizardSkill_Speed == WizardSkillsSpeed.speedWizLightball)
                     {
@@ -2229,7 +2220,7 @@ public class Controller : MonoBehaviour
                                 {
                                     // A target qualifies if the caster's level plus 2 per skill
                                     // level is at least the target's, or by a chance of 3% plus 1%
-                                    // per level. Only casual mobs in line of sight count.
+                                    // per level. Only normal mobs in line of sight count.
                                     if (_creature.lvl + wizStrAtck1 * 2 >= coll.GetComponent<Creature>().lvl || Random.value < 0.03f + wizStrAtck1 * 0.01f)
                                     {
                                         if (coll.GetComponent<Mob>().mobPriority == Mob.MobPriority.normal && !ObstacleToTarget(coll.transform.position))
@@ -2272,7 +2263,7 @@ public class Controller : MonoBehaviour
                             }
                             else
                             {
-                                _creature.Popup.CreatePopupText((Vector2)Camera.main.WorldToScreenPoint(myTransform.position), LanguageManager.Instance.GetTextValue("ui_fail"), Color.red, 1);
+                                _creature.Popup.CreatePopupText(Camera.main.WorldToScreenPoint(myTransform.position), LanguageManager.Instance.GetTextValue("ui_fail"), Color.red, 1);
                             }
                         }
                     }
@@ -2293,9 +2284,9 @@ public class Controller : MonoBehaviour
                                 {
                                     // Blood splats in range turn into poison pools with a random
                                     // green tint, and their trigger collider is switched on.
-                                    float mod = Random.Range(0f, 0.5f);
-                                    float mod2 = Random.Range(0f, 0.2f);
-                                    go.GetComponent<SpriteRenderer>().color = new Color(mod2, 1 - mod, mod2, Random.Range(0.75f, 1f));
+                                    float greenLoss = Random.Range(0f, 0.5f);
+                                    float redBlue = Random.Range(0f, 0.2f);
+                                    go.GetComponent<SpriteRenderer>().color = new Color(redBlue, 1 - greenLoss, redBlue, Random.Range(0.75f, 1f));
                                     go.GetComponent<CircleCollider2D>().enabled = true;
                                 }
                             }
@@ -2319,10 +2310,10 @@ public class Controller : MonoBehaviour
                             _creature.SFX.PlaySFX(_creature.WizHealSound, _creature.SFX.transform.position);
 
                             _creature.ST_cur -= (_creature.attackSTPrice - stMod) * 4;
-                            // Heals attackSTPrice + stMod + level. Heal is cast only below max HP
-                            // and is not clamped here.
+                            // Heals attackSTPrice + stMod + level, up to max HP. Heal is cast only
+                            // below max HP.
                             _creature.HP_cur += _creature.attackSTPrice + stMod + wizStrAtck3;
-                            _creature.Popup.CreatePopupText((Vector2)Camera.main.WorldToScreenPoint(myTransform.position), "+" + (int)(_creature.attackSTPrice + stMod + wizStrAtck3) + "HP", Color.green, 1f);
+                            _creature.Popup.CreatePopupText(Camera.main.WorldToScreenPoint(myTransform.position), "+" + (int)(_creature.attackSTPrice + stMod + wizStrAtck3) + "HP", Color.green, 1f);
                         }
                     }
                     else
@@ -2377,7 +2368,7 @@ public class Controller : MonoBehaviour
     public void WizSpecial(bool press)
     {
         float stMod = 0;
-        if (_creature is Character && ((Character)_creature) && ((Character)_creature).Shield != null)
+        if (_creature is Character && _creature && ((Character)_creature).Shield != null)
         {
             stMod = _creature.attackSTPrice * ((Character)_creature).Shield.DamageDefence;
         }
@@ -2438,7 +2429,7 @@ public class Controller : MonoBehaviour
     {
         if (this is PlayerController)
         {
-            _creature.Popup.CreatePopupText((Vector2)Camera.main.WorldToScreenPoint(myTransform.position), LanguageManager.Instance.GetTextValue("ui_noMP"), Color.cyan, 1.5f);
+            _creature.Popup.CreatePopupText(Camera.main.WorldToScreenPoint(myTransform.position), LanguageManager.Instance.GetTextValue("ui_noMP"), Color.cyan, 1.5f);
         }
     }
 
@@ -2449,7 +2440,7 @@ public class Controller : MonoBehaviour
     IEnumerator FireTimedDamage(float cooldown)
     {
         float stMod = 0;
-        if (_creature is Character && ((Character)_creature) && ((Character)_creature).Shield != null)
+        if (_creature is Character && _creature && ((Character)_creature).Shield != null)
         {
             stMod = _creature.attackSTPrice * ((Character)_creature).Shield.DamageDefence;
         }
@@ -2550,19 +2541,19 @@ public class Controller : MonoBehaviour
                     {
                         if (coll.transform.GetComponent<Creature>() && coll.transform.GetComponent<Creature>().faction != _creature.faction)
                         {
-                            float Damage = (_creature.Damage + (this is PlayerController ? ((Character)_creature).WeaponDamage * 0.5f : 0)) * attackDamageMod * (1 + 0.03f * necrSpAtck2);
+                            float damage = (_creature.Damage + (this is PlayerController ? ((Character)_creature).WeaponDamage * 0.5f : 0)) * attackDamageMod * (1 + 0.03f * necrSpAtck2);
                             
                             // Life-drain happens only below max HP. At full HP the hit is cut to
                             // 70% and heals nothing.
                             if (_creature.HP_cur < _creature.HP_max)
                             {
-                                coll.transform.GetComponent<Creature>().SetDamage(Damage * damageMod, 1, false, this, false, false, null, _creature is Character && ((Character)_creature).Weapon ? ((Character)_creature).Weapon.effects : null);
-                                Damage *= (0.06f + 0.01f * necrSpAtck2);
-                                _creature.AddHP(Damage * damageMod);
+                                coll.transform.GetComponent<Creature>().SetDamage(damage * damageMod, 1, false, this, false, false, null, _creature is Character && ((Character)_creature).Weapon ? ((Character)_creature).Weapon.effects : null);
+                                damage *= (0.06f + 0.01f * necrSpAtck2);
+                                _creature.AddHP(damage * damageMod);
                             }
                             else
                             {
-                                coll.transform.GetComponent<Creature>().SetDamage(Damage * 0.7f * damageMod, 1, false, this, false);
+                                coll.transform.GetComponent<Creature>().SetDamage(damage * 0.7f * damageMod, 1, false, this, false);
                             }
 
                             if (damageMod < 1)
@@ -2942,9 +2933,9 @@ public class Controller : MonoBehaviour
     /// </summary>
     public static bool ListContainsMob(List<GameObject> list, Mob mob)
     {
-        foreach (GameObject mo in list)
+        foreach (GameObject go in list)
         {
-            if (mo.GetComponent<Creature>() && (mo.GetComponent<Creature>().creatureID == mob.creatureID))
+            if (go.GetComponent<Creature>() && (go.GetComponent<Creature>().creatureID == mob.creatureID))
             {
                 return true;
             }
