@@ -41,14 +41,14 @@ public class InventoryTabs : MonoBehaviour {
 
   void Update()
   {
-    // On another tab action 7 returns to the inventory tab; on the inventory tab it starts timing
+    // On another tab Attack_Str returns to the inventory tab; on the inventory tab it starts timing
     // a press.
-    if (KeyBinding.GetButtonDown(7, true))
+    if (KeyBinding.GetButtonDown((int)AllButtons.Attack_Str, true))
     {
-      if (currentTab != Tabs.INVENTORY) ChangeTab(0);
+      if (currentTab != Tabs.INVENTORY) ChangeTab((int)Tabs.INVENTORY);
       else b_press = true;
     }
-    else if (KeyBinding.GetButtonUp(7, true))
+    else if (KeyBinding.GetButtonUp((int)AllButtons.Attack_Str, true))
     {
       // Handled before the hold logic below, which then sees b_press already cleared on this
       // frame; a release under 0.2 s of a press begun on the inventory tab closes the inventory.
@@ -58,11 +58,11 @@ public class InventoryTabs : MonoBehaviour {
       b_time = 0;
     }
 
-    if (KeyBinding.GetButtonDown(8, true))
+    if (KeyBinding.GetButtonDown((int)AllButtons.Attack_Spec, true))
     {
       y_press = true;
     }
-    else if (KeyBinding.GetButtonUp(8, true))
+    else if (KeyBinding.GetButtonUp((int)AllButtons.Attack_Spec, true))
     {
       // The tap limit here is 0.15 s, while the release branch further down uses 0.2 s.
       if (y_time < 0.15f && currentTab == Tabs.INVENTORY && IM.butDestroy.gameObject.activeInHierarchy)
@@ -80,7 +80,7 @@ public class InventoryTabs : MonoBehaviour {
     {
       if (b_press)
       {
-        if (KeyBinding.GetButton(7, true))
+        if (KeyBinding.GetButton((int)AllButtons.Attack_Str, true))
         {
           b_time += Time.unscaledDeltaTime;
           // The fill reaches 1 at 0.5 s, e.g. 0.25 s shows half; once past 0.5 s, ShowPauseMenu is
@@ -98,7 +98,7 @@ public class InventoryTabs : MonoBehaviour {
       }
       else if (y_press)
       {
-        if (KeyBinding.GetButton(8, true))
+        if (KeyBinding.GetButton((int)AllButtons.Attack_Spec, true))
         {
           y_time += Time.unscaledDeltaTime;
           // Holding 0.5 s destroys all only while the destroy-all button is visible; destroyAll
@@ -122,18 +122,18 @@ public class InventoryTabs : MonoBehaviour {
           y_time = 0;
         }
       }
-      else if (KeyBinding.GetButtonUp(6, true))
+      else if (KeyBinding.GetButtonUp((int)AllButtons.Attack_Spd, true))
       {
         if (IM.butEquip.gameObject.activeInHierarchy) IM.EquipThisItemButton();
         else if (IM.butUse.gameObject.activeInHierarchy) IM.UseItem();
       }
-      else if (KeyBinding.GetButtonUp(5, true) && IM.butDrop.gameObject.activeInHierarchy)
+      else if (KeyBinding.GetButtonUp((int)AllButtons.NextRightMenu, true) && IM.butDrop.gameObject.activeInHierarchy)
       {
         IM.DropItemButton();
       }
       else if (IM.usSlots[0].gameObject.activeInHierarchy)
       {
-        if (KeyBinding.GetButtonUp(4, true))
+        if (KeyBinding.GetButtonUp((int)AllButtons.UseItem, true))
         {
           // Assigns the selected item to the highlighted usable slot and persists that slot index.
           IM.SetUsableSlotButton(IM.curUsableIndex);
@@ -141,7 +141,7 @@ public class InventoryTabs : MonoBehaviour {
           IM.DisplayItemDetails(GM.playerChar.inventory[IM.selectedIndex]);
           ar_up = true;
         }
-        else if (KeyBinding.GetButtonUp(2, true))
+        else if (KeyBinding.GetButtonUp((int)AllButtons.NextSlot, true))
         {
           IM.curUsableIndex++;
           // Wraps to slot 0 past the end or at the first inactive slot, e.g. with slot 2 inactive,
@@ -151,7 +151,7 @@ public class InventoryTabs : MonoBehaviour {
           IM.DisplayItemDetails(GM.playerChar.inventory[IM.selectedIndex]);
           ar_right = true;
         }
-        else if (KeyBinding.GetButtonUp(3, true))
+        else if (KeyBinding.GetButtonUp((int)AllButtons.PrevSlot, true))
         {
           IM.curUsableIndex--;
           // Moving left below 0 or onto an inactive slot jumps to the last index of
@@ -164,7 +164,7 @@ public class InventoryTabs : MonoBehaviour {
       }
       else if (IM.butSell.gameObject.activeInHierarchy)
       {
-        if (KeyBinding.GetButtonUp(4, true))
+        if (KeyBinding.GetButtonUp((int)AllButtons.UseItem, true))
         {
           IM.SellThisButton();
           ar_up = true;
@@ -175,7 +175,7 @@ public class InventoryTabs : MonoBehaviour {
     }
     else if (currentTab == Tabs.QUESTS)
     {
-      if (KeyBinding.GetButtonUp(6, true))
+      if (KeyBinding.GetButtonUp((int)AllButtons.Attack_Spd, true))
       {
         if (FindObjectOfType<QuestManagerUI>().FollowButton.activeInHierarchy)
           FindObjectOfType<QuestManagerUI>().ButtonFollowThisQuest();
@@ -210,7 +210,7 @@ public class InventoryTabs : MonoBehaviour {
 
     if (SFX) SFX.PlaySFX(IM.InvCloseSound, SFX.transform.position);
     // Switching to the inventory tab resets invSizeRect to its local origin.
-    if (index == 0) IM.invSizeRect.localPosition = Vector2.zero;
+    if (index == (int)Tabs.INVENTORY) IM.invSizeRect.localPosition = Vector2.zero;
   }
 
 
