@@ -41,7 +41,7 @@ public class UI_RightTopBar : MonoBehaviour
 			
 		if (canShowMapIndex == 0)
 		{
-			buttons[1].interactable = false;
+			buttons[(int)States.minimap].interactable = false;
 			FOW_go.SetActive(false);
 			if (cur_state == States.minimap)
 				cur_state = States.disabled;
@@ -50,7 +50,7 @@ public class UI_RightTopBar : MonoBehaviour
 		// The quests tab needs more than 5 maxRaids.
 		if (FileBasedPrefs.GetInt("maxRaids", 0) <= 5)
         {
-			buttons[2].interactable = false;
+			buttons[(int)States.quests].interactable = false;
 			if (cur_state == States.quests)
 				cur_state = States.disabled;
 		}		
@@ -63,7 +63,7 @@ public class UI_RightTopBar : MonoBehaviour
     {
         if (has)
         {
-			buttons[3].interactable = true;
+			buttons[(int)States.pets].interactable = true;
             // OldPetsTab records that the pets tab was closed only because pets were missing, so
             // it can reopen once pets return.
             if (FileBasedPrefs.GetInt("OldPetsTab", 0) == 1 && cur_state == States.disabled)
@@ -93,7 +93,7 @@ public class UI_RightTopBar : MonoBehaviour
 			return;
 
 		// Out-of-range indexes wrap to disabled, which lets a caller cycle with index + 1.
-		if (index >= System.Enum.GetValues(typeof(States)).Length) index = 0;
+		if (index >= System.Enum.GetValues(typeof(States)).Length) index = (int)States.disabled;
 
 		// With the minimap locked, cycling skips it: from disabled it goes to quests, otherwise to
 		// disabled.
@@ -101,10 +101,10 @@ public class UI_RightTopBar : MonoBehaviour
 		{
 			if (cur_state == States.disabled)
 				index = (int)States.quests;
-			else index = 0;
+			else index = (int)States.disabled;
 		}
 		// A shut quests tab is skipped the same way, to disabled.
-		if (index == (int)States.quests && !buttons[2].interactable) index = 0;
+		if (index == (int)States.quests && !buttons[(int)States.quests].interactable) index = (int)States.disabled;
 
 		// Choosing the open tab again closes the panel.
 		if (cur_state == (States)index) cur_state = States.disabled;
