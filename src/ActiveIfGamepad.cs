@@ -17,7 +17,7 @@ public class ActiveIfGamepad : MonoBehaviour {
 	/// deactive inverts the result. Image takes precedence over Text.
 	/// </summary>
 	public void OnEnable(){
-		show = (PlayerPrefs.GetInt("input") == 2);
+		show = (PlayerPrefs.GetInt("input") == (int)GameManager.InputTypes.GAMEPAD);
 		image = this.GetComponent<Image>();
 		// The random 0.5–1.5 s delay spreads the checks of many such objects over different
 		// frames.
