@@ -147,7 +147,7 @@ public class CameraController : MonoBehaviour {
 
             // Outside arenas the bounds keep the view inside the generated map, with 1.5 times
             // orthographicSize as the assumed half-width. For size 5 on a 40-wide map, x is held
-            // in [8.5, 31.5].
+            // in [8.5, 30.5].
             minPosition.x = cam.orthographicSize * 1.5f + 1;
             minPosition.y = cam.orthographicSize + 1;
             maxPosition.x = GM.GEN.sizeX - 1 - cam.orthographicSize * 1.5f - 1;
