@@ -187,7 +187,7 @@ public class CameraController : MonoBehaviour {
             } else {
 
                 if (PC.playerTarget != null && smartCamera) {
-                    targetPosition = (Vector2)((target.position + PC.playerTarget.transform.position) / 2f);
+                    targetPosition = (target.position + PC.playerTarget.transform.position) / 2f;
                 } else if (gameManager.BossArena && useBossArenaOffset) {
                     if (bossTransform == null || !bossTransform.gameObject.activeInHierarchy) {
                         if (!GameObject.FindGameObjectWithTag("Boss")) {
@@ -197,9 +197,9 @@ public class CameraController : MonoBehaviour {
                             transform.position = bossTransform.position - Vector3.up;
                         }
                     }
-                    targetPosition = (Vector2)((target.position + bossTransform.position) / 2f);
+                    targetPosition = (target.position + bossTransform.position) / 2f;
                 } else {
-                    targetPosition = (Vector2)target.position;
+                    targetPosition = target.position;
                 }
 
             }
