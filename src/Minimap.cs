@@ -33,18 +33,18 @@ public class Minimap : MonoBehaviour {
             width = WG.passageMap.GetLength(0);
             height = WG.passageMap.GetLength(1);
 
-            Texture2D text = new Texture2D(width, height, TextureFormat.RGBA32, false);
+            Texture2D texture = new Texture2D(width, height, TextureFormat.RGBA32, false);
             for (int y = 0; y < height; y++) {
                 for (int x = 0; x < width; x++) {
                     Vector2 pos = new Vector2(x, y);
-                    text.SetPixel(x, y, GetMapColor(pos));
+                    texture.SetPixel(x, y, GetMapColor(pos));
                 }
             }
-            text.filterMode = FilterMode.Point;
-            text.Apply();
+            texture.filterMode = FilterMode.Point;
+            texture.Apply();
             // The picture of the frame before is released as this one replaces it.
             if (image.texture) Destroy(image.texture);
-            image.texture = text;
+            image.texture = texture;
         }
     }
 
