@@ -48,32 +48,32 @@ public class KeyBinding_UI : MonoBehaviour {
     }
 
     /// <summary>
-    /// Links column index of row i and row i - 1 both ways. Navigation is a struct, so each copy is
+    /// Links button column of row and of row - 1 both ways. Navigation is a struct, so each copy is
     /// edited and assigned back.
     /// </summary>
-    void Nav(int i, int index) {
-        nav = ContainerTransform.GetChild(i).GetChild(index).GetComponent<Button>().navigation;
-        nav.selectOnUp = ContainerTransform.GetChild(i - 1).GetChild(index).GetComponent<Button>();
-        ContainerTransform.GetChild(i).GetChild(index).GetComponent<Button>().navigation = nav;
-        nav = ContainerTransform.GetChild(i - 1).GetChild(index).GetComponent<Button>().navigation;
-        nav.selectOnDown = ContainerTransform.GetChild(i).GetChild(index).GetComponent<Button>();
-        ContainerTransform.GetChild(i - 1).GetChild(index).GetComponent<Button>().navigation = nav;
+    void Nav(int row, int column) {
+        nav = ContainerTransform.GetChild(row).GetChild(column).GetComponent<Button>().navigation;
+        nav.selectOnUp = ContainerTransform.GetChild(row - 1).GetChild(column).GetComponent<Button>();
+        ContainerTransform.GetChild(row).GetChild(column).GetComponent<Button>().navigation = nav;
+        nav = ContainerTransform.GetChild(row - 1).GetChild(column).GetComponent<Button>().navigation;
+        nav.selectOnDown = ContainerTransform.GetChild(row).GetChild(column).GetComponent<Button>();
+        ContainerTransform.GetChild(row - 1).GetChild(column).GetComponent<Button>().navigation = nav;
     }
 
     IEnumerator tempCoroutine;
     public void SelectVertical(GameObject go) {
-        float num = 0;
-        if (float.TryParse(go.name, out num)) {
+        float row = 0;
+        if (float.TryParse(go.name, out row)) {
 
             if (tempCoroutine != null) {
                 StopCoroutine(tempCoroutine);
             }
-            // Rows 0 to 4 use (size - num) / size, later rows take one more row off. With 20 rows,
+            // Rows 0 to 4 use (size - row) / size, later rows take one more row off. With 20 rows,
             // row 2 gives 0.9 and row 10 gives 0.45.
-            if (num < 5) {
-                tempCoroutine = VerticalLerp((containerSize - num) / containerSize);
+            if (row < 5) {
+                tempCoroutine = VerticalLerp((containerSize - row) / containerSize);
             } else {
-                tempCoroutine = VerticalLerp((containerSize - (num) - 1) / containerSize);
+                tempCoroutine = VerticalLerp((containerSize - row - 1) / containerSize);
             }
             StartCoroutine(tempCoroutine);
         }
