@@ -130,7 +130,7 @@ public class InventoryManager : MonoBehaviour {
 			if (!character)
 				Init ();
 			int maxValue = ((int)character.invSize + character.inv_mod + 3) / 4;
-			VerticalBar.value = 1f - (float)v / (float)maxValue;
+			VerticalBar.value = 1f - (float)v / maxValue;
 			Debug.Log ("v: " + v + ", other: " + (((int)character.invSize + character.inv_mod + 3) / 4));
 			if (v + 1 == ((int)character.invSize + character.inv_mod + 3) / 4)
 				VerticalBar.value = 0;
@@ -484,7 +484,7 @@ public class InventoryManager : MonoBehaviour {
 					//Установка быстрых слотов
 					for (int i = 0; i < usSlots.Length; i++) {
 						usSlots [i].gameObject.SetActive (i < character.usablesSize);
-						if ((usSlots [i] as Button).gameObject.activeInHierarchy) {
+						if (usSlots [i].gameObject.activeInHierarchy) {
 							if (character.usables [i] != null) {
 								(usSlots [i].transform.GetChild (1).GetComponentInChildren<Image> ()).color = Color.white;
 								(usSlots [i].transform.GetChild (1).GetComponentInChildren<Image> ()).sprite = character.usables [i].Icon;
@@ -511,10 +511,10 @@ public class InventoryManager : MonoBehaviour {
 					float diffMax = (item as SO_ItemWeapon)._damageMax - character.Weapon._damageMax;
 					// The comparison uses the average of the min and max differences. Going from
 					// 4-8 to 6-9 gives (2+1)/2 = +1.5.
-					bool plus = (float)(diffMin + diffMax) / 2 > 0;
+					bool plus = (diffMin + diffMax) / 2 > 0;
 
-					if ((float)(diffMin + diffMax) / 2 != 0) {
-						detStats1.text += " " + ((plus) ? "<color=Green>(+" : "<color=Red>(-") + (Mathf.Abs ((float)(diffMin + diffMax) / 2)).ToString ("F1") + ")</color>";
+					if ((diffMin + diffMax) / 2 != 0) {
+						detStats1.text += " " + ((plus) ? "<color=Green>(+" : "<color=Red>(-") + (Mathf.Abs ((diffMin + diffMax) / 2)).ToString ("F1") + ")</color>";
 					}
 				}
 
@@ -542,7 +542,7 @@ public class InventoryManager : MonoBehaviour {
 				// tenth of its price. Trash needs only the sell flag and pays half.
 				if (sell && FileBasedPrefs.GetInt("bld_trader", 0) >= 3) {
 					butSell.gameObject.SetActive (true);
-					butSell.GetComponentInChildren<Text> ().text = LanguageManager.Instance.GetTextValue ("itemStats_sell") + " (" + (int)(item.Price / 10) + " " + LanguageManager.Instance.GetTextValue ("ui_coins") + ")";
+					butSell.GetComponentInChildren<Text> ().text = LanguageManager.Instance.GetTextValue ("itemStats_sell") + " (" + item.Price / 10 + " " + LanguageManager.Instance.GetTextValue ("ui_coins") + ")";
 				}
 				break;
 			case ItemsClasses.Shield:
@@ -560,7 +560,7 @@ public class InventoryManager : MonoBehaviour {
 
 				if (sell && FileBasedPrefs.GetInt("bld_trader", 0) >= 3) {
 					butSell.gameObject.SetActive (true);
-					butSell.GetComponentInChildren<Text> ().text = LanguageManager.Instance.GetTextValue ("itemStats_sell") + " (" + (int)(item.Price / 10) + " " + LanguageManager.Instance.GetTextValue ("ui_coins") + ")";
+					butSell.GetComponentInChildren<Text> ().text = LanguageManager.Instance.GetTextValue ("itemStats_sell") + " (" + item.Price / 10 + " " + LanguageManager.Instance.GetTextValue ("ui_coins") + ")";
 				}
 				break;
 
@@ -577,7 +577,7 @@ public class InventoryManager : MonoBehaviour {
 
 				if (sell && FileBasedPrefs.GetInt("bld_trader", 0) >= 3) {
 					butSell.gameObject.SetActive (true);
-					butSell.GetComponentInChildren<Text> ().text = LanguageManager.Instance.GetTextValue ("itemStats_sell") + " (" + (int)(item.Price / 10) + " " + LanguageManager.Instance.GetTextValue ("ui_coins") + ")";
+					butSell.GetComponentInChildren<Text> ().text = LanguageManager.Instance.GetTextValue ("itemStats_sell") + " (" + item.Price / 10 + " " + LanguageManager.Instance.GetTextValue ("ui_coins") + ")";
 				}
 				break;
 			case ItemsClasses.Book:
@@ -599,7 +599,7 @@ public class InventoryManager : MonoBehaviour {
 
 				if (sell && FileBasedPrefs.GetInt("bld_trader", 0) >= 3) {
 					butSell.gameObject.SetActive (true);
-					butSell.GetComponentInChildren<Text> ().text = LanguageManager.Instance.GetTextValue ("itemStats_sell") + " (" + (int)(item.Price / 10) + " " + LanguageManager.Instance.GetTextValue ("ui_coins") + ")";
+					butSell.GetComponentInChildren<Text> ().text = LanguageManager.Instance.GetTextValue ("itemStats_sell") + " (" + item.Price / 10 + " " + LanguageManager.Instance.GetTextValue ("ui_coins") + ")";
 				}
 				break;
 			case ItemsClasses.Armor:
@@ -615,7 +615,7 @@ public class InventoryManager : MonoBehaviour {
 
 				if (sell && FileBasedPrefs.GetInt("bld_trader", 0) >= 3) {
 					butSell.gameObject.SetActive (true);
-					butSell.GetComponentInChildren<Text> ().text = LanguageManager.Instance.GetTextValue ("itemStats_sell") + " (" + (int)(item.Price / 10) + " " + LanguageManager.Instance.GetTextValue ("ui_coins") + ")";
+					butSell.GetComponentInChildren<Text> ().text = LanguageManager.Instance.GetTextValue ("itemStats_sell") + " (" + item.Price / 10 + " " + LanguageManager.Instance.GetTextValue ("ui_coins") + ")";
 				}
 				break;
 			case ItemsClasses.Helmet:
@@ -631,7 +631,7 @@ public class InventoryManager : MonoBehaviour {
 				}
 				if (sell && FileBasedPrefs.GetInt("bld_trader", 0) >= 3) {
 					butSell.gameObject.SetActive (true);
-					butSell.GetComponentInChildren<Text> ().text = LanguageManager.Instance.GetTextValue ("itemStats_sell") + " (" + (int)(item.Price / 10) + " " + LanguageManager.Instance.GetTextValue ("ui_coins") + ")";
+					butSell.GetComponentInChildren<Text> ().text = LanguageManager.Instance.GetTextValue ("itemStats_sell") + " (" + item.Price / 10 + " " + LanguageManager.Instance.GetTextValue ("ui_coins") + ")";
 				}
 				break;
 			case ItemsClasses.Amulet:
@@ -643,7 +643,7 @@ public class InventoryManager : MonoBehaviour {
 				butEquip.gameObject.SetActive (false);
 				if (sell) {
 					butSell.gameObject.SetActive (true);
-					butSell.GetComponentInChildren<Text> ().text = LanguageManager.Instance.GetTextValue ("itemStats_sell") + " (" + (int)(item.Price / 2) + " " + LanguageManager.Instance.GetTextValue ("ui_coins") + ")";
+					butSell.GetComponentInChildren<Text> ().text = LanguageManager.Instance.GetTextValue ("itemStats_sell") + " (" + item.Price / 2 + " " + LanguageManager.Instance.GetTextValue ("ui_coins") + ")";
 				}
 				break;
 			}
@@ -965,7 +965,7 @@ public class InventoryManager : MonoBehaviour {
 		// icon and child 2 is the count text.
 		for (int i = 0; i < usSlots.Length; i++) {
 			usSlots [i].gameObject.SetActive (i < character.usablesSize);
-			if ((usSlots [i] as Button).gameObject.activeInHierarchy) {
+			if (usSlots [i].gameObject.activeInHierarchy) {
 				if (character.usables [i] != null) {
 					(usSlots [i].transform.GetChild (1).GetComponentInChildren<Image> ()).color = Color.white;
 					(usSlots [i].transform.GetChild (1).GetComponentInChildren<Image> ()).sprite = character.usables [i].Icon;
@@ -1052,7 +1052,7 @@ public class InventoryManager : MonoBehaviour {
 					character.equiped.Add ((character.inventory [selectedIndex] as SO_ItemEquip));
 					// The previously worn item takes the vacated bag slot in place, keeping
 					// selectedIndex pointing at it for the OnSlotDown call at the end.
-					character.inventory [selectedIndex] = tempItem as SO_Item;
+					character.inventory [selectedIndex] = tempItem;
 					character.UnequipItem (tempItem);
 				} else {
 					character.Head = (character.inventory [selectedIndex] as SO_ItemHead);
@@ -1078,14 +1078,14 @@ public class InventoryManager : MonoBehaviour {
 							character.ShieldTemp.Init ((character.inventory [selectedIndex] as SO_ItemWeapon));
 							character.Shield = character.ShieldTemp;
 							character.equiped.Add ((character.inventory [selectedIndex] as SO_ItemEquip));
-							character.inventory [selectedIndex] = tempBerk as SO_Item;
+							character.inventory [selectedIndex] = tempBerk;
 							print ("...и вторая рука занята, то оно заменяется");
 							character.UnequipItem (tempBerk);
 						} else { //...вторая рука свободна, и создается клон этого оружия с половиной урона
 							character.ShieldTemp.Init ((character.inventory [selectedIndex] as SO_ItemWeapon));
 							character.ShieldWeapon = (character.inventory [selectedIndex] as SO_ItemWeapon);
 							character.Shield = character.ShieldTemp;
-							character.equiped.Add ((character.ShieldTemp as SO_ItemEquip));
+							character.equiped.Add (character.ShieldTemp);
 							character.inventory.RemoveAt (selectedIndex);
 							print ("...вторая рука свободна, и создается клон этого оружия с половиной урона");
 						}
@@ -1097,7 +1097,7 @@ public class InventoryManager : MonoBehaviour {
 						SO_ItemWeapon tempWpn = character.Weapon;
 						character.Weapon = (character.inventory [selectedIndex] as SO_ItemWeapon);
 						character.equiped.Add ((character.inventory [selectedIndex] as SO_ItemEquip));
-						character.inventory [selectedIndex] = tempWpn as SO_Item;
+						character.inventory [selectedIndex] = tempWpn;
 						character.UnequipItem (tempWpn);
 					}
 				} else {
@@ -1111,7 +1111,7 @@ public class InventoryManager : MonoBehaviour {
 					SO_ItemBody tempItem = character.Body;
 					character.Body = (character.inventory [selectedIndex] as SO_ItemBody);
 					character.equiped.Add ((character.inventory [selectedIndex] as SO_ItemEquip));
-					character.inventory [selectedIndex] = tempItem as SO_Item;
+					character.inventory [selectedIndex] = tempItem;
 					character.UnequipItem (tempItem);
 				} else {
 					character.Body = (character.inventory [selectedIndex] as SO_ItemBody);
@@ -1126,7 +1126,7 @@ public class InventoryManager : MonoBehaviour {
 					SO_ItemShield tempItem = character.Shield;
 					character.Shield = (character.inventory [selectedIndex] as SO_ItemShield);
 					character.equiped.Add ((character.inventory [selectedIndex] as SO_ItemEquip));
-					character.inventory [selectedIndex] = tempItem as SO_Item;
+					character.inventory [selectedIndex] = tempItem;
 					character.UnequipItem (tempItem);
 				} else {
 					character.Shield = (character.inventory [selectedIndex] as SO_ItemShield);
@@ -1146,7 +1146,7 @@ public class InventoryManager : MonoBehaviour {
 					// A copy goes to the bag, and the worn reference is removed from equiped and
 					// cleared.
 					character.inventory.Add (character.ItemCopy (character.Ring));
-					character.equiped.Remove (character.Ring as SO_ItemEquip);
+					character.equiped.Remove (character.Ring);
 					character.Ring = null;
 				} else {
 					Drop (character.Ring);
@@ -1156,7 +1156,7 @@ public class InventoryManager : MonoBehaviour {
 				tempItem = character.Head;
 				if (character.inventory.Count < (int)character.invSize + character.inv_mod) {
 					character.inventory.Add (character.ItemCopy (character.Head));
-					character.equiped.Remove (character.Head as SO_ItemEquip);
+					character.equiped.Remove (character.Head);
 					character.Head = null;
 				} else {
 					Drop (character.Head);
@@ -1166,7 +1166,7 @@ public class InventoryManager : MonoBehaviour {
 				tempItem = character.Amulet;
 				if (character.inventory.Count < (int)character.invSize + character.inv_mod) {
 					character.inventory.Add (character.ItemCopy (character.Amulet));
-					character.equiped.Remove (character.Amulet as SO_ItemEquip);
+					character.equiped.Remove (character.Amulet);
 					character.Amulet = null;
 				} else {
 					Drop (character.Amulet);
@@ -1179,12 +1179,12 @@ public class InventoryManager : MonoBehaviour {
 						// For a berserker the bag receives a copy of the source weapon, not the
 						// generated shield clone.
 						character.inventory.Add (character.ItemCopy(character.ShieldWeapon));
-						character.equiped.Remove (character.Shield as SO_ItemEquip);
+						character.equiped.Remove (character.Shield);
 						character.ShieldWeapon = null;
 						character.Shield = null;
 					} else {
 						character.inventory.Add (character.ItemCopy(character.Shield));
-						character.equiped.Remove (character.Shield as SO_ItemEquip);
+						character.equiped.Remove (character.Shield);
 						character.Shield = null;
 					}
 				} else {
@@ -1195,7 +1195,7 @@ public class InventoryManager : MonoBehaviour {
 				tempItem = character.Body;
 				if (character.inventory.Count < (int)character.invSize + character.inv_mod) {
 					character.inventory.Add (character.ItemCopy(character.Body));
-					character.equiped.Remove (character.Body as SO_ItemEquip);
+					character.equiped.Remove (character.Body);
 					character.Body = null;
 				} else {
 					Drop (character.Body);
@@ -1207,7 +1207,7 @@ public class InventoryManager : MonoBehaviour {
 				tempItem = character.Weapon;
 				if (character.inventory.Count < (int)character.invSize + character.inv_mod) {
 					character.inventory.Add (character.ItemCopy(character.Weapon));
-					character.equiped.Remove (character.Weapon as SO_ItemEquip);
+					character.equiped.Remove (character.Weapon);
 					character.Weapon = null;
 				} else {
 					Drop (character.Weapon);
