@@ -25,8 +25,7 @@ public class DialogueNode : ScriptableObject
     /// </summary>
     public static DialogueNode Load(string path)
     {
-        string basePath = Application.streamingAssetsPath;
-        string fullPath = basePath + "/DialoguesData/" + path;
+        string fullPath = Application.streamingAssetsPath + "/DialoguesData/" + path;
 
         WWW www = new WWW(fullPath);
         // Busy-waits until the request ends and blocks the frame while it loads.

@@ -184,10 +184,8 @@ public class InventoryManager : MonoBehaviour {
 
 		for(int i = 0; i < (int)character.invSize + character.inv_mod; i++){ //Заполняем вещами
 			if (itemsList.Count > i && itemsList [i]) {
-				Transform slot = inventoryMain [i].transform;
-				Sprite icon = itemsList [i].Icon;
 				SO_ItemUsable itU = (itemsList[i] is SO_ItemUsable) ? ((SO_ItemUsable)itemsList[i]) :null;
-				CreateChildImage (slot, icon, false, itU);
+				CreateChildImage (inventoryMain [i].transform, itemsList [i].Icon, false, itU);
 			} else {
 				CreateChildImage (inventoryMain [i].transform, null);
 			}

@@ -36,8 +36,7 @@ public class Minimap : MonoBehaviour {
             Texture2D texture = new Texture2D(width, height, TextureFormat.RGBA32, false);
             for (int y = 0; y < height; y++) {
                 for (int x = 0; x < width; x++) {
-                    Vector2 pos = new Vector2(x, y);
-                    texture.SetPixel(x, y, GetMapColor(pos));
+                    texture.SetPixel(x, y, GetMapColor(new Vector2(x, y)));
                 }
             }
             texture.filterMode = FilterMode.Point;
