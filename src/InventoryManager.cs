@@ -292,7 +292,7 @@ public class InventoryManager : MonoBehaviour {
 
 			if (item is SO_ItemEquip) {
 				Debug.Log ("itemRare1_" + (item as SO_ItemEquip).gender);
-				string dT = string.Empty;
+				string title = string.Empty;
 				itE = (item as SO_ItemEquip);
 				if (itE.Quality != Qualities.NONE) {
 					switch (itE.Quality) {
@@ -377,23 +377,23 @@ public class InventoryManager : MonoBehaviour {
 
 				//Название
 					if (!string.IsNullOrEmpty (item.TitleEN)) {
-						dT += (FileBasedPrefs.GetInt ("lang", 0) == 0) ? item.TitleEN : item.TitleRU;
+						title += (FileBasedPrefs.GetInt ("lang", 0) == 0) ? item.TitleEN : item.TitleRU;
 					} else {
-						dT += LanguageManager.Instance.GetTextValue ("item_" + item.Name);
+						title += LanguageManager.Instance.GetTextValue ("item_" + item.Name);
 					}
 					// Only the first effect adds its name suffix to the title.
 					if (item is SO_ItemWeapon && (item as SO_ItemWeapon).effects != null && (item as SO_ItemWeapon).effects.Count > 0) {
-						dT += " " + ((FileBasedPrefs.GetInt ("lang", 0) == 0) ? (item as SO_ItemWeapon).effects [0].TitleMod_EN : (item as SO_ItemWeapon).effects [0].TitleMod_RU);
+						title += " " + ((FileBasedPrefs.GetInt ("lang", 0) == 0) ? (item as SO_ItemWeapon).effects [0].TitleMod_EN : (item as SO_ItemWeapon).effects [0].TitleMod_RU);
 					} else if (item is SO_ItemBody && (item as SO_ItemBody).effects != null && (item as SO_ItemBody).effects.Count > 0) {
-						dT += " " + ((FileBasedPrefs.GetInt ("lang", 0) == 0) ? (item as SO_ItemBody).effects [0].TitleMod_EN : (item as SO_ItemBody).effects [0].TitleMod_RU);
+						title += " " + ((FileBasedPrefs.GetInt ("lang", 0) == 0) ? (item as SO_ItemBody).effects [0].TitleMod_EN : (item as SO_ItemBody).effects [0].TitleMod_RU);
 					} else if (item is SO_ItemHead && (item as SO_ItemHead).effects != null && (item as SO_ItemHead).effects.Count > 0) {
-						dT += " " + ((FileBasedPrefs.GetInt ("lang", 0) == 0) ? (item as SO_ItemHead).effects [0].TitleMod_EN : (item as SO_ItemHead).effects [0].TitleMod_RU);
+						title += " " + ((FileBasedPrefs.GetInt ("lang", 0) == 0) ? (item as SO_ItemHead).effects [0].TitleMod_EN : (item as SO_ItemHead).effects [0].TitleMod_RU);
 					} else if (item is SO_ItemShield && (item as SO_ItemShield).effects != null && (item as SO_ItemShield).effects.Count > 0) {
-						dT += " " + ((FileBasedPrefs.GetInt ("lang", 0) == 0) ? (item as SO_ItemShield).effects [0].TitleMod_EN : (item as SO_ItemShield).effects [0].TitleMod_RU);
+						title += " " + ((FileBasedPrefs.GetInt ("lang", 0) == 0) ? (item as SO_ItemShield).effects [0].TitleMod_EN : (item as SO_ItemShield).effects [0].TitleMod_RU);
 					} else if (item is SO_ItemShield && (item as SO_ItemShield).effectsWeapon != null && (item as SO_ItemShield).effectsWeapon.Count > 0) {
-						dT += " " + ((FileBasedPrefs.GetInt ("lang", 0) == 0) ? (item as SO_ItemShield).effectsWeapon [0].TitleMod_EN : (item as SO_ItemShield).effectsWeapon [0].TitleMod_RU);
+						title += " " + ((FileBasedPrefs.GetInt ("lang", 0) == 0) ? (item as SO_ItemShield).effectsWeapon [0].TitleMod_EN : (item as SO_ItemShield).effectsWeapon [0].TitleMod_RU);
 					}
-					detTitle.text = dT;
+					detTitle.text = title;
 
 				detClass.text = LanguageManager.Instance.GetTextValue ("itemClass") + ": " + LanguageManager.Instance.GetTextValue ("itemClass_" + item.itemClass.ToString ());
 			} else {
