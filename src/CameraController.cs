@@ -147,7 +147,7 @@ public class CameraController : MonoBehaviour {
 
             // Outside arenas the bounds keep the view inside the generated map, with 1.5 times
             // orthographicSize as the assumed half-width. For size 5 on a 40-wide map, x is held
-            // in [8.5, 31.5].
+            // in [8.5, 30.5].
             minPosition.x = cam.orthographicSize * 1.5f + 1;
             minPosition.y = cam.orthographicSize + 1;
             maxPosition.x = GM.GEN.sizeX - 1 - cam.orthographicSize * 1.5f - 1;
@@ -187,7 +187,7 @@ public class CameraController : MonoBehaviour {
             } else {
 
                 if (PC.playerTarget != null && smartCamera) {
-                    targetPosition = (Vector2)((target.position + PC.playerTarget.transform.position) / 2f);
+                    targetPosition = (target.position + PC.playerTarget.transform.position) / 2f;
                 } else if (gameManager.BossArena && useBossArenaOffset) {
                     if (bossTransform == null || !bossTransform.gameObject.activeInHierarchy) {
                         if (!GameObject.FindGameObjectWithTag("Boss")) {
@@ -197,9 +197,9 @@ public class CameraController : MonoBehaviour {
                             transform.position = bossTransform.position - Vector3.up;
                         }
                     }
-                    targetPosition = (Vector2)((target.position + bossTransform.position) / 2f);
+                    targetPosition = (target.position + bossTransform.position) / 2f;
                 } else {
-                    targetPosition = (Vector2)target.position;
+                    targetPosition = target.position;
                 }
 
             }

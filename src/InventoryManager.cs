@@ -130,7 +130,7 @@ public class InventoryManager : MonoBehaviour {
 			if (!character)
 				Init ();
 			int maxValue = ((int)character.invSize + character.inv_mod + 3) / 4;
-			VerticalBar.value = 1f - (float)v / (float)maxValue;
+			VerticalBar.value = 1f - (float)v / maxValue;
 			Debug.Log ("v: " + v + ", other: " + (((int)character.invSize + character.inv_mod + 3) / 4));
 			if (v + 1 == ((int)character.invSize + character.inv_mod + 3) / 4)
 				VerticalBar.value = 0;
@@ -184,10 +184,8 @@ public class InventoryManager : MonoBehaviour {
 
 		for(int i = 0; i < (int)character.invSize + character.inv_mod; i++){ //Заполняем вещами
 			if (itemsList.Count > i && itemsList [i]) {
-				Transform slot = inventoryMain [i].transform;
-				Sprite icon = itemsList [i].Icon;
 				SO_ItemUsable itU = (itemsList[i] is SO_ItemUsable) ? ((SO_ItemUsable)itemsList[i]) :null;
-				CreateChildImage (slot, icon, false, itU);
+				CreateChildImage (inventoryMain [i].transform, itemsList [i].Icon, false, itU);
 			} else {
 				CreateChildImage (inventoryMain [i].transform, null);
 			}
@@ -294,7 +292,7 @@ public class InventoryManager : MonoBehaviour {
 
 			if (item is SO_ItemEquip) {
 				Debug.Log ("itemRare1_" + (item as SO_ItemEquip).gender);
-				string dT = string.Empty;
+				string title = string.Empty;
 				itE = (item as SO_ItemEquip);
 				if (itE.Quality != Qualities.NONE) {
 					switch (itE.Quality) {
@@ -379,23 +377,23 @@ public class InventoryManager : MonoBehaviour {
 
 				//Название
 					if (!string.IsNullOrEmpty (item.TitleEN)) {
-						dT += (FileBasedPrefs.GetInt ("lang", 0) == 0) ? item.TitleEN : item.TitleRU;
+						title += (FileBasedPrefs.GetInt ("lang", 0) == 0) ? item.TitleEN : item.TitleRU;
 					} else {
-						dT += LanguageManager.Instance.GetTextValue ("item_" + item.Name);
+						title += LanguageManager.Instance.GetTextValue ("item_" + item.Name);
 					}
 					// Only the first effect adds its name suffix to the title.
 					if (item is SO_ItemWeapon && (item as SO_ItemWeapon).effects != null && (item as SO_ItemWeapon).effects.Count > 0) {
-						dT += " " + ((FileBasedPrefs.GetInt ("lang", 0) == 0) ? (item as SO_ItemWeapon).effects [0].TitleMod_EN : (item as SO_ItemWeapon).effects [0].TitleMod_RU);
+						title += " " + ((FileBasedPrefs.GetInt ("lang", 0) == 0) ? (item as SO_ItemWeapon).effects [0].TitleMod_EN : (item as SO_ItemWeapon).effects [0].TitleMod_RU);
 					} else if (item is SO_ItemBody && (item as SO_ItemBody).effects != null && (item as SO_ItemBody).effects.Count > 0) {
-						dT += " " + ((FileBasedPrefs.GetInt ("lang", 0) == 0) ? (item as SO_ItemBody).effects [0].TitleMod_EN : (item as SO_ItemBody).effects [0].TitleMod_RU);
+						title += " " + ((FileBasedPrefs.GetInt ("lang", 0) == 0) ? (item as SO_ItemBody).effects [0].TitleMod_EN : (item as SO_ItemBody).effects [0].TitleMod_RU);
 					} else if (item is SO_ItemHead && (item as SO_ItemHead).effects != null && (item as SO_ItemHead).effects.Count > 0) {
-						dT += " " + ((FileBasedPrefs.GetInt ("lang", 0) == 0) ? (item as SO_ItemHead).effects [0].TitleMod_EN : (item as SO_ItemHead).effects [0].TitleMod_RU);
+						title += " " + ((FileBasedPrefs.GetInt ("lang", 0) == 0) ? (item as SO_ItemHead).effects [0].TitleMod_EN : (item as SO_ItemHead).effects [0].TitleMod_RU);
 					} else if (item is SO_ItemShield && (item as SO_ItemShield).effects != null && (item as SO_ItemShield).effects.Count > 0) {
-						dT += " " + ((FileBasedPrefs.GetInt ("lang", 0) == 0) ? (item as SO_ItemShield).effects [0].TitleMod_EN : (item as SO_ItemShield).effects [0].TitleMod_RU);
+						title += " " + ((FileBasedPrefs.GetInt ("lang", 0) == 0) ? (item as SO_ItemShield).effects [0].TitleMod_EN : (item as SO_ItemShield).effects [0].TitleMod_RU);
 					} else if (item is SO_ItemShield && (item as SO_ItemShield).effectsWeapon != null && (item as SO_ItemShield).effectsWeapon.Count > 0) {
-						dT += " " + ((FileBasedPrefs.GetInt ("lang", 0) == 0) ? (item as SO_ItemShield).effectsWeapon [0].TitleMod_EN : (item as SO_ItemShield).effectsWeapon [0].TitleMod_RU);
+						title += " " + ((FileBasedPrefs.GetInt ("lang", 0) == 0) ? (item as SO_ItemShield).effectsWeapon [0].TitleMod_EN : (item as SO_ItemShield).effectsWeapon [0].TitleMod_RU);
 					}
-					detTitle.text = dT;
+					detTitle.text = title;
 
 				detClass.text = LanguageManager.Instance.GetTextValue ("itemClass") + ": " + LanguageManager.Instance.GetTextValue ("itemClass_" + item.itemClass.ToString ());
 			} else {
@@ -484,7 +482,7 @@ public class InventoryManager : MonoBehaviour {
 					//Установка быстрых слотов
 					for (int i = 0; i < usSlots.Length; i++) {
 						usSlots [i].gameObject.SetActive (i < character.usablesSize);
-						if ((usSlots [i] as Button).gameObject.activeInHierarchy) {
+						if (usSlots [i].gameObject.activeInHierarchy) {
 							if (character.usables [i] != null) {
 								(usSlots [i].transform.GetChild (1).GetComponentInChildren<Image> ()).color = Color.white;
 								(usSlots [i].transform.GetChild (1).GetComponentInChildren<Image> ()).sprite = character.usables [i].Icon;
@@ -511,10 +509,10 @@ public class InventoryManager : MonoBehaviour {
 					float diffMax = (item as SO_ItemWeapon)._damageMax - character.Weapon._damageMax;
 					// The comparison uses the average of the min and max differences. Going from
 					// 4-8 to 6-9 gives (2+1)/2 = +1.5.
-					bool plus = (float)(diffMin + diffMax) / 2 > 0;
+					bool plus = (diffMin + diffMax) / 2 > 0;
 
-					if ((float)(diffMin + diffMax) / 2 != 0) {
-						detStats1.text += " " + ((plus) ? "<color=Green>(+" : "<color=Red>(-") + (Mathf.Abs ((float)(diffMin + diffMax) / 2)).ToString ("F1") + ")</color>";
+					if ((diffMin + diffMax) / 2 != 0) {
+						detStats1.text += " " + ((plus) ? "<color=Green>(+" : "<color=Red>(-") + (Mathf.Abs ((diffMin + diffMax) / 2)).ToString ("F1") + ")</color>";
 					}
 				}
 
@@ -542,7 +540,7 @@ public class InventoryManager : MonoBehaviour {
 				// tenth of its price. Trash needs only the sell flag and pays half.
 				if (sell && FileBasedPrefs.GetInt("bld_trader", 0) >= 3) {
 					butSell.gameObject.SetActive (true);
-					butSell.GetComponentInChildren<Text> ().text = LanguageManager.Instance.GetTextValue ("itemStats_sell") + " (" + (int)(item.Price / 10) + " " + LanguageManager.Instance.GetTextValue ("ui_coins") + ")";
+					butSell.GetComponentInChildren<Text> ().text = LanguageManager.Instance.GetTextValue ("itemStats_sell") + " (" + item.Price / 10 + " " + LanguageManager.Instance.GetTextValue ("ui_coins") + ")";
 				}
 				break;
 			case ItemsClasses.Shield:
@@ -560,7 +558,7 @@ public class InventoryManager : MonoBehaviour {
 
 				if (sell && FileBasedPrefs.GetInt("bld_trader", 0) >= 3) {
 					butSell.gameObject.SetActive (true);
-					butSell.GetComponentInChildren<Text> ().text = LanguageManager.Instance.GetTextValue ("itemStats_sell") + " (" + (int)(item.Price / 10) + " " + LanguageManager.Instance.GetTextValue ("ui_coins") + ")";
+					butSell.GetComponentInChildren<Text> ().text = LanguageManager.Instance.GetTextValue ("itemStats_sell") + " (" + item.Price / 10 + " " + LanguageManager.Instance.GetTextValue ("ui_coins") + ")";
 				}
 				break;
 
@@ -577,7 +575,7 @@ public class InventoryManager : MonoBehaviour {
 
 				if (sell && FileBasedPrefs.GetInt("bld_trader", 0) >= 3) {
 					butSell.gameObject.SetActive (true);
-					butSell.GetComponentInChildren<Text> ().text = LanguageManager.Instance.GetTextValue ("itemStats_sell") + " (" + (int)(item.Price / 10) + " " + LanguageManager.Instance.GetTextValue ("ui_coins") + ")";
+					butSell.GetComponentInChildren<Text> ().text = LanguageManager.Instance.GetTextValue ("itemStats_sell") + " (" + item.Price / 10 + " " + LanguageManager.Instance.GetTextValue ("ui_coins") + ")";
 				}
 				break;
 			case ItemsClasses.Book:
@@ -599,7 +597,7 @@ public class InventoryManager : MonoBehaviour {
 
 				if (sell && FileBasedPrefs.GetInt("bld_trader", 0) >= 3) {
 					butSell.gameObject.SetActive (true);
-					butSell.GetComponentInChildren<Text> ().text = LanguageManager.Instance.GetTextValue ("itemStats_sell") + " (" + (int)(item.Price / 10) + " " + LanguageManager.Instance.GetTextValue ("ui_coins") + ")";
+					butSell.GetComponentInChildren<Text> ().text = LanguageManager.Instance.GetTextValue ("itemStats_sell") + " (" + item.Price / 10 + " " + LanguageManager.Instance.GetTextValue ("ui_coins") + ")";
 				}
 				break;
 			case ItemsClasses.Armor:
@@ -615,7 +613,7 @@ public class InventoryManager : MonoBehaviour {
 
 				if (sell && FileBasedPrefs.GetInt("bld_trader", 0) >= 3) {
 					butSell.gameObject.SetActive (true);
-					butSell.GetComponentInChildren<Text> ().text = LanguageManager.Instance.GetTextValue ("itemStats_sell") + " (" + (int)(item.Price / 10) + " " + LanguageManager.Instance.GetTextValue ("ui_coins") + ")";
+					butSell.GetComponentInChildren<Text> ().text = LanguageManager.Instance.GetTextValue ("itemStats_sell") + " (" + item.Price / 10 + " " + LanguageManager.Instance.GetTextValue ("ui_coins") + ")";
 				}
 				break;
 			case ItemsClasses.Helmet:
@@ -631,7 +629,7 @@ public class InventoryManager : MonoBehaviour {
 				}
 				if (sell && FileBasedPrefs.GetInt("bld_trader", 0) >= 3) {
 					butSell.gameObject.SetActive (true);
-					butSell.GetComponentInChildren<Text> ().text = LanguageManager.Instance.GetTextValue ("itemStats_sell") + " (" + (int)(item.Price / 10) + " " + LanguageManager.Instance.GetTextValue ("ui_coins") + ")";
+					butSell.GetComponentInChildren<Text> ().text = LanguageManager.Instance.GetTextValue ("itemStats_sell") + " (" + item.Price / 10 + " " + LanguageManager.Instance.GetTextValue ("ui_coins") + ")";
 				}
 				break;
 			case ItemsClasses.Amulet:
@@ -643,7 +641,7 @@ public class InventoryManager : MonoBehaviour {
 				butEquip.gameObject.SetActive (false);
 				if (sell) {
 					butSell.gameObject.SetActive (true);
-					butSell.GetComponentInChildren<Text> ().text = LanguageManager.Instance.GetTextValue ("itemStats_sell") + " (" + (int)(item.Price / 2) + " " + LanguageManager.Instance.GetTextValue ("ui_coins") + ")";
+					butSell.GetComponentInChildren<Text> ().text = LanguageManager.Instance.GetTextValue ("itemStats_sell") + " (" + item.Price / 2 + " " + LanguageManager.Instance.GetTextValue ("ui_coins") + ")";
 				}
 				break;
 			}
@@ -965,7 +963,7 @@ public class InventoryManager : MonoBehaviour {
 		// icon and child 2 is the count text.
 		for (int i = 0; i < usSlots.Length; i++) {
 			usSlots [i].gameObject.SetActive (i < character.usablesSize);
-			if ((usSlots [i] as Button).gameObject.activeInHierarchy) {
+			if (usSlots [i].gameObject.activeInHierarchy) {
 				if (character.usables [i] != null) {
 					(usSlots [i].transform.GetChild (1).GetComponentInChildren<Image> ()).color = Color.white;
 					(usSlots [i].transform.GetChild (1).GetComponentInChildren<Image> ()).sprite = character.usables [i].Icon;
@@ -1052,7 +1050,7 @@ public class InventoryManager : MonoBehaviour {
 					character.equiped.Add ((character.inventory [selectedIndex] as SO_ItemEquip));
 					// The previously worn item takes the vacated bag slot in place, keeping
 					// selectedIndex pointing at it for the OnSlotDown call at the end.
-					character.inventory [selectedIndex] = tempItem as SO_Item;
+					character.inventory [selectedIndex] = tempItem;
 					character.UnequipItem (tempItem);
 				} else {
 					character.Head = (character.inventory [selectedIndex] as SO_ItemHead);
@@ -1078,14 +1076,14 @@ public class InventoryManager : MonoBehaviour {
 							character.ShieldTemp.Init ((character.inventory [selectedIndex] as SO_ItemWeapon));
 							character.Shield = character.ShieldTemp;
 							character.equiped.Add ((character.inventory [selectedIndex] as SO_ItemEquip));
-							character.inventory [selectedIndex] = tempBerk as SO_Item;
+							character.inventory [selectedIndex] = tempBerk;
 							print ("...и вторая рука занята, то оно заменяется");
 							character.UnequipItem (tempBerk);
 						} else { //...вторая рука свободна, и создается клон этого оружия с половиной урона
 							character.ShieldTemp.Init ((character.inventory [selectedIndex] as SO_ItemWeapon));
 							character.ShieldWeapon = (character.inventory [selectedIndex] as SO_ItemWeapon);
 							character.Shield = character.ShieldTemp;
-							character.equiped.Add ((character.ShieldTemp as SO_ItemEquip));
+							character.equiped.Add (character.ShieldTemp);
 							character.inventory.RemoveAt (selectedIndex);
 							print ("...вторая рука свободна, и создается клон этого оружия с половиной урона");
 						}
@@ -1097,7 +1095,7 @@ public class InventoryManager : MonoBehaviour {
 						SO_ItemWeapon tempWpn = character.Weapon;
 						character.Weapon = (character.inventory [selectedIndex] as SO_ItemWeapon);
 						character.equiped.Add ((character.inventory [selectedIndex] as SO_ItemEquip));
-						character.inventory [selectedIndex] = tempWpn as SO_Item;
+						character.inventory [selectedIndex] = tempWpn;
 						character.UnequipItem (tempWpn);
 					}
 				} else {
@@ -1111,7 +1109,7 @@ public class InventoryManager : MonoBehaviour {
 					SO_ItemBody tempItem = character.Body;
 					character.Body = (character.inventory [selectedIndex] as SO_ItemBody);
 					character.equiped.Add ((character.inventory [selectedIndex] as SO_ItemEquip));
-					character.inventory [selectedIndex] = tempItem as SO_Item;
+					character.inventory [selectedIndex] = tempItem;
 					character.UnequipItem (tempItem);
 				} else {
 					character.Body = (character.inventory [selectedIndex] as SO_ItemBody);
@@ -1126,7 +1124,7 @@ public class InventoryManager : MonoBehaviour {
 					SO_ItemShield tempItem = character.Shield;
 					character.Shield = (character.inventory [selectedIndex] as SO_ItemShield);
 					character.equiped.Add ((character.inventory [selectedIndex] as SO_ItemEquip));
-					character.inventory [selectedIndex] = tempItem as SO_Item;
+					character.inventory [selectedIndex] = tempItem;
 					character.UnequipItem (tempItem);
 				} else {
 					character.Shield = (character.inventory [selectedIndex] as SO_ItemShield);
@@ -1146,7 +1144,7 @@ public class InventoryManager : MonoBehaviour {
 					// A copy goes to the bag, and the worn reference is removed from equiped and
 					// cleared.
 					character.inventory.Add (character.ItemCopy (character.Ring));
-					character.equiped.Remove (character.Ring as SO_ItemEquip);
+					character.equiped.Remove (character.Ring);
 					character.Ring = null;
 				} else {
 					Drop (character.Ring);
@@ -1156,7 +1154,7 @@ public class InventoryManager : MonoBehaviour {
 				tempItem = character.Head;
 				if (character.inventory.Count < (int)character.invSize + character.inv_mod) {
 					character.inventory.Add (character.ItemCopy (character.Head));
-					character.equiped.Remove (character.Head as SO_ItemEquip);
+					character.equiped.Remove (character.Head);
 					character.Head = null;
 				} else {
 					Drop (character.Head);
@@ -1166,7 +1164,7 @@ public class InventoryManager : MonoBehaviour {
 				tempItem = character.Amulet;
 				if (character.inventory.Count < (int)character.invSize + character.inv_mod) {
 					character.inventory.Add (character.ItemCopy (character.Amulet));
-					character.equiped.Remove (character.Amulet as SO_ItemEquip);
+					character.equiped.Remove (character.Amulet);
 					character.Amulet = null;
 				} else {
 					Drop (character.Amulet);
@@ -1179,12 +1177,12 @@ public class InventoryManager : MonoBehaviour {
 						// For a berserker the bag receives a copy of the source weapon, not the
 						// generated shield clone.
 						character.inventory.Add (character.ItemCopy(character.ShieldWeapon));
-						character.equiped.Remove (character.Shield as SO_ItemEquip);
+						character.equiped.Remove (character.Shield);
 						character.ShieldWeapon = null;
 						character.Shield = null;
 					} else {
 						character.inventory.Add (character.ItemCopy(character.Shield));
-						character.equiped.Remove (character.Shield as SO_ItemEquip);
+						character.equiped.Remove (character.Shield);
 						character.Shield = null;
 					}
 				} else {
@@ -1195,7 +1193,7 @@ public class InventoryManager : MonoBehaviour {
 				tempItem = character.Body;
 				if (character.inventory.Count < (int)character.invSize + character.inv_mod) {
 					character.inventory.Add (character.ItemCopy(character.Body));
-					character.equiped.Remove (character.Body as SO_ItemEquip);
+					character.equiped.Remove (character.Body);
 					character.Body = null;
 				} else {
 					Drop (character.Body);
@@ -1207,7 +1205,7 @@ public class InventoryManager : MonoBehaviour {
 				tempItem = character.Weapon;
 				if (character.inventory.Count < (int)character.invSize + character.inv_mod) {
 					character.inventory.Add (character.ItemCopy(character.Weapon));
-					character.equiped.Remove (character.Weapon as SO_ItemEquip);
+					character.equiped.Remove (character.Weapon);
 					character.Weapon = null;
 				} else {
 					Drop (character.Weapon);
