@@ -267,11 +267,13 @@ public partial class GameManager : MonoBehaviour {
     // Save-and-exit is greyed out without Ultimate and in boss arenas. UpdateTranslation repeats
     // this whenever text is rebuilt.
     if (FileBasedPrefs.GetInt("Ultimate", 0) == 0) {
-      ButtonExitAndSave.GetComponentInChildren<Text>().text += "\n<size=18><color=GREY>" + LanguageManager.Instance.GetTextValue("ui_exitSaveUltimate") + "\n</color></size>";
+      var g = ButtonExitAndSave.GetComponentInChildren<Text>();
+      g.text += "\n<size=18><color=GREY>" + LanguageManager.Instance.GetTextValue("ui_exitSaveUltimate") + "\n</color></size>";
       ButtonExitAndSave.interactable = false;
     } else
     if (BossArena) {
-      ButtonExitAndSave.GetComponentInChildren<Text>().text += "\n<size=18><color=GREY>" + LanguageManager.Instance.GetTextValue("ui_exitSaveBossArena") + "\n</color></size>";
+      var g = ButtonExitAndSave.GetComponentInChildren<Text>();
+      g.text += "\n<size=18><color=GREY>" + LanguageManager.Instance.GetTextValue("ui_exitSaveBossArena") + "\n</color></size>";
       ButtonExitAndSave.interactable = false;
     }
 
@@ -856,11 +858,13 @@ public partial class GameManager : MonoBehaviour {
     ButtonExitAndSave.GetComponentInChildren<Text>().text = LanguageManager.Instance.GetTextValue("ui_exitSave");
 
     if (FileBasedPrefs.GetInt("Ultimate", 0) == 0) {
-      ButtonExitAndSave.GetComponentInChildren<Text>().text += "\n<size=18><color=GREY>" + LanguageManager.Instance.GetTextValue("ui_exitSaveUltimate") + "\n</color></size>";
+      var q = ButtonExitAndSave.GetComponentInChildren<Text>();
+      q.text += "\n<size=18><color=GREY>" + LanguageManager.Instance.GetTextValue("ui_exitSaveUltimate") + "\n</color></size>";
       ButtonExitAndSave.interactable = false;
     } else
     if (BossArena) {
-      ButtonExitAndSave.GetComponentInChildren<Text>().text += "\n<size=18><color=GREY>" + LanguageManager.Instance.GetTextValue("ui_exitSaveBossArena") + "\n</color></size>";
+      var q = ButtonExitAndSave.GetComponentInChildren<Text>();
+      q.text += "\n<size=18><color=GREY>" + LanguageManager.Instance.GetTextValue("ui_exitSaveBossArena") + "\n</color></size>";
       ButtonExitAndSave.interactable = false;
     }
   }
